@@ -1,0 +1,46 @@
+using Ixtevik.DigitalTV;
+
+namespace Ixtevik.DTV_X.Model
+{
+    /// <summary>シグナルレベル機能のインターフェース</summary>
+    public interface ISignalLevel
+    {
+        /// <summary>
+        /// シグナルレベル機能の起動準備をする
+        /// </summary>
+        /// <returns>成否判定</returns>
+        int Ready();
+
+        /// <summary>
+        /// シグナルレベル機能を起動する
+        /// </summary>
+        /// <returns>成否判定</returns>
+        int Start();
+
+        /// <summary>
+        /// シグナルレベル機能を起動する
+        /// </summary>
+        /// <param name="uniqueId">キャッシュの一意識別子</param>
+        /// <returns>成否判定</returns>
+        int Start(string uniqueId);
+
+        /// <summary>
+        /// シグナルレベル機能を停止する
+        /// </summary>
+        /// <returns>成否判定</returns>
+        int Stop();
+
+        /// <summary>チャンネルを選局する</summary>
+        int SelectChannel(uint channelServiceId);
+
+        /// <summary>チャンネルを選局する</summary>
+        int SelectChannel(Ixtevik.DigitalTV.Type.BroadcastTypes broadcastTypes, uint physicalChannel);
+
+        /// <summary>
+        /// シグナルレベル機能の測定結果を得る
+        /// </summary>
+        /// <param name="signalParameter">測定データ</param>
+        /// <returns>成否判定</returns>
+        int GetSignalParameter(out SignalParameter signalParameter);
+    }
+}

@@ -1,0 +1,15 @@
+namespace Ixtevik.DTV_X.Types
+{
+	/// <summary>字幕表示モード</summary>
+	public enum CaptionMode
+	{
+		/// <summary>字幕表示を有効にする</summary>
+		Enable,
+
+		/// <summary>字幕表示を無効にする</summary>
+		Disable,
+
+		/// <summary>消音中のみ字幕表示を有効にする</summary>
+		EnableAtMute,
+	}
+}

@@ -1,0 +1,192 @@
+using System;
+using Ixtevik.DigitalTV.Type;
+
+internal static class NativeConverter {
+	/// <summary>
+	/// Copies the native wide-character buffer into a managed string. An allocation failure is
+	/// logged and rethrown as InvalidOperationException with OutOfMemoryGcnew, so callers see only
+	/// that type.
+	/// </summary>
+	public unsafe static System.String ToManagedString( ValraTroString__pNative* pString ) {
+	    System.String result;
+	    try {
+		result = new System.String( NativeMethods.GetWideChars( pString ) );
+	    } catch ( System.OutOfMemoryException Error ) {
+		Debug.LogError( @"EXCEPTION with message '" + Error.Message + @"' from " + Error.TargetSite,
+				"Converter" );
+		throw new InvalidOperationException( StatusMessages.OutOfMemoryGcnew );
+	    }
+
+	    return result;
+	}
+
+	/// <summary>
+	/// Two-way mapping with ToNativeExtractMode; both directions default to EM_ONLY_DEMUX for
+	/// values outside the switch.
+	/// </summary>
+	public static ExtractMode ToExtractMode( Ixtevik_DigitalTV_Type__ExtractMode pMode ) {
+	    ExtractMode mode = ExtractMode.EM_ONLY_DEMUX;
+
+	    switch( pMode ) {
+	    case Ixtevik_DigitalTV_Type__ExtractMode.Ixtevik_DigitalTV_Type__ExtractMode__EM_ALL :
+		mode = ExtractMode.EM_ALL;
+		break;
+	    case Ixtevik_DigitalTV_Type__ExtractMode.Ixtevik_DigitalTV_Type__ExtractMode__EM_ONLY_DEMUX :
+		mode = ExtractMode.EM_ONLY_DEMUX;
+		break;
+	    }
+
+	    return mode;
+	}
+	
+	public static Ixtevik_DigitalTV_Type__ExtractMode ToNativeExtractMode( ExtractMode Mode ) {
+	    Ixtevik_DigitalTV_Type__ExtractMode pMode = Ixtevik_DigitalTV_Type__ExtractMode.Ixtevik_DigitalTV_Type__ExtractMode__EM_ONLY_DEMUX;
+
+	    switch( Mode ) {
+	    case ExtractMode.EM_ALL :
+		pMode = Ixtevik_DigitalTV_Type__ExtractMode.Ixtevik_DigitalTV_Type__ExtractMode__EM_ALL;
+		break;
+	    case ExtractMode.EM_ONLY_DEMUX :
+		pMode = Ixtevik_DigitalTV_Type__ExtractMode.Ixtevik_DigitalTV_Type__ExtractMode__EM_ONLY_DEMUX;
+		break;
+	    }
+
+	    return pMode;
+	}
+
+	/// <summary>
+	/// An unrecognised native state falls back to XS_NOT_EXTRACTING, so callers cannot tell it
+	/// apart from a genuine idle state.
+	/// </summary>
+	public static ExtractState ToExtractState( Ixtevik_DigitalTV_Type__ExtractState State ) {
+	    ExtractState state = ExtractState.XS_NOT_EXTRACTING;
+	    switch( State ) {
+	    case Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_NOT_EXTRACTING :
+		state = ExtractState.XS_NOT_EXTRACTING;
+		break;
+	    case Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_EXTRACTING :
+		state = ExtractState.XS_EXTRACTING;
+		break;
+	    case Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_COMPLETED :
+		state = ExtractState.XS_COMPLETED;
+		break;
+	    }
+
+	    return state;
+	}
+
+	/// <summary>
+	/// Every unlisted native code, including any added later on the native side, maps to
+	/// XE_STORAGE_FULL rather than to XE_ERROR.
+	/// </summary>
+	public unsafe static ExtractErrorCode ToExtractErrorCode( Ixtevik_DigitalTV_Type__ExtractErrorCode ErrorCode ) {
+	    ExtractErrorCode err = ExtractErrorCode.XE_ERROR;
+	    switch( ErrorCode ) {
+	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_ERROR :
+		err = ExtractErrorCode.XE_ERROR;
+		break;
+	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_INTERNAL_ERROR :
+		err = ExtractErrorCode.XE_INTERNAL_ERROR;
+		break;
+	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_EXCEPTION :
+		err = ExtractErrorCode.XE_EXCEPTION;
+		break;
+
+	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_NO_VIDEO_AUDIO_STREAM :
+		err = ExtractErrorCode.XE_NO_VIDEO_AUDIO_STREAM;
+		break;
+	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_NG_BLOCK_SETTED     :
+		err = ExtractErrorCode.XE_NG_BLOCK_SETTED;
+		break;
+	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_MAIN_STREAM_DELETED :
+		err = ExtractErrorCode.XE_MAIN_STREAM_DELETED;
+		break;
+	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_CAPTURE_DEV_DETACH :
+		err = ExtractErrorCode.XE_CAPTURE_DEV_DETACH;
+		break;
+
+	    // Catch-all: a new native code is reported as storage full, so add an explicit case before
+	    // this whenever the native enum grows.
+	    default :
+		err = ExtractErrorCode.XE_STORAGE_FULL;
+		break;
+	    }
+
+	    return err;
+	}
+
+	/// <summary>
+	/// Only two native codes are matched by name; any other value becomes XBE_ERROR_INTERNAL_2.
+	/// </summary>
+	public unsafe static BatchExtractErrorCode ToBatchExtractErrorCode( Ixtevik_DigitalTV_Type__BatchExtractErrorCode ErrorCode ) {
+	    BatchExtractErrorCode err = BatchExtractErrorCode.XBE_ERROR;
+	    switch( ErrorCode ) {
+	    case Ixtevik_DigitalTV_Type__BatchExtractErrorCode.Ixtevik_DigitalTV_Type__BatchExtractErrorCode__XBE_ERROR :
+		err = BatchExtractErrorCode.XBE_ERROR;
+		break;
+	    case Ixtevik_DigitalTV_Type__BatchExtractErrorCode.Ixtevik_DigitalTV_Type__BatchExtractErrorCode__XBE_ERROR_INTERNAL_1 :
+		err = BatchExtractErrorCode.XBE_ERROR_INTERNAL_1;
+		break;
+	    default :
+		err = BatchExtractErrorCode.XBE_ERROR_INTERNAL_2;
+		break;
+	    }
+
+	    return err;
+	}
+
+	/// <summary>
+	/// An unrecognised native state falls back to TS_NOT_CREATING.
+	/// </summary>
+	public unsafe static ThumbnailState ToThumbnailState( Ixtevik_DigitalTV_Type__ThumbnailState State ) {
+	    ThumbnailState state = ThumbnailState.TS_NOT_CREATING;
+	    switch( State ) {
+	    case Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_NOT_CREATING :
+		state = ThumbnailState.TS_NOT_CREATING;
+		break;
+	    case Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_CREATING :
+		state = ThumbnailState.TS_CREATING;
+		break;
+	    case Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_CREATED :
+		state = ThumbnailState.TS_CREATED;
+		break;
+	    }
+
+	    return state;
+	}
+
+	/// <summary>
+	/// As with extract errors, any unmatched native code becomes TCE_STORAGE_FULL.
+	/// </summary>
+	public unsafe static ThumbnailCreateErrorCode ToThumbnailCreateErrorCode( Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode ErrorCode ) {
+	    ThumbnailCreateErrorCode err = ThumbnailCreateErrorCode.TCE_ERROR;
+	    switch( ErrorCode ) {
+	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_ERROR :
+		err = ThumbnailCreateErrorCode.TCE_ERROR;
+		break;
+	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_NO_VIDEO_STREAM :
+		err = ThumbnailCreateErrorCode.TCE_NO_VIDEO_STREAM;
+		break;
+	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_CAPTURE_DATA_DETECH :
+		err = ThumbnailCreateErrorCode.TCE_CAPTURE_DATA_DETECH;
+		break;
+	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_CAPTURE_DEV_DETACH :
+		err = ThumbnailCreateErrorCode.TCE_CAPTURE_DEV_DETACH;
+		break;
+	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_RECORD_VIDEO_STREAM_DETECH :
+		err = ThumbnailCreateErrorCode.TCE_RECORD_VIDEO_STREAM_DETECH;
+		break;
+	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_MAIN_STREAM_DELETED :
+		err = ThumbnailCreateErrorCode.TCE_MAIN_STREAM_DELETED;
+		break;
+
+	    // Catch-all: an unknown native value is reported as storage full rather than as a generic
+	    // error.
+	    default :
+		err = ThumbnailCreateErrorCode.TCE_STORAGE_FULL;
+		break;
+	    }
+
+	    return err;
+	}
+}
