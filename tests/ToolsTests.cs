@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+public class CommandLineToolsTests
+{
+    static int RunMain(string assemblyName, params string[] args)
+    {
+        var main = Assembly.Load(assemblyName).EntryPoint;
+        return (int)main.Invoke(null, new object[] { args });
+    }
+
+    static string NewFolder()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    [Fact]
+    public void MoveShortcutMovesAndReplacesTheShortcut()
+    {
+        const string name = "Digital MediaServer設定ツール.lnk";
+        var from = NewFolder();
+        var to = Path.Combine(NewFolder(), "sub");
+        File.WriteAllText(Path.Combine(from, name), "new");
+        Directory.CreateDirectory(to);
+        File.WriteAllText(Path.Combine(to, name), "old");
+
+        Assert.Equal(0, RunMain("MoveShortcut", from, to));
+        Assert.False(File.Exists(Path.Combine(from, name)));
+        Assert.Equal("new", File.ReadAllText(Path.Combine(to, name)));
+        Assert.Equal(-1, RunMain("MoveShortcut", from));
+    }
+
+    [Fact]
+    public void ProcKillerKillsAProcessByName()
+    {
+        var sleeper = Process.Start(new ProcessStartInfo("sleep", "60") { UseShellExecute = false });
+        Assert.Equal(0, RunMain("ProcKiller", "sleep-that-is-not-running", sleeper.ProcessName));
+        Assert.True(sleeper.WaitForExit(10000));
+    }
+
+    [Fact]
+    public void RenameShortcutRenamesBothWaysAndSkipsMissingOnes()
+    {
+        var dir = NewFolder();
+        File.WriteAllText(Path.Combine(dir, "RecordManageTool.lnk"), "");
+
+        Assert.Equal(0, RunMain("RenameShortcut", "JPN", dir));
+        Assert.Equal(new[] { "録画情報管理ツール.lnk" }, Array.ConvertAll(Directory.GetFiles(dir), Path.GetFileName));
+
+        Assert.Equal(0, RunMain("RenameShortcut", "ENG", dir));
+        Assert.Equal(new[] { "RecordManageTool.lnk" }, Array.ConvertAll(Directory.GetFiles(dir), Path.GetFileName));
+        Assert.Equal(-1, RunMain("RenameShortcut", "JPN"));
+    }
+}
