@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.DtvTrace;
 using Ixtevik.ErrorHandling;
-using Ixtevik.IntervalList;
 
 #pragma warning disable 1591
 
@@ -108,7 +106,7 @@ namespace Ixtevik.DigitalTV
         /// <param name="contentId">content ID</param>
         /// <param name="writingParameter">writing parameters</param>
         /// <param name="intervalList">time interval list</param>
-        void PrepareWriting(uint contentId, WritingParameter writingParameter, IntervalList.IntervalList intervalList);
+        void PrepareWriting(uint contentId, WritingParameter writingParameter, IntervalList intervalList);
 
         /// <summary>
         /// Prepare for writing
