@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using Ixtevik.Install.Platform;
 using System.Diagnostics;
 using Ixtevik.Install.Common;
-using Ixtevik.Install.Message;
-using Ixtevik.Install.Operation;
 
 namespace Ixtevik.Install
 {

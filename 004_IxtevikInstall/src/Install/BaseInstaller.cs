@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using Ixtevik.Install.Common;
 using Ixtevik.Install.Platform;
-using Ixtevik.Install.Operation;
 using Ixtevik.Install.Settings;
 using System.Windows.Forms;
 

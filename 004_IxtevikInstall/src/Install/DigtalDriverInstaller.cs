@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
-using Ixtevik.Install.Operation;
 using Ixtevik.Install.Platform;
 using Ixtevik.Install.Common;
 using Ixtevik.Install.Settings;

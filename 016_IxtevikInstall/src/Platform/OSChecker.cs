@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Microsoft.Win32;
 
 namespace Ixtevik.Install.Platform
 {
@@ -52,6 +53,7 @@ namespace Ixtevik.Install.Platform
 		/// null means not checked yet. Each IsMore* method computes its answer once and then
 		/// returns the cached value.
 		/// </summary>
+		static private Nullable<bool> isWindows10 = null;
 		static private Nullable<bool> isWindows8 = null;
 		static private Nullable<bool> isWindows7 = null;
 		static private Nullable<bool> isVista = null;
@@ -108,6 +110,30 @@ namespace Ixtevik.Install.Platform
  
 			}
 			return OS;
+		}
+
+		/// <summary>
+		/// OSがWindows10以降であるかを調べる。
+		/// CurrentMajorVersionNumber は Windows10 から書かれ、Environment.OSVersion と違い
+		/// マニフェストで頭打ちにならない。
+		/// </summary>
+		/// <returns>Windows10以降ならTRUE。</returns>
+		public static bool IsWin10OrOver()
+		{
+			if (isWindows10 == null)
+			{
+				object major = null;
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+				{
+					if (key != null)
+					{
+						major = key.GetValue("CurrentMajorVersionNumber");
+					}
+				}
+				isWindows10 = (major is int) && ((int)major >= 10);
+			}
+
+			return (bool)isWindows10;
 		}
 
 		public static bool IsMoreWindows8()
