@@ -1112,6 +1112,12 @@ namespace Ixtevik.DTV_X.DB
                                 m_mSettingInfo.IsProgramThumbnailEnable = (bool)obj[0];
                                 break;
 
+                            case Record.AutoBootSetting :
+                                AppTrace.Debug("SetValue: MSettingInfo: AutoBootSetting: " + obj[0],
+                                    "[DB] [Setting]");
+                                m_mSettingInfo.AutoBootSetting = (bool)obj[0];
+                                break;
+
 							default :
 								break;
 						}
@@ -2057,6 +2063,11 @@ namespace Ixtevik.DTV_X.DB
                             case Record.IsProgramThumbnailEnable:
                                 obj[0] = m_mSettingInfo.IsProgramThumbnailEnable;
                                 AppTrace.Debug("GetValue: MSettingInfo: IsProgramThumbnailEnable: " + obj[0],
+                                    "[DB] [Setting]");
+                                break;
+                            case Record.AutoBootSetting:
+                                obj[0] = m_mSettingInfo.AutoBootSetting;
+                                AppTrace.Debug("GetValue: MSettingInfo: AutoBootSetting: " + obj[0],
                                     "[DB] [Setting]");
                                 break;
 							default:
