@@ -1,7 +1,7 @@
 using System;
 using Ixtevik.DigitalTV;
 
-internal sealed class ExtractControlImpl : EditorControlBase, IExtractControl {
+internal sealed partial class ExtractControlImpl : EditorControlBase, IExtractControl {
 	public unsafe ExtractControlImpl( XtControl__pNative* pXt ) : base( pXt ) {
 	}
 
@@ -33,7 +33,7 @@ internal sealed class ExtractControlImpl : EditorControlBase, IExtractControl {
 	}
 }
 
-internal sealed class DetectControlImpl : EditorControlBase, IDetectControl {
+internal sealed partial class DetectControlImpl : EditorControlBase, IDetectControl {
 	public unsafe DetectControlImpl( XtControl__pNative* pXt ) : base( pXt ) {
 	}
 
@@ -92,7 +92,7 @@ internal sealed class DetectControlImpl : EditorControlBase, IDetectControl {
 	}
 }
 
-internal sealed class ThumbnailCreatorImpl : EditorControlBase, IThumbnailCreator {
+internal sealed partial class ThumbnailCreatorImpl : EditorControlBase, IThumbnailCreator {
 	public unsafe ThumbnailCreatorImpl( XtControl__pNative* pXt ) : base( pXt ) {
 	}
 

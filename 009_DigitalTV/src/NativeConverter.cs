@@ -1,7 +1,7 @@
 using System;
 using Ixtevik.DigitalTV.Type;
 
-internal static class NativeConverter {
+internal static partial class NativeConverter {
 	/// <summary>
 	/// Copies the native wide-character buffer into a managed string. An allocation failure is
 	/// logged and rethrown as InvalidOperationException with OutOfMemoryGcnew, so callers see only
@@ -77,38 +77,38 @@ internal static class NativeConverter {
 
 	/// <summary>
 	/// Every unlisted native code, including any added later on the native side, maps to
-	/// XE_STORAGE_FULL rather than to XE_ERROR.
+	/// StorageFull rather than to UndefinedError.
 	/// </summary>
 	public unsafe static ExtractErrorCode ToExtractErrorCode( Ixtevik_DigitalTV_Type__ExtractErrorCode ErrorCode ) {
-	    ExtractErrorCode err = ExtractErrorCode.XE_ERROR;
+	    ExtractErrorCode err = ExtractErrorCode.UndefinedError;
 	    switch( ErrorCode ) {
 	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_ERROR :
-		err = ExtractErrorCode.XE_ERROR;
+		err = ExtractErrorCode.UndefinedError;
 		break;
 	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_INTERNAL_ERROR :
-		err = ExtractErrorCode.XE_INTERNAL_ERROR;
+		err = ExtractErrorCode.UndefinedError;
 		break;
 	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_EXCEPTION :
-		err = ExtractErrorCode.XE_EXCEPTION;
+		err = ExtractErrorCode.UndefinedError;
 		break;
 
 	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_NO_VIDEO_AUDIO_STREAM :
-		err = ExtractErrorCode.XE_NO_VIDEO_AUDIO_STREAM;
+		err = ExtractErrorCode.WithoutVideoAndAudio;
 		break;
 	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_NG_BLOCK_SETTED     :
-		err = ExtractErrorCode.XE_NG_BLOCK_SETTED;
+		err = ExtractErrorCode.BlockedContent;
 		break;
 	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_MAIN_STREAM_DELETED :
-		err = ExtractErrorCode.XE_MAIN_STREAM_DELETED;
+		err = ExtractErrorCode.MainStreamDeleted;
 		break;
 	    case Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_CAPTURE_DEV_DETACH :
-		err = ExtractErrorCode.XE_CAPTURE_DEV_DETACH;
+		err = ExtractErrorCode.TunerDetached;
 		break;
 
 	    // Catch-all: a new native code is reported as storage full, so add an explicit case before
 	    // this whenever the native enum grows.
 	    default :
-		err = ExtractErrorCode.XE_STORAGE_FULL;
+		err = ExtractErrorCode.StorageFull;
 		break;
 	    }
 
@@ -116,19 +116,20 @@ internal static class NativeConverter {
 	}
 
 	/// <summary>
-	/// Only two native codes are matched by name; any other value becomes XBE_ERROR_INTERNAL_2.
+	/// Only two native codes are matched by name; every native code becomes UndefinedError, the one
+	/// failure the managed code has.
 	/// </summary>
 	public unsafe static BatchExtractErrorCode ToBatchExtractErrorCode( Ixtevik_DigitalTV_Type__BatchExtractErrorCode ErrorCode ) {
-	    BatchExtractErrorCode err = BatchExtractErrorCode.XBE_ERROR;
+	    BatchExtractErrorCode err = BatchExtractErrorCode.UndefinedError;
 	    switch( ErrorCode ) {
 	    case Ixtevik_DigitalTV_Type__BatchExtractErrorCode.Ixtevik_DigitalTV_Type__BatchExtractErrorCode__XBE_ERROR :
-		err = BatchExtractErrorCode.XBE_ERROR;
+		err = BatchExtractErrorCode.UndefinedError;
 		break;
 	    case Ixtevik_DigitalTV_Type__BatchExtractErrorCode.Ixtevik_DigitalTV_Type__BatchExtractErrorCode__XBE_ERROR_INTERNAL_1 :
-		err = BatchExtractErrorCode.XBE_ERROR_INTERNAL_1;
+		err = BatchExtractErrorCode.UndefinedError;
 		break;
 	    default :
-		err = BatchExtractErrorCode.XBE_ERROR_INTERNAL_2;
+		err = BatchExtractErrorCode.UndefinedError;
 		break;
 	    }
 
@@ -156,34 +157,34 @@ internal static class NativeConverter {
 	}
 
 	/// <summary>
-	/// As with extract errors, any unmatched native code becomes TCE_STORAGE_FULL.
+	/// As with extract errors, any unmatched native code becomes StorageFull.
 	/// </summary>
 	public unsafe static ThumbnailCreateErrorCode ToThumbnailCreateErrorCode( Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode ErrorCode ) {
-	    ThumbnailCreateErrorCode err = ThumbnailCreateErrorCode.TCE_ERROR;
+	    ThumbnailCreateErrorCode err = ThumbnailCreateErrorCode.UndefinedError;
 	    switch( ErrorCode ) {
 	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_ERROR :
-		err = ThumbnailCreateErrorCode.TCE_ERROR;
+		err = ThumbnailCreateErrorCode.UndefinedError;
 		break;
 	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_NO_VIDEO_STREAM :
-		err = ThumbnailCreateErrorCode.TCE_NO_VIDEO_STREAM;
+		err = ThumbnailCreateErrorCode.WithoutVideo;
 		break;
 	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_CAPTURE_DATA_DETECH :
-		err = ThumbnailCreateErrorCode.TCE_CAPTURE_DATA_DETECH;
+		err = ThumbnailCreateErrorCode.TunerDetached;
 		break;
 	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_CAPTURE_DEV_DETACH :
-		err = ThumbnailCreateErrorCode.TCE_CAPTURE_DEV_DETACH;
+		err = ThumbnailCreateErrorCode.TunerDetached;
 		break;
 	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_RECORD_VIDEO_STREAM_DETECH :
-		err = ThumbnailCreateErrorCode.TCE_RECORD_VIDEO_STREAM_DETECH;
+		err = ThumbnailCreateErrorCode.WithoutVideo;
 		break;
 	    case Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_MAIN_STREAM_DELETED :
-		err = ThumbnailCreateErrorCode.TCE_MAIN_STREAM_DELETED;
+		err = ThumbnailCreateErrorCode.MainStreamDeleted;
 		break;
 
 	    // Catch-all: an unknown native value is reported as storage full rather than as a generic
 	    // error.
 	    default :
-		err = ThumbnailCreateErrorCode.TCE_STORAGE_FULL;
+		err = ThumbnailCreateErrorCode.StorageFull;
 		break;
 	    }
 

@@ -50,6 +50,8 @@ namespace Ixtevik.DigitalTV.Type{
         TunerDetached,
 
         UndefinedError,
+
+        StorageFull,
     }
 }
 namespace Ixtevik.DigitalTV.Type{
@@ -86,5 +88,7 @@ namespace Ixtevik.DigitalTV.Type{
         Abort = 4,
 
         UndefinedError = 6,
+
+        StorageFull = 7,
     }
 }

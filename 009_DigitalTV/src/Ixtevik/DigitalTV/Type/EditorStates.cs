@@ -1,0 +1,31 @@
+using System;
+
+namespace Ixtevik.DigitalTV.Type {
+    /// <summary>
+    /// What an extraction produces
+    /// </summary>
+    public enum ExtractMode {
+	/// <summary>Demultiplex and analyse (feature value for CM and digest detection)</summary>
+	EM_ALL,
+	/// <summary>Demultiplex only</summary>
+	EM_ONLY_DEMUX,
+    }
+
+    /// <summary>
+    /// Extraction state of a content
+    /// </summary>
+    public enum ExtractState {
+	XS_NOT_EXTRACTING,
+	XS_EXTRACTING,
+	XS_COMPLETED,
+    }
+
+    /// <summary>
+    /// Thumbnail state of a content
+    /// </summary>
+    public enum ThumbnailState {
+	TS_NOT_CREATING,
+	TS_CREATING,
+	TS_CREATED,
+    }
+}

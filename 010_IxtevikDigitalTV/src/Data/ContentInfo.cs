@@ -1,0 +1,57 @@
+using System;
+using Ixtevik.DigitalTV.Type;
+
+namespace Ixtevik.DigitalTV
+{
+    /// <summary>
+    /// Recorded content
+    /// </summary>
+    public class ContentInfo
+    {
+        public uint ContentId { get; internal set; }
+
+        public string Title { get; internal set; }
+
+        public uint ChannelServiceId { get; internal set; }
+
+        public BroadcastTypes BroadcastTypes { get; internal set; }
+
+        public ushort ServiceId { get; internal set; }
+
+        public string ServiceName { get; internal set; }
+
+        public DateTime StartTime { get; internal set; }
+
+        public TimeSpan Duration { get; internal set; }
+
+        /// <summary>
+        /// Programme being broadcast when the recording started (null when unknown)
+        /// </summary>
+        public ProgramInfo ProgramInfo { get; internal set; }
+
+        /// <summary>
+        /// Reservation that recorded it (UInt32.MaxValue: none)
+        /// </summary>
+        public uint ReservationId { get; internal set; }
+
+        public uint PartitionId { get; internal set; }
+
+        public RecordState RecordState { get; internal set; }
+
+        public RecordErrorState RecordErrorState { get; internal set; }
+
+        public DeleteState DeleteState { get; internal set; }
+    }
+
+    /// <summary>
+    /// What is being done with a content now
+    /// </summary>
+    public class ContentState
+    {
+        public bool IsRecording { get; internal set; }
+
+        public bool IsTranscoding { get; internal set; }
+
+        public bool IsWriting { get; internal set; }
+    }
+}

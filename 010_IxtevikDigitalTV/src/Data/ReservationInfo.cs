@@ -1,0 +1,58 @@
+using System;
+using Ixtevik.DigitalTV.Type;
+
+namespace Ixtevik.DigitalTV
+{
+    /// <summary>
+    /// Reservation held by the receiver
+    /// </summary>
+    public class ReservationInfo
+    {
+        /// <summary>
+        /// Given by IReservationControl.AddReservation
+        /// </summary>
+        public uint ReservationId { get; set; }
+
+        public ReservationType ReservationType { get; set; }
+
+        public RepeatType RepeatType { get; set; }
+
+        public DateTime StartTime { get; set; }
+
+        public TimeSpan Duration { get; set; }
+
+        public string Title { get; set; }
+
+        public RecordParameter RecordParameter { get; set; }
+
+        public ReservationState ReservationState { get; set; }
+    }
+
+    /// <summary>
+    /// What a reservation records
+    /// </summary>
+    public class RecordParameter
+    {
+        /// <summary>
+        /// Event: TargetId is a programme ID; DateTime: TargetId is a channel service ID
+        /// </summary>
+        public RecordType RecordType { get; set; }
+
+        public uint TargetId { get; set; }
+
+        /// <summary>
+        /// Follow the programme when its time changes
+        /// </summary>
+        public bool TrackingEvent { get; set; }
+
+        /// <summary>
+        /// Reservation ID on the remote reservation server (0: none)
+        /// </summary>
+        public long ICommandReservationId { get; set; }
+
+        /// <summary>
+        /// Recording quality chosen on the remote reservation server (-1: none)
+        /// </summary>
+        public int ICommandRecordingQualityIndex { get; set; }
+    }
+}

@@ -1,0 +1,555 @@
+// Stand-in for the receiver's database controls: channel and programme lists, reservations,
+// contents, receiver messages, remote reservation sync and the system control, all over the state
+// of the simulated receiver.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using Ixtevik.DigitalTV.Type;
+
+namespace Ixtevik.DigitalTV.Stub
+{
+    internal sealed class ProgramControl : IProgramControl
+    {
+        private static readonly string[] GenreNames =
+        {
+            "News", "Sports", "Information", "Drama", "Music", "Variety", "Movies", "Animation",
+            "Documentary", "Theater", "Hobby", "Welfare", "Reserved", "Reserved", "Extension", "Other",
+        };
+
+        private readonly Receiver receiver;
+
+        public ProgramControl(Receiver receiver)
+        {
+            this.receiver = receiver;
+        }
+
+        public ReadOnlyCollection<ChannelInfo> GetServiceList(BroadcastTypes broadcastTypes)
+        {
+            lock (receiver.Sync)
+            {
+                return receiver.Channels.Values
+                    .Where(c => broadcastTypes == BroadcastTypes.None || (c.BroadcastTypes & broadcastTypes) != 0)
+                    .OrderBy(c => c.BroadcastTypes).ThenBy(c => c.DigitalNumber).ThenBy(c => c.ServiceId)
+                    .ToList().AsReadOnly();
+            }
+        }
+
+        /// <summary>
+        /// Every channel of the antenna, scanned or not
+        /// </summary>
+        public ReadOnlyCollection<ChannelInfo> GetEntireServiceList(bool inactiveOnly)
+        {
+            lock (receiver.Sync)
+            {
+                return receiver.Data.Channels.Select(c => c.Channel)
+                    .Where(c => !inactiveOnly || !receiver.Channels.ContainsKey(c.ChannelServiceId))
+                    .ToList().AsReadOnly();
+            }
+        }
+
+        public ChannelInfo GetChannelInfo(uint channelServiceId)
+        {
+            lock (receiver.Sync)
+            {
+                return receiver.GetChannel(channelServiceId);
+            }
+        }
+
+        public ReadOnlyCollection<ProgramInfo> GetProgramList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems)
+        {
+            lock (receiver.Sync)
+            {
+                return Search.Apply(receiver.Programs.Values, searchItems, sortItems, Field).AsReadOnly();
+            }
+        }
+
+        public ProgramInfo GetProgramInfo(uint programId)
+        {
+            lock (receiver.Sync)
+            {
+                ProgramInfo program;
+                if (!receiver.Programs.TryGetValue(programId, out program))
+                {
+                    throw new ArgumentOutOfRangeException("programId");
+                }
+                return program;
+            }
+        }
+
+        /// <summary>
+        /// The sixteen genres of the content descriptor; their subgenres are numbered
+        /// </summary>
+        public void GetGenreList(out string[] genreNames, out string[][] subgenreNames)
+        {
+            genreNames = (string[])GenreNames.Clone();
+            subgenreNames = GenreNames.Select(g => Enumerable.Range(0, 16).Select(i => g + " " + i).ToArray()).ToArray();
+        }
+
+        /// <summary>
+        /// The data file carries no logos
+        /// </summary>
+        public Stream GetServiceLogo(Logotype logotype, uint channelServiceId)
+        {
+            lock (receiver.Sync)
+            {
+                receiver.GetChannel(channelServiceId);
+                return null;
+            }
+        }
+
+        public void ClearServiceList()
+        {
+            lock (receiver.Sync)
+            {
+                receiver.RefuseInSlaveMode();
+                receiver.Channels.Clear();
+                receiver.Programs.Clear();
+            }
+        }
+
+        private object Field(ProgramInfo program, SearchKey key)
+        {
+            ChannelInfo channel;
+            receiver.Channels.TryGetValue(program.ChannelServiceId, out channel);
+            switch (key)
+            {
+                case SearchKey.BroadcastType: return program.BroadcastTypes;
+                case SearchKey.ServiceId: return program.ServiceId;
+                case SearchKey.DigitalNumber: return channel == null ? (object)null : channel.DigitalNumber;
+                case SearchKey.ServiceName: return channel == null ? null : channel.ServiceName;
+                case SearchKey.StartTime: return program.StartTime;
+                case SearchKey.EndTime: return program.StartTime + program.Duration;
+                case SearchKey.EventId: return program.EventId;
+                case SearchKey.Duration: return program.Duration;
+                case SearchKey.ParentalRate: return program.ParentalRate;
+                case SearchKey.Genre: return program.EventContent == null ? (object)null : program.EventContent.NibbleLevel1[0];
+                case SearchKey.Subgenre: return program.EventContent == null ? (object)null : program.EventContent.NibbleLevel2[0];
+                case SearchKey.EventName:
+                case SearchKey.Title: return program.EventName;
+                case SearchKey.EventDescription: return program.EventDescription;
+                case SearchKey.Keyword: return program.EventName + "\n" + program.EventDescription;
+                case SearchKey.PrimaryKey: return program.ProgramId;
+                default: return null;
+            }
+        }
+    }
+
+    internal sealed class ReservationControl : IReservationControl
+    {
+        private readonly Receiver receiver;
+
+        public ReservationControl(Receiver receiver)
+        {
+            this.receiver = receiver;
+        }
+
+        /// <summary>
+        /// A programme reservation takes its time and title from the programme
+        /// </summary>
+        public uint AddReservation(ReservationInfo reservation)
+        {
+            lock (receiver.Sync)
+            {
+                ReservationInfo stored = Check(reservation);
+                uint reservationId = receiver.AddReservation(stored);
+                receiver.Raise(DtvEvent.RESERVATION_ADDED, reservationId);
+                return reservationId;
+            }
+        }
+
+        public void UpdateReservation(ReservationInfo reservation)
+        {
+            lock (receiver.Sync)
+            {
+                ReservationInfo old = Get(reservation.ReservationId);
+                if (old.ReservationState == ReservationState.Execute)
+                {
+                    throw new InvalidOperationException("Reservation is executing.");
+                }
+                ReservationInfo stored = Check(reservation);
+                stored.ReservationId = old.ReservationId;
+                stored.ReservationState = ReservationState.Waiting;
+                receiver.Reservations[old.ReservationId] = stored;
+                receiver.Raise(DtvEvent.RESERVATION_UPDATED, old.ReservationId);
+            }
+        }
+
+        /// <summary>
+        /// Deleting a reservation being recorded ends the recording
+        /// </summary>
+        public void DeleteReservation(uint reservationId)
+        {
+            lock (receiver.Sync)
+            {
+                ReservationInfo reservation = Get(reservationId);
+                if (reservation.ReservationState == ReservationState.Execute)
+                {
+                    reservation.RepeatType = RepeatType.DateTime;
+                    receiver.EndReservation(reservation, RecordErrorState.UserAbort);
+                }
+                receiver.Reservations.Remove(reservationId);
+                receiver.Raise(DtvEvent.RESERVATION_DELETED, reservationId);
+            }
+        }
+
+        public void SkipReservation(uint reservationId)
+        {
+            lock (receiver.Sync)
+            {
+                ReservationInfo reservation = Get(reservationId);
+                if (reservation.RepeatType != RepeatType.Series || reservation.ReservationState != ReservationState.Waiting)
+                {
+                    throw new InvalidOperationException("Reservation cannot be skipped.");
+                }
+                reservation.StartTime = reservation.StartTime.AddDays(7);
+                receiver.Raise(DtvEvent.RESERVATION_UPDATED, reservationId);
+            }
+        }
+
+        public ReservationInfo GetReservationInfo(uint reservationId)
+        {
+            lock (receiver.Sync)
+            {
+                return Copy(Get(reservationId));
+            }
+        }
+
+        public ReadOnlyCollection<ReservationInfo> GetReservationList()
+        {
+            lock (receiver.Sync)
+            {
+                return receiver.Reservations.Values.OrderBy(r => r.StartTime).ThenBy(r => r.ReservationId).Select(Copy).ToList().AsReadOnly();
+            }
+        }
+
+        private ReservationInfo Get(uint reservationId)
+        {
+            ReservationInfo reservation;
+            if (!receiver.Reservations.TryGetValue(reservationId, out reservation))
+            {
+                throw new ArgumentOutOfRangeException("reservationId");
+            }
+            return reservation;
+        }
+
+        /// <summary>
+        /// Checks the reservation and returns the copy the receiver keeps
+        /// </summary>
+        private ReservationInfo Check(ReservationInfo reservation)
+        {
+            if (reservation == null)
+            {
+                throw new ArgumentNullException("reservation");
+            }
+            if (reservation.RecordParameter == null)
+            {
+                throw new ArgumentNullException("reservation.RecordParameter");
+            }
+            ReservationInfo stored = Copy(reservation);
+            if (stored.RecordParameter.RecordType == RecordType.Event)
+            {
+                ProgramInfo program;
+                if (!receiver.Programs.TryGetValue(stored.RecordParameter.TargetId, out program))
+                {
+                    throw new ArgumentOutOfRangeException("reservation.RecordParameter.TargetId");
+                }
+                stored.StartTime = program.StartTime;
+                stored.Duration = program.Duration;
+                stored.Title = string.IsNullOrEmpty(stored.Title) ? program.EventName : stored.Title;
+            }
+            else
+            {
+                receiver.GetChannel(stored.RecordParameter.TargetId);
+            }
+            if (stored.Duration <= TimeSpan.Zero)
+            {
+                throw new ArgumentOutOfRangeException("reservation.Duration");
+            }
+            if (stored.StartTime + stored.Duration <= DateTime.Now)
+            {
+                throw new ArgumentOutOfRangeException("reservation.StartTime");
+            }
+            return stored;
+        }
+
+        private static ReservationInfo Copy(ReservationInfo r)
+        {
+            return new ReservationInfo
+            {
+                ReservationId = r.ReservationId,
+                ReservationType = r.ReservationType,
+                RepeatType = r.RepeatType,
+                StartTime = r.StartTime,
+                Duration = r.Duration,
+                Title = r.Title,
+                ReservationState = r.ReservationState,
+                RecordParameter = new RecordParameter
+                {
+                    RecordType = r.RecordParameter.RecordType,
+                    TargetId = r.RecordParameter.TargetId,
+                    TrackingEvent = r.RecordParameter.TrackingEvent,
+                    ICommandReservationId = r.RecordParameter.ICommandReservationId,
+                    ICommandRecordingQualityIndex = r.RecordParameter.ICommandRecordingQualityIndex,
+                },
+            };
+        }
+    }
+
+    internal sealed class ContentControl : IContentControl
+    {
+        private readonly Receiver receiver;
+
+        public ContentControl(Receiver receiver)
+        {
+            this.receiver = receiver;
+        }
+
+        public ReadOnlyCollection<ContentInfo> GetContentList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems)
+        {
+            lock (receiver.Sync)
+            {
+                return Search.Apply(receiver.Contents.Values.Where(c => c.DeleteState == DeleteState.Existing), searchItems, sortItems, Field).AsReadOnly();
+            }
+        }
+
+        public ContentInfo GetContentInfo(uint contentId)
+        {
+            return receiver.GetContentInfo(contentId);
+        }
+
+        public ContentState GetContentState(uint contentId)
+        {
+            lock (receiver.Sync)
+            {
+                receiver.GetContentInfo(contentId);
+                return receiver.ContentStates[contentId];
+            }
+        }
+
+        public void DeleteContent(uint contentId)
+        {
+            lock (receiver.Sync)
+            {
+                ContentInfo content = receiver.GetContentInfo(contentId);
+                if (receiver.ContentStates[contentId].IsRecording)
+                {
+                    throw new InvalidOperationException("Content is recording.");
+                }
+                content.DeleteState = DeleteState.Deleted;
+                receiver.Raise(DtvEvent.CONTENT_UPDATE, contentId);
+            }
+        }
+
+        public void MoveContent(uint contentId, uint partitionId)
+        {
+            lock (receiver.Sync)
+            {
+                ContentInfo content = receiver.GetContentInfo(contentId);
+                if (!receiver.Partitions.ContainsKey(partitionId))
+                {
+                    throw new ArgumentOutOfRangeException("partitionId");
+                }
+                if (receiver.ContentStates[contentId].IsRecording)
+                {
+                    throw new InvalidOperationException("Content is recording.");
+                }
+                content.PartitionId = partitionId;
+                receiver.Raise(DtvEvent.CONTENT_UPDATE, contentId);
+            }
+        }
+
+        private static object Field(ContentInfo content, SearchKey key)
+        {
+            switch (key)
+            {
+                case SearchKey.BroadcastType: return content.BroadcastTypes;
+                case SearchKey.ServiceId: return content.ServiceId;
+                case SearchKey.ServiceName: return content.ServiceName;
+                case SearchKey.StartTime: return content.StartTime;
+                case SearchKey.EndTime: return content.StartTime + content.Duration;
+                case SearchKey.Duration: return content.Duration;
+                case SearchKey.EventName:
+                case SearchKey.Title: return content.Title;
+                case SearchKey.Keyword: return content.Title;
+                case SearchKey.PrimaryKey: return content.ContentId;
+                default: return null;
+            }
+        }
+    }
+
+    internal sealed class SystemControl : ISystemControl
+    {
+        private readonly Receiver receiver;
+        private uint lowThreshold = 2048;
+        private uint veryLowThreshold = 512;
+
+        public SystemControl(Receiver receiver)
+        {
+            this.receiver = receiver;
+        }
+
+        /// <summary>
+        /// The simulated broadcast time is this machine's clock
+        /// </summary>
+        public DateTime GetCurrentTime()
+        {
+            return DateTime.Now;
+        }
+
+        /// <summary>
+        /// The simulated receiver has no sound output
+        /// </summary>
+        public SoundDevice[] GetSoundDeviceList()
+        {
+            return new SoundDevice[0];
+        }
+
+        /// <summary>
+        /// Forgets the scanned channels, programmes and reservations
+        /// </summary>
+        public void InitializeReceiver()
+        {
+            lock (receiver.Sync)
+            {
+                receiver.RefuseInSlaveMode();
+                foreach (uint reservationId in receiver.Reservations.Keys.ToList())
+                {
+                    receiver.ReservationControl.DeleteReservation(reservationId);
+                }
+                receiver.Channels.Clear();
+                receiver.Programs.Clear();
+            }
+        }
+
+        public void GetSystemDiskSpaceThreshold(out uint lowThreshold, out uint veryLowThreshold)
+        {
+            lock (receiver.Sync)
+            {
+                lowThreshold = this.lowThreshold;
+                veryLowThreshold = this.veryLowThreshold;
+            }
+        }
+
+        public void SetSystemDiskSpaceThreshold(uint lowThreshold, uint veryLowThreshold)
+        {
+            if (veryLowThreshold > lowThreshold)
+            {
+                throw new ArgumentOutOfRangeException("veryLowThreshold");
+            }
+            lock (receiver.Sync)
+            {
+                receiver.RefuseInSlaveMode();
+                this.lowThreshold = lowThreshold;
+                this.veryLowThreshold = veryLowThreshold;
+            }
+        }
+    }
+
+    internal sealed class MailControl : IMailControl
+    {
+        private readonly Receiver receiver;
+
+        public MailControl(Receiver receiver)
+        {
+            this.receiver = receiver;
+        }
+
+        public ReadOnlyCollection<uint> GetMailIdList()
+        {
+            lock (receiver.Sync)
+            {
+                return receiver.Mails.Keys.OrderBy(id => id).ToList().AsReadOnly();
+            }
+        }
+
+        public MailInfo GetMailInfo(uint mailId)
+        {
+            lock (receiver.Sync)
+            {
+                return Get(mailId);
+            }
+        }
+
+        public void ReadMail(uint mailId)
+        {
+            lock (receiver.Sync)
+            {
+                Get(mailId).HasReadMail = true;
+            }
+        }
+
+        public void DeleteMail(uint mailId)
+        {
+            lock (receiver.Sync)
+            {
+                Get(mailId);
+                receiver.Mails.Remove(mailId);
+            }
+        }
+
+        private MailInfo Get(uint mailId)
+        {
+            MailInfo mail;
+            if (!receiver.Mails.TryGetValue(mailId, out mail))
+            {
+                throw new ArgumentOutOfRangeException("mailId");
+            }
+            return mail;
+        }
+    }
+
+    /// <summary>
+    /// There is no remote reservation server here: a sync that is enabled ends in
+    /// RESERVATION_SYNC_ERROR
+    /// </summary>
+    internal sealed class CommandControl : ICommandControl
+    {
+        private readonly Receiver receiver;
+        private DateTime lastSync = DateTime.MinValue;
+
+        public CommandControl(Receiver receiver)
+        {
+            this.receiver = receiver;
+        }
+
+        public void StartSync(bool isForce)
+        {
+            lock (receiver.Sync)
+            {
+                ICommandParameter parameter = receiver.Config.ICommandParameter;
+                if (!parameter.Enable)
+                {
+                    throw new InvalidOperationException("Remote reservation is disabled.");
+                }
+                if (!isForce && DateTime.Now < GetNextSyncTime())
+                {
+                    return;
+                }
+                lastSync = DateTime.Now;
+                receiver.Raise(DtvEvent.RESERVATION_SYNC_START);
+                receiver.Raise(DtvEvent.RESERVATION_SYNC_ERROR, "Server not found.");
+            }
+        }
+
+        /// <summary>
+        /// Interval mode: the last sync plus the interval; time set mode: the next listed time of day
+        /// </summary>
+        public DateTime GetNextSyncTime()
+        {
+            lock (receiver.Sync)
+            {
+                ICommandParameter parameter = receiver.Config.ICommandParameter;
+                DateTime now = DateTime.Now;
+                if (parameter.AccessMode == ICommandAccessMode.TimeSet && parameter.TimeSetTimeList.Count > 0)
+                {
+                    return parameter.TimeSetTimeList
+                        .Select(t => now.Date + t > now ? now.Date + t : now.Date.AddDays(1) + t)
+                        .Min();
+                }
+                return lastSync == DateTime.MinValue ? now : lastSync + parameter.IntervalSpan;
+            }
+        }
+    }
+}
