@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using Ixtevik.DigitalTV;
+using Ixtevik.DigitalTV.Type;
+using Xunit;
+
+public class DigitalTvIntervalListTests
+{
+    internal static T[] Each<T>(IntervalList list, Func<Interval, T> value)
+    {
+        var result = new System.Collections.Generic.List<T>();
+        foreach (Interval interval in list)
+        {
+            result.Add(value(interval));
+        }
+        return result.ToArray();
+    }
+
+    [Fact]
+    public void SegmentsKeepTheMinimumGapToTheirNeighboursAndTheEnd()
+    {
+        var list = new IntervalList(10000);
+        list.AddTail(new Interval(true, 4000, false));
+
+        Assert.Throws<InvalidOperationException>(() => list.AddTail(new Interval(true, 5999, false)));
+        Assert.Throws<InvalidOperationException>(() => list.AddTail(new Interval(true, 8001, false)));
+        Assert.Throws<ArgumentOutOfRangeException>(() => list.AddTail(new Interval(true, 3000, false)));
+        Assert.Throws<InvalidOperationException>(() => list.Insert(1, new Interval(true, 1999, false)));
+        Assert.Throws<InvalidOperationException>(() => list.Move(1, 8500));
+        Assert.Throws<ArgumentOutOfRangeException>(() => new IntervalList(1999));
+
+        list.Insert(1, new Interval(true, 2000, false));
+        list.Move(2, 8000);
+
+        Assert.Equal(new uint[] { 0, 2000, 8000 }, DigitalTvIntervalListTests.Each(list, i => i.StartPosition));
+    }
+
+    [Fact]
+    public void ChaptersStopAtNinetyNine()
+    {
+        var list = new IntervalList(100 * IntervalList.MinInterval);
+        for (uint i = 1; i <= 99; i++)
+        {
+            list.AddTail(new Interval(true, i * IntervalList.MinInterval, i != 99));
+        }
+        Assert.Equal(98u, list.ChapterCount);
+        list.EnableChapter(0, true);
+
+        Assert.Equal(99u, list.ChapterCount);
+        Assert.Throws<InvalidOperationException>(() => list.EnableChapter(99, true));
+        Assert.Throws<InvalidOperationException>(() => list.Divide(98, 98 * IntervalList.MinInterval + 1));
+        list.EnableChapter(0, true);
+        Assert.Equal(99u, list.ChapterCount);
+    }
+
+    [Fact]
+    public void CombineAndDivideKeepTheChapterCount()
+    {
+        var list = new IntervalList(20000);
+        list.AddTail(new Interval(true, 4000, true));
+        list.AddTail(new Interval(false, 8000, true));
+        list.AddTail(new Interval(true, 12000, false));
+
+        list.Combine(1, -1);
+
+        Assert.Equal(2u, list.Count);
+        Assert.Equal(1u, list.ChapterCount);
+
+        list.Divide(1, 10000);
+
+        Assert.Equal(new uint[] { 0, 4000, 10000 }, DigitalTvIntervalListTests.Each(list, i => i.StartPosition));
+        Assert.True(list[2].Chapter && list[2].Enabled);
+        Assert.Equal(2u, list.ChapterCount);
+        Assert.Throws<InvalidOperationException>(() => list.Divide(2, 19000));
+    }
+}
+
+[Collection("DigitalTvReceiver")]
+public class DigitalTvEditorBridgeTests
+{
+    [Fact]
+    public unsafe void NativeIntervalsConvertUnderTheListRules()
+    {
+        var segments = stackalloc ValraTroInterval__pNative[2];
+        segments[0] = new ValraTroInterval__pNative { StartPosition = 0, EndPosition = 3000, Enabled = 1, Chapter = 1 };
+        segments[1] = new ValraTroInterval__pNative { StartPosition = 3000, EndPosition = 9000, Enabled = 0 };
+
+        var list = NativeConverter.ToIntervalList(segments, 2);
+
+        Assert.Equal(9000u, list.EndPosition);
+        Assert.Equal(new[] { true, false }, DigitalTvIntervalListTests.Each(list, i => i.Enabled));
+        Assert.Equal(1u, list.ChapterCount);
+        Assert.Throws<ArgumentNullException>(() => NativeConverter.ToIntervalList(null, 2));
+        Assert.Throws<ArgumentOutOfRangeException>(() => NativeConverter.ToIntervalList(segments, 0));
+        segments[1].StartPosition = 1000;
+        Assert.Throws<InvalidOperationException>(() => NativeConverter.ToIntervalList(segments, 2));
+    }
+
+    [Fact]
+    public void NativeCodesMapToTheManagedVocabulary()
+    {
+        Assert.Equal(ExtractErrorCode.BlockedContent, NativeConverter.ToExtractErrorCode(Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_NG_BLOCK_SETTED));
+        Assert.Equal(ExtractErrorCode.TunerDetached, NativeConverter.ToExtractErrorCode(Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_CAPTURE_DEV_DETACH));
+        Assert.Equal(ExtractErrorCode.StorageFull, NativeConverter.ToExtractErrorCode((Ixtevik_DigitalTV_Type__ExtractErrorCode)99));
+        Assert.Equal(ThumbnailCreateErrorCode.StorageFull, NativeConverter.ToThumbnailCreateErrorCode((Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode)99));
+        Assert.Equal(ExtractState.XS_NOT_EXTRACTING, NativeConverter.ToExtractState((Ixtevik_DigitalTV_Type__ExtractState)99));
+        foreach (ExtractMode mode in Enum.GetValues(typeof(ExtractMode)))
+        {
+            Assert.Equal(mode, NativeConverter.ToExtractMode(NativeConverter.ToNativeExtractMode(mode)));
+        }
+    }
+
+    [Fact]
+    public void ExtractionOfARecordingFeedsDetectionAndFailsWithTheBridgeTexts()
+    {
+        var editorEvents = new BlockingCollection<EditorEventArgs>();
+        using (var receiver = new SimulatedReceiver())
+        using (var editor = EditorRoot.Initialize((s, e) => editorEvents.Add(e)))
+        {
+            var ex = Assert.Throws<InvalidOperationException>(() => EditorRoot.Initialize((s, e) => { }));
+            Assert.Equal("Only one object can be instantiated.", ex.Message);
+            var channel = receiver.Scan(BroadcastTypes.TR, AreaCode.Tokyo)[0];
+            var config = receiver.Root.GetIConfig();
+            config.RegisterPartition(config.SearchPartition()[0].Path[0]);
+            IOutputControl output; IChannelControl tuner; IRecordControl record; ICasControl cas;
+            receiver.Root.GetIDeviceControl().CreatePreviewRecordDevice(2, new OutputParameter(new IntPtr(1)), out output, out tuner, out record, out cas);
+            uint contentId = record.StartRecord(channel.ChannelServiceId);
+            record.StopRecord();
+            var extract = editor.GetIExtractControl();
+            var detect = editor.GetIDetectControl();
+
+            ex = Assert.Throws<InvalidOperationException>(() => detect.DetectCmInterval(contentId));
+            Assert.Equal("Not found feature value.", ex.Message);
+            ex = Assert.Throws<InvalidOperationException>(() => extract.StartExtract(contentId + 1, ExtractMode.EM_ALL));
+            Assert.Equal("Main stream deleted.", ex.Message);
+
+            extract.StartExtract(contentId, ExtractMode.EM_ALL);
+            ex = Assert.Throws<InvalidOperationException>(() => extract.StartExtract(contentId, ExtractMode.EM_ALL));
+            Assert.Equal("Already extracting.", ex.Message);
+            EditorEventArgs done;
+            do
+            {
+                Assert.True(editorEvents.TryTake(out done, 5000));
+            } while (done.EditorEvent != EditorEvent.EXTRACT_COMPLETE);
+
+            Assert.Equal(ExtractState.XS_COMPLETED, extract.GetExtractState(contentId));
+            // The recording is shorter than the minimum interval, so its intervals do not make a list.
+            ex = Assert.Throws<InvalidOperationException>(() => detect.DetectCmInterval(contentId));
+            Assert.Equal("Error occurred while internal method.", ex.Message);
+        }
+    }
+}
