@@ -104,7 +104,7 @@ public class DigitalTvEditorBridgeTests
         Assert.Equal(ExtractErrorCode.TunerDetached, NativeConverter.ToExtractErrorCode(Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_CAPTURE_DEV_DETACH));
         Assert.Equal(ExtractErrorCode.StorageFull, NativeConverter.ToExtractErrorCode((Ixtevik_DigitalTV_Type__ExtractErrorCode)99));
         Assert.Equal(ThumbnailCreateErrorCode.StorageFull, NativeConverter.ToThumbnailCreateErrorCode((Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode)99));
-        Assert.Equal(ExtractState.XS_NOT_EXTRACTING, NativeConverter.ToExtractState((Ixtevik_DigitalTV_Type__ExtractState)99));
+        Assert.Equal(ExtractState.NotExtracted, NativeConverter.ToExtractState((Ixtevik_DigitalTV_Type__ExtractState)99));
         foreach (ExtractMode mode in Enum.GetValues(typeof(ExtractMode)))
         {
             Assert.Equal(mode, NativeConverter.ToExtractMode(NativeConverter.ToNativeExtractMode(mode)));
@@ -144,7 +144,7 @@ public class DigitalTvEditorBridgeTests
                 Assert.True(editorEvents.TryTake(out done, 5000));
             } while (done.EditorEvent != EditorEvent.EXTRACT_COMPLETE);
 
-            Assert.Equal(ExtractState.XS_COMPLETED, extract.GetExtractState(contentId));
+            Assert.Equal(ExtractState.Extracted, extract.GetExtractState(contentId));
             // The recording is shorter than the minimum interval, so its intervals do not make a list.
             ex = Assert.Throws<InvalidOperationException>(() => detect.DetectCmInterval(contentId));
             Assert.Equal("Error occurred while internal method.", ex.Message);

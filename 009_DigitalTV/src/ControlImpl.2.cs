@@ -8,7 +8,7 @@ using Ixtevik.DigitalTV.Type;
 /// </summary>
 internal sealed partial class ExtractControlImpl {
 	public unsafe void StartExtract( UInt32 contentId, ExtractMode mode ) {
-	    if( ExtractState.XS_EXTRACTING == GetExtractState( contentId ) ) {
+	    if( ExtractState.Extracting == GetExtractState( contentId ) ) {
 		throw new InvalidOperationException( StatusMessages.AlreadyExtracting );
 	    }
 	    Ixtevik_DigitalTV_Type__ExtractErrorCode error;
@@ -20,6 +20,12 @@ internal sealed partial class ExtractControlImpl {
 	public unsafe void AbortExtract( UInt32 contentId ) {
 	    if( !NativeMethods.AbortExtract( NativeControl, contentId ) ) {
 		throw new InvalidOperationException( StatusMessages.NotStartExtract );
+	    }
+	}
+
+	public unsafe void AbortAllExtract() {
+	    foreach( UInt32 contentId in NativeMethods.GetExtractingContents( NativeControl ) ) {
+		NativeMethods.AbortExtract( NativeControl, contentId );
 	    }
 	}
 
@@ -36,7 +42,7 @@ internal sealed partial class ExtractControlImpl {
 	}
 
 	public unsafe void DeleteFeatureValue( UInt32 contentId ) {
-	    if( ExtractState.XS_EXTRACTING == GetExtractState( contentId ) ) {
+	    if( ExtractState.Extracting == GetExtractState( contentId ) ) {
 		throw new InvalidOperationException( StatusMessages.ExtractInProgress );
 	    }
 	    if( !NativeMethods.DeleteFeatureValue( NativeControl, contentId ) ) {
@@ -50,7 +56,10 @@ internal sealed partial class DetectControlImpl {
 	    return Detect( contentId, 0 );
 	}
 
-	public unsafe IntervalList DetectDigestInterval( UInt32 contentId, UInt32 digestTime ) {
+	/// <summary>
+	/// The recordings carry no CM scenes to leave out, so the constraint changes nothing.
+	/// </summary>
+	public unsafe IntervalList DetectDigestInterval( UInt32 contentId, Byte constraint, UInt32 digestTime ) {
 	    if( 0 == digestTime ) {
 		throw new ArgumentOutOfRangeException( "digestTime" );
 	    }
@@ -94,6 +103,10 @@ internal sealed partial class ThumbnailCreatorImpl {
 	    if( !NativeMethods.AbortCreateThumbnail( NativeControl, contentId ) ) {
 		throw new InvalidOperationException( StatusMessages.NotStartThumbnailCreate );
 	    }
+	}
+
+	public unsafe bool IsCreatable( UInt32 contentId ) {
+	    return NativeMethods.IsContentAvailable( NativeControl, contentId );
 	}
 
 	public unsafe ThumbnailState GetState( UInt32 contentId ) {

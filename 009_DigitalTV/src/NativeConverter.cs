@@ -55,20 +55,20 @@ internal static partial class NativeConverter {
 	}
 
 	/// <summary>
-	/// An unrecognised native state falls back to XS_NOT_EXTRACTING, so callers cannot tell it
+	/// An unrecognised native state falls back to NotExtracted, so callers cannot tell it
 	/// apart from a genuine idle state.
 	/// </summary>
 	public static ExtractState ToExtractState( Ixtevik_DigitalTV_Type__ExtractState State ) {
-	    ExtractState state = ExtractState.XS_NOT_EXTRACTING;
+	    ExtractState state = ExtractState.NotExtracted;
 	    switch( State ) {
 	    case Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_NOT_EXTRACTING :
-		state = ExtractState.XS_NOT_EXTRACTING;
+		state = ExtractState.NotExtracted;
 		break;
 	    case Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_EXTRACTING :
-		state = ExtractState.XS_EXTRACTING;
+		state = ExtractState.Extracting;
 		break;
 	    case Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_COMPLETED :
-		state = ExtractState.XS_COMPLETED;
+		state = ExtractState.Extracted;
 		break;
 	    }
 

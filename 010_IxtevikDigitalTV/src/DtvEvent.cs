@@ -75,6 +75,12 @@ namespace Ixtevik.DigitalTV
         RESERVATION_SYNC_COMPLETE,
         /// <summary>Remote reservation sync failed (message)</summary>
         RESERVATION_SYNC_ERROR,
+        /// <summary>Setting sync started</summary>
+        SETTING_SYNC_START,
+        /// <summary>Setting sync ended</summary>
+        SETTING_SYNC_COMPLETE,
+        /// <summary>Setting sync failed (message)</summary>
+        SETTING_SYNC_ERROR,
     }
 
     /// <summary>

@@ -29,6 +29,11 @@ namespace Ixtevik.DigitalTV
         /// <param name="isForce">sync even before the next sync time</param>
         void StartSync(bool isForce);
 
+        /// <summary>
+        /// Send the receiver's settings to the server
+        /// </summary>
+        void StartSettingSync();
+
         DateTime GetNextSyncTime();
     }
 }

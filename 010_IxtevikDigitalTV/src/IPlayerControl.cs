@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using Ixtevik.DigitalTV.Type;
 
 namespace Ixtevik.DigitalTV
@@ -102,6 +103,41 @@ namespace Ixtevik.DigitalTV
 
         CaptionParameter TextSuper { get; set; }
 
+        /// <summary>
+        /// Component tag of the video shown
+        /// </summary>
+        byte VideoComponent { get; set; }
+
+        /// <summary>
+        /// Component tag of the audio played
+        /// </summary>
+        byte AudioComponent { get; set; }
+
+        /// <summary>
+        /// Channels of the audio component played
+        /// </summary>
+        AudioChannel SourceAudioChannel { get; }
+
+        /// <summary>
+        /// Subtitle languages of the programme
+        /// </summary>
+        ReadOnlyCollection<CaptionLanguage> GetSubtitleList();
+
         void EnableVideoDecode(bool enable);
+
+        /// <summary>
+        /// Let the programme play past its parental rating until the channel changes
+        /// </summary>
+        void SuspendParentalControl();
+
+        /// <summary>
+        /// Answer the confirmation the data broadcast asked for
+        /// </summary>
+        void SetBmlConfirmation(bool isOk);
+
+        /// <summary>
+        /// Give the text the data broadcast asked for
+        /// </summary>
+        void SetTextInput(string text, bool isCanceled);
     }
 }

@@ -38,7 +38,7 @@ namespace Ixtevik.DigitalTV
 
         void AbortBoardScan();
 
-        ReadOnlyCollection<string> GetBoardList();
+        ReadOnlyCollection<BoardInfo> GetBoardList();
     }
 
     /// <summary>

@@ -338,6 +338,7 @@ namespace Ixtevik.DigitalTV.Type
         AAC = 2,
         PCM = 1,
         None = 0,
+        F1 = 3,
     };
 
     /// <summary>
@@ -406,6 +407,7 @@ namespace Ixtevik.DigitalTV.Type
         /// 0x08 is skipped, so OneSegment takes the next bit, 0x10.
         /// </summary>
         OneSegment = 0x10,
+        UHF = 0x20,
     }
 
     /// <summary>
@@ -442,6 +444,9 @@ namespace Ixtevik.DigitalTV.Type
         /// the low group of flags and this one.
         /// </summary>
         DetachableRecord = 1 << 16,
+        KeepAlive = 1 << 17,
+        OptionalCard = 1 << 18,
+        Board = 1 << 19,
     }
 
     /// <summary>
@@ -453,6 +458,10 @@ namespace Ixtevik.DigitalTV.Type
         MB86H5x = 1,
         MB86H610_MB86H5x = 2,
         MB86M0x = 3,
+        ISDB_S3 = 4,
+        Simple = 5,
+        Legacy = 6,
+        LegacyWireless = 7,
     }
 
     /// <summary>
@@ -487,6 +496,7 @@ namespace Ixtevik.DigitalTV.Type
         Valid = 1,
         Invalid = 2,
         Error = 3,
+        Unknown = 4,
     };
 
     /// <summary>
@@ -588,6 +598,10 @@ namespace Ixtevik.DigitalTV.Type
         MemoryStick = 1,
         RPL1 = 2,
         RPL3 = 3,
+        Basic = 4,
+        Recommend = 5,
+        Favorite = 6,
+        Complete = 7,
     };
 
     /// <summary>
@@ -695,7 +709,15 @@ namespace Ixtevik.DigitalTV.Type
         /// Idle is 255, well away from the task modes. Value 1 is unused; PreviewRecord starts at
         /// 2.
         /// </summary>
-        Idle = 255
+        Idle = 255,
+        Record = 15,
+        BackgroundRecord = 16,
+        Foreground = 17,
+        Background = 18,
+        Check5Keys = 19,
+        Check5KeysForeground = 20,
+        PaidBroadcastScan = 21,
+        Backup = 22,
     }
 
     /// <summary>
@@ -774,7 +796,8 @@ namespace Ixtevik.DigitalTV.Type
         /// </summary>
         Downscale = 2,
         DXVA = 1,
-        DxvaProhibitVGA = 3
+        DxvaProhibitVGA = 3,
+        Auto = 4,
     };
 
     /// <summary>
@@ -891,6 +914,7 @@ namespace Ixtevik.DigitalTV.Type
     {
         Interval = 0,
         TimeSet = 1,
+        SecretReservation = 2,
     }
 
     /// <summary>
@@ -1033,6 +1057,8 @@ namespace Ixtevik.DigitalTV.Type
         Off = 0,
         ElevenV = 1,
         FifteenV = 2,
+        On = 3,
+        Auto = 4,
     }
 
     /// <summary>
@@ -1150,6 +1176,8 @@ namespace Ixtevik.DigitalTV.Type
         Removable = 1,
         Remote = 2,
         Unknown = 255,
+        Recording = 3,
+        RecordingDownload = 4,
     }
 
     /// <summary>
@@ -1213,7 +1241,8 @@ namespace Ixtevik.DigitalTV.Type
         Kagoshima =47,
         Okinawa =48,
         TokyoIsland = 49,
-        KagoshimaIsland =  50
+        KagoshimaIsland =  50,
+        Unknown = 51,
     }
 
     /// <summary>
@@ -1382,7 +1411,9 @@ namespace Ixtevik.DigitalTV.Type
         /// </summary>
         UpperLimit1Device = 0x00020000,
         UpperLimit2Device = 0x00040000,
-        UpperLimit3Device = 0x00080000
+        UpperLimit3Device = 0x00080000,
+        Epg = 0x00100000,
+        Reserve = 0x00200000,
     }
 
     /// <summary>
@@ -1791,7 +1822,9 @@ namespace Ixtevik.DigitalTV.Type
         GiveUpBeforeConnect = 7,
         ServiceNotFound = 8,
         NoRouterSetting = 9,
-        OtherError = 10
+        OtherError = 10,
+        LegacyWirelessTunerNotFound = 11,
+        SoftApNoResponse = 12,
     }
 
     /// <summary>

@@ -159,7 +159,8 @@ namespace Ixtevik.DigitalTV.Stub
         }
 
         /// <summary>
-        /// The ready fixed drives; a registered one carries its partition ID, the others 0
+        /// The ready fixed drives, all usable for recording; a registered one carries its partition
+        /// ID, the others 0
         /// </summary>
         public PartitionInfo[] SearchPartition()
         {
@@ -182,7 +183,7 @@ namespace Ixtevik.DigitalTV.Stub
                     {
                         PartitionId = registered != null ? registered.PartitionId : 0,
                         Path = path,
-                        PartitionType = PartitionType.Fixed,
+                        PartitionType = PartitionType.Recording,
                         TotalSize = (ulong)drive.TotalSize,
                     });
                 }

@@ -85,8 +85,8 @@ namespace Ixtevik.DigitalTV.Stub
             {
                 receiver.RefuseInSlaveMode();
                 receiver.TakeDevice(deviceId, DeviceMode.PreviewRecord);
-                outputControl = new OutputControl(parameter);
                 ChannelControl channel = new ChannelControl(receiver, deviceId);
+                outputControl = new OutputControl(parameter, () => receiver.ProgramAt(channel.CurrentChannelServiceId, DateTime.Now));
                 channelControl = channel;
                 recordControl = new RecordControl(receiver, deviceId);
                 casControl = AddCasControl(deviceId);
@@ -101,8 +101,8 @@ namespace Ixtevik.DigitalTV.Stub
             lock (receiver.Sync)
             {
                 deviceId = receiver.AddVirtualDevice();
-                outputControl = new OutputControl(parameter);
                 ContentPlayControl play = new ContentPlayControl(receiver, deviceId);
+                outputControl = new OutputControl(parameter, () => play.ContentId == 0 ? null : receiver.GetContentInfo(play.ContentId).ProgramInfo);
                 contentPlayControl = play;
                 casControl = AddCasControl(deviceId);
                 Keep(deviceId, play);
@@ -282,16 +282,76 @@ namespace Ixtevik.DigitalTV.Stub
         }
     }
 
+    /// <summary>
+    /// Output of a device; what it plays is the programme currentProgram gives (null: nothing)
+    /// </summary>
     internal sealed class OutputControl : IOutputControl
     {
         private readonly OutputParameter parameter;
+        private readonly Func<ProgramInfo> currentProgram;
         private bool videoDecode = true;
+        private bool parentalControlSuspended;
 
-        public OutputControl(OutputParameter parameter)
+        public OutputControl(OutputParameter parameter, Func<ProgramInfo> currentProgram)
         {
             this.parameter = parameter;
+            this.currentProgram = currentProgram;
             this.Subtitle = new CaptionParameter();
             this.TextSuper = new CaptionParameter();
+        }
+
+        public byte VideoComponent { get; set; }
+
+        public byte AudioComponent { get; set; }
+
+        /// <summary>
+        /// From the component type of the audio played (the first one when none is chosen)
+        /// </summary>
+        public AudioChannel SourceAudioChannel
+        {
+            get
+            {
+                ProgramInfo program = currentProgram();
+                if (program == null || program.AudioComponents == null || program.AudioComponents.Count == 0)
+                {
+                    return AudioChannel.Unknown;
+                }
+                AudioComponent audio = program.AudioComponents.FirstOrDefault(a => a.ComponentTag == AudioComponent) ?? program.AudioComponents[0];
+                switch (audio.ComponentType)
+                {
+                    case 0x01: return AudioChannel.Monoral;
+                    case 0x02: return AudioChannel.DualMonoral;
+                    case 0x03: return AudioChannel.Stereo;
+                    case 0x09: return AudioChannel.ch_5_1;
+                    default: return AudioChannel.Unknown;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The simulated broadcast carries no captions
+        /// </summary>
+        public System.Collections.ObjectModel.ReadOnlyCollection<CaptionLanguage> GetSubtitleList()
+        {
+            return new List<CaptionLanguage>().AsReadOnly();
+        }
+
+        public void SuspendParentalControl()
+        {
+            parentalControlSuspended = true;
+        }
+
+        /// <summary>
+        /// The simulated broadcast has no data broadcast to answer
+        /// </summary>
+        public void SetBmlConfirmation(bool isOk)
+        {
+            throw new InvalidOperationException("No BML data.");
+        }
+
+        public void SetTextInput(string text, bool isCanceled)
+        {
+            throw new InvalidOperationException("No BML data.");
         }
 
         public uint Volume
@@ -422,6 +482,7 @@ namespace Ixtevik.DigitalTV.Stub
     {
         private readonly Receiver receiver;
         private ContentInfo content;
+        private DeviceMode modeBeforeRecord;
 
         public RecordControl(Receiver receiver, uint deviceId)
         {
@@ -469,6 +530,8 @@ namespace Ixtevik.DigitalTV.Stub
             }
             content = receiver.StartContent(channelServiceId, reservationId, title);
             device.RemainRecordNumber = 0;
+            modeBeforeRecord = device.DeviceMode;
+            device.DeviceMode = DeviceMode.Record;
             receiver.Raise(DtvEvent.START_RECORD, DeviceId, content.ContentId);
             receiver.Raise(DtvEvent.CONTENT_ADD, content.ContentId);
             return content;
@@ -484,6 +547,7 @@ namespace Ixtevik.DigitalTV.Stub
             content = null;
             receiver.EndContent(ended, errorState);
             receiver.GetDevice(DeviceId).RemainRecordNumber = 1;
+            receiver.GetDevice(DeviceId).DeviceMode = modeBeforeRecord;
             receiver.Raise(DtvEvent.STOP_RECORD, DeviceId, ended.ContentId, errorState);
             receiver.Raise(DtvEvent.CONTENT_UPDATE, ended.ContentId);
         }

@@ -502,7 +502,7 @@ namespace Ixtevik.DigitalTV.Stub
 
     /// <summary>
     /// There is no remote reservation server here: a sync that is enabled ends in
-    /// RESERVATION_SYNC_ERROR
+    /// RESERVATION_SYNC_ERROR or SETTING_SYNC_ERROR
     /// </summary>
     internal sealed class CommandControl : ICommandControl
     {
@@ -530,6 +530,19 @@ namespace Ixtevik.DigitalTV.Stub
                 lastSync = DateTime.Now;
                 receiver.Raise(DtvEvent.RESERVATION_SYNC_START);
                 receiver.Raise(DtvEvent.RESERVATION_SYNC_ERROR, "Server not found.");
+            }
+        }
+
+        public void StartSettingSync()
+        {
+            lock (receiver.Sync)
+            {
+                if (!receiver.Config.ICommandParameter.Enable)
+                {
+                    throw new InvalidOperationException("Remote reservation is disabled.");
+                }
+                receiver.Raise(DtvEvent.SETTING_SYNC_START);
+                receiver.Raise(DtvEvent.SETTING_SYNC_ERROR, "Server not found.");
             }
         }
 

@@ -184,6 +184,23 @@ internal static unsafe class NativeMethods {
 	    return true;
 	}
 
+	public static uint[] GetExtractingContents( XtControl__pNative* control ) {
+	    lock( sync ) {
+		List<uint> result = new List<uint>();
+		foreach( KeyValuePair<uint, Ixtevik_DigitalTV_Type__ExtractState> pair in extractStates ) {
+		    if( pair.Value == Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_EXTRACTING ) {
+			result.Add( pair.Key );
+		    }
+		}
+		return result.ToArray();
+	    }
+	}
+
+	public static bool IsContentAvailable( XtControl__pNative* control, uint contentId ) {
+	    Ixtevik_DigitalTV_Type__ExtractErrorCode error;
+	    return CheckContent( contentId, out error );
+	}
+
 	public static Ixtevik_DigitalTV_Type__ExtractState GetExtractState( XtControl__pNative* control, uint contentId ) {
 	    lock( sync ) {
 		Ixtevik_DigitalTV_Type__ExtractState state;

@@ -42,7 +42,7 @@ namespace Ixtevik.DigitalTV.Stub
         internal readonly Dictionary<uint, ContentState> ContentStates = new Dictionary<uint, ContentState>();
         internal readonly Dictionary<uint, PartitionInfo> Partitions = new Dictionary<uint, PartitionInfo>();
         internal readonly Dictionary<uint, MailInfo> Mails = new Dictionary<uint, MailInfo>();
-        internal readonly List<string> CollectedBoards = new List<string>();
+        internal readonly List<BoardInfo> CollectedBoards = new List<BoardInfo>();
         /// <summary>Reservations being recorded, with the device recording them</summary>
         internal readonly Dictionary<uint, RecordControl> ReservationRecorders = new Dictionary<uint, RecordControl>();
 
@@ -402,14 +402,12 @@ namespace Ixtevik.DigitalTV.Stub
                 return;
             }
             RecordControl recorder = new RecordControl(this, device.DeviceId);
-            device.DeviceMode = DeviceMode.PreviewRecord;
             try
             {
                 recorder.Start(channelServiceId, reservation.ReservationId, reservation.Title);
             }
             catch (InvalidOperationException)
             {
-                device.DeviceMode = DeviceMode.Idle;
                 EndReservation(reservation, RecordErrorState.AbsentPartition);
                 return;
             }
@@ -426,7 +424,6 @@ namespace Ixtevik.DigitalTV.Stub
             {
                 ReservationRecorders.Remove(reservation.ReservationId);
                 recorder.Stop(errorState);
-                GetDevice(recorder.DeviceId).DeviceMode = DeviceMode.Idle;
             }
             if (reservation.RepeatType == RepeatType.Series)
             {

@@ -57,7 +57,7 @@ namespace Ixtevik.DigitalTV.Stub
         public readonly List<CatalogueBoard> Boards = new List<CatalogueBoard>();
         public readonly List<CatalogueChannel> Channels = new List<CatalogueChannel>();
         public readonly List<CatalogueProgram> Programs = new List<CatalogueProgram>();
-        public readonly List<string> BulletinBoards = new List<string>();
+        public readonly List<BoardInfo> BulletinBoards = new List<BoardInfo>();
         public readonly List<string> Mails = new List<string>();
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace Ixtevik.DigitalTV.Stub
                     Description = (string)e.Attribute("Description") ?? string.Empty,
                 });
             }
-            data.BulletinBoards.AddRange(root.Elements("Board").Select(e => (string)e.Attribute("Text")));
+            data.BulletinBoards.AddRange(root.Elements("Board").Select(e => new BoardInfo { Title = (string)e.Attribute("Title") ?? string.Empty, Message = (string)e.Attribute("Text") }));
             data.Mails.AddRange(root.Elements("Mail").Select(e => (string)e.Attribute("Text")));
             return data;
         }

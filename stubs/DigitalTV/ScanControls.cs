@@ -1,7 +1,8 @@
 // Stand-in for the receiver's scans: a channel scan registers the channels of the data file that
 // the tuner receives, a programme scan stores their programmes, a board scan collects the bulletin
 // boards, and the signal level is the one the data file gives the physical channel. Scans run on
-// their own thread, one channel per step, and report through the SDK events.
+// their own thread, one channel per step, and report through the SDK events; the tuner is idle
+// again when a scan ends.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -69,6 +70,7 @@ namespace Ixtevik.DigitalTV.Stub
                         {
                             if (aborted)
                             {
+                                receiver.GetDevice(deviceId).DeviceMode = DeviceMode.Idle;
                                 receiver.Raise(abort, deviceId, ProgramScanAbortCode.User);
                                 return;
                             }
@@ -81,6 +83,7 @@ namespace Ixtevik.DigitalTV.Stub
                     }
                     lock (receiver.Sync)
                     {
+                        receiver.GetDevice(deviceId).DeviceMode = DeviceMode.Idle;
                         receiver.Raise(complete, deviceId, result());
                     }
                 });
@@ -196,10 +199,10 @@ namespace Ixtevik.DigitalTV.Stub
             lock (receiver.Sync)
             {
                 receiver.CollectedBoards.Clear();
-                foreach (string text in receiver.Data.BulletinBoards)
+                foreach (BoardInfo board in receiver.Data.BulletinBoards)
                 {
-                    string t = text;
-                    steps.Add(() => receiver.CollectedBoards.Add(t));
+                    BoardInfo b = board;
+                    steps.Add(() => receiver.CollectedBoards.Add(new BoardInfo { Title = b.Title, Message = b.Message, ReceiveTime = DateTime.Now }));
                 }
             }
             Run(null, null, DtvEvent.BOARD_SCAN_COMPLETE, DtvEvent.BOARD_SCAN_ABORT,
@@ -211,7 +214,7 @@ namespace Ixtevik.DigitalTV.Stub
             Abort();
         }
 
-        public ReadOnlyCollection<string> GetBoardList()
+        public ReadOnlyCollection<BoardInfo> GetBoardList()
         {
             lock (receiver.Sync)
             {

@@ -61,6 +61,18 @@ namespace Ixtevik.DigitalTV
     }
 
     /// <summary>
+    /// Bulletin board message of the broadcast
+    /// </summary>
+    public class BoardInfo
+    {
+        public string Title { get; internal set; }
+
+        public string Message { get; internal set; }
+
+        public DateTime ReceiveTime { get; internal set; }
+    }
+
+    /// <summary>
     /// Receiver message (mail)
     /// </summary>
     public class MailInfo

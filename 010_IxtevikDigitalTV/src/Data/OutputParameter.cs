@@ -41,6 +41,16 @@ namespace Ixtevik.DigitalTV
     }
 
     /// <summary>
+    /// A caption language of a programme
+    /// </summary>
+    public class CaptionLanguage
+    {
+        public LanguageTag LanguageTag { get; internal set; }
+
+        public string Name { get; internal set; }
+    }
+
+    /// <summary>
     /// Caption (subtitle or superimposed text) setting
     /// </summary>
     public class CaptionParameter

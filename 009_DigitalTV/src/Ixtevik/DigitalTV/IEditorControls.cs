@@ -12,6 +12,11 @@ namespace Ixtevik.DigitalTV {
 	/// <exception cref="InvalidOperationException">"Not start extract."</exception>
 	void AbortExtract( UInt32 contentId );
 
+	/// <summary>
+	/// Abort every extraction in progress
+	/// </summary>
+	void AbortAllExtract();
+
 	ExtractState GetExtractState( UInt32 contentId );
 
 	/// <summary>
@@ -41,8 +46,9 @@ namespace Ixtevik.DigitalTV {
 	/// <summary>
 	/// Intervals of the content with only a digest of the given length enabled
 	/// </summary>
+	/// <param name="constraint">DigestConstraint flags of the scenes to leave out</param>
 	/// <param name="digestTime">digest length (milliseconds)</param>
-	IntervalList DetectDigestInterval( UInt32 contentId, UInt32 digestTime );
+	IntervalList DetectDigestInterval( UInt32 contentId, Byte constraint, UInt32 digestTime );
     }
 
     /// <summary>
@@ -56,5 +62,10 @@ namespace Ixtevik.DigitalTV {
 	void AbortCreate( UInt32 contentId );
 
 	ThumbnailState GetState( UInt32 contentId );
+
+	/// <summary>
+	/// Whether a thumbnail can be made of the content (it exists and is not deleted)
+	/// </summary>
+	bool IsCreatable( UInt32 contentId );
     }
 }

@@ -15,9 +15,10 @@ namespace Ixtevik.DigitalTV.Type {
     /// Extraction state of a content
     /// </summary>
     public enum ExtractState {
-	XS_NOT_EXTRACTING,
-	XS_EXTRACTING,
-	XS_COMPLETED,
+	NotExtracted,
+	Extracting,
+	/// <summary>Extraction completed</summary>
+	Extracted,
     }
 
     /// <summary>
