@@ -1,9 +1,5 @@
 using Ixtevik.DTV_X.Config;
 using Ixtevik.DTV_X.DB;
-using Ixtevik.DTV_X.Model.Data;
-using Ixtevik.DTV_X.Model.Setting;
-using Ixtevik.DTV_X.Network;
-using Ixtevik.DTV_X.SmartSpeakerService;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
@@ -116,9 +112,9 @@ namespace Ixtevik.DTV_X.Model
         /// 放送波の順序
         /// </summary>
         static BroadcastTypes[] BroadcastWaves = new BroadcastTypes[] {
-            BroadcastTypes.Terrestrial,
-            BroadcastTypes.Bs,
-            BroadcastTypes.Cs,
+            BroadcastTypes.TR,
+            BroadcastTypes.BS,
+            BroadcastTypes.CS,
         };
 
         //--------------------------------------------------------------------
@@ -157,9 +153,9 @@ namespace Ixtevik.DTV_X.Model
         /// </summary>
         private Dictionary<BroadcastTypes, bool> m_isSupportedAttenuator = new Dictionary<BroadcastTypes, bool>
         {
-            { BroadcastTypes.Terrestrial, true },
-            { BroadcastTypes.Bs, true },
-            { BroadcastTypes.Cs, true },
+            { BroadcastTypes.TR, true },
+            { BroadcastTypes.BS, true },
+            { BroadcastTypes.CS, true },
             { BroadcastTypes.UHF, true },
             { BroadcastTypes.None, true },
         };
@@ -173,9 +169,9 @@ namespace Ixtevik.DTV_X.Model
         /// </summary>
         private Dictionary<BroadcastTypes, bool> m_isSupportedLna = new Dictionary<BroadcastTypes, bool>
         {
-            { BroadcastTypes.Terrestrial, true },
-            { BroadcastTypes.Bs, true },
-            { BroadcastTypes.Cs, true },
+            { BroadcastTypes.TR, true },
+            { BroadcastTypes.BS, true },
+            { BroadcastTypes.CS, true },
             { BroadcastTypes.UHF, true },
             { BroadcastTypes.None, true },
         };
@@ -314,7 +310,7 @@ namespace Ixtevik.DTV_X.Model
                 Rectangle value;
                 // An empty or unparsable stored string yields Rectangle.Empty, because the
                 // Rectangle reader treats Empty as a failed read.
-                if (DB.Get(Record.VerticalAdjust, out value))
+                if (DB.Get(Record.VideoOutPosition, out value))
                 {
                     return value;
                 }
@@ -323,7 +319,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.VerticalAdjust, value);
+                DB.Set(Record.VideoOutPosition, value);
             }
         }
 
@@ -338,16 +334,16 @@ namespace Ixtevik.DTV_X.Model
                 int result;
                 // The stored int is cast to the enum without a range check. A missing record or
                 // int.MaxValue gives Terrestrial.
-                if (DB.Get(Record.LastBroadcast, out result))
+                if (DB.Get(Record.LastBroadcastType, out result))
                 {
                     return (BroadcastTypes)result;
                 }
-                return BroadcastTypes.Terrestrial;
+                return BroadcastTypes.TR;
             }
             set
             {
                 // 設定値保存
-                DB.Set(Record.LastBroadcast, (int)value);
+                DB.Set(Record.LastBroadcastType, (int)value);
             }
         }
 
@@ -363,16 +359,16 @@ namespace Ixtevik.DTV_X.Model
                 // The DB reader converts the stored channel-service ID into a live ChannelInfo. If
                 // that ID no longer matches a service, GetLastChannel picks the first usable
                 // Terrestrial service and stores it.
-                if (DB.Get(Record.ProgramNumberTR, out value))
+                if (DB.Get(Record.LastTRChannel, out value))
                 {
                     return value;
                 }
-                return GetLastChannel(BroadcastTypes.Terrestrial);
+                return GetLastChannel(BroadcastTypes.TR);
             }
             set
             {
                 // 設定値保存
-                if (DB.Set(Record.ProgramNumberTR, value))
+                if (DB.Set(Record.LastTRChannel, value))
                 {
                     if (AppConfig.IsPelvitiaDest)
                     {
@@ -397,16 +393,16 @@ namespace Ixtevik.DTV_X.Model
                 // 設定値取得
                 ChannelInfo value;
                 // Same fallback as LastTRChannel, restricted to BS services.
-                if (DB.Get(Record.ProgramNumberBS, out value))
+                if (DB.Get(Record.LastBSChannel, out value))
                 {
                     return value;
                 }
-                return GetLastChannel(BroadcastTypes.Bs);
+                return GetLastChannel(BroadcastTypes.BS);
             }
             set
             {
                 // 設定値保存
-                if (DB.Set(Record.ProgramNumberBS, value))
+                if (DB.Set(Record.LastBSChannel, value))
                 {
                     if (AppConfig.IsPelvitiaDest)
                     {
@@ -429,16 +425,16 @@ namespace Ixtevik.DTV_X.Model
                 // 設定値取得
                 ChannelInfo value;
                 // Same fallback as LastTRChannel, restricted to CS services.
-                if (DB.Get(Record.ProgramNumberCS, out value))
+                if (DB.Get(Record.LastCSChannel, out value))
                 {
                     return value;
                 }
-                return GetLastChannel(BroadcastTypes.Cs);
+                return GetLastChannel(BroadcastTypes.CS);
             }
             set
             {
                 // 設定値保存
-                if (DB.Set(Record.ProgramNumberCS, value))
+                if (DB.Set(Record.LastCSChannel, value))
                 {
                     if (AppConfig.IsPelvitiaDest)
                     {
@@ -460,7 +456,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 int result;
-                if (DB.Get(Record.DisplayWideMode, out result))
+                if (DB.Get(Record.VideoWideMode, out result))
                 {
                     return (VideoWideMode)result;
                 }
@@ -469,7 +465,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.DisplayWideMode, (int)value);
+                DB.Set(Record.VideoWideMode, (int)value);
             }
         }
 
@@ -486,7 +482,7 @@ namespace Ixtevik.DTV_X.Model
                 {
                     return (VideoRenderer)result;
                 }
-                return VideoRenderer.Evr;
+                return VideoRenderer.EVR;
             }
             set
             {
@@ -612,7 +608,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool result;
-                if (DB.Get(Record.IsMute, out result))
+                if (DB.Get(Record.Mute, out result))
                 {
                     return result;
                 }
@@ -621,7 +617,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.IsMute, value);
+                DB.Set(Record.Mute, value);
             }
         }
 
@@ -636,7 +632,7 @@ namespace Ixtevik.DTV_X.Model
                 string result;
                 // The string reader treats an empty string as missing, so this returns null for
                 // both cases.
-                if (DB.Get(Record.EndpointId, out result))
+                if (DB.Get(Record.EndPointId, out result))
                 {
                     return result;
                 }
@@ -645,7 +641,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.EndpointId, value);
+                DB.Set(Record.EndPointId, value);
             }
         }
 
@@ -680,7 +676,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool result;
-                if (DB.Get(Record.IsUseSbr, out result))
+                if (DB.Get(Record.SBR, out result))
                 {
                     return result;
                 }
@@ -689,7 +685,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.IsUseSbr, value);
+                DB.Set(Record.SBR, value);
             }
         }
 
@@ -718,7 +714,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool result;
-                if (DB.Get(Record.IsAutoProgramCollect, out result))
+                if (DB.Get(Record.ProgramInfoAutoCollect, out result))
                 {
                     return result;
                 }
@@ -729,7 +725,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.IsAutoProgramCollect, value);
+                DB.Set(Record.ProgramInfoAutoCollect, value);
             }
         }
 
@@ -1004,7 +1000,7 @@ namespace Ixtevik.DTV_X.Model
                 // This returns null when nothing is stored, when the stored string is empty, or
                 // when the service list cannot be read. Callers must handle null as well as an
                 // empty list.
-                if (DB.Get(Record.LinkedFavoriteChannelList, out result))
+                if (DB.Get(Record.FavoriteChannelList, out result))
                 {
                     return result;
                 }
@@ -1013,7 +1009,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                if (DB.Set(Record.LinkedFavoriteChannelList, value))
+                if (DB.Set(Record.FavoriteChannelList, value))
                 {
                     // お気に入りチャンネル情報変更通知イベントを通知
                     EventManager.GetInstance().OnFavoriteChannelUpdated();
@@ -1070,14 +1066,14 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 int captionMode;
-                if (DB.Get(Record.SubtitleMode, out captionMode))
+                if (DB.Get(Record.Subtitle, out captionMode))
                 {
                     // Popup is not a valid stored mode, so it is read back as Normal. A missing
                     // record gives Disable.
                     if ((CaptionMode)captionMode == CaptionMode.Popup)
                     {
                         //　保存にポップアップを指定されたらエラーなので通常に変更して再取得
-                        captionMode = (int)CaptionMode.Normal;
+                        captionMode = (int)CaptionMode.Enable;
                     }
                     return (CaptionMode)captionMode;
                 }
@@ -1086,7 +1082,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.SubtitleMode, (int)value);
+                DB.Set(Record.Subtitle, (int)value);
             }
         }
 
@@ -1103,7 +1099,7 @@ namespace Ixtevik.DTV_X.Model
                 {
                     return (LanguageTag)value;
                 }
-                return LanguageTag.Primary;
+                return LanguageTag.First;
             }
             set
             {
@@ -1121,13 +1117,13 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 int captionMode;
-                if (DB.Get(Record.TextSpMode, out captionMode))
+                if (DB.Get(Record.TextSuper, out captionMode))
                 {
                     // Same rule as SubtitleMode: a stored Popup reads as Normal.
                     if ((CaptionMode)captionMode == CaptionMode.Popup)
                     {
                         //　保存にポップアップを指定されたらエラーなので通常に変更して再取得
-                        captionMode = (int)CaptionMode.Normal;
+                        captionMode = (int)CaptionMode.Enable;
                     }
                     return (CaptionMode)captionMode;
                 }
@@ -1136,7 +1132,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.TextSpMode, (int)value);
+                DB.Set(Record.TextSuper, (int)value);
             }
         }
 
@@ -1149,16 +1145,16 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 int value;
-                if (DB.Get(Record.TextSpLanguage, out value))
+                if (DB.Get(Record.TextSuperLanguage, out value))
                 {
                     return (LanguageTag)value;
                 }
-                return LanguageTag.Primary;
+                return LanguageTag.First;
             }
             set
             {
                 // 設定値保存
-                DB.Set(Record.TextSpLanguage, (int)value);
+                DB.Set(Record.TextSuperLanguage, (int)value);
             }
         }
 
@@ -1171,7 +1167,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 int value;
-                if (DB.Get(Record.ScopeAudioMode, out value))
+                if (DB.Get(Record.AudioDecodeMode, out value))
                 {
                     return (AudioDecodeMode)value;
                 }
@@ -1180,7 +1176,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.ScopeAudioMode, (int)value);
+                DB.Set(Record.AudioDecodeMode, (int)value);
             }
         }
 
@@ -1193,7 +1189,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool value;
-                if (DB.Get(Record.IsDownmix, out value))
+                if (DB.Get(Record.DownMix, out value))
                 {
                     return value;
                 }
@@ -1202,7 +1198,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.IsDownmix, value);
+                DB.Set(Record.DownMix, value);
             }
         }
 
@@ -1215,7 +1211,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 int value;
-                if (DB.Get(Record.DecodeMode, out value))
+                if (DB.Get(Record.DxvaMode, out value))
                 {
                     return (DecodeMode)value;
                 }
@@ -1224,7 +1220,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.DecodeMode, (int)value);
+                DB.Set(Record.DxvaMode, (int)value);
             }
         }
 
@@ -1475,7 +1471,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 int value;
-                if (DB.Get(Record.RemoconSkipType, out value))
+                if (DB.Get(Record.SkipType, out value))
                 {
                     return (SkipType)value;
                 }
@@ -1484,7 +1480,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                if (DB.Set(Record.RemoconSkipType, (int)value))
+                if (DB.Set(Record.SkipType, (int)value))
                 {
                     OnAppSettingChanged(ChangedAppSettingType.RemoconSkipType, value);
                 }
@@ -1677,7 +1673,7 @@ namespace Ixtevik.DTV_X.Model
                 {
                     return (AreaCode)value;
                 }
-                return AreaCode.Unknown;
+                return AreaCode.None;
             }
             set
             {
@@ -1695,7 +1691,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool value;
-                if (DB.Get(Record.IsDisplayDataMessage, out value))
+                if (DB.Get(Record.ShowDataCollectingMessage, out value))
                 {
                     return value;
                 }
@@ -1704,7 +1700,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.IsDisplayDataMessage, value);
+                DB.Set(Record.ShowDataCollectingMessage, value);
             }
         }
 
@@ -2146,7 +2142,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool value;
-                if (DB.Get(Record.IsCollectDataWhileProgrammedRecording, out value))
+                if (DB.Get(Record.CollectDataWhileProgrammedRecording, out value))
                 {
                     return value;
                 }
@@ -2155,7 +2151,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.IsCollectDataWhileProgrammedRecording, value);
+                DB.Set(Record.CollectDataWhileProgrammedRecording, value);
             }
         }
 
@@ -2170,7 +2166,7 @@ namespace Ixtevik.DTV_X.Model
                 int rm;
                 // A stored value wins. Otherwise the default comes from AppConfig, and an unmapped
                 // AppConfig value falls back to AVC_H.
-                if (DB.Get(Record.DefaultRecordMode, out rm))
+                if (DB.Get(Record.RecordMode, out rm))
                 {
                     return (RecordMode)rm;
                 }
@@ -2196,7 +2192,7 @@ namespace Ixtevik.DTV_X.Model
                 // 画質モードを取得
                 RecordMode beforeRecordMode = this.RecordMode;
 
-                if (DB.Set(Record.DefaultRecordMode, (int)value))
+                if (DB.Set(Record.RecordMode, (int)value))
                 {
                     if (beforeRecordMode != value)
                     {
@@ -2551,7 +2547,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 string id;
-                if (DB.Get(Record.SmartSpeakerDeviceId, out id))
+                if (DB.Get(Record.SmartSpeakerDeviceID, out id))
                 {
                     return id;
                 }
@@ -2563,7 +2559,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.SmartSpeakerDeviceId, value);
+                DB.Set(Record.SmartSpeakerDeviceID, value);
             }
         }
 
@@ -2624,7 +2620,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 string result;
-                if (DB.Get(Record.SmartSpeakerAuthTokenCache, out result))
+                if (DB.Get(Record.SmartSpeakerTokenCache, out result))
                 {
                     return result;
                 }
@@ -2634,7 +2630,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.SmartSpeakerAuthTokenCache, value);
+                DB.Set(Record.SmartSpeakerTokenCache, value);
             }
         }
 
@@ -2710,9 +2706,9 @@ namespace Ixtevik.DTV_X.Model
 
             // The export is ordered Terrestrial, then BS, then CS. A wave whose remote-control
             // list cannot be read is left out without an error.
-            SetTVServiceInfo(BroadcastTypes.Terrestrial, result);
-            SetTVServiceInfo(BroadcastTypes.Bs, result);
-            SetTVServiceInfo(BroadcastTypes.Cs, result);
+            SetTVServiceInfo(BroadcastTypes.TR, result);
+            SetTVServiceInfo(BroadcastTypes.BS, result);
+            SetTVServiceInfo(BroadcastTypes.CS, result);
 
             var serializer = new XmlSerializer(typeof(List<TvServiceInfo>));
             var filePath = Path.Combine(DBManager.GetCommonDataFolder(), SERVICE_LIST_FILE_NAME);
@@ -3103,14 +3099,14 @@ namespace Ixtevik.DTV_X.Model
             bool isGetLastChannel = false;
             switch (broadcastTypes)
             {
-                case BroadcastTypes.Terrestrial:
-                    isGetLastChannel = DB.Get(Record.ProgramNumberTR, out lastchannel);
+                case BroadcastTypes.TR:
+                    isGetLastChannel = DB.Get(Record.LastTRChannel, out lastchannel);
                     break;
-                case BroadcastTypes.Bs:
-                    isGetLastChannel = DB.Get(Record.ProgramNumberBS, out lastchannel);
+                case BroadcastTypes.BS:
+                    isGetLastChannel = DB.Get(Record.LastBSChannel, out lastchannel);
                     break;
-                case BroadcastTypes.Cs:
-                    isGetLastChannel = DB.Get(Record.ProgramNumberCS, out lastchannel);
+                case BroadcastTypes.CS:
+                    isGetLastChannel = DB.Get(Record.LastCSChannel, out lastchannel);
                     break;
                 default:
                     return null;
@@ -3136,7 +3132,7 @@ namespace Ixtevik.DTV_X.Model
                 // 未使用チャンネルの場合は抜ける
                 switch (channel.ServiceType)
                 {
-                    case ServiceType.Unknown:
+                    case ServiceType.None:
                     case ServiceType.Engineering:
                         continue;
                     default:
@@ -3176,14 +3172,14 @@ namespace Ixtevik.DTV_X.Model
             bool isSetLastChannel = false;
             switch (broadcastTypes)
             {
-                case BroadcastTypes.Terrestrial:
-                    isSetLastChannel = DB.Set(Record.ProgramNumberTR, lastchannel);
+                case BroadcastTypes.TR:
+                    isSetLastChannel = DB.Set(Record.LastTRChannel, lastchannel);
                     break;
-                case BroadcastTypes.Bs:
-                    isSetLastChannel = DB.Set(Record.ProgramNumberBS, lastchannel);
+                case BroadcastTypes.BS:
+                    isSetLastChannel = DB.Set(Record.LastBSChannel, lastchannel);
                     break;
-                case BroadcastTypes.Cs:
-                    isSetLastChannel = DB.Set(Record.ProgramNumberCS, lastchannel);
+                case BroadcastTypes.CS:
+                    isSetLastChannel = DB.Set(Record.LastCSChannel, lastchannel);
                     break;
                 default:
                     return;
@@ -3474,7 +3470,7 @@ namespace Ixtevik.DTV_X.Model
             bool isDBInit = IsDBInitialized;
 
             // 設定
-            DBManager.GetInstance().ResetDBInfo(DBInfo.SettingDB);
+            DBManager.GetInstance().ResetDBInfo(DBInfo.ModelSettingInfo);
 
             // 切れ目認識の無効を通知
             AppTrace.Debug("ChangeCognitiveEnabled イベント発行", AppTrace.MODEL_EVENT);
@@ -3557,7 +3553,7 @@ namespace Ixtevik.DTV_X.Model
                     EventManager.GetInstance().EventHandler(this,
                         new AppEventArgs(Ixtevik.DTV_X.Types.AppEvent.RequestClearDummySyncReservations, null));
                 }
-                DBManager.GetInstance().ResetDBInfo(DBInfo.ContentsDB);
+                DBManager.GetInstance().ResetDBInfo(DBInfo.RecordInfo);
 
                 List<ReservationInfoEx> resInfos = null;
                 LayerManager.GetInstance().IReserve.GetReservationList(null, null, out resInfos);
@@ -3594,12 +3590,12 @@ namespace Ixtevik.DTV_X.Model
                         string id = unk;
                         DeviceInfo info = deviceInfoList.Where(arg => arg.UniqueId == id).First();
                         // First-boot defaults are LNA on and attenuator off for all three waves.
-                        SetLna(info, BroadcastTypes.Terrestrial, true);
-                        SetLna(info, BroadcastTypes.Bs, true);
-                        SetLna(info, BroadcastTypes.Cs, true);
-                        SetAttenuator(info, BroadcastTypes.Terrestrial, false);
-                        SetAttenuator(info, BroadcastTypes.Bs, false);
-                        SetAttenuator(info, BroadcastTypes.Cs, false);
+                        SetLna(info, BroadcastTypes.TR, true);
+                        SetLna(info, BroadcastTypes.BS, true);
+                        SetLna(info, BroadcastTypes.CS, true);
+                        SetAttenuator(info, BroadcastTypes.TR, false);
+                        SetAttenuator(info, BroadcastTypes.BS, false);
+                        SetAttenuator(info, BroadcastTypes.CS, false);
                     }
                 }
 
@@ -3723,7 +3719,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool result;
-                if (DB.Get(Record.IsUseLna, out result))
+                if (DB.Get(Record.EnableLna, out result))
                 {
                     return result;
                 }
@@ -3732,7 +3728,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.IsUseLna, value);
+                DB.Set(Record.EnableLna, value);
             }
         }
 
@@ -3767,7 +3763,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool result;
-                if (DB.Get(Record.IsUseAttenuator, out result))
+                if (DB.Get(Record.EnableAttenuator, out result))
                 {
                     return result;
                 }
@@ -3776,7 +3772,7 @@ namespace Ixtevik.DTV_X.Model
             set
             {
                 // 設定値保存
-                DB.Set(Record.IsUseAttenuator, value);
+                DB.Set(Record.EnableAttenuator, value);
             }
         }
 
@@ -3820,9 +3816,9 @@ namespace Ixtevik.DTV_X.Model
                     // The stored attenuator value is applied to all three waves.
                     bool attenuator = Attenuator;
 
-                    SetAttenuator(info, BroadcastTypes.Terrestrial, attenuator);
-                    SetAttenuator(info, BroadcastTypes.Bs, attenuator);
-                    SetAttenuator(info, BroadcastTypes.Cs, attenuator);
+                    SetAttenuator(info, BroadcastTypes.TR, attenuator);
+                    SetAttenuator(info, BroadcastTypes.BS, attenuator);
+                    SetAttenuator(info, BroadcastTypes.CS, attenuator);
                     bool isSaveLNA = DeviceManager.GetInstance().IsSaveLNAInfo(info);
 
                     AppTrace.Debug("SetAntenna : isSaveLNA = " + isSaveLNA, "[Model] [Setting]");
@@ -3831,11 +3827,11 @@ namespace Ixtevik.DTV_X.Model
                     if (!isSaveLNA)
                     {
                         bool lna = LNA;
-                        SetLna(info, BroadcastTypes.Terrestrial, lna);
+                        SetLna(info, BroadcastTypes.TR, lna);
                     }
                     // ほかの2つはonにしておく
-                    SetLna(info, BroadcastTypes.Bs, true);
-                    SetLna(info, BroadcastTypes.Cs, true);
+                    SetLna(info, BroadcastTypes.BS, true);
+                    SetLna(info, BroadcastTypes.CS, true);
                 }
             }
 
@@ -3876,9 +3872,9 @@ namespace Ixtevik.DTV_X.Model
                 IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
                                              new Dictionary<BroadcastTypes, bool>
                                              {
-                                                {BroadcastTypes.Terrestrial, true},
-                                                {BroadcastTypes.Bs, true},
-                                                {BroadcastTypes.Cs, true},
+                                                {BroadcastTypes.TR, true},
+                                                {BroadcastTypes.BS, true},
+                                                {BroadcastTypes.CS, true},
                                                 {BroadcastTypes.UHF, true},
                                                 {BroadcastTypes.None, true},
                                              });
@@ -3947,9 +3943,9 @@ namespace Ixtevik.DTV_X.Model
                 IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
                                              new Dictionary<BroadcastTypes, bool>
                                              {
-                                                {BroadcastTypes.Terrestrial, true},
-                                                {BroadcastTypes.Bs, true},
-                                                {BroadcastTypes.Cs, true},
+                                                {BroadcastTypes.TR, true},
+                                                {BroadcastTypes.BS, true},
+                                                {BroadcastTypes.CS, true},
                                                 {BroadcastTypes.UHF, true},
                                                 {BroadcastTypes.None, true},
                                              });
@@ -4056,9 +4052,9 @@ namespace Ixtevik.DTV_X.Model
                 IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
                                              new Dictionary<BroadcastTypes, bool>
                                              {
-                                                {BroadcastTypes.Terrestrial, true},
-                                                {BroadcastTypes.Bs, true},
-                                                {BroadcastTypes.Cs, true},
+                                                {BroadcastTypes.TR, true},
+                                                {BroadcastTypes.BS, true},
+                                                {BroadcastTypes.CS, true},
                                                 {BroadcastTypes.UHF, true},
                                                 {BroadcastTypes.None, true},
                                              });
@@ -4123,9 +4119,9 @@ namespace Ixtevik.DTV_X.Model
                 IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
                                              new Dictionary<BroadcastTypes, bool>
                                              {
-                                                {BroadcastTypes.Terrestrial, true},
-                                                {BroadcastTypes.Bs, true},
-                                                {BroadcastTypes.Cs, true},
+                                                {BroadcastTypes.TR, true},
+                                                {BroadcastTypes.BS, true},
+                                                {BroadcastTypes.CS, true},
                                                 {BroadcastTypes.UHF, true},
                                                 {BroadcastTypes.None, true},
                                              });
@@ -4225,7 +4221,7 @@ namespace Ixtevik.DTV_X.Model
                         }
                         AppTrace.Debug("ReadLna : (TR) : Result = " + result + " : Enabled = " + isUseLna, AppTrace.MODEL_SETTING);
                         // Lnaは地デジのみ使用しているので地デジの値を採用
-                        if (PixResult.IsSuccess(result) && broadcastWave == BroadcastTypes.Terrestrial)
+                        if (PixResult.IsSuccess(result) && broadcastWave == BroadcastTypes.TR)
                         {
                             isSuccess = true;
                             // LNA is the inverse of the attenuator. For example, LNA on is
@@ -4287,11 +4283,11 @@ namespace Ixtevik.DTV_X.Model
             // LNA制御を実行してみる(Attenuatorと逆になるようにする)
             if (LayerManager.GetInstance().IsSaveLNAInfo())
             {
-                result = SetExternalLna(BroadcastTypes.Terrestrial, !enable);
+                result = SetExternalLna(BroadcastTypes.TR, !enable);
             }
             else
             {
-                result = SetLna(BroadcastTypes.Terrestrial, !enable);
+                result = SetLna(BroadcastTypes.TR, !enable);
             }
             AppTrace.Debug("WriteLna : Result=" + result + " : Enabled=" + !enable, AppTrace.MODEL_SETTING);
             if (PixResult.IsSuccess(result) && !isSuccess)
@@ -4447,9 +4443,9 @@ namespace Ixtevik.DTV_X.Model
                 IsSupportedAttenuatorCollection.Add(deviceInfo.UniqueId,
                                                     new Dictionary<BroadcastTypes, bool>
                                                     {
-                                                        {BroadcastTypes.Terrestrial, true},
-                                                        {BroadcastTypes.Bs, true},
-                                                        {BroadcastTypes.Cs, true},
+                                                        {BroadcastTypes.TR, true},
+                                                        {BroadcastTypes.BS, true},
+                                                        {BroadcastTypes.CS, true},
                                                         {BroadcastTypes.UHF, true},
                                                         {BroadcastTypes.None, true},
                                                     });
@@ -4510,9 +4506,9 @@ namespace Ixtevik.DTV_X.Model
                 IsSupportedAttenuatorCollection.Add(deviceInfo.UniqueId,
                                                     new Dictionary<BroadcastTypes, bool>
                                                     {
-                                                        {BroadcastTypes.Terrestrial, true},
-                                                        {BroadcastTypes.Bs, true},
-                                                        {BroadcastTypes.Cs, true},
+                                                        {BroadcastTypes.TR, true},
+                                                        {BroadcastTypes.BS, true},
+                                                        {BroadcastTypes.CS, true},
                                                         {BroadcastTypes.UHF, true},
                                                         {BroadcastTypes.None, true},
                                                     });
@@ -4822,7 +4818,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 switch (channel.ServiceType)
                 {
-                    case ServiceType.Unknown:
+                    case ServiceType.None:
                     case ServiceType.Engineering:
                         // 未使用チャンネルの場合は抜ける
                         continue;
@@ -4834,7 +4830,7 @@ namespace Ixtevik.DTV_X.Model
                             remoteControlNumber = channel.RemoteControlNumber;
 
                             // BS、CSのものはオーダー通りに登録する
-                            if (broadcastTypes == BroadcastTypes.Bs)
+                            if (broadcastTypes == BroadcastTypes.BS)
                             {
                                 if (!DEFAULT_REMOTE_CONTROL_NUMBER_LIST_BS.ContainsKey(channel.ServiceId))
                                 {
@@ -4844,7 +4840,7 @@ namespace Ixtevik.DTV_X.Model
                                 }
                                 remoteControlNumber = DEFAULT_REMOTE_CONTROL_NUMBER_LIST_BS[channel.ServiceId];
                             }
-                            else if (broadcastTypes == BroadcastTypes.Cs)
+                            else if (broadcastTypes == BroadcastTypes.CS)
                             {
                                 if (!DEFAULT_REMOTE_CONTROL_NUMBER_LIST_CS.ContainsKey(channel.ServiceId))
                                 {
@@ -4852,7 +4848,7 @@ namespace Ixtevik.DTV_X.Model
                                 }
                                 remoteControlNumber = DEFAULT_REMOTE_CONTROL_NUMBER_LIST_CS[channel.ServiceId];
                             }
-                            else if (broadcastTypes == BroadcastTypes.Terrestrial)
+                            else if (broadcastTypes == BroadcastTypes.TR)
                             {
                                 // リモコン番号の末尾が1のもののみを登録する
                                 if (channel.DigitalNumber % 10 != 1)
@@ -4889,13 +4885,13 @@ namespace Ixtevik.DTV_X.Model
             bool isSuccess = false;
             switch (broadcastTypes)
             {
-                case BroadcastTypes.Terrestrial:
+                case BroadcastTypes.TR:
                     isSuccess = DB.Get(Record.RemoteControlNumberTR, out channelInfoDict);
                     break;
-                case BroadcastTypes.Bs:
+                case BroadcastTypes.BS:
                     isSuccess = DB.Get(Record.RemoteControlNumberBS, out channelInfoDict);
                     break;
-                case BroadcastTypes.Cs:
+                case BroadcastTypes.CS:
                     isSuccess = DB.Get(Record.RemoteControlNumberCS, out channelInfoDict);
                     break;
                 default:
@@ -4936,13 +4932,13 @@ namespace Ixtevik.DTV_X.Model
             bool isSuccess = false;
             switch (broadcastTypes)
             {
-                case BroadcastTypes.Terrestrial:
+                case BroadcastTypes.TR:
                     isSuccess = DB.Set(Record.RemoteControlNumberTR, channelInfoDict);
                     break;
-                case BroadcastTypes.Bs:
+                case BroadcastTypes.BS:
                     isSuccess = DB.Set(Record.RemoteControlNumberBS, channelInfoDict);
                     break;
-                case BroadcastTypes.Cs:
+                case BroadcastTypes.CS:
                     isSuccess = DB.Set(Record.RemoteControlNumberCS, channelInfoDict);
                     break;
                 default:
@@ -4953,7 +4949,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // The service-info file is refreshed only after the CS list is saved, on the
                 // assumption that CS is written last.
-                if (broadcastTypes == BroadcastTypes.Cs)
+                if (broadcastTypes == BroadcastTypes.CS)
                 {
                     if (AppConfig.IsPelvitiaDest)
                     {
@@ -5231,7 +5227,7 @@ namespace Ixtevik.DTV_X.Model
             var deviceInfo = deviceControl.GetDeviceInfo(deviceId);
             // Board devices expose their CAS control directly through the device control; other
             // devices go through DeviceManager.
-            if ((deviceInfo.Capability & DeviceType.Board) != 0)
+            if ((deviceInfo.Capability & CaptureDeviceCapability.Board) != 0)
             {
                 // アンテナなしデバイスの時はCasDevice見にいく
                 var iCasControl = deviceControl.GetICasControl(deviceId);
@@ -5569,16 +5565,16 @@ namespace Ixtevik.DTV_X.Model
             bool isSetLastChannel = false;
             switch (broadcastTypes)
             {
-                case BroadcastTypes.Terrestrial:
+                case BroadcastTypes.TR:
                     // UInt32.MaxValue is stored as int -1. The uint reader rejects negative
                     // values, so the getters then fall back to the first available service.
-                    isSetLastChannel = DB.Set(Record.ProgramNumberTR, UInt32.MaxValue);
+                    isSetLastChannel = DB.Set(Record.LastTRChannel, UInt32.MaxValue);
                     break;
-                case BroadcastTypes.Bs:
-                    isSetLastChannel = DB.Set(Record.ProgramNumberBS, UInt32.MaxValue);
+                case BroadcastTypes.BS:
+                    isSetLastChannel = DB.Set(Record.LastBSChannel, UInt32.MaxValue);
                     break;
-                case BroadcastTypes.Cs:
-                    isSetLastChannel = DB.Set(Record.ProgramNumberCS, UInt32.MaxValue);
+                case BroadcastTypes.CS:
+                    isSetLastChannel = DB.Set(Record.LastCSChannel, UInt32.MaxValue);
                     break;
                 default:
                     return;
@@ -6081,7 +6077,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値取得
                 bool result;
-                if (DB.Get(Record.IsProgramThumbnail, out result))
+                if (DB.Get(Record.IsProgramThumbnailEnable, out result))
                 {
                     return result;
                 }
@@ -6091,7 +6087,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 // 設定値保存
                 bool beforeValue = IsProgramThumbnailEnable;
-                if (DB.Set(Record.IsProgramThumbnail, value))
+                if (DB.Set(Record.IsProgramThumbnailEnable, value))
                 {
                     if (beforeValue != value)
                     {
@@ -6153,7 +6149,7 @@ namespace Ixtevik.DTV_X.Model
             /// </summary>
             public Settings()
             {
-                m_VideoRenderer = VideoRenderer.Evr;
+                m_VideoRenderer = VideoRenderer.EVR;
                 // If the file omits UseSbr, true is used, because XmlSerializer runs this
                 // constructor before reading.
                 m_UseSbr = true;
@@ -6221,7 +6217,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[1];
-                result = DBManager.GetInstance().GetValue(DBInfo.SettingDB, 0, record, ref values);
+                result = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, record, ref values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     value = false;
@@ -6244,7 +6240,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[1];
-                result = DBManager.GetInstance().GetValue(DBInfo.SettingDB, 0, record, ref values);
+                result = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, record, ref values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     value = 0;
@@ -6271,7 +6267,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[1];
-                result = DBManager.GetInstance().GetValue(DBInfo.SettingDB, 0, record, ref values);
+                result = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, record, ref values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     value = null;
@@ -6299,7 +6295,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[1];
-                result = DBManager.GetInstance().GetValue(DBInfo.SettingDB, 0, record, ref values);
+                result = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, record, ref values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     value = 0;
@@ -6327,7 +6323,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[1];
-                result = DBManager.GetInstance().GetValue(DBInfo.SettingDB, 0, record, ref values);
+                result = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, record, ref values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     value = 0;
@@ -6354,7 +6350,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[1];
-                result = DBManager.GetInstance().GetValue(DBInfo.SettingDB, 0, record, ref values);
+                result = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, record, ref values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     value = 0;
@@ -6457,13 +6453,13 @@ namespace Ixtevik.DTV_X.Model
                     switch (record)
                     {
                         case Record.RemoteControlNumberTR:
-                            result = Get(Record.ProgramNumber1, out value);
+                            result = Get(Record.RemoconNumberTR, out value);
                             break;
                         case Record.RemoteControlNumberBS:
-                            result = Get(Record.ProgramNumber2, out value);
+                            result = Get(Record.RemoconNumberBS, out value);
                             break;
                         case Record.RemoteControlNumberCS:
-                            result = Get(Record.ProgramNumber3, out value);
+                            result = Get(Record.RemoconNumberCS, out value);
                             break;
                     }
                     // The migration write result is ignored; the read still succeeds.
@@ -6519,7 +6515,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[] { value };
-                result = DBManager.GetInstance().SetValue(DBInfo.SettingDB, 0, record, values);
+                result = DBManager.GetInstance().SetValue(DBInfo.ModelSettingInfo, 0, record, values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     return false;
@@ -6537,7 +6533,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[] { value };
-                result = DBManager.GetInstance().SetValue(DBInfo.SettingDB, 0, record, values);
+                result = DBManager.GetInstance().SetValue(DBInfo.ModelSettingInfo, 0, record, values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     return false;
@@ -6555,7 +6551,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 int result;
                 object[] values = new object[] { value };
-                result = DBManager.GetInstance().SetValue(DBInfo.SettingDB, 0, record, values);
+                result = DBManager.GetInstance().SetValue(DBInfo.ModelSettingInfo, 0, record, values);
                 if (result != AppConst.kProcSucceeded)
                 {
                     return false;
@@ -6665,13 +6661,13 @@ namespace Ixtevik.DTV_X.Model
                     case Record.RemoteControlNumberTR:
                         // Each new-format write also writes the legacy record, so older readers
                         // keep working. Its result is ignored.
-                        Set(Record.ProgramNumber1, value);
+                        Set(Record.RemoconNumberTR, value);
                         break;
                     case Record.RemoteControlNumberBS:
-                        Set(Record.ProgramNumber2, value);
+                        Set(Record.RemoconNumberBS, value);
                         break;
                     case Record.RemoteControlNumberCS:
-                        Set(Record.ProgramNumber3, value);
+                        Set(Record.RemoconNumberCS, value);
                         break;
                 }
                 // An empty dictionary serializes to null. That is passed to Set(string) rather
@@ -6714,7 +6710,7 @@ namespace Ixtevik.DTV_X.Model
                 {
                     switch (channel.ServiceType)
                     {
-                        case ServiceType.Unknown:
+                        case ServiceType.None:
                         case ServiceType.Engineering:
                             // 未使用チャンネルの場合は抜ける
                             continue;
@@ -6825,7 +6821,7 @@ namespace Ixtevik.DTV_X.Model
                 {
                     switch (channel.ServiceType)
                     {
-                        case ServiceType.Unknown:
+                        case ServiceType.None:
                         case ServiceType.Engineering:
                             // 未使用チャンネルの場合は抜ける
                             continue;
@@ -6889,26 +6885,26 @@ namespace Ixtevik.DTV_X.Model
                 bool isSaveServiceId = true;
                 switch (record)
                 {
-                    case Record.ProgramNumber1:
-                        searchBroadcast = BroadcastTypes.Terrestrial;
+                    case Record.RemoconNumberTR:
+                        searchBroadcast = BroadcastTypes.TR;
                         isSaveServiceId = false;
                         break;
-                    case Record.ProgramNumber2:
-                        searchBroadcast = BroadcastTypes.Bs;
+                    case Record.RemoconNumberBS:
+                        searchBroadcast = BroadcastTypes.BS;
                         isSaveServiceId = false;
                         break;
-                    case Record.ProgramNumber3:
-                        searchBroadcast = BroadcastTypes.Cs;
+                    case Record.RemoconNumberCS:
+                        searchBroadcast = BroadcastTypes.CS;
                         isSaveServiceId = false;
                         break;
                     case Record.RemoteControlNumberTR:
-                        searchBroadcast = BroadcastTypes.Terrestrial;
+                        searchBroadcast = BroadcastTypes.TR;
                         break;
                     case Record.RemoteControlNumberBS:
-                        searchBroadcast = BroadcastTypes.Bs;
+                        searchBroadcast = BroadcastTypes.BS;
                         break;
                     case Record.RemoteControlNumberCS:
-                        searchBroadcast = BroadcastTypes.Cs;
+                        searchBroadcast = BroadcastTypes.CS;
                         break;
                 }
                 // 現在のチャンネルIDのリストと比較する
@@ -6931,7 +6927,7 @@ namespace Ixtevik.DTV_X.Model
                 {
                     switch (channel.ServiceType)
                     {
-                        case ServiceType.Unknown:
+                        case ServiceType.None:
                         case ServiceType.Engineering:
                             // 未使用チャンネルの場合は抜ける
                             continue;
@@ -7008,9 +7004,9 @@ namespace Ixtevik.DTV_X.Model
                         case Record.RemoteControlNumberCS:
                             intChannelInfos.Add((int)pair.Value.ServiceId);
                             break;
-                        case Record.ProgramNumber1:
-                        case Record.ProgramNumber2:
-                        case Record.ProgramNumber3:
+                        case Record.RemoconNumberTR:
+                        case Record.RemoconNumberBS:
+                        case Record.RemoconNumberCS:
                             intChannelInfos.Add((int)pair.Value.ChannelServiceId);
                             break;
                     }

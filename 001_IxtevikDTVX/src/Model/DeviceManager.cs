@@ -7,8 +7,6 @@ using Ixtevik;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.Tracer;
-using Ixtevik.DTV_X.Model.Master;
-using Ixtevik.DTV_X.Model.Master.Data;
 using Ixtevik.DTV_X.Model.Utility.Volume;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.DTV_X.Types;
@@ -339,15 +337,15 @@ namespace Ixtevik.DTV_X.Model
                         {
                             switch (deviceList[deviceId].DeviceMode)
                             {
-                                case DeviceMode.CHANNELSCAN:
-                                case DeviceMode.PROGRAMSCAN:
-                                case DeviceMode.DTV_VIEWREC:
-                                case DeviceMode.SIGNAL_LEVEL:
-                                case DeviceMode.FILEPLAY:
-                                case DeviceMode.BOARD_SCAN:
-                                case DeviceMode.CHECK5KEYS:
-                                case DeviceMode.PAID_BROADCAST_SCAN:
-                                case DeviceMode.CHECK5KEYS_FOREGROUND:
+                                case DeviceMode.ChannelScan:
+                                case DeviceMode.ProgramScan:
+                                case DeviceMode.PreviewRecord:
+                                case DeviceMode.SignalLevel:
+                                case DeviceMode.FilePlay:
+                                case DeviceMode.BoardScan:
+                                case DeviceMode.Check5Keys:
+                                case DeviceMode.PaidBroadcastScan:
+                                case DeviceMode.Check5KeysForeground:
                                     break;
                                 default:
                                     // 上記以外のモードは解放しない
@@ -402,11 +400,11 @@ namespace Ixtevik.DTV_X.Model
 
         {
             DeviceMode[] targetDeviceMode = new DeviceMode[] {
-                DeviceMode.DTV_VIEWREC,
-                DeviceMode.BGREC,
-                DeviceMode.REC,
-                DeviceMode.NO_USE,
-                DeviceMode.FOREGROUND,
+                DeviceMode.PreviewRecord,
+                DeviceMode.BackgroundRecord,
+                DeviceMode.Record,
+                DeviceMode.Idle,
+                DeviceMode.Foreground,
             };
             int result = 0;
 
@@ -436,7 +434,7 @@ namespace Ixtevik.DTV_X.Model
                 // DMS設定レコードでフォアグラウンド録画ができない時はKA対応デバイスのみ
                 deviceList = deviceList.FindAll(delegate(DeviceInfo device)
                 {
-                    return ((uint)device.Capability & (uint)CapabilityType.KeepAlive) == (uint)CapabilityType.KeepAlive;
+                    return ((uint)device.Capability & (uint)CaptureDeviceCapability.KeepAlive) == (uint)CaptureDeviceCapability.KeepAlive;
                 });
             }
 
@@ -488,13 +486,13 @@ namespace Ixtevik.DTV_X.Model
                         uint index = dicDeviceIdContractIndex[deviceList[i].DeviceId];
                         switch (contractDict[index].Status)
                         {
-                            case ContractStatus.CONTRACTING:            // 契約済み
+                            case ContractStatus.Contract:            // 契約済み
                                 contractDevices.Add(deviceList[i]);
                                 break;
-                            case ContractStatus.UNCONTRACTING:          // 未契約
+                            case ContractStatus.NonContract:          // 未契約
                                 willBeContractDevices.Add(deviceList[i]);
                                 break;
-                            case ContractStatus.UNKNOWN:                // 不明
+                            case ContractStatus.Unknown:                // 不明
                             default:
                                 // cnt counts only inserted cards. The log line is written only
                                 // when more than one card is inserted; the device is still placed
@@ -563,7 +561,7 @@ namespace Ixtevik.DTV_X.Model
                 if (device.CaptureDeviceType == CaptureDeviceType.ISDB_S3)
                 {
                     // KAがあるか
-                    if (((uint)device.Capability & (uint)CapabilityType.KeepAlive) != 0)
+                    if (((uint)device.Capability & (uint)CaptureDeviceCapability.KeepAlive) != 0)
                     {
                         sortedDevices_psl.Add(device);
                     }
@@ -630,7 +628,7 @@ namespace Ixtevik.DTV_X.Model
                             // Only detected VIRTUAL devices with ID 100 or higher are counted.
                             // Four or more of them give 29, the same code as the SDK's
                             // maximum-device error.
-                            if (info.DeviceId >= 100 && info.DeviceType == DeviceType.VIRTUAL)
+                            if (info.DeviceId >= 100 && info.DeviceType == DeviceType.Virtual)
                             {
                                 AppTrace.Debug("Detect virtual device, id= " + info.DeviceId, "[M:Device]");
                                 virtualDeviceCount++;
@@ -706,7 +704,7 @@ namespace Ixtevik.DTV_X.Model
             DxvaMode mode;
             if (isForcedFullSoft)
             {
-                mode = DxvaMode.DISABLE;
+                mode = DxvaMode.FullSoft;
             }
             else
             {
@@ -725,7 +723,7 @@ namespace Ixtevik.DTV_X.Model
             output.UseSbr = LayerManager.GetInstance().IAppSetting.UseSbr;
             output.AudioDecodeMode = LayerManager.GetInstance().IAppSetting.AudioDecodeMode;
             output.EnableDownMix = LayerManager.GetInstance().IAppSetting.IsDownmix;
-            output.VideoEncodeType = isVideoEncodeTypeThrough ? VideoEncodeType.THROUGH : VideoEncodeType.AVC;
+            output.VideoEncodeType = isVideoEncodeTypeThrough ? VideoEncodeType.Through : VideoEncodeType.AvcTranscode;
 
             // 初期化
             IOutputControl outputControl = null;
@@ -763,7 +761,7 @@ namespace Ixtevik.DTV_X.Model
 						// Device info is read right after the device is created, while still under
 						// the SDK lock, so the KeepAlive flag matches the device that was just
 						// opened.
-						bool hasKa = (((uint)info.Capability & (uint)CapabilityType.KeepAlive) == (uint)CapabilityType.KeepAlive) ? true : false;
+						bool hasKa = (((uint)info.Capability & (uint)CaptureDeviceCapability.KeepAlive) == (uint)CaptureDeviceCapability.KeepAlive) ? true : false;
 
 						// The indexer overwrites any control already stored for this ID instead of
 						// throwing as Add would.
@@ -946,21 +944,21 @@ namespace Ixtevik.DTV_X.Model
             // here.
             switch (info.DeviceMode)
             {
-                case DeviceMode.CHANNELSCAN:
-                case DeviceMode.PROGRAMSCAN:
-                case DeviceMode.DTV_VIEWREC:
-                case DeviceMode.SIGNAL_LEVEL:
-                case DeviceMode.FILEPLAY:
-                case DeviceMode.BOARD_SCAN:
-                case DeviceMode.CHECK5KEYS:
-                case DeviceMode.PAID_BROADCAST_SCAN:
-                case DeviceMode.CHECK5KEYS_FOREGROUND:
-                case DeviceMode.FOREGROUND:
-                case DeviceMode.NO_USE:
+                case DeviceMode.ChannelScan:
+                case DeviceMode.ProgramScan:
+                case DeviceMode.PreviewRecord:
+                case DeviceMode.SignalLevel:
+                case DeviceMode.FilePlay:
+                case DeviceMode.BoardScan:
+                case DeviceMode.Check5Keys:
+                case DeviceMode.PaidBroadcastScan:
+                case DeviceMode.Check5KeysForeground:
+                case DeviceMode.Foreground:
+                case DeviceMode.Idle:
                     return true;
-                case DeviceMode.BGREC:
-                case DeviceMode.REC:
-                case DeviceMode.BACKGROUND:         // 操作しない
+                case DeviceMode.BackgroundRecord:
+                case DeviceMode.Record:
+                case DeviceMode.Background:         // 操作しない
                 default:
                     return false;
             }
@@ -1099,7 +1097,7 @@ namespace Ixtevik.DTV_X.Model
                     int errGetDeviceInfo = GetDeviceInfo(deviceId, out info);
                     if (PixResult.IsSuccess(errGetDeviceInfo) && (info != null))
                     {
-                        if (info.DeviceMode == DeviceMode.NO_USE)
+                        if (info.DeviceMode == DeviceMode.Idle)
                         {
                             AppTrace.Debug("デバイス解放済み, errGetDeviceInfo = " + errGetDeviceInfo, "[M:Device]");
                             return 53;
@@ -1166,7 +1164,7 @@ namespace Ixtevik.DTV_X.Model
             DxvaMode mode;
             if (isForcedFullSoft)
             {
-                mode = DxvaMode.DISABLE;
+                mode = DxvaMode.FullSoft;
             }
             else
             {
@@ -1281,26 +1279,26 @@ namespace Ixtevik.DTV_X.Model
             switch (mode)
             {
                 case DecodeMode.FullSoft:
-                    result = DxvaMode.DISABLE;
+                    result = DxvaMode.FullSoft;
                     break;
                 case DecodeMode.Downscale:
-                    result = DxvaMode.DX_SCALE;
+                    result = DxvaMode.Downscale;
                     break;
                 case DecodeMode.Auto:
                     // Auto maps to DX_FIXED for file playback but to DX_AUTO for live viewing.
                     // DXVA and any unknown value both give DX_FIXED.
                     if (isFilePlay)
                     {
-                        result = DxvaMode.DX_FIXED;
+                        result = DxvaMode.DXVA;
                     }
                     else
                     {
-                        result = DxvaMode.DX_AUTO;
+                        result = DxvaMode.Auto;
                     }
                     break;
                 case DecodeMode.DXVA:
                 default:
-                    result = DxvaMode.DX_FIXED;
+                    result = DxvaMode.DXVA;
                     break;
             }
 
@@ -1334,7 +1332,7 @@ namespace Ixtevik.DTV_X.Model
         {
             deviceList = new List<DeviceInfo>();
             
-            DeviceMode[] targetDeviceMode = new DeviceMode[] { DeviceMode.UNDEFINED, DeviceMode.CHANNELSCAN, DeviceMode.PROGRAMSCAN, DeviceMode.SIGNAL_LEVEL, DeviceMode.BOARD_SCAN };
+            DeviceMode[] targetDeviceMode = new DeviceMode[] { DeviceMode.Unknown, DeviceMode.ChannelScan, DeviceMode.ProgramScan, DeviceMode.SignalLevel, DeviceMode.BoardScan };
 
             // If any detected device is already in a scan, signal-level or UNDEFINED mode, a
             // channel scan is refused with 1. A device list that cannot be read counts as "none in
@@ -1346,11 +1344,11 @@ namespace Ixtevik.DTV_X.Model
             }
 
             targetDeviceMode = new DeviceMode[] {
-                DeviceMode.NO_USE,
-                DeviceMode.DTV_VIEWREC,
-                DeviceMode.BGREC, 
-                DeviceMode.REC, 
-                DeviceMode.FOREGROUND
+                DeviceMode.Idle,
+                DeviceMode.PreviewRecord,
+                DeviceMode.BackgroundRecord, 
+                DeviceMode.Record, 
+                DeviceMode.Foreground
             };
 
             return GetAvailableDeviceList(targetDeviceMode, out deviceList);
@@ -1469,11 +1467,11 @@ namespace Ixtevik.DTV_X.Model
         public int CheckDeviceforProgramScan(out List<DeviceInfo> deviceList)
         {
             DeviceMode[] targetDeviceMode = new DeviceMode[] {
-                DeviceMode.NO_USE,
-                DeviceMode.DTV_VIEWREC,
-                DeviceMode.BGREC, 
-                DeviceMode.REC, 
-                DeviceMode.FOREGROUND
+                DeviceMode.Idle,
+                DeviceMode.PreviewRecord,
+                DeviceMode.BackgroundRecord, 
+                DeviceMode.Record, 
+                DeviceMode.Foreground
             };
 
             return GetAvailableDeviceList(targetDeviceMode, out deviceList);
@@ -1658,7 +1656,7 @@ namespace Ixtevik.DTV_X.Model
                             AppTrace.Debug("GetAvailableDeviceList: 未検出のデバイス, DeviceId = " + device.DeviceId,
 												"[M:Device]");
                         }
-                        else if (device.DeviceType != DeviceType.CAPTURE)
+                        else if (device.DeviceType != DeviceType.Capture)
                         {
                             AppTrace.Debug("GetAvailableDeviceList: キャプチャデバイス以外, DeviceId = " + device.DeviceId,
 												"[M:Device]");
@@ -1701,7 +1699,7 @@ namespace Ixtevik.DTV_X.Model
         /// </returns>
         public int GetDeviceList(out List<DeviceInfo> deviceList)
         {
-            return GetDeviceList(out deviceList, DeviceType.CAPTURE, null);
+            return GetDeviceList(out deviceList, DeviceType.Capture, null);
         }
 
         /// <summary>
@@ -1896,11 +1894,11 @@ namespace Ixtevik.DTV_X.Model
 			{
 				bool recCapForegroundDevice = true;
 				List<DeviceInfo> deviceList = null;
-				int result = GetDeviceList(out deviceList, DeviceType.CAPTURE, null);
+				int result = GetDeviceList(out deviceList, DeviceType.Capture, null);
 				if (result == 0)
 				{
 					// KA機能を持たないデバイスがあるか
-					recCapForegroundDevice = (null != deviceList.Find(d => (((uint)d.Capability & (uint)CapabilityType.KeepAlive) == 0)));
+					recCapForegroundDevice = (null != deviceList.Find(d => (((uint)d.Capability & (uint)CaptureDeviceCapability.KeepAlive) == 0)));
 				}
 
 				return recCapForegroundDevice;
@@ -1932,7 +1930,7 @@ namespace Ixtevik.DTV_X.Model
 							// Any one detected, detached capture device is enough for true. A read
 							// failure gives false.
 							if (device.IsDetected &&
-								device.DeviceType == DeviceType.CAPTURE &&
+								device.DeviceType == DeviceType.Capture &&
 								device.IsDetached)
 							{
 								return true;
@@ -1979,12 +1977,12 @@ namespace Ixtevik.DTV_X.Model
                     }
                     foreach (DeviceInfo info in deviceList.Values)
                     {
-                        if (info.DeviceType == DeviceType.CAPTURE && info.IsDetected)
+                        if (info.DeviceType == DeviceType.Capture && info.IsDetected)
                         {
                             // Capability is read from a fresh GetDeviceInfo rather than from the
                             // list entry.
                             DeviceInfo device = this.m_deviceControl.GetDeviceInfo(info.DeviceId);
-							if ((((uint)device.Capability & (uint)CapabilityType.Lna) != 0))
+							if ((((uint)device.Capability & (uint)CaptureDeviceCapability.SaveLNAInfo) != 0))
 							{
 								return true;
 							}
@@ -2011,7 +2009,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 try
                 {
-                    if (((uint)info.Capability & (uint)CapabilityType.Lna) != 0)
+                    if (((uint)info.Capability & (uint)CaptureDeviceCapability.SaveLNAInfo) != 0)
                     {
                         return true;
                     }
@@ -2052,9 +2050,9 @@ namespace Ixtevik.DTV_X.Model
                     }
                     foreach (DeviceInfo info in deviceList.Values)
                     {
-                        if (info.DeviceType == DeviceType.CAPTURE && info.IsDetected)
+                        if (info.DeviceType == DeviceType.Capture && info.IsDetected)
                         {
-                            if ((((uint)info.Capability & (uint)CapabilityType.LnbBt) != 0))
+                            if ((((uint)info.Capability & (uint)CaptureDeviceCapability.SaveLNBInfo) != 0))
                             {
                                 return true;
                             }
@@ -2094,7 +2092,7 @@ namespace Ixtevik.DTV_X.Model
 
                     foreach (DeviceInfo info in deviceList.Values)
                     {
-                        if (info.DeviceType == DeviceType.CAPTURE && info.IsDetected)
+                        if (info.DeviceType == DeviceType.Capture && info.IsDetected)
                         {
                             // This tests the bit of value 2 in SupportBroadcast on detected
                             // capture devices; the first match returns true.
@@ -2121,11 +2119,11 @@ namespace Ixtevik.DTV_X.Model
         public int CheckDeviceforSignalLevel(out List<DeviceInfo> deviceInfoList)
         {
             DeviceMode[] targetDeviceMode = new DeviceMode[] {
-                DeviceMode.NO_USE,
-                DeviceMode.DTV_VIEWREC,
-                DeviceMode.BGREC, 
-                DeviceMode.REC, 
-                DeviceMode.FOREGROUND
+                DeviceMode.Idle,
+                DeviceMode.PreviewRecord,
+                DeviceMode.BackgroundRecord, 
+                DeviceMode.Record, 
+                DeviceMode.Foreground
             };
 
             int retCode = GetAvailableDeviceList(targetDeviceMode, out deviceInfoList);
@@ -2134,7 +2132,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 deviceInfoList = deviceInfoList.Where(d => (d.CaptureDeviceType != CaptureDeviceType.ISDB_S3) ||
                                                            (d.CaptureDeviceType ==    CaptureDeviceType.ISDB_S3 &&
-                                                           (((uint)d.Capability & (uint)CapabilityType.KeepAlive) == 0))).ToList<DeviceInfo>();
+                                                           (((uint)d.Capability & (uint)CaptureDeviceCapability.KeepAlive) == 0))).ToList<DeviceInfo>();
             }
 
             return retCode;
@@ -2276,7 +2274,7 @@ namespace Ixtevik.DTV_X.Model
             AppTrace.Debug("Enter DeleteSignalLevelDevice", "[M:]");
 
             // 使用可能なデバイスを取得する
-            DeviceMode[] targetDeviceMode = new DeviceMode[] { DeviceMode.SIGNAL_LEVEL };
+            DeviceMode[] targetDeviceMode = new DeviceMode[] { DeviceMode.SignalLevel };
 
             List<DeviceInfo> deviceList = null;
             // A failed lookup is treated as "nothing to delete" and returns 0.
@@ -2349,11 +2347,11 @@ namespace Ixtevik.DTV_X.Model
 		public int CheckDeviceforBoardScan(out List<DeviceInfo> deviceInfoList)
 		{
 			DeviceMode[] targetDeviceMode = new DeviceMode[] {
-                DeviceMode.NO_USE,
-                DeviceMode.DTV_VIEWREC,
-                DeviceMode.BGREC, 
-                DeviceMode.REC, 
-                DeviceMode.FOREGROUND
+                DeviceMode.Idle,
+                DeviceMode.PreviewRecord,
+                DeviceMode.BackgroundRecord, 
+                DeviceMode.Record, 
+                DeviceMode.Foreground
             };
 
 			return GetAvailableDeviceList(targetDeviceMode, out deviceInfoList);
@@ -2435,7 +2433,7 @@ namespace Ixtevik.DTV_X.Model
 		public int DeleteBoardScanDevice()
 		{
             DeviceMode[] targetDeviceModes = new DeviceMode[]{
-                DeviceMode.BOARD_SCAN,
+                DeviceMode.BoardScan,
             };
 
 			List<DeviceInfo> deviceList;
@@ -2649,7 +2647,7 @@ namespace Ixtevik.DTV_X.Model
             }
 
 			// 解除鍵情報を返す
-			if ((((uint)info.Capability & (uint)CapabilityType.OptionalCard) != 0))
+			if ((((uint)info.Capability & (uint)CaptureDeviceCapability.OptionalCard) != 0))
 			{
 				canDetectCasRemoval = true;
 			}

@@ -26,6 +26,8 @@ namespace Ixtevik.DTV_X.Model
             RecordMode recordMode, bool isCheckDuplication, bool isDetachable, int autoRecordReserveConditionId, long iCommandReservationId, out uint reservationId);
         /// <summary>番組予約修正API呼び出し</summary>
         int SetProgramReservation(uint reservationId, AppRepeatType repeatType, RecordMode recordMode, bool isDetachable);
+        /// <summary>繰り返し予約の次の１回を飛ばす</summary>
+        int SkipRepeatReservation(uint reservationId);
         /// <summary>予約情報取得API呼び出し</summary>
         int GetReservationInfo(uint reservationId, out ReservationInfoEx reservationInfo);
         /// <summary>予約リスト取得API呼び出し</summary>

@@ -19,7 +19,6 @@ using Ixtevik.DTV_X.Model.Utility.Volume;
 using System.Xml;
 using System.ComponentModel;
 using System.Security.Principal;
-using Ixtevik.DTV_X.Model.Utility.Debug;
 using System.ServiceProcess;
 using System.Diagnostics;
 using System.Linq;
@@ -739,30 +738,30 @@ namespace Ixtevik.DTV_X.Model
 			{
 				// バックアップ中は除外する
 				devieModeList = new DeviceMode[]{
-                DeviceMode.EpgDataUpdate,
-                DeviceMode.PreviewMulti,
+                DeviceMode.ProgramScan,
+                DeviceMode.PreviewRecord,
                 DeviceMode.Record,
-                DeviceMode.ScanMulti,
-                DeviceMode.TransCodeRecord,
-                DeviceMode.ViewRecordMulti,
-                DeviceMode.ViewRecordThroughMulti,
-                DeviceMode.ViewRecordFileMulti};
+                DeviceMode.ChannelScan,
+                DeviceMode.Transcode,
+                DeviceMode.PreviewRecord,
+                DeviceMode.PreviewRecord,
+                DeviceMode.PreviewRecord};
 			}
 			else
 			{
 				//DTV-X本体のlauncher
 				devieModeList = new DeviceMode[]{
-                DeviceMode.EpgDataUpdate,
-                DeviceMode.PreviewMulti,
+                DeviceMode.ProgramScan,
+                DeviceMode.PreviewRecord,
                 DeviceMode.Backup,
                 DeviceMode.Record,
-                DeviceMode.ScanMulti,
-                DeviceMode.FileTranscode,
-                DeviceMode.FileTranscodeMF,
-                DeviceMode.TransCodeRecord,
-                DeviceMode.ViewRecordMulti,
-                DeviceMode.ViewRecordThroughMulti,
-                DeviceMode.ViewRecordFileMulti};
+                DeviceMode.ChannelScan,
+                DeviceMode.Transcode,
+                DeviceMode.Transcode,
+                DeviceMode.Transcode,
+                DeviceMode.PreviewRecord,
+                DeviceMode.PreviewRecord,
+                DeviceMode.PreviewRecord};
 			}
 
 			AppTrace.Debug("デバイス状態チェック 開始: isexceptBackTask = " + isexceptBackTask, "[M:boot]");
@@ -1041,15 +1040,15 @@ namespace Ixtevik.DTV_X.Model
 				// initParameter.
 				if (!AppConfig.CanRecordForeground)
 				{
-					this.TranscoderAlternative = TranscoderAlternative.None;
+					this.TranscoderAlternative = TranscoderAlternative.AvoidRecord;
 				}
 				else if (AppConfig.UseImsdkForTranscodeRecord)
 				{
-					this.TranscoderAlternative = TranscoderAlternative.Imsdk;
+					this.TranscoderAlternative = TranscoderAlternative.IntelMediaSdk;
 				}
 				else
 				{
-					this.TranscoderAlternative = TranscoderAlternative.NTTX;
+					this.TranscoderAlternative = TranscoderAlternative.Fallback;
 				}
 
 				initParameter.TranscoderAlternative = TranscoderAlternative;
@@ -1649,10 +1648,10 @@ namespace Ixtevik.DTV_X.Model
 			object[] values = new object[1];
 
 			AppTrace.Debug("初回設定フラグをDBから取得", "[M:boot]");
-			int result = DBManager.GetInstance().GetValue(DBInfo.Setting, 0, Record.FirstSettingNotFinished, ref values);
+			int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.FinishFirstSetting, ref values);
 			if (PixResult.IsSuccess(result))
 			{
-				isFirstSettingNotFinished = (bool)values[0];
+				isFirstSettingNotFinished = !(bool)values[0];
 			}
 			else
 			{
@@ -2587,7 +2586,7 @@ namespace Ixtevik.DTV_X.Model
 		{
 			InitParameter info = new InitParameter();
             info.InhibitStandbyControl = true;		//録画アプリと統一
-			info.CharacterSet = CharacterSet.Japan;
+			info.CharacterSet = CharacterSet.AribCompatible;
 			// The record manager tool starts the SDK with EPG and reservation restricted.
 			info.RestrictionFlags = RestrictionFlags.Epg | RestrictionFlags.Reserve;
 
@@ -2693,9 +2692,9 @@ namespace Ixtevik.DTV_X.Model
 				}
 			}
 
-			// Only MonitoringViewer, DMSRec and FilePlay can ever be creatable; any other type
+			// Only ViewRec, DMSRec and FilePlay can ever be creatable; any other type
 			// returns false.
-			if ((type == PlayerType.MonitoringViewer)||(type == PlayerType.DMSRec))
+			if ((type == PlayerType.ViewRec)||(type == PlayerType.DMSRec))
 			{
 				List<DeviceInfo> deviceList = null;
 				if (DeviceManager.GetInstance().CheckDeviceForPreviewRecord(out deviceList, type == PlayerType.DMSRec, false) != PixResult.EDTV_SUCCESS)
@@ -3060,7 +3059,7 @@ namespace Ixtevik.DTV_X.Model
 
 		public int GetDeviceList(string uniqueId, out List<DeviceInfo> deviceList)
 		{
-			return DeviceManager.GetInstance().GetDeviceList(out deviceList, DeviceType.Tuner, uniqueId);
+			return DeviceManager.GetInstance().GetDeviceList(out deviceList, DeviceType.Capture, uniqueId);
 		}
 
 		public WifiRouterSetting GetWifiRouterSetting()
@@ -3093,7 +3092,7 @@ namespace Ixtevik.DTV_X.Model
 
 		public bool IsPreviewRecordDeviceDeleted(uint deviceId)
 		{
-			return !DeviceManager.GetInstance().CheckDeviceMode(new DeviceMode[] { DeviceMode.PreviewMulti }, deviceId);
+			return !DeviceManager.GetInstance().CheckDeviceMode(new DeviceMode[] { DeviceMode.PreviewRecord }, deviceId);
 		}
 
 		public void StartupCollaborationModule(int sessionId)

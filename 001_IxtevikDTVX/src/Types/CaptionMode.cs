@@ -11,5 +11,8 @@ namespace Ixtevik.DTV_X.Types
 
 		/// <summary>消音中のみ字幕表示を有効にする</summary>
 		EnableAtMute,
+
+		/// <summary>ポップアップ表示 (保存値としては使わない)</summary>
+		Popup,
 	}
 }

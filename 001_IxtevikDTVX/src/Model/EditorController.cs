@@ -1,0 +1,31 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Ixtevik.DTV_X.Model
+{
+	/// <summary>
+	/// チャプター編集プログラムの管理
+	/// </summary>
+	class EditorController : IChapterEditor, IDisposable
+	{
+		private readonly EditorProcess m_process;
+
+		public EditorController(EditorProcess process)
+		{
+			m_process = process;
+		}
+
+		/// <summary>
+		/// 編集プログラムを閉じる (閉じなければ強制終了)
+		/// </summary>
+		public Task CloseEditor()
+		{
+			return m_process.Close(false);
+		}
+
+		public void Dispose()
+		{
+			m_process.Dispose();
+		}
+	}
+}

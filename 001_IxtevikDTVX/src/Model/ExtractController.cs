@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using Ixtevik.DigitalTV;
+using Ixtevik.DigitalTV.Type;
+
+namespace Ixtevik.DTV_X.Model
+{
+	/// <summary>
+	/// 特徴量抽出 (IExtractControl、別プロセスで抽出するときは ExtractProcess)
+	/// </summary>
+	class ExtractController : IExtract, IDisposable
+	{
+		private IExtractControl m_extractControl;
+		private readonly ExtractProcess m_process;
+
+		public ExtractController(IExtractControl extractControl)
+			: this(extractControl, null)
+		{
+		}
+
+		public ExtractController(IExtractControl extractControl, ExtractProcess process)
+		{
+			m_extractControl = extractControl;
+			m_process = process;
+		}
+
+		public void Dispose()
+		{
+			AbortAllExtract();
+			if (m_process != null)
+			{
+				m_process.Dispose();
+			}
+			m_extractControl = null;
+		}
+
+		private int Call<T>(string name, Func<IExtractControl, T> func, out T value)
+		{
+			IExtractControl control = m_extractControl;
+			value = default(T);
+			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke(name, () => func(control), out value);
+		}
+
+		public int GetExtractState(uint contentId, out bool isExtracted, out ExtractState state)
+		{
+			int result = Call("GetExtractState", c => c.GetExtractState(contentId), out state);
+			isExtracted = PixResult.IsSuccess(result) && state == ExtractState.Extracted;
+			return result;
+		}
+
+		public int GetExtractMode(uint contentId, out ExtractMode mode)
+		{
+			return Call("GetExtractMode", c => c.GetExtractMode(contentId), out mode);
+		}
+
+		public int DeleteFeatureValue(uint contentId)
+		{
+			IExtractControl control = m_extractControl;
+			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("DeleteFeatureValue", () => control.DeleteFeatureValue(contentId));
+		}
+
+		/// <summary>
+		/// 実行中の抽出をすべて中止する
+		/// </summary>
+		public void AbortAllExtract()
+		{
+			IExtractControl control = m_extractControl;
+			IContent content = LayerManager.GetInstance().IContent;
+			List<RecordInfo> list;
+			if (control != null && content != null && PixResult.IsSuccess(content.GetRecordInfoList(null, null, true, out list)))
+			{
+				foreach (RecordInfo info in list)
+				{
+					ExtractState state;
+					if (PixResult.IsSuccess(Call("GetExtractState", c => c.GetExtractState(info.ContentId), out state))
+						&& state == ExtractState.Extracting)
+					{
+						SdkInvoker.Invoke("AbortExtract", () => control.AbortExtract(info.ContentId));
+					}
+				}
+			}
+			if (m_process != null)
+			{
+				m_process.Close(true).Wait();
+			}
+		}
+	}
+}

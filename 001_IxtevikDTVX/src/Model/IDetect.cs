@@ -1,0 +1,11 @@
+namespace Ixtevik.DTV_X.Model
+{
+	/// <summary>
+	/// CM 区間、ダイジェスト区間検出のインターフェース
+	/// </summary>
+	public interface IDetect
+	{
+		int DetectCmInterval(uint contentId, out IntervalsListModel intervalsListModel);
+		int DetectDigestInterval(uint contentId, byte constraint, uint digestTime, out IntervalsListModel intervalsListModel);
+	}
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using Ixtevik.DigitalTV;
+using Ixtevik.DigitalTV.Type;
+
+namespace Ixtevik.DTV_X.Model
+{
+	/// <summary>
+	/// サムネイル作成 (IThumbnailCreator、別プロセスで作るときは ThumbnailProcess)
+	/// </summary>
+	class ThumbnailController : IThumbnail, IDisposable
+	{
+		private IThumbnailCreator m_thumbnailCreator;
+		private readonly ThumbnailProcess m_process;
+		private readonly HashSet<uint> m_creating = new HashSet<uint>();
+
+		public ThumbnailController(IThumbnailCreator thumbnailCreator)
+			: this(thumbnailCreator, null)
+		{
+		}
+
+		public ThumbnailController(IThumbnailCreator thumbnailCreator, ThumbnailProcess process)
+		{
+			m_thumbnailCreator = thumbnailCreator;
+			m_process = process;
+		}
+
+		public void Dispose()
+		{
+			AbortAllCreate();
+			if (m_process != null)
+			{
+				m_process.Dispose();
+			}
+			m_thumbnailCreator = null;
+		}
+
+		private int Call(string name, Action<IThumbnailCreator> action)
+		{
+			IThumbnailCreator creator = m_thumbnailCreator;
+			return (creator == null) ? AppConst.kProcFailed : SdkInvoker.Invoke(name, () => action(creator));
+		}
+
+		public int GetState(uint contentId, out ThumbnailState state)
+		{
+			IThumbnailCreator creator = m_thumbnailCreator;
+			state = default(ThumbnailState);
+			return (creator == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("GetState", () => creator.GetState(contentId), out state);
+		}
+
+		/// <summary>
+		/// 録画が終わっていて、作成中でなければ作成できる
+		/// </summary>
+		public int IsCreatable(uint contentId, out bool isCreatable)
+		{
+			isCreatable = false;
+			IContent content = LayerManager.GetInstance().IContent;
+			ThumbnailState state;
+			int result = GetState(contentId, out state);
+			if (!PixResult.IsSuccess(result) || content == null)
+			{
+				return PixResult.IsSuccess(result) ? AppConst.kProcFailed : result;
+			}
+			ContentState contentState = content.GetContentState(contentId);
+			if (contentState == null)
+			{
+				return PixResult.EDTV_ERR_INVALID_ARGUMENT;
+			}
+			isCreatable = !contentState.IsRecording && state != ThumbnailState.TS_CREATING;
+			return PixResult.EDTV_SUCCESS;
+		}
+
+		public int StartCreate(uint contentId)
+		{
+			int result = Call("StartCreate", c => c.StartCreate(contentId));
+			if (PixResult.IsSuccess(result))
+			{
+				lock (m_creating)
+				{
+					m_creating.Add(contentId);
+				}
+			}
+			return result;
+		}
+
+		public int AbortCreate(uint contentId)
+		{
+			lock (m_creating)
+			{
+				m_creating.Remove(contentId);
+			}
+			return Call("AbortCreate", c => c.AbortCreate(contentId));
+		}
+
+		/// <summary>
+		/// 作成を始めたサムネイルをすべて中止する
+		/// </summary>
+		public void AbortAllCreate()
+		{
+			uint[] ids;
+			lock (m_creating)
+			{
+				ids = new uint[m_creating.Count];
+				m_creating.CopyTo(ids);
+			}
+			foreach (uint id in ids)
+			{
+				AbortCreate(id);
+			}
+			if (m_process != null)
+			{
+				m_process.Close(true).Wait();
+			}
+		}
+	}
+}

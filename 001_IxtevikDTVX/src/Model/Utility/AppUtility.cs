@@ -1,0 +1,31 @@
+using Ixtevik.DTV_X.Model.Utility.Volume;
+
+namespace Ixtevik.DTV_X.Model
+{
+	/// <summary>
+	/// モデルの共通処理
+	/// </summary>
+	public static class AppUtility
+	{
+		/// <summary>
+		/// SDK の音量の最大値
+		/// </summary>
+		public const uint SDK_MAX_VOLUME = 0xFFFF;
+
+		/// <summary>
+		/// アプリの音量 (0 から VolumeUtility.MaxVolume) を SDK の音量に変換する
+		/// </summary>
+		public static uint GetSdkVolume(int appVolume)
+		{
+			if (appVolume <= 0)
+			{
+				return 0;
+			}
+			if (appVolume >= VolumeUtility.MaxVolume)
+			{
+				return SDK_MAX_VOLUME;
+			}
+			return (uint)(appVolume * SDK_MAX_VOLUME / VolumeUtility.MaxVolume);
+		}
+	}
+}
