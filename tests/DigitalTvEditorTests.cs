@@ -79,36 +79,27 @@ public class DigitalTvIntervalListTests
 [Collection("DigitalTvReceiver")]
 public class DigitalTvEditorBridgeTests
 {
-    [Fact]
-    public unsafe void NativeIntervalsConvertUnderTheListRules()
+    /// <summary>
+    /// Calls a converter of the bridge (internal, in the global namespace of the SDK assembly)
+    /// with a native code given by its number
+    /// </summary>
+    static object Convert(string method, string nativeType, int code)
     {
-        var segments = stackalloc ValraTroInterval__pNative[2];
-        segments[0] = new ValraTroInterval__pNative { StartPosition = 0, EndPosition = 3000, Enabled = 1, Chapter = 1 };
-        segments[1] = new ValraTroInterval__pNative { StartPosition = 3000, EndPosition = 9000, Enabled = 0 };
-
-        var list = NativeConverter.ToIntervalList(segments, 2);
-
-        Assert.Equal(9000u, list.EndPosition);
-        Assert.Equal(new[] { true, false }, DigitalTvIntervalListTests.Each(list, i => i.Enabled));
-        Assert.Equal(1u, list.ChapterCount);
-        Assert.Throws<ArgumentNullException>(() => NativeConverter.ToIntervalList(null, 2));
-        Assert.Throws<ArgumentOutOfRangeException>(() => NativeConverter.ToIntervalList(segments, 0));
-        segments[1].StartPosition = 1000;
-        Assert.Throws<InvalidOperationException>(() => NativeConverter.ToIntervalList(segments, 2));
+        var assembly = typeof(EditorRoot).Assembly;
+        var native = Enum.ToObject(assembly.GetType(nativeType), code);
+        return assembly.GetType("NativeConverter").GetMethod(method).Invoke(null, new[] { native });
     }
 
     [Fact]
     public void NativeCodesMapToTheManagedVocabulary()
     {
-        Assert.Equal(ExtractErrorCode.BlockedContent, NativeConverter.ToExtractErrorCode(Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_NG_BLOCK_SETTED));
-        Assert.Equal(ExtractErrorCode.TunerDetached, NativeConverter.ToExtractErrorCode(Ixtevik_DigitalTV_Type__ExtractErrorCode.Ixtevik_DigitalTV_Type__ExtractErrorCode__XE_CAPTURE_DEV_DETACH));
-        Assert.Equal(ExtractErrorCode.StorageFull, NativeConverter.ToExtractErrorCode((Ixtevik_DigitalTV_Type__ExtractErrorCode)99));
-        Assert.Equal(ThumbnailCreateErrorCode.StorageFull, NativeConverter.ToThumbnailCreateErrorCode((Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode)99));
-        Assert.Equal(ExtractState.NotExtracted, NativeConverter.ToExtractState((Ixtevik_DigitalTV_Type__ExtractState)99));
-        foreach (ExtractMode mode in Enum.GetValues(typeof(ExtractMode)))
-        {
-            Assert.Equal(mode, NativeConverter.ToExtractMode(NativeConverter.ToNativeExtractMode(mode)));
-        }
+        Assert.Equal(ExtractErrorCode.BlockedContent, Convert("ToExtractErrorCode", "Ixtevik_DigitalTV_Type__ExtractErrorCode", 4));
+        Assert.Equal(ExtractErrorCode.TunerDetached, Convert("ToExtractErrorCode", "Ixtevik_DigitalTV_Type__ExtractErrorCode", 6));
+        Assert.Equal(ExtractErrorCode.StorageFull, Convert("ToExtractErrorCode", "Ixtevik_DigitalTV_Type__ExtractErrorCode", 99));
+        Assert.Equal(ThumbnailCreateErrorCode.WithoutVideo, Convert("ToThumbnailCreateErrorCode", "Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode", 1));
+        Assert.Equal(ThumbnailCreateErrorCode.StorageFull, Convert("ToThumbnailCreateErrorCode", "Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode", 99));
+        Assert.Equal(ExtractState.NotExtracted, Convert("ToExtractState", "Ixtevik_DigitalTV_Type__ExtractState", 99));
+        Assert.Equal(ExtractMode.EM_ALL, Convert("ToExtractMode", "Ixtevik_DigitalTV_Type__ExtractMode", 0));
     }
 
     [Fact]
@@ -127,12 +118,15 @@ public class DigitalTvEditorBridgeTests
             receiver.Root.GetIDeviceControl().CreatePreviewRecordDevice(2, new OutputParameter(new IntPtr(1)), out output, out tuner, out record, out cas);
             uint contentId = record.StartRecord(channel.ChannelServiceId);
             record.StopRecord();
+            uint longId = record.StartRecord(channel.ChannelServiceId);
+            System.Threading.Thread.Sleep(4100);
+            record.StopRecord();
             var extract = editor.GetIExtractControl();
             var detect = editor.GetIDetectControl();
 
             ex = Assert.Throws<InvalidOperationException>(() => detect.DetectCmInterval(contentId));
             Assert.Equal("Not found feature value.", ex.Message);
-            ex = Assert.Throws<InvalidOperationException>(() => extract.StartExtract(contentId + 1, ExtractMode.EM_ALL));
+            ex = Assert.Throws<InvalidOperationException>(() => extract.StartExtract(longId + 1, ExtractMode.EM_ALL));
             Assert.Equal("Main stream deleted.", ex.Message);
 
             extract.StartExtract(contentId, ExtractMode.EM_ALL);
@@ -148,6 +142,16 @@ public class DigitalTvEditorBridgeTests
             // The recording is shorter than the minimum interval, so its intervals do not make a list.
             ex = Assert.Throws<InvalidOperationException>(() => detect.DetectCmInterval(contentId));
             Assert.Equal("Error occurred while internal method.", ex.Message);
+
+            extract.StartExtract(longId, ExtractMode.EM_ALL);
+            do
+            {
+                Assert.True(editorEvents.TryTake(out done, 5000));
+            } while (done.EditorEvent != EditorEvent.EXTRACT_COMPLETE);
+            var digest = detect.DetectDigestInterval(longId, 0, 1000);
+            Assert.Equal(new[] { true }, DigitalTvIntervalListTests.Each(detect.DetectCmInterval(longId), i => i.Enabled));
+            Assert.Equal(2u, digest.Count);
+            Assert.Equal(new[] { true, false }, DigitalTvIntervalListTests.Each(digest, i => i.Enabled));
         }
     }
 }

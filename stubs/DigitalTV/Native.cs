@@ -92,6 +92,8 @@ internal static unsafe class NativeMethods {
 	private static readonly HashSet<uint> featureValues = new HashSet<uint>();
 	private static readonly Dictionary<uint, Ixtevik_DigitalTV_Type__ThumbnailState> thumbnailStates = new Dictionary<uint, Ixtevik_DigitalTV_Type__ThumbnailState>();
 	private static readonly Dictionary<uint, Timer> work = new Dictionary<uint, Timer>();
+	// The receiver whose contents the state above is about.
+	private static Receiver stateReceiver;
 
 	public static void* Allocate( ulong size ) {
 	    IntPtr memory = Marshal.AllocHGlobal( (IntPtr)(long)size );
@@ -151,6 +153,7 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static bool StartExtract( XtControl__pNative* control, uint contentId, Ixtevik_DigitalTV_Type__ExtractMode mode, out Ixtevik_DigitalTV_Type__ExtractErrorCode error ) {
+	    ForgetOtherReceiver();
 	    if( !CheckContent( contentId, out error ) ) {
 		return false;
 	    }
@@ -173,6 +176,7 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static bool AbortExtract( XtControl__pNative* control, uint contentId ) {
+	    ForgetOtherReceiver();
 	    lock( sync ) {
 		if( GetExtractState( control, contentId ) != Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_EXTRACTING ) {
 		    return false;
@@ -185,6 +189,7 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static uint[] GetExtractingContents( XtControl__pNative* control ) {
+	    ForgetOtherReceiver();
 	    lock( sync ) {
 		List<uint> result = new List<uint>();
 		foreach( KeyValuePair<uint, Ixtevik_DigitalTV_Type__ExtractState> pair in extractStates ) {
@@ -202,6 +207,7 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static Ixtevik_DigitalTV_Type__ExtractState GetExtractState( XtControl__pNative* control, uint contentId ) {
+	    ForgetOtherReceiver();
 	    lock( sync ) {
 		Ixtevik_DigitalTV_Type__ExtractState state;
 		return extractStates.TryGetValue( contentId, out state ) ? state : Ixtevik_DigitalTV_Type__ExtractState.Ixtevik_DigitalTV_Type__ExtractState__XS_NOT_EXTRACTING;
@@ -209,6 +215,7 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static Ixtevik_DigitalTV_Type__ExtractMode GetExtractMode( XtControl__pNative* control, uint contentId ) {
+	    ForgetOtherReceiver();
 	    lock( sync ) {
 		Ixtevik_DigitalTV_Type__ExtractMode mode;
 		return extractModes.TryGetValue( contentId, out mode ) ? mode : Ixtevik_DigitalTV_Type__ExtractMode.Ixtevik_DigitalTV_Type__ExtractMode__EM_ONLY_DEMUX;
@@ -216,12 +223,14 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static bool HasFeatureValue( XtControl__pNative* control, uint contentId ) {
+	    ForgetOtherReceiver();
 	    lock( sync ) {
 		return featureValues.Contains( contentId );
 	    }
 	}
 
 	public static bool DeleteFeatureValue( XtControl__pNative* control, uint contentId ) {
+	    ForgetOtherReceiver();
 	    lock( sync ) {
 		extractStates.Remove( contentId );
 		return featureValues.Remove( contentId );
@@ -231,21 +240,23 @@ internal static unsafe class NativeMethods {
 	/// <summary>
 	/// The recordings of the simulated receiver carry no picture, so no CM is found: CM
 	/// detection gives one enabled segment over the whole content, and a digest of digestTime
-	/// milliseconds is the opening of that length, the rest disabled.
+	/// milliseconds is the opening of that length, the rest disabled. Both segments keep the
+	/// minimum interval of a list; a digest that leaves no room for the rest is the whole content.
 	/// </summary>
 	public static bool DetectInterval( XtControl__pNative* control, uint contentId, uint digestTime, ValraTroInterval__pNative** intervals, uint* count, out Ixtevik_DigitalTV_Type__ExtractErrorCode error ) {
 	    if( !CheckContent( contentId, out error ) ) {
 		return false;
 	    }
 	    uint duration = (uint)Receiver.Current.GetContentInfo( contentId ).Duration.TotalMilliseconds;
-	    bool digest = digestTime != 0 && digestTime < duration;
+	    uint cut = Math.Max( digestTime, IntervalList.MinInterval );
+	    bool digest = digestTime != 0 && cut + IntervalList.MinInterval <= duration;
 	    uint n = digest ? 2u : 1u;
 	    ValraTroInterval__pNative* p = (ValraTroInterval__pNative*)Allocate( (ulong)(sizeof( ValraTroInterval__pNative ) * n) );
 	    p[0].StartPosition = 0;
-	    p[0].EndPosition = digest ? digestTime : duration;
+	    p[0].EndPosition = digest ? cut : duration;
 	    p[0].Enabled = 1;
 	    if( digest ) {
-		p[1].StartPosition = digestTime;
+		p[1].StartPosition = cut;
 		p[1].EndPosition = duration;
 		p[1].Enabled = 0;
 	    }
@@ -255,6 +266,7 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static bool StartCreateThumbnail( XtControl__pNative* control, uint contentId, out Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode error ) {
+	    ForgetOtherReceiver();
 	    Ixtevik_DigitalTV_Type__ExtractErrorCode contentError;
 	    error = Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode.Ixtevik_DigitalTV_Type__ThumbnailCreateErrorCode__TCE_MAIN_STREAM_DELETED;
 	    if( !CheckContent( contentId, out contentError ) ) {
@@ -272,6 +284,7 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static bool AbortCreateThumbnail( XtControl__pNative* control, uint contentId ) {
+	    ForgetOtherReceiver();
 	    lock( sync ) {
 		if( GetThumbnailState( control, contentId ) != Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_CREATING ) {
 		    return false;
@@ -283,9 +296,30 @@ internal static unsafe class NativeMethods {
 	}
 
 	public static Ixtevik_DigitalTV_Type__ThumbnailState GetThumbnailState( XtControl__pNative* control, uint contentId ) {
+	    ForgetOtherReceiver();
 	    lock( sync ) {
 		Ixtevik_DigitalTV_Type__ThumbnailState state;
 		return thumbnailStates.TryGetValue( contentId, out state ) ? state : Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_NOT_CREATING;
+	    }
+	}
+
+	/// <summary>
+	/// Content IDs start again with each receiver, so the state of an earlier one is dropped.
+	/// </summary>
+	private static void ForgetOtherReceiver() {
+	    lock( sync ) {
+		Receiver current = Receiver.Current;
+		if( current != stateReceiver ) {
+		    foreach( Timer timer in work.Values ) {
+			timer.Dispose();
+		    }
+		    work.Clear();
+		    extractStates.Clear();
+		    extractModes.Clear();
+		    featureValues.Clear();
+		    thumbnailStates.Clear();
+		    stateReceiver = current;
+		}
 	    }
 	}
 

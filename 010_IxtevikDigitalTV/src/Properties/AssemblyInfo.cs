@@ -1,4 +1,0 @@
-using System.Runtime.CompilerServices;
-
-// The tests drive the editor bridge's converters (009) directly.
-[assembly: InternalsVisibleTo("Tests")]
