@@ -47,7 +47,7 @@ namespace Ixtevik.DigitalTV
     {
         public LanguageTag LanguageTag { get; internal set; }
 
-        public string Name { get; internal set; }
+        public LanguageCode LanguageCode { get; internal set; }
     }
 
     /// <summary>
