@@ -80,9 +80,51 @@ public sealed class ModelSession : IDisposable
 [Collection(DbFolder.Collection)]
 public class ModelTests
 {
+    /// <summary>
+    /// The video window handle the view would pass
+    /// </summary>
+    static readonly IntPtr Window = new IntPtr(0x10);
+
     public ModelTests(DbFolder folder)
     {
         folder.Clear();
+    }
+
+    /// <summary>
+    /// Starts a session and waits until LayerManager reports the SDK up
+    /// </summary>
+    static ModelSession Start(int tuners = 2, bool detached = false)
+    {
+        var session = new ModelSession(tuners, detached);
+        Assert.Equal(PixResult.EDTV_SUCCESS, session.InitializeResult);
+        session.WaitFor(AppEvent.InitializeComplete);
+        Assert.True(session.Model.IsSdkInitialized);
+        return session;
+    }
+
+    static List<ChannelInfo> Scan(ModelSession session, BroadcastTypes types, AreaCode area)
+    {
+        Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IScan.StartChannelScan(types, area, true));
+        session.WaitFor(AppEvent.ChannelScanComplete);
+        List<ChannelInfo> channels;
+        Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IProgram.GetServiceList(types, out channels));
+        return channels;
+    }
+
+    /// <summary>
+    /// Gives the receiver a partition to record on, as the partition preference page does
+    /// </summary>
+    static void RegisterPartition(LayerManager model)
+    {
+        model.IAppSetting.PartitionList = model.IAppSetting.SearchPartition().Take(1).ToList();
+        Assert.NotEmpty(model.IAppSetting.PartitionList);
+    }
+
+    static ProgramInfo Tomorrow(LayerManager model, uint channelServiceId, int hour, int minute)
+    {
+        ProgramInfo info;
+        Assert.Equal(PixResult.EDTV_SUCCESS, model.IProgram.GetProgramInfoIncludingTime(DateTime.Today.AddDays(1).AddHours(hour).AddMinutes(minute), channelServiceId, out info));
+        return info;
     }
 
     [Fact]
@@ -92,14 +134,99 @@ public class ModelTests
         {
             Assert.Equal(PixResult.EDTV_SUCCESS, session.InitializeResult);
             session.WaitFor(AppEvent.DeviceDetectionComplete);
-            Assert.True(SpinWait.SpinUntil(() => session.Model.IsSdkInitialized, 10000));
+            session.WaitFor(AppEvent.InitializeComplete);
 
             var lm = session.Model;
+            Assert.True(lm.IsSdkInitialized);
             Assert.NotNull(lm.SdkRoot);
             Assert.All(new object[] { lm.IAppSetting, lm.IArib, lm.IContent, lm.IProgram, lm.IScan, lm.IReserve, lm.IRemoteReserve,
                 lm.IPowerMode, lm.ISignalLevel, lm.IExtract, lm.IDetect, lm.IThumbnail, lm.IChapterEditor, lm.IWriter, lm.ISmartSpeaker },
                 Assert.NotNull);
             Assert.Single(lm.AttachedDeviceInfoList);
+            Assert.Equal(PixResult.EDTV_ALREADY_INITIALIZED, lm.Initialize(false, new InitParameter(), true));
+        }
+    }
+
+    [Fact]
+    public void ChannelScanStoresTheChannelsOfTheAreaAndTheProgrammeListComesBack()
+    {
+        using (var session = Start())
+        {
+            var channels = Scan(session, BroadcastTypes.TR, AreaCode.Tokyo);
+            Assert.Equal(new[] { "Tokyo One", "Tokyo Two" }, channels.Select(c => c.ServiceName).ToArray());
+
+            uint one = channels[0].ChannelServiceId;
+            ProgramInfo news = Tomorrow(session.Model, one, 19, 30);
+            Assert.Equal("News", news.EventName);
+            ProgramInfo next;
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IProgram.GetProgramInfoIncludingTime(news.StartTime + news.Duration, one, out next));
+            Assert.Equal("Drama", next.EventName);
+
+            ProgramInfo byEvent;
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IProgram.GetProgramInfo(BroadcastTypes.TR, 1024, 2, out byEvent));
+            Assert.Equal(next.ProgramId, byEvent.ProgramId);
+        }
+    }
+
+    [Fact]
+    public void ProgrammeReservationIsSetFoundAsDuplicateWhenSetTwiceAndDeleted()
+    {
+        using (var session = Start())
+        {
+            var channels = Scan(session, BroadcastTypes.TR, AreaCode.Tokyo);
+            IReserve reserve = session.Model.IReserve;
+            ProgramInfo news = Tomorrow(session.Model, channels[0].ChannelServiceId, 19, 0);
+
+            uint id;
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.SetProgramReservation(AppReservationType.ProgramRecord, news, AppRepeatType.Once,
+                RecordMode.AVC_H, true, false, -1, 0, out id));
+            session.WaitFor(AppEvent.ReservationAdd);
+            ReservationInfoEx info;
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.GetReservationInfo(id, out info));
+            Assert.Equal(news.StartTime, info.StartTime);
+            Assert.Equal(AppReservationType.ProgramRecord, info.AppReservationType);
+            Assert.Equal(RecordMode.AVC_H, info.RecordMode);
+            Assert.Equal(id, reserve.GetNearestReservation().ReservationId);
+
+            uint second;
+            Assert.Equal(PixResult.E_RESERVATION_ALREADY_EXISTS, reserve.SetProgramReservation(AppReservationType.ProgramRecord, news,
+                AppRepeatType.Once, RecordMode.AVC_H, true, false, -1, 0, out second));
+            Assert.Equal(id, second);
+
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.DeleteReservation(id));
+            Assert.NotEqual(PixResult.EDTV_SUCCESS, reserve.GetReservationInfo(id, out info));
+            Assert.Null(reserve.GetNearestReservation());
+        }
+    }
+
+    [Fact]
+    public void LiveViewPlayerTunesAChannelAndRecordsIt()
+    {
+        using (var session = Start())
+        {
+            var lm = session.Model;
+            var channels = Scan(session, BroadcastTypes.CS, AreaCode.None);
+            RegisterPartition(lm);
+
+            ViewRecPlayer player;
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false));
+            Assert.Equal(PixResult.EDTV_SUCCESS, player.ITuner.SelectDirectChannel(channels[0].ChannelServiceId));
+            ChannelInfo tuned;
+            Assert.Equal(PixResult.EDTV_SUCCESS, player.IOutput.GetChannelInfo(out tuned));
+            Assert.Equal("CS All Day", tuned.ServiceName);
+            Assert.Equal(tuned.ChannelServiceId, lm.IAppSetting.LastCSChannel.ChannelServiceId);
+            ProgramInfo current, next;
+            Assert.Equal(PixResult.EDTV_SUCCESS, player.IOutput.GetProgramInfo(out current, out next));
+            Assert.Equal("Music", current.EventName);
+
+            Assert.Equal(PixResult.EDTV_SUCCESS, player.IRecord.StartRecord(tuned.ChannelServiceId, ServiceType.TV, false));
+            uint contentId;
+            Assert.Equal(PixResult.EDTV_SUCCESS, player.IRecord.GetContentId(out contentId));
+            Assert.True(lm.IContent.GetContentState(contentId).IsRecording);
+            Assert.False(lm.CanInactivate(false));
+            Assert.Equal(PixResult.EDTV_SUCCESS, player.IRecord.StopRecord());
+            Assert.False(lm.IContent.GetContentState(contentId).IsRecording);
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.DeleteViewRecPlayer(player.DeviceID, true));
         }
     }
 }
