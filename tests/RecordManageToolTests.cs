@@ -103,4 +103,22 @@ public class RecordManageToolTests : IDisposable
         Assert.Empty(Directory.GetFiles(backupFolder));
         Assert.Equal(8196, new RestoreTool().ExtractTarArchive(out latestTime));
     }
+
+    [Fact]
+    public void DeviceCountIsTheExitCodeOfTheToolStartedAsTheMainProgramStartsIt()
+    {
+        string data = Path.Combine(backupFolder, "receiver.xml");
+        File.WriteAllText(data, "<Receiver><Device UniqueId=\"A\" /><!-- <Device UniqueId=\"C\" /> --><Device UniqueId=\"B\" Tuners=\"2\" /></Receiver>");
+        Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", data);
+        try
+        {
+            int count;
+            Assert.True(ProcessUtility.Run("RecordManageTool.exe", "/DeviceCount", out count));
+            Assert.Equal(2, count);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", null);
+        }
+    }
 }

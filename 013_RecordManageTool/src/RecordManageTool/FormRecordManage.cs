@@ -1136,7 +1136,7 @@ namespace RecordManageTool
             SetProgressValue(progressVariation * 9 + startProgress, true);
 
             // 番組編集情報ファイルの削除
-            DBManager.GetInstance().ResetDBInfo(DBInfo.ContentInfo);
+            DBManager.GetInstance().ResetDBInfo(DBInfo.RecordInfo);
 
             SetProgressValue(progressVariation * 10 + startProgress, true);
 
