@@ -229,4 +229,107 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.DeleteViewRecPlayer(player.DeviceID, true));
         }
     }
+
+    [Fact]
+    public void RecordedContentIsListedTrickPlayedAndDeleted()
+    {
+        using (var session = Start())
+        {
+            var lm = session.Model;
+            var channels = Scan(session, BroadcastTypes.CS, AreaCode.None);
+            RegisterPartition(lm);
+            ViewRecPlayer recorder;
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.CreateViewRecPlayer(Window, out recorder, false, false, false, false, false));
+            Assert.Equal(PixResult.EDTV_SUCCESS, recorder.ITuner.SelectDirectChannel(channels[0].ChannelServiceId));
+            Assert.Equal(PixResult.EDTV_SUCCESS, recorder.IRecord.StartRecord(channels[0].ChannelServiceId, ServiceType.TV, false));
+            uint contentId;
+            recorder.IRecord.GetContentId(out contentId);
+            Thread.Sleep(3000);
+            Assert.Equal(PixResult.EDTV_SUCCESS, recorder.IRecord.StopRecord());
+            lm.DeleteViewRecPlayer(recorder.DeviceID, true);
+
+            List<RecordInfo> list;
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.GetRecordInfoList(null, null, out list));
+            RecordInfo recorded = Assert.Single(list);
+            Assert.Equal(contentId, recorded.ContentId);
+            Assert.Equal("Music", recorded.ProgramInfo.EventName);
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.SetAppExtractionState(contentId, AppExtractionState.Extracted));
+            RecordInfo detail;
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.GetRecordDetailInfo(contentId, out detail));
+            Assert.Equal(AppExtractionState.Extracted, detail.AppExtractionState);
+
+            FilePlayer player;
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.CreateFilePlayer(Window, out player, false));
+            ITricPlay trick = player.ITricPlay;
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.Play(contentId, false, null));
+            uint playing, position, duration;
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.GetPlaytimeInfo(out playing, out position, out duration));
+            Assert.Equal(contentId, playing);
+            Assert.True(duration >= 2000, "duration " + duration);
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.SetCurrentPosition(duration / 2));
+            trick.PlayRate = PlayRateType.FastForward_10;
+            Assert.Equal(PlayRateType.FastForward_10, trick.PlayRate);
+            Assert.Equal(1000, PlayRateOf(player));
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.Pause());
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.Play());
+            Assert.Equal(PlayRateType.Normal, trick.PlayRate);
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.Stop());
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.DeleteFilePlayer(player.DeviceID, true));
+
+            lm.SdkRoot.GetIContentControl().DeleteContent(contentId);
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.GetRecordInfoList(null, null, out list));
+            Assert.Empty(list);
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.GetRecordDetailInfo(contentId, out detail));
+            Assert.Equal(DeleteState.Deleted, detail.Metadata.DeleteState);
+        }
+    }
+
+    /// <summary>
+    /// The rate the player handed to the SDK's play control
+    /// </summary>
+    static int PlayRateOf(FilePlayer player)
+    {
+        var control = (IContentPlayControl)typeof(FilePlayer).GetField("m_playControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
+        return control.PlayRate;
+    }
+
+    [Fact]
+    public void SettingWrittenThroughIAppSettingReadsBackAfterRestart()
+    {
+        using (var session = Start())
+        {
+            session.Model.IAppSetting.SkipForwardSec = 45;
+            session.Model.IAppSetting.RecordMode = RecordMode.AVC_M;
+        }
+        using (var session = Start())
+        {
+            Assert.Equal(45u, session.Model.IAppSetting.SkipForwardSec);
+            Assert.Equal(RecordMode.AVC_M, session.Model.IAppSetting.RecordMode);
+        }
+    }
+
+    [Fact]
+    public void InactivateActivateAndDisposeBringTheSdkDownAndUp()
+    {
+        using (var session = Start())
+        {
+            var lm = session.Model;
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.Inactivate());
+            Assert.False(lm.IsSdkInitialized);
+            Assert.Null(lm.SdkRoot);
+            Assert.Null(lm.IProgram);
+            Assert.Equal(AppResult.STATE_NOT_ACTIVATED, lm.Inactivate());
+
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.Activate(new InitParameter()));
+            session.WaitFor(AppEvent.InitializeComplete);
+            Assert.True(lm.IsSdkInitialized);
+            Assert.NotNull(lm.IProgram);
+            Assert.Equal(PixResult.EDTV_ALREADY_INITIALIZED, lm.Activate(new InitParameter()));
+
+            lm.Dispose();
+            session.WaitFor(AppEvent.SdkDisposed);
+            Assert.False(lm.IsSdkInitialized);
+            Assert.Null(lm.SdkRoot);
+        }
+    }
 }
