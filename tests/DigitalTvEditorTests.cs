@@ -76,7 +76,8 @@ public class DigitalTvIntervalListTests
     }
 }
 
-[Collection("DigitalTvReceiver")]
+// One SdkRoot per process: these run in the collection of the model tests, which start one too.
+[Collection(DbFolder.Collection)]
 public class DigitalTvEditorBridgeTests
 {
     /// <summary>

@@ -74,7 +74,8 @@ public sealed class SimulatedReceiver : IDisposable
     }
 }
 
-[Collection("DigitalTvReceiver")]
+// One SdkRoot per process: these run in the collection of the model tests, which start one too.
+[Collection(DbFolder.Collection)]
 public class DigitalTvReceiverTests
 {
     [Fact]
