@@ -1,15 +1,71 @@
 using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using ICSharpCode.SharpZipLib.Tar;
+using Ixtevik.DigitalTV;
+using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
+using Ixtevik.DTV_X.Model.Utility;
+using RecordManageTool;
 using Xunit;
 using Record = Ixtevik.DTV_X.DB.Record;
 
 /// <summary>
-/// RecordManageTool's jobs over a settings store the tests make (DbFolder) and the backup folder
-/// beside it, which these tests empty before and remove after each test.
+/// What the tests give the simulated receiver that its data file cannot: recording partitions in
+/// folders of the test, recordings on them, and a full bad group table.
+/// </summary>
+static class ReceiverInternals
+{
+    static object Current
+    {
+        get { return typeof(SdkRoot).Assembly.GetType("Ixtevik.DigitalTV.Stub.Receiver").GetProperty("Current").GetValue(null); }
+    }
+
+    static IDictionary Table(string name)
+    {
+        return (IDictionary)Current.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Current);
+    }
+
+    static T New<T>(params object[] properties) where T : new()
+    {
+        T item = new T();
+        for (int i = 0; i < properties.Length; i += 2)
+        {
+            typeof(T).GetProperty((string)properties[i]).SetValue(item, properties[i + 1]);
+        }
+        return item;
+    }
+
+    public static void AddPartition(uint partitionId, string path)
+    {
+        Table("Partitions")[partitionId] = New<PartitionInfo>("PartitionId", partitionId, "Path", path + Path.DirectorySeparatorChar, "PartitionType", PartitionType.Recording);
+    }
+
+    public static void AddContent(uint contentId, uint partitionId)
+    {
+        Table("Contents")[contentId] = New<ContentInfo>("ContentId", contentId, "PartitionId", partitionId, "Title", "rec", "DeleteState", DeleteState.Existing);
+        Table("ContentStates")[contentId] = new ContentState();
+    }
+
+    public static void FillBadGroupTable(uint deviceId)
+    {
+        object device = Table("Devices")[deviceId];
+        typeof(DeviceInfo).GetProperty("MaxGroupTableNumber").SetValue(device, 8u);
+        typeof(DeviceInfo).GetProperty("BadGroupTableNumber").SetValue(device, 8u);
+    }
+}
+
+/// <summary>
+/// RecordManageTool's jobs over a settings store the tests make (DbFolder), the backup folder
+/// beside it (emptied before and removed after each test) and the simulated receiver.
 /// </summary>
 [Collection(DbFolder.Collection)]
 public class RecordManageToolTests : IDisposable
@@ -31,7 +87,31 @@ public class RecordManageToolTests : IDisposable
 
     public void Dispose()
     {
+        LayerManager.GetInstance().Dispose();
+        Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", null);
         Directory.Delete(backupFolder, true);
+    }
+
+    /// <summary>
+    /// Starts the SDK over a one-board receiver as the tool does: Program lets a bad group table
+    /// through, the form's Load starts the SDK through ContentMoveTool.
+    /// </summary>
+    LayerManager StartTool()
+    {
+        string data = Path.Combine(backupFolder, "receiver.xml");
+        File.WriteAllText(data, "<Receiver><Device UniqueId=\"46313930000000000000000000000001\" Tuners=\"1\" /></Receiver>");
+        Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", data);
+        typeof(LayerManager).GetField("m_layerManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        DbFolder.NewInstance();
+
+        LayerManager.GetInstance().DoBadGroupTableNumCheck = false;
+        Assert.Equal(0, new ContentMoveTool().Initialize());
+        return LayerManager.GetInstance();
+    }
+
+    static object Call(FormRecordManage form, string method, params object[] args)
+    {
+        return typeof(FormRecordManage).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
     }
 
     static void SetBackupTime(string value)
@@ -120,5 +200,101 @@ public class RecordManageToolTests : IDisposable
         {
             Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", null);
         }
+    }
+
+    unsafe delegate bool DeleteAllContents(int startProgress, int endProgress, bool* keepAlive);
+
+    [Fact]
+    public unsafe void DeleteAllClearsTheRecordingsDBAndTheBackup()
+    {
+        StartTool();
+        Assert.Equal(0, DBManager.GetInstance().SetValue(DBInfo.RecordInfo, 3, Record.IsWatched, new object[] { true }));
+        Backup(DateTime.Now);
+
+        bool keepAlive = false;
+        using (var form = new FormRecordManage())
+        {
+            var deleteAll = (DeleteAllContents)Delegate.CreateDelegate(typeof(DeleteAllContents), form, "DeleteAllContents");
+            Assert.True(deleteAll(0, 100, &keepAlive));
+        }
+        Assert.False(keepAlive);
+        Assert.Empty(Directory.GetFiles(DBManager.GetInstance().RecordInfoDir));
+        Assert.Empty(Directory.GetFiles(backupFolder, "*.tar"));
+    }
+
+    static RunWorkerCompletedEventArgs Move(ContentMoveTool tool, PartitionInfo src, PartitionInfo dst, ConcurrentQueue<ProgressChangedEventArgs> progress, bool abort)
+    {
+        RunWorkerCompletedEventArgs completed = null;
+        var done = new ManualResetEvent(false);
+        Assert.Equal(0, tool.StartMoveContent(src, dst, (s, e) => progress.Enqueue(e), (s, e) => { completed = e; done.Set(); }));
+        if (abort)
+        {
+            tool.AbortMoveContent();
+        }
+        Assert.True(done.WaitOne(30000));
+        return completed;
+    }
+
+    [Fact]
+    public void MoveCarriesTheRecordingFilesToTheOtherPartitionReportingProgressAndACancelStopsIt()
+    {
+        LayerManager model = StartTool();
+        string src = Path.Combine(backupFolder, "D");
+        string dst = Path.Combine(backupFolder, "E");
+        Directory.CreateDirectory(src);
+        Directory.CreateDirectory(dst);
+        ReceiverInternals.AddPartition(11, src);
+        ReceiverInternals.AddPartition(12, dst);
+        ReceiverInternals.AddContent(77, 11);
+        File.WriteAllBytes(Path.Combine(src, "rec77.ts"), new byte[3 * 1024 * 1024 + 5]);
+        File.WriteAllText(Path.Combine(src, "rec77.chapter"), "chapters");
+
+        // The form's Load: every recording partition is a destination, the one with recordings a source.
+        List<PartitionInfo> dstList, srcList;
+        Assert.Equal(0, new ContentMoveTool().GetRecordPartitionList(out dstList, out srcList));
+        Assert.Equal(new uint[] { 11, 12 }, dstList.Select(p => p.PartitionId).OrderBy(id => id));
+        PartitionInfo from = Assert.Single(srcList);
+        PartitionInfo to = dstList.Single(p => p.PartitionId == 12);
+
+        var progress = new ConcurrentQueue<ProgressChangedEventArgs>();
+        var tool = new ContentMoveTool();
+        Assert.True(Move(tool, from, to, progress, true).Cancelled);
+        tool.Uninitialize(false);
+        Assert.Equal(2, Directory.GetFiles(src).Length);
+        Assert.Empty(Directory.GetFiles(dst));
+
+        tool = new ContentMoveTool();
+        RunWorkerCompletedEventArgs result = Move(tool, from, to, progress, false);
+        tool.Uninitialize(false);
+        Assert.False(result.Cancelled);
+        Assert.Equal(0, result.Result);
+        Assert.Empty(Directory.GetFiles(src));
+        Assert.Equal(3 * 1024 * 1024 + 5, new FileInfo(Path.Combine(dst, "rec77.ts")).Length);
+        Assert.Equal("chapters", File.ReadAllText(Path.Combine(dst, "rec77.chapter")));
+        Ixtevik.DTV_X.Model.RecordInfo record;
+        Assert.Equal(0, model.IContent.GetRecordDetailInfo(77, out record));
+        Assert.Equal(12u, record.Metadata.PartitionId);
+        Assert.True(SpinWait.SpinUntil(() => progress.Any(e => e.ProgressPercentage == 100 && ((ContentMoveProgressData)e.UserState).NumberTransferred == 2), 5000));
+        Assert.Contains(progress, e => e.ProgressPercentage > 0 && e.ProgressPercentage < 100);
+    }
+
+    [Fact]
+    public void DeviceResetClearsTheDeviceWhoseBadGroupTableIsFull()
+    {
+        LayerManager model = StartTool();
+        ReceiverInternals.FillBadGroupTable(1);
+
+        // The form's Shown finds the device, the reset's task clears it.
+        Dictionary<uint, DeviceInfo> bgtList;
+        Assert.Equal(0, model.GetBadGroupTableDeviceList(out bgtList));
+        Assert.Equal(new uint[] { 1 }, bgtList.Keys);
+        using (var form = new FormRecordManage())
+        {
+            var task = new ClearBadTableTaskInfo(bgtList, new AutoResetEvent(false), form);
+            Call(form, "ClearBadTableThreadProc", task);
+            Assert.True(task.CompleteEvent.WaitOne(0));
+        }
+        Assert.Equal(0, model.GetBadGroupTableDeviceList(out bgtList));
+        Assert.Empty(bgtList);
     }
 }
