@@ -124,7 +124,14 @@ namespace Ixtevik.DTV_X.Model.Utility
             dstPartitionInfoList = new List<PartitionInfo>();
             srcPartitionInfoList = new List<PartitionInfo>();
 
-            List<PartitionInfo> partitions = LayerManager.GetInstance().IAppSetting.PartitionList;
+            // SDKが起動していない(Initializeが失敗した)場合は一覧を得られない
+            LayerManager layerManager = LayerManager.GetInstance();
+            if ((layerManager.IAppSetting == null) || (layerManager.IContent == null))
+            {
+                return 1;
+            }
+
+            List<PartitionInfo> partitions = layerManager.IAppSetting.PartitionList;
             List<RecordInfo> records;
             if ((partitions == null) || (GetRecords(out records) == false))
             {
