@@ -185,6 +185,19 @@ public class RecordManageToolTests : IDisposable
     }
 
     [Fact]
+    public void TheStoresBackupTimeIsVerifiedAgainstTheNewestBackup()
+    {
+        Assert.True(new BackupTool().VerifyDBBackupTime());
+        Backup(new DateTime(2026, 1, 2, 3, 4, 5));
+        SetBackupTime("20260102030405");
+        Backup(new DateTime(2026, 1, 1, 0, 0, 0));
+        Assert.True(new BackupTool().VerifyDBBackupTime());
+
+        SetBackupTime("20260101000000");
+        Assert.False(new BackupTool().VerifyDBBackupTime());
+    }
+
+    [Fact]
     public void DeviceCountIsTheExitCodeOfTheToolStartedAsTheMainProgramStartsIt()
     {
         string data = Path.Combine(backupFolder, "receiver.xml");
