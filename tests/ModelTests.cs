@@ -71,7 +71,12 @@ public sealed class ModelSession : IDisposable
 
     public void Dispose()
     {
+        // AppSettingController sets up the antenna on a pool thread when it is made (and writes the
+        // settings store there); give it time to finish before the store goes to the next test.
+        Thread.Sleep(300);
         Model.Dispose();
+        // A session stopped before its SDK came up still releases it, so the next session can start.
+        Model.SdkDispose();
         Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", null);
         File.Delete(file);
     }
@@ -84,6 +89,11 @@ public class ModelTests
     /// The video window handle the view would pass
     /// </summary>
     static readonly IntPtr Window = new IntPtr(0x10);
+
+    /// <summary>
+    /// DeviceManager's code for "Capture Device is detached."
+    /// </summary>
+    const int SdkInvoker_DeviceDetached = 81;
 
     public ModelTests(DbFolder folder)
     {
@@ -330,6 +340,94 @@ public class ModelTests
             session.WaitFor(AppEvent.SdkDisposed);
             Assert.False(lm.IsSdkInitialized);
             Assert.Null(lm.SdkRoot);
+        }
+    }
+
+    [Fact]
+    public void SlaveModeStartsWithoutMasterOnlyControlsAndRefusesPlayers()
+    {
+        using (var session = new ModelSession(isSlave: true))
+        {
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.InitializeResult);
+            session.WaitFor(AppEvent.InitializeComplete);
+            var lm = session.Model;
+            Assert.True(lm.IsSlave);
+
+            List<ReceiverMessage> messages;
+            Assert.Equal(AppConst.kProcSlaveNotSupport, lm.IArib.GetMessageList(out messages));
+            ViewRecPlayer player;
+            Assert.NotEqual(PixResult.EDTV_SUCCESS, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false));
+            Assert.Null(player);
+        }
+    }
+
+    [Fact]
+    public void DetachedTunerGivesNoPlayerAndNoRecording()
+    {
+        using (var session = Start(detached: true))
+        {
+            var lm = session.Model;
+            Assert.True(lm.IsSdkTunerDetached);
+            ViewRecPlayer player;
+            Assert.Equal(SdkInvoker_DeviceDetached, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false));
+            Assert.Null(player);
+            Assert.Equal(SdkInvoker_DeviceDetached, lm.IScan.StartChannelScan(BroadcastTypes.TR, AreaCode.Tokyo, true));
+        }
+    }
+
+    [Fact]
+    public void WithTheOnlyTunerRecordingNoSecondPlayerIsCreated()
+    {
+        using (var session = Start(tuners: 1))
+        {
+            var lm = session.Model;
+            var channels = Scan(session, BroadcastTypes.CS, AreaCode.None);
+            RegisterPartition(lm);
+            Assert.True(lm.CanCreatePlayer(PlayerType.ViewRec, false));
+            ViewRecPlayer first;
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.CreateViewRecPlayer(Window, out first, false, false, false, false, false));
+            Assert.Equal(PixResult.EDTV_SUCCESS, first.IRecord.StartRecord(channels[0].ChannelServiceId, ServiceType.TV, false));
+
+            ViewRecPlayer second;
+            Assert.Equal(1, lm.CreateViewRecPlayer(Window, out second, false, false, false, false, false));
+            Assert.Null(second);
+            Assert.Equal(PixResult.EDTV_SUCCESS, first.IRecord.StopRecord());
+        }
+    }
+
+    [Fact]
+    public void OverlappingReservationsAreMarkedAsCompetingAndPastOnesAreRefused()
+    {
+        using (var session = Start())
+        {
+            var channels = Scan(session, BroadcastTypes.TR, AreaCode.Tokyo);
+            IReserve reserve = session.Model.IReserve;
+            ProgramInfo news = Tomorrow(session.Model, channels[0].ChannelServiceId, 19, 0);
+            ProgramInfo science = Tomorrow(session.Model, channels[1].ChannelServiceId, 19, 30);
+            ProgramInfo drama = Tomorrow(session.Model, channels[0].ChannelServiceId, 20, 0);
+
+            uint newsId, scienceId, dramaId;
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.SetProgramReservation(AppReservationType.ProgramRecord, news, AppRepeatType.Once, RecordMode.DR, true, false, -1, 0, out newsId));
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.SetProgramReservation(AppReservationType.ProgramRecord, science, AppRepeatType.Once, RecordMode.DR, true, false, -1, 0, out scienceId));
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.SetTimerReservation(AppReservationType.TimerRecord, channels[0].ChannelServiceId,
+                drama.StartTime, drama.Duration, AppRepeatType.Once, RecordMode.DR, false, "timer", false, 0, out dramaId));
+
+            List<uint> competing;
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.GetDuplicatedReservation(scienceId, out competing));
+            Assert.Equal(new[] { newsId, dramaId }, competing.OrderBy(i => i).ToArray());
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.GetDuplicatedReservation(newsId, out competing));
+            Assert.Equal(new[] { scienceId }, competing.ToArray());
+            ReservationInfoEx info;
+            reserve.GetReservationInfo(newsId, out info);
+            Assert.True(info.IsDuplicatedReservation);
+
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.DeleteReservation(scienceId));
+            reserve.GetReservationInfo(newsId, out info);
+            Assert.False(info.IsDuplicatedReservation);
+
+            uint pastId;
+            Assert.Equal(PixResult.E_PIXERROR_INVALID_ENDTIME, reserve.SetTimerReservation(AppReservationType.TimerRecord, channels[0].ChannelServiceId,
+                DateTime.Now.AddHours(-2), TimeSpan.FromHours(1), AppRepeatType.Once, RecordMode.DR, false, "past", false, 0, out pastId));
         }
     }
 }

@@ -3867,7 +3867,7 @@ namespace Ixtevik.DTV_X.Model
 
             // The per-device table is created on first use for this UniqueId, with every wave
             // marked as supported.
-            if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedLnaCollection) if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
             {
                 IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
                                              new Dictionary<BroadcastTypes, bool>
@@ -3938,7 +3938,7 @@ namespace Ixtevik.DTV_X.Model
         {
             enable = true;
 
-            if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedLnaCollection) if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
             {
                 IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
                                              new Dictionary<BroadcastTypes, bool>
@@ -4047,7 +4047,7 @@ namespace Ixtevik.DTV_X.Model
         /// <returns>戻り値：操作結果</returns>
         public int SetLna(DeviceInfo deviceInfo, BroadcastTypes broadcastTypes, bool enable)
         {
-            if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedLnaCollection) if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
             {
                 IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
                                              new Dictionary<BroadcastTypes, bool>
@@ -4114,7 +4114,7 @@ namespace Ixtevik.DTV_X.Model
         /// <returns>戻り値：操作結果</returns>
         public int SetExternalLna(DeviceInfo deviceInfo, BroadcastTypes broadcastTypes, bool enable)
         {
-            if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedLnaCollection) if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
             {
                 IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
                                              new Dictionary<BroadcastTypes, bool>
@@ -4438,7 +4438,7 @@ namespace Ixtevik.DTV_X.Model
         {
             enable = true;
 
-            if (!IsSupportedAttenuatorCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedAttenuatorCollection) if (!IsSupportedAttenuatorCollection.ContainsKey(deviceInfo.UniqueId))
             {
                 IsSupportedAttenuatorCollection.Add(deviceInfo.UniqueId,
                                                     new Dictionary<BroadcastTypes, bool>
@@ -4501,7 +4501,7 @@ namespace Ixtevik.DTV_X.Model
         /// <returns>戻り値：操作結果</returns>
         public int SetAttenuator(DeviceInfo deviceInfo, BroadcastTypes broadcastTypes, bool enable)
         {
-            if (!IsSupportedAttenuatorCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedAttenuatorCollection) if (!IsSupportedAttenuatorCollection.ContainsKey(deviceInfo.UniqueId))
             {
                 IsSupportedAttenuatorCollection.Add(deviceInfo.UniqueId,
                                                     new Dictionary<BroadcastTypes, bool>
