@@ -435,4 +435,27 @@ public class ModelTests
                 DateTime.Now.AddHours(-2), TimeSpan.FromHours(1), AppRepeatType.Once, RecordMode.DR, false, "past", false, 0, out pastId));
         }
     }
+
+    [Fact]
+    public void SignalLevelIsMeasuredOnAPhysicalChannel()
+    {
+        using (var session = Start())
+        {
+            ISignalLevel level = session.Model.ISignalLevel;
+            Assert.Equal(PixResult.EDTV_SUCCESS, level.Start("M1", BroadcastTypes.TR));
+            Assert.True(level.IsStart());
+            Assert.False(level.IsSelectChannel());
+            Assert.Equal(AppResult.ALREADY_PROCESSING, level.Start(BroadcastTypes.TR));
+
+            Assert.Equal(PixResult.EDTV_SUCCESS, level.SelectChannel(BroadcastTypes.TR, 27));
+            Assert.True(level.IsSelectChannel());
+            SignalParameter signal;
+            Assert.Equal(PixResult.EDTV_SUCCESS, level.GetSignalParameter(out signal));
+            Assert.Equal(3100u, signal.SignalLevel);
+
+            Assert.Equal(PixResult.EDTV_SUCCESS, level.Stop());
+            Assert.False(level.IsStart());
+            Assert.Equal(AppConst.kProcNotDetect, level.Start("no such board", BroadcastTypes.TR));
+        }
+    }
 }

@@ -24,6 +24,18 @@ namespace Ixtevik.DTV_X.Model
         /// <returns>成否判定</returns>
         int Start(string uniqueId);
 
+        /// <summary>指定した放送波を受信できるデバイスでシグナルレベル機能を起動する</summary>
+        int Start(Ixtevik.DigitalTV.Type.BroadcastTypes broadcastTypes);
+
+        /// <summary>指定したボードの、指定した放送波を受信できるデバイスでシグナルレベル機能を起動する</summary>
+        int Start(string uniqueId, Ixtevik.DigitalTV.Type.BroadcastTypes broadcastTypes);
+
+        /// <summary>シグナルレベル機能が起動しているか</summary>
+        bool IsStart();
+
+        /// <summary>選局済みか</summary>
+        bool IsSelectChannel();
+
         /// <summary>
         /// シグナルレベル機能を停止する
         /// </summary>

@@ -3062,6 +3062,24 @@ namespace Ixtevik.DTV_X.Model
 			return DeviceManager.GetInstance().GetDeviceList(out deviceList, DeviceType.Capture, uniqueId);
 		}
 
+		/// <summary>
+		/// ボードのデバイスのうち、指定した放送波 (None ならすべて) を受信できるもの
+		/// </summary>
+		public int GetDeviceList(string uniqueId, out List<DeviceInfo> deviceList, BroadcastTypes types)
+		{
+			int result = GetDeviceList(uniqueId, out deviceList);
+			if (deviceList != null && types != BroadcastTypes.None)
+			{
+				deviceList = deviceList.FindAll(d => (d.SupportBroadcast & (uint)types) != 0);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// 最後にアクティブになったウィンドウ (ビューが設定する)
+		/// </summary>
+		public object LastActivatedWindow { get; set; }
+
 		public WifiRouterSetting GetWifiRouterSetting()
 		{
 			lock (LayerManager.s_syncSdk)

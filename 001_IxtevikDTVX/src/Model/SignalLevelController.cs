@@ -12,6 +12,7 @@ namespace Ixtevik.DTV_X.Model
 	class SignalLevelController : ISignalLevel, IDisposable
 	{
 		private ISignalLevelControl m_signalLevelControl;
+		private bool m_isSelectChannel;
 
 		public void Dispose()
 		{
@@ -43,14 +44,25 @@ namespace Ixtevik.DTV_X.Model
 			if (result == 0)
 			{
 				m_signalLevelControl = control;
+				m_isSelectChannel = false;
 			}
 			return result;
 		}
 
-		/// <summary>
-		/// 指定したボードで測定を始める
-		/// </summary>
 		public int Start(string uniqueId)
+		{
+			return Start(uniqueId, BroadcastTypes.None);
+		}
+
+		public int Start(BroadcastTypes broadcastTypes)
+		{
+			return Start(null, broadcastTypes);
+		}
+
+		/// <summary>
+		/// 指定したボード (null ならどれでも) の、指定した放送波 (None ならどれでも) を受信できるデバイスで測定を始める
+		/// </summary>
+		public int Start(string uniqueId, BroadcastTypes broadcastTypes)
 		{
 			if (m_signalLevelControl != null)
 			{
@@ -62,7 +74,8 @@ namespace Ixtevik.DTV_X.Model
 			{
 				return result;
 			}
-			DeviceInfo device = list.FirstOrDefault(d => d.UniqueId == uniqueId);
+			DeviceInfo device = list.FirstOrDefault(d => (uniqueId == null || d.UniqueId == uniqueId)
+				&& (broadcastTypes == BroadcastTypes.None || (d.SupportBroadcast & (uint)broadcastTypes) != 0));
 			if (device == null)
 			{
 				return AppConst.kProcNotDetect;
@@ -72,8 +85,19 @@ namespace Ixtevik.DTV_X.Model
 			if (result == 0)
 			{
 				m_signalLevelControl = control;
+				m_isSelectChannel = false;
 			}
 			return result;
+		}
+
+		public bool IsStart()
+		{
+			return m_signalLevelControl != null;
+		}
+
+		public bool IsSelectChannel()
+		{
+			return m_signalLevelControl != null && m_isSelectChannel;
 		}
 
 		public int Stop()
@@ -89,14 +113,20 @@ namespace Ixtevik.DTV_X.Model
 		public int SelectChannel(uint channelServiceId)
 		{
 			ISignalLevelControl control = m_signalLevelControl;
-			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("SelectChannel", () => control.SelectChannel(channelServiceId));
+			return Selected((control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("SelectChannel", () => control.SelectChannel(channelServiceId)));
 		}
 
 		public int SelectChannel(BroadcastTypes broadcastTypes, uint physicalChannel)
 		{
 			ISignalLevelControl control = m_signalLevelControl;
-			return (control == null) ? AppConst.kProcFailed
-				: SdkInvoker.Invoke("SelectChannel", () => control.SelectChannel(broadcastTypes, physicalChannel));
+			return Selected((control == null) ? AppConst.kProcFailed
+				: SdkInvoker.Invoke("SelectChannel", () => control.SelectChannel(broadcastTypes, physicalChannel)));
+		}
+
+		private int Selected(int result)
+		{
+			m_isSelectChannel = PixResult.IsSuccess(result);
+			return result;
 		}
 
 		public int GetSignalParameter(out SignalParameter signalParameter)
