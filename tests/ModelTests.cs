@@ -259,7 +259,7 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, recorder.IRecord.StartRecord(channels[0].ChannelServiceId, ServiceType.TV, false));
             uint contentId;
             recorder.IRecord.GetContentId(out contentId);
-            Thread.Sleep(3000);
+            Thread.Sleep(5000);
             Assert.Equal(PixResult.EDTV_SUCCESS, recorder.IRecord.StopRecord());
             lm.DeleteViewRecPlayer(recorder.DeviceID, true);
 
@@ -288,6 +288,22 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Pause());
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Play());
             Assert.Equal(PlayRateType.Normal, trick.PlayRate);
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.Stop());
+
+            // chapters: a second chapter in the middle of the recording
+            int made;
+            var chapters = new IntervalsListModel(contentId, false, out made);
+            Assert.Equal(PixResult.EDTV_SUCCESS, made);
+            chapters.IntervalList.Divide(0, duration / 2);
+            chapters.IntervalList.EnableChapter(1, true);
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.Play(contentId, false, chapters));
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.Pause());
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.SetNextChapterPosition());
+            trick.GetPlaytimeInfo(out playing, out position, out duration);
+            Assert.Equal(chapters.IntervalList[1].StartPosition, position);
+            Assert.Equal(PixResult.EDTV_SUCCESS, trick.SetPreviousChapterPosition());
+            trick.GetPlaytimeInfo(out playing, out position, out duration);
+            Assert.Equal(0u, position);
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Stop());
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.DeleteFilePlayer(player.DeviceID, true));
 

@@ -77,11 +77,6 @@ namespace Ixtevik.DTV_X.Model
 			}
 		}
 
-		public bool IsMaster
-		{
-			get { return m_isMaster; }
-		}
-
 		/// <summary>
 		/// SDK イベントハンドラ (SdkRoot.Initialize に渡す)
 		/// </summary>
@@ -193,10 +188,14 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
-		/// 直近の予約に合わせてアウェイモード要求のタイマーを設定する
+		/// 直近の予約に合わせてアウェイモード要求のタイマーを設定する (マスタープロセスだけが要求する)
 		/// </summary>
 		public void SetTimerForAwayMode()
 		{
+			if (!m_isMaster)
+			{
+				return;
+			}
 			IReserve reserve = LayerManager.GetInstance().IReserve;
 			ReservationInfoEx nearest = (reserve == null) ? null : reserve.GetNearestReservation();
 			StopAwayModeTimer();

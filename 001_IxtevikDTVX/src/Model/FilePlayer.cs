@@ -83,7 +83,19 @@ namespace Ixtevik.DTV_X.Model
 				SdkInvoker.Invoke("GetContentInfo", () => sdkRoot.GetIContentControl().GetContentInfo(contentID), out metadata);
 			}
 
-			int result = Play("Play", p => p.Play(contentID, position));
+			// With an interval list the SDK plays the enabled intervals only (skip play).
+			IntervalList intervals = (intervalsListModel == null) ? null : intervalsListModel.IntervalList;
+			int result = Play("Play", p =>
+			{
+				if (intervals == null)
+				{
+					p.Play(contentID, position);
+				}
+				else
+				{
+					p.Play(contentID, position, intervals);
+				}
+			});
 			if (!PixResult.IsSuccess(result))
 			{
 				return result;

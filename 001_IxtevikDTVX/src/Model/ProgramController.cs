@@ -19,6 +19,11 @@ namespace Ixtevik.DTV_X.Model
 	{
 		private IProgramControl m_programControl;
 
+		/// <summary>
+		/// 直前に取得した裏番組一覧 (放送波と時刻 (分) ごと)
+		/// </summary>
+		private KeyValuePair<string, List<ProgramInfo>> m_competingCache;
+
 		public ProgramController(IProgramControl programControl)
 		{
 			m_programControl = programControl;
@@ -200,17 +205,37 @@ namespace Ixtevik.DTV_X.Model
 
 		public int GetCompetingProgramList(bool cache, out List<ProgramInfo> programList)
 		{
-			return GetProgramListAt(DateTime.Now, BroadcastTypes.None, null, out programList);
+			return GetCompetingProgramList(cache, DateTime.Now, BroadcastTypes.None, out programList);
 		}
 
 		public int GetCompetingProgramList(bool cache, DateTime dateTime, out List<ProgramInfo> programList)
 		{
-			return GetProgramListAt(dateTime, BroadcastTypes.None, null, out programList);
+			return GetCompetingProgramList(cache, dateTime, BroadcastTypes.None, out programList);
 		}
 
 		public int GetCompetingProgramList(bool cache, BroadcastTypes broadcastTypes, out List<ProgramInfo> programList)
 		{
-			return GetProgramListAt(DateTime.Now, broadcastTypes, null, out programList);
+			return GetCompetingProgramList(cache, DateTime.Now, broadcastTypes, out programList);
+		}
+
+		/// <summary>
+		/// 指定時刻に放送中の番組一覧 (cache なら同じ分、同じ放送波の直前の結果を使う)
+		/// </summary>
+		private int GetCompetingProgramList(bool cache, DateTime dateTime, BroadcastTypes broadcastTypes, out List<ProgramInfo> programList)
+		{
+			string key = broadcastTypes + "@" + dateTime.ToString("yyyyMMddHHmm");
+			KeyValuePair<string, List<ProgramInfo>> cached = m_competingCache;
+			if (cache && cached.Key == key)
+			{
+				programList = new List<ProgramInfo>(cached.Value);
+				return PixResult.EDTV_SUCCESS;
+			}
+			int result = GetProgramListAt(dateTime, broadcastTypes, null, out programList);
+			if (PixResult.IsSuccess(result))
+			{
+				m_competingCache = new KeyValuePair<string, List<ProgramInfo>>(key, new List<ProgramInfo>(programList));
+			}
+			return result;
 		}
 
 		/// <summary>
