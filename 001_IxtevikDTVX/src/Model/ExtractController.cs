@@ -65,19 +65,9 @@ namespace Ixtevik.DTV_X.Model
 		public void AbortAllExtract()
 		{
 			IExtractControl control = m_extractControl;
-			IContent content = LayerManager.GetInstance().IContent;
-			List<RecordInfo> list;
-			if (control != null && content != null && PixResult.IsSuccess(content.GetRecordInfoList(null, null, true, out list)))
+			if (control != null)
 			{
-				foreach (RecordInfo info in list)
-				{
-					ExtractState state;
-					if (PixResult.IsSuccess(Call("GetExtractState", c => c.GetExtractState(info.ContentId), out state))
-						&& state == ExtractState.Extracting)
-					{
-						SdkInvoker.Invoke("AbortExtract", () => control.AbortExtract(info.ContentId));
-					}
-				}
+				SdkInvoker.Invoke("AbortAllExtract", () => control.AbortAllExtract());
 			}
 			if (m_process != null)
 			{

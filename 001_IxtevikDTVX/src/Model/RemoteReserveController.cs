@@ -44,16 +44,11 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
-		/// 録画画質の設定をサーバーに送る
+		/// 設定をサーバーと同期する
 		/// </summary>
 		public int StartSettingSync()
 		{
-			AppSettingController setting = LayerManager.GetInstance().IAppSetting as AppSettingController;
-			if (m_commandControl == null || setting == null)
-			{
-				return AppConst.kProcNotSupported;
-			}
-			return setting.SetICommandRecordingQualityParameter(setting.RecordMode);
+			return Call("StartSettingSync", c => c.StartSettingSync());
 		}
 
 		public int GetNextSyncTime(out DateTime nextSyncTime)

@@ -48,26 +48,11 @@ namespace Ixtevik.DTV_X.Model
 			return (creator == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("GetState", () => creator.GetState(contentId), out state);
 		}
 
-		/// <summary>
-		/// 録画が終わっていて、作成中でなければ作成できる
-		/// </summary>
 		public int IsCreatable(uint contentId, out bool isCreatable)
 		{
+			IThumbnailCreator creator = m_thumbnailCreator;
 			isCreatable = false;
-			IContent content = LayerManager.GetInstance().IContent;
-			ThumbnailState state;
-			int result = GetState(contentId, out state);
-			if (!PixResult.IsSuccess(result) || content == null)
-			{
-				return PixResult.IsSuccess(result) ? AppConst.kProcFailed : result;
-			}
-			ContentState contentState = content.GetContentState(contentId);
-			if (contentState == null)
-			{
-				return PixResult.EDTV_ERR_INVALID_ARGUMENT;
-			}
-			isCreatable = !contentState.IsRecording && state != ThumbnailState.TS_CREATING;
-			return PixResult.EDTV_SUCCESS;
+			return (creator == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("IsCreatable", () => creator.IsCreatable(contentId), out isCreatable);
 		}
 
 		public int StartCreate(uint contentId)
