@@ -26,6 +26,11 @@ namespace Ixtevik.DTV_X.Model
             RecordMode recordMode, bool isCheckDuplication, bool isDetachable, int autoRecordReserveConditionId, long iCommandReservationId, out uint reservationId);
         /// <summary>番組予約修正API呼び出し</summary>
         int SetProgramReservation(uint reservationId, AppRepeatType repeatType, RecordMode recordMode, bool isDetachable);
+        /// <summary>番組予約登録 (リレー番組を追従するかを指定する)</summary>
+        int SetProgramReservation(AppReservationType reservationType, ProgramInfo programInfo, AppRepeatType repeatType,
+            RecordMode recordMode, bool isCheckDuplication, bool isDetachable, int autoRecordReserveConditionId, bool isFollowRelayProgram, out uint reservationId);
+        /// <summary>番組予約修正 (リレー番組を追従するかを指定する)</summary>
+        int SetProgramReservation(uint reservationId, AppRepeatType repeatType, RecordMode recordMode, bool isDetachable, bool isFollowRelayProgram);
         /// <summary>繰り返し予約の次の１回を飛ばす</summary>
         int SkipRepeatReservation(uint reservationId);
         /// <summary>予約情報取得API呼び出し</summary>

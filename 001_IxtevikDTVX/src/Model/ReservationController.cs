@@ -225,6 +225,21 @@ namespace Ixtevik.DTV_X.Model
 		public int SetProgramReservation(AppReservationType reservationType, ProgramInfo programInfo, AppRepeatType repeatType,
 			RecordMode recordMode, bool isCheckDuplication, bool isDetachable, int autoRecordReserveConditionId, long iCommandReservationId, out uint reservationId)
 		{
+			return SetProgramReservation(reservationType, programInfo, repeatType, recordMode, isCheckDuplication, isDetachable,
+				autoRecordReserveConditionId, true, iCommandReservationId, out reservationId);
+		}
+
+		public int SetProgramReservation(AppReservationType reservationType, ProgramInfo programInfo, AppRepeatType repeatType,
+			RecordMode recordMode, bool isCheckDuplication, bool isDetachable, int autoRecordReserveConditionId, bool isFollowRelayProgram, out uint reservationId)
+		{
+			return SetProgramReservation(reservationType, programInfo, repeatType, recordMode, isCheckDuplication, isDetachable,
+				autoRecordReserveConditionId, isFollowRelayProgram, 0, out reservationId);
+		}
+
+		private int SetProgramReservation(AppReservationType reservationType, ProgramInfo programInfo, AppRepeatType repeatType,
+			RecordMode recordMode, bool isCheckDuplication, bool isDetachable, int autoRecordReserveConditionId, bool isFollowRelayProgram,
+			long iCommandReservationId, out uint reservationId)
+		{
 			reservationId = 0;
 			if (programInfo == null)
 			{
@@ -261,7 +276,7 @@ namespace Ixtevik.DTV_X.Model
 			info.RecordParameter = new RecordParameter();
 			info.RecordParameter.RecordType = RecordType.Event;
 			info.RecordParameter.TargetId = programInfo.ProgramId;
-			info.RecordParameter.TrackingEvent = true;
+			info.RecordParameter.TrackingEvent = isFollowRelayProgram;
 			info.RecordParameter.ICommandReservationId = iCommandReservationId;
 			result = Call("AddReservation", c => c.AddReservation(info), out reservationId);
 			if (PixResult.IsSuccess(result))
@@ -274,11 +289,28 @@ namespace Ixtevik.DTV_X.Model
 
 		public int SetProgramReservation(uint reservationId, AppRepeatType repeatType, RecordMode recordMode, bool isDetachable)
 		{
+			return SetProgramReservation(reservationId, repeatType, recordMode, isDetachable, null);
+		}
+
+		public int SetProgramReservation(uint reservationId, AppRepeatType repeatType, RecordMode recordMode, bool isDetachable, bool isFollowRelayProgram)
+		{
+			return SetProgramReservation(reservationId, repeatType, recordMode, isDetachable, (bool?)isFollowRelayProgram);
+		}
+
+		/// <summary>
+		/// 番組予約の繰り返し、画質などを変える (isFollowRelayProgram が null ならリレー追従はそのまま)
+		/// </summary>
+		private int SetProgramReservation(uint reservationId, AppRepeatType repeatType, RecordMode recordMode, bool isDetachable, bool? isFollowRelayProgram)
+		{
 			ReservationInfo info;
 			int result = GetWaiting(reservationId, out info);
 			if (!PixResult.IsSuccess(result))
 			{
 				return result;
+			}
+			if (isFollowRelayProgram.HasValue && info.RecordParameter != null)
+			{
+				info.RecordParameter.TrackingEvent = isFollowRelayProgram.Value;
 			}
 			info.RepeatType = (repeatType == AppRepeatType.Once) ? RepeatType.DateTime : RepeatType.Series;
 			result = Call("UpdateReservation", c => c.UpdateReservation(info));
