@@ -125,6 +125,9 @@ namespace Ixtevik.DTV_X.Model
 			return PixResult.EDTV_SUCCESS;
 		}
 
+		/// <summary>
+		/// The controller holds nothing of the SDK; the status file stays for the link service.
+		/// </summary>
 		public void Dispose()
 		{
 		}
