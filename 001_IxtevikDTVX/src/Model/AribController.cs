@@ -43,8 +43,7 @@ namespace Ixtevik.DTV_X.Model
 
 		public int AbortBoardScan()
 		{
-			IBoardScanControl control = m_boardScanControl;
-			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("AbortBoardScan", () => control.AbortBoardScan());
+			return SdkInvoker.Invoke(m_boardScanControl, "AbortBoardScan", c => c.AbortBoardScan());
 		}
 
 		/// <summary>
@@ -62,10 +61,8 @@ namespace Ixtevik.DTV_X.Model
 
 		public int GetBoardList(out List<BoardInfo> boardList)
 		{
-			IBoardScanControl control = m_boardScanControl;
-			ReadOnlyCollection<BoardInfo> list = null;
-			int result = (control == null) ? AppConst.kProcFailed
-				: SdkInvoker.Invoke("GetBoardList", () => control.GetBoardList(), out list);
+			ReadOnlyCollection<BoardInfo> list;
+			int result = SdkInvoker.Invoke(m_boardScanControl, "GetBoardList", c => c.GetBoardList(), out list);
 			boardList = (list == null) ? new List<BoardInfo>() : list.ToList();
 			return result;
 		}

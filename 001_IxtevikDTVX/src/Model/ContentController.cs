@@ -29,9 +29,7 @@ namespace Ixtevik.DTV_X.Model
 
 		private int Call<T>(string name, Func<IContentControl, T> func, out T value)
 		{
-			IContentControl control = m_contentControl;
-			value = default(T);
-			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke(name, () => func(control), out value);
+			return SdkInvoker.Invoke(m_contentControl, name, func, out value);
 		}
 
 		private static T GetDBValue<T>(uint contentId, Record record, T defaultValue)
@@ -169,9 +167,7 @@ namespace Ixtevik.DTV_X.Model
 		/// </summary>
 		public int MoveContentLocation(uint contentId, uint partitionId)
 		{
-			IContentControl control = m_contentControl;
-			return (control == null) ? AppConst.kProcFailed
-				: SdkInvoker.Invoke("MoveContent", () => control.MoveContent(contentId, partitionId));
+			return SdkInvoker.Invoke(m_contentControl, "MoveContent", c => c.MoveContent(contentId, partitionId));
 		}
 	}
 }

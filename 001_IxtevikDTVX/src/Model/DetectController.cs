@@ -22,10 +22,9 @@ namespace Ixtevik.DTV_X.Model
 
 		private int Detect(string name, uint contentId, Func<IDetectControl, IntervalList> func, out IntervalsListModel intervalsListModel)
 		{
-			IDetectControl control = m_detectControl;
 			intervalsListModel = null;
-			IntervalList list = null;
-			int result = (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke(name, () => func(control), out list);
+			IntervalList list;
+			int result = SdkInvoker.Invoke(m_detectControl, name, func, out list);
 			if (PixResult.IsSuccess(result))
 			{
 				intervalsListModel = new IntervalsListModel(contentId, list);

@@ -36,9 +36,7 @@ namespace Ixtevik.DTV_X.Model
 
 		private int Call<T>(string name, Func<IExtractControl, T> func, out T value)
 		{
-			IExtractControl control = m_extractControl;
-			value = default(T);
-			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke(name, () => func(control), out value);
+			return SdkInvoker.Invoke(m_extractControl, name, func, out value);
 		}
 
 		public int GetExtractState(uint contentId, out bool isExtracted, out ExtractState state)
@@ -55,8 +53,7 @@ namespace Ixtevik.DTV_X.Model
 
 		public int DeleteFeatureValue(uint contentId)
 		{
-			IExtractControl control = m_extractControl;
-			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("DeleteFeatureValue", () => control.DeleteFeatureValue(contentId));
+			return SdkInvoker.Invoke(m_extractControl, "DeleteFeatureValue", c => c.DeleteFeatureValue(contentId));
 		}
 
 		/// <summary>

@@ -50,12 +50,7 @@ namespace Ixtevik.DTV_X.Model
 
 		private int Play(string name, Action<IContentPlayControl> action)
 		{
-			IContentPlayControl play = m_playControl;
-			if (play == null)
-			{
-				return AppConst.kProcFailed;
-			}
-			return SdkInvoker.Invoke(name, () => action(play));
+			return SdkInvoker.Invoke(m_playControl, name, action);
 		}
 
 		/// <summary>
@@ -220,13 +215,7 @@ namespace Ixtevik.DTV_X.Model
 
 		public int GetGopPosition(SearchDirection searchDirection, uint position, out uint gopPosition)
 		{
-			IContentPlayControl play = m_playControl;
-			gopPosition = 0;
-			if (play == null)
-			{
-				return AppConst.kProcFailed;
-			}
-			return SdkInvoker.Invoke("GetGopPosition", () => play.GetGopPosition(searchDirection, position), out gopPosition);
+			return SdkInvoker.Invoke(m_playControl, "GetGopPosition", p => p.GetGopPosition(searchDirection, position), out gopPosition);
 		}
 
 		public int SetNextChapterPosition()

@@ -46,23 +46,12 @@ namespace Ixtevik.DTV_X.Model
 
 		protected int Output(string name, Action<IOutputControl> action)
 		{
-			IOutputControl output = m_outputControl;
-			if (output == null)
-			{
-				return AppConst.kProcFailed;
-			}
-			return SdkInvoker.Invoke(name, () => action(output));
+			return SdkInvoker.Invoke(m_outputControl, name, action);
 		}
 
 		protected int Output<T>(string name, Func<IOutputControl, T> func, out T value)
 		{
-			IOutputControl output = m_outputControl;
-			value = default(T);
-			if (output == null)
-			{
-				return AppConst.kProcFailed;
-			}
-			return SdkInvoker.Invoke(name, () => func(output), out value);
+			return SdkInvoker.Invoke(m_outputControl, name, func, out value);
 		}
 
 		#region IOutput

@@ -36,13 +36,7 @@ namespace Ixtevik.DTV_X.Model
 
 		private int Call<T>(string name, Func<IProgramControl, T> func, out T value)
 		{
-			IProgramControl control = m_programControl;
-			value = default(T);
-			if (control == null)
-			{
-				return AppConst.kProcFailed;
-			}
-			return SdkInvoker.Invoke(name, () => func(control), out value);
+			return SdkInvoker.Invoke(m_programControl, name, func, out value);
 		}
 
 		#region チャンネル
@@ -154,12 +148,7 @@ namespace Ixtevik.DTV_X.Model
 
 		public int ClearServiceList()
 		{
-			IProgramControl control = m_programControl;
-			if (control == null)
-			{
-				return AppConst.kProcFailed;
-			}
-			return SdkInvoker.Invoke("ClearServiceList", () => control.ClearServiceList());
+			return SdkInvoker.Invoke(m_programControl, "ClearServiceList", c => c.ClearServiceList());
 		}
 		#endregion
 

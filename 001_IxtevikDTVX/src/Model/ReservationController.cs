@@ -52,15 +52,12 @@ namespace Ixtevik.DTV_X.Model
 
 		private int Call(string name, Action<IReservationControl> action)
 		{
-			IReservationControl control = m_reservationControl;
-			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke(name, () => action(control));
+			return SdkInvoker.Invoke(m_reservationControl, name, action);
 		}
 
 		private int Call<T>(string name, Func<IReservationControl, T> func, out T value)
 		{
-			IReservationControl control = m_reservationControl;
-			value = default(T);
-			return (control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke(name, () => func(control), out value);
+			return SdkInvoker.Invoke(m_reservationControl, name, func, out value);
 		}
 
 		/// <summary>

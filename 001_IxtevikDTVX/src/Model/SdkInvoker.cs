@@ -48,6 +48,20 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
+		/// SDK のコントロールを呼ぶ。コントロールが無い (解放済み、渡されなかった) ときは kProcFailed。
+		/// </summary>
+		public static int Invoke<TControl>(TControl control, string name, Action<TControl> action) where TControl : class
+		{
+			return (control == null) ? AppConst.kProcFailed : Invoke(name, () => action(control));
+		}
+
+		public static int Invoke<TControl, T>(TControl control, string name, Func<TControl, T> func, out T value) where TControl : class
+		{
+			value = default(T);
+			return (control == null) ? AppConst.kProcFailed : Invoke(name, () => func(control), out value);
+		}
+
+		/// <summary>
 		/// SDK の例外を結果コードにする
 		/// </summary>
 		public static int ToResult(string name, Exception e)

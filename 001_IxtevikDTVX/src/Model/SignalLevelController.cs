@@ -112,15 +112,12 @@ namespace Ixtevik.DTV_X.Model
 
 		public int SelectChannel(uint channelServiceId)
 		{
-			ISignalLevelControl control = m_signalLevelControl;
-			return Selected((control == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("SelectChannel", () => control.SelectChannel(channelServiceId)));
+			return Selected(SdkInvoker.Invoke(m_signalLevelControl, "SelectChannel", c => c.SelectChannel(channelServiceId)));
 		}
 
 		public int SelectChannel(BroadcastTypes broadcastTypes, uint physicalChannel)
 		{
-			ISignalLevelControl control = m_signalLevelControl;
-			return Selected((control == null) ? AppConst.kProcFailed
-				: SdkInvoker.Invoke("SelectChannel", () => control.SelectChannel(broadcastTypes, physicalChannel)));
+			return Selected(SdkInvoker.Invoke(m_signalLevelControl, "SelectChannel", c => c.SelectChannel(broadcastTypes, physicalChannel)));
 		}
 
 		private int Selected(int result)
@@ -131,10 +128,7 @@ namespace Ixtevik.DTV_X.Model
 
 		public int GetSignalParameter(out SignalParameter signalParameter)
 		{
-			ISignalLevelControl control = m_signalLevelControl;
-			signalParameter = null;
-			return (control == null) ? AppConst.kProcFailed
-				: SdkInvoker.Invoke("GetSignalParameter", () => control.GetSignalParameter(), out signalParameter);
+			return SdkInvoker.Invoke(m_signalLevelControl, "GetSignalParameter", c => c.GetSignalParameter(), out signalParameter);
 		}
 	}
 }

@@ -37,22 +37,17 @@ namespace Ixtevik.DTV_X.Model
 
 		private int Call(string name, Action<IThumbnailCreator> action)
 		{
-			IThumbnailCreator creator = m_thumbnailCreator;
-			return (creator == null) ? AppConst.kProcFailed : SdkInvoker.Invoke(name, () => action(creator));
+			return SdkInvoker.Invoke(m_thumbnailCreator, name, action);
 		}
 
 		public int GetState(uint contentId, out ThumbnailState state)
 		{
-			IThumbnailCreator creator = m_thumbnailCreator;
-			state = default(ThumbnailState);
-			return (creator == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("GetState", () => creator.GetState(contentId), out state);
+			return SdkInvoker.Invoke(m_thumbnailCreator, "GetState", c => c.GetState(contentId), out state);
 		}
 
 		public int IsCreatable(uint contentId, out bool isCreatable)
 		{
-			IThumbnailCreator creator = m_thumbnailCreator;
-			isCreatable = false;
-			return (creator == null) ? AppConst.kProcFailed : SdkInvoker.Invoke("IsCreatable", () => creator.IsCreatable(contentId), out isCreatable);
+			return SdkInvoker.Invoke(m_thumbnailCreator, "IsCreatable", c => c.IsCreatable(contentId), out isCreatable);
 		}
 
 		public int StartCreate(uint contentId)

@@ -82,12 +82,7 @@ namespace Ixtevik.DTV_X.Model
 
 		private int Channel(string name, Action<IChannelControl> action)
 		{
-			IChannelControl channel = m_channelControl;
-			if (channel == null)
-			{
-				return AppConst.kProcFailed;
-			}
-			return SdkInvoker.Invoke(name, () => action(channel));
+			return SdkInvoker.Invoke(m_channelControl, name, action);
 		}
 
 		#region ITuner
@@ -288,13 +283,7 @@ namespace Ixtevik.DTV_X.Model
 
 		public int GetSignalParameter(out SignalParameter signalParameter)
 		{
-			IChannelControl channel = m_channelControl;
-			signalParameter = null;
-			if (channel == null)
-			{
-				return AppConst.kProcFailed;
-			}
-			return SdkInvoker.Invoke("GetSignalParameter", () => channel.GetSignalParameter(), out signalParameter);
+			return SdkInvoker.Invoke(m_channelControl, "GetSignalParameter", c => c.GetSignalParameter(), out signalParameter);
 		}
 		#endregion
 
