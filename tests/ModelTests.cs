@@ -98,7 +98,7 @@ public class ModelTests
     /// <summary>
     /// DeviceManager's code for "Capture Device is detached."
     /// </summary>
-    const int SdkInvoker_DeviceDetached = 81;
+    const int DeviceDetached = 81;
 
     public ModelTests(DbFolder folder)
     {
@@ -390,9 +390,9 @@ public class ModelTests
             var lm = session.Model;
             Assert.True(lm.IsSdkTunerDetached);
             ViewRecPlayer player;
-            Assert.Equal(SdkInvoker_DeviceDetached, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false));
+            Assert.Equal(DeviceDetached, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false));
             Assert.Null(player);
-            Assert.Equal(SdkInvoker_DeviceDetached, lm.IScan.StartChannelScan(BroadcastTypes.TR, AreaCode.Tokyo, true));
+            Assert.Equal(DeviceDetached, lm.IScan.StartChannelScan(BroadcastTypes.TR, AreaCode.Tokyo, true));
         }
     }
 
