@@ -11,11 +11,6 @@ using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
 using Xunit;
 
-// The model tests start the receiver SDK (one SdkRoot per process, as the receiver tests do) and use the
-// settings store (as the DBManager tests do); the collections are run one after another so that they
-// never hold either at the same time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 /// <summary>
 /// Starts LayerManager over the simulated receiver as the program does (Initialize, then wait for the
 /// SDK's device detection) and stops it again with Dispose; a new LayerManager, EventManager and
