@@ -71,12 +71,8 @@ namespace Ixtevik.DTV_X.Model
 				}
 			}
 
-			ContentInfo metadata = null;
-			SdkRoot sdkRoot = LayerManager.GetInstance().SdkRoot;
-			if (sdkRoot != null)
-			{
-				SdkInvoker.Invoke("GetContentInfo", () => sdkRoot.GetIContentControl().GetContentInfo(contentID), out metadata);
-			}
+			ContentInfo metadata;
+			SdkInvoker.Invoke(LayerManager.GetInstance().SdkRoot, "GetContentInfo", r => r.GetIContentControl().GetContentInfo(contentID), out metadata);
 
 			// With an interval list the SDK plays the enabled intervals only (skip play).
 			IntervalList intervals = (intervalsListModel == null) ? null : intervalsListModel.IntervalList;

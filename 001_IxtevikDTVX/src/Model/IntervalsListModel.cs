@@ -1,7 +1,6 @@
 using System;
 using Ixtevik.DigitalTV;
 using Ixtevik.DTV_X.DB;
-using Ixtevik.Tracer;
 
 namespace Ixtevik.DTV_X.Model
 {
@@ -33,21 +32,12 @@ namespace Ixtevik.DTV_X.Model
 			{
 				return;
 			}
-			try
+			ContentInfo metadata = null;
+			result = SdkInvoker.Invoke(LayerManager.GetInstance().SdkRoot, "GetContentInfo", r => r.GetIContentControl().GetContentInfo(contentId), out metadata);
+			if (PixResult.IsSuccess(result))
 			{
-				SdkRoot sdkRoot = LayerManager.GetInstance().SdkRoot;
-				if (sdkRoot == null)
-				{
-					return;
-				}
-				ContentInfo metadata = sdkRoot.GetIContentControl().GetContentInfo(contentId);
-				this.IntervalList = new IntervalList((uint)metadata.Duration.TotalMilliseconds);
-				result = PixResult.EDTV_SUCCESS;
-			}
-			catch (Exception e)
-			{
-				AppTrace.Error("IntervalsListModel: contentId = " + contentId + ", " + e.Message, "[M:Interval]");
-				result = AppConst.kProcFailed;
+				// The whole recording is one interval; IntervalList refuses one shorter than its minimum.
+				result = SdkInvoker.Invoke("IntervalList", () => new IntervalList((uint)metadata.Duration.TotalMilliseconds), out m_intervalList);
 			}
 		}
 
@@ -62,7 +52,13 @@ namespace Ixtevik.DTV_X.Model
 
 		public uint ContentId { get; private set; }
 
-		public IntervalList IntervalList { get; private set; }
+		private IntervalList m_intervalList;
+
+		public IntervalList IntervalList
+		{
+			get { return m_intervalList; }
+			private set { m_intervalList = value; }
+		}
 
 		public void EnableAllIntervals()
 		{
