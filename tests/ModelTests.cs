@@ -437,6 +437,14 @@ public class ModelTests
             reserve.GetReservationInfo(newsId, out info);
             Assert.True(info.IsDuplicatedReservation);
 
+            List<ReservationInfoEx> onOne;
+            var byChannel = new System.Collections.ObjectModel.Collection<SearchItem> {
+                new SearchItem { SearchLogic = SearchLogic.And, SearchKey = SearchKey.ServiceId, ConditionType = ConditionType.Equal, Value = channels[0].ServiceId } };
+            var latestFirst = new System.Collections.ObjectModel.Collection<SortItem> { new SortItem { SearchKey = SearchKey.StartTime, OrderType = OrderType.Descending } };
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.GetReservationList(byChannel, latestFirst, out onOne));
+            Assert.Equal(new[] { dramaId, newsId }, onOne.Select(r => r.ReservationId).ToArray());
+            Assert.Equal(AppReservationType.TimerRecord, onOne[0].AppReservationType);
+
             Assert.Equal(PixResult.EDTV_SUCCESS, reserve.DeleteReservation(scienceId));
             reserve.GetReservationInfo(newsId, out info);
             Assert.False(info.IsDuplicatedReservation);

@@ -37,5 +37,12 @@ namespace Ixtevik.DigitalTV
         /// Get the reservations in start time order
         /// </summary>
         ReadOnlyCollection<ReservationInfo> GetReservationList();
+
+        /// <summary>
+        /// Get the reservations that meet the search items, sorted by the sort items (start time when none).
+        /// Keys: StartTime, EndTime, Duration, Title / EventName, and the ServiceId, BroadcastType and ServiceName
+        /// of the channel the reservation records.
+        /// </summary>
+        ReadOnlyCollection<ReservationInfo> GetReservationList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems);
     }
 }

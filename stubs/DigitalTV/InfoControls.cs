@@ -224,6 +224,42 @@ namespace Ixtevik.DigitalTV.Stub
             }
         }
 
+        public ReadOnlyCollection<ReservationInfo> GetReservationList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems)
+        {
+            lock (receiver.Sync)
+            {
+                return Search.Apply(receiver.Reservations.Values, searchItems, sortItems, Field).Select(Copy).ToList().AsReadOnly();
+            }
+        }
+
+        /// <summary>
+        /// The value of a search key for a reservation; the channel keys come from the channel it records
+        /// </summary>
+        private object Field(ReservationInfo reservation, SearchKey key)
+        {
+            uint channelServiceId = reservation.RecordParameter.TargetId;
+            ProgramInfo program;
+            if (reservation.RecordParameter.RecordType == RecordType.Event && receiver.Programs.TryGetValue(channelServiceId, out program))
+            {
+                channelServiceId = program.ChannelServiceId;
+            }
+            ChannelInfo channel;
+            receiver.Channels.TryGetValue(channelServiceId, out channel);
+            switch (key)
+            {
+                case SearchKey.StartTime: return reservation.StartTime;
+                case SearchKey.EndTime: return reservation.StartTime + reservation.Duration;
+                case SearchKey.Duration: return reservation.Duration;
+                case SearchKey.EventName:
+                case SearchKey.Title: return reservation.Title;
+                case SearchKey.PrimaryKey: return reservation.ReservationId;
+                case SearchKey.ServiceId: return channel == null ? null : (object)channel.ServiceId;
+                case SearchKey.BroadcastType: return channel == null ? null : (object)channel.BroadcastTypes;
+                case SearchKey.ServiceName: return channel == null ? null : channel.ServiceName;
+                default: return null;
+            }
+        }
+
         private ReservationInfo Get(uint reservationId)
         {
             ReservationInfo reservation;

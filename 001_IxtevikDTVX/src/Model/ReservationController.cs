@@ -338,15 +338,13 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
-		/// 予約一覧 (開始時刻順)
+		/// 検索条件に合う予約の一覧 (並べ替え条件が無ければ開始時刻順)
 		/// </summary>
 		public int GetReservationList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems, out List<ReservationInfoEx> reservationList)
 		{
-			int result = GetAll(out reservationList);
-			if (sortItems != null && sortItems.Any(s => s.SearchKey == SearchKey.StartTime && s.OrderType == OrderType.Descending))
-			{
-				reservationList.Reverse();
-			}
+			ReadOnlyCollection<ReservationInfo> infos;
+			int result = Call("GetReservationList", c => c.GetReservationList(searchItems, sortItems), out infos);
+			reservationList = (infos == null) ? new List<ReservationInfoEx>() : infos.Select(ToEx).ToList();
 			return result;
 		}
 
