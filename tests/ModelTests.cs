@@ -19,7 +19,7 @@ using Xunit;
 public sealed class ModelSession : IDisposable
 {
     const string Data = @"<Receiver>
-  <Device UniqueId='M1' Tuners='{0}' SupportBroadcast='TR BS CS' {1} />
+  <Device UniqueId='M1' Tuners='{0}' SupportBroadcast='{2}' {1} />
   <Channel BroadcastType='TR' Area='Tokyo' PhysicalChannel='27' ServiceId='1024' ServiceType='TV' DigitalNumber='11' RemoteControlNumber='1' Signal='3100' Name='Tokyo One' />
   <Channel BroadcastType='TR' Area='Tokyo' PhysicalChannel='26' ServiceId='1032' ServiceType='TV' DigitalNumber='21' RemoteControlNumber='2' Signal='2900' Name='Tokyo Two' />
   <Channel BroadcastType='CS' PhysicalChannel='2' ServiceId='55' ServiceType='TV' DigitalNumber='55' RemoteControlNumber='5' Signal='1200' Name='CS All Day' />
@@ -34,9 +34,9 @@ public sealed class ModelSession : IDisposable
     public readonly LayerManager Model;
     public readonly int InitializeResult;
 
-    public ModelSession(int tuners = 2, bool detached = false, bool isSlave = false)
+    public ModelSession(int tuners = 2, bool detached = false, bool isSlave = false, string support = "TR BS CS")
     {
-        File.WriteAllText(file, string.Format(Data, tuners, detached ? "Detached='true'" : ""));
+        File.WriteAllText(file, string.Format(Data, tuners, detached ? "Detached='true'" : "", support));
         Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", file);
         Model = NewProcess();
         Model.NotifyAppEvent += (sender, e) => Events.Add(e);
@@ -140,7 +140,7 @@ public class ModelTests
     [Fact]
     public void InitializeBringsTheSdkUpAndCreatesTheControllersOnDeviceDetection()
     {
-        using (var session = new ModelSession())
+        using (var session = new ModelSession(support: "TR BS CS ADTV"))
         {
             Assert.Equal(PixResult.EDTV_SUCCESS, session.InitializeResult);
             session.WaitFor(AppEvent.DeviceDetectionComplete);
@@ -153,6 +153,7 @@ public class ModelTests
                 lm.IPowerMode, lm.ISignalLevel, lm.IExtract, lm.IDetect, lm.IThumbnail, lm.IChapterEditor, lm.IWriter, lm.ISmartSpeaker },
                 Assert.NotNull);
             Assert.Single(lm.AttachedDeviceInfoList);
+            Assert.True(lm.IsSupportADTV());
             Assert.Equal(PixResult.EDTV_ALREADY_INITIALIZED, lm.Initialize(false, new InitParameter(), true));
         }
     }
@@ -368,6 +369,7 @@ public class ModelTests
             session.WaitFor(AppEvent.InitializeComplete);
             var lm = session.Model;
             Assert.True(lm.IsSlave);
+            Assert.False(lm.IsSupportADTV());
 
             List<ReceiverMessage> messages;
             Assert.Equal(AppConst.kProcSlaveNotSupport, lm.IArib.GetMessageList(out messages));

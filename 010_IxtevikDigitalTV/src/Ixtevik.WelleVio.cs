@@ -408,6 +408,10 @@ namespace Ixtevik.DigitalTV.Type
         /// </summary>
         OneSegment = 0x10,
         UHF = 0x20,
+        /// <summary>
+        /// Advanced BS/CS (4K) broadcasting
+        /// </summary>
+        ADTV = 0x40,
     }
 
     /// <summary>

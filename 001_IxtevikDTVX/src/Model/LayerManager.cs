@@ -2908,6 +2908,18 @@ namespace Ixtevik.DTV_X.Model
 			return m_isSupportBS;
 		}
 
+		/// <summary>
+		/// 高度BS/CS (4K) を受信できるデバイスがあるか
+		/// </summary>
+		public bool IsSupportADTV()
+		{
+			lock (LayerManager.s_syncAttachedDeviceInfoList)
+			{
+				return this.AttachedDeviceInfoList != null
+					&& this.AttachedDeviceInfoList.Any(d => (d.SupportBroadcast & (uint)BroadcastTypes.ADTV) != 0);
+			}
+		}
+
 		public bool IsSaveLNAInfo()
 		{
 			return DeviceManager.GetInstance().IsSaveLNAInfo();
