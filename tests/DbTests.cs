@@ -9,7 +9,7 @@ using Record = Ixtevik.DTV_X.DB.Record;
 /// <summary>
 /// DBManager keeps its files in the common application-data folder, which mono fixes at
 /// /usr/share (no environment variable moves it), so the tests work in the real folder
-/// /usr/share/Ixtevik/StationTV_LE: a folder that is there before the tests is moved aside and
+/// under /usr/share (DBManager.GetCommonDataFolder()): a folder that is there before the tests is moved aside and
 /// put back afterwards. Tests that use DBManager join this collection so that they run one by one.
 /// </summary>
 public sealed class DbFolder : IDisposable

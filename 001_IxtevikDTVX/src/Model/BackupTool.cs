@@ -21,7 +21,7 @@ namespace Ixtevik.DTV_X.Model
         internal const string BACKUP_TIME_FORMAT = "yyyyMMddHHmmss";
 
         /// <summary>
-        /// バックアップフォルダ(設定DBのフォルダと並ぶ StationTV_X_Bk)
+        /// バックアップフォルダ(設定DBのフォルダと並ぶ DBManager.BACKUP_DIRECTORY_NAME)
         /// </summary>
         internal static string BackupFolder
         {
