@@ -38,8 +38,17 @@ public class CommandLineToolsTests
     [Fact]
     public void ProcKillerKillsAProcessByName()
     {
-        var sleeper = Process.Start(new ProcessStartInfo("sleep", "60") { UseShellExecute = false });
-        Assert.Equal(0, RunMain("ProcKiller", "sleep-that-is-not-running", sleeper.ProcessName));
+        // A copy of sleep under a name of its own, so that no other process matches.
+        var name = "pk" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        var exe = Path.Combine(NewFolder(), name);
+        File.Copy("/bin/sleep", exe);
+        var sleeper = Process.Start(new ProcessStartInfo(exe, "60") { UseShellExecute = false });
+        // The child takes its name only once it has exec'd.
+        for (int i = 0; i < 100 && Process.GetProcessesByName(name).Length == 0; i++)
+        {
+            System.Threading.Thread.Sleep(50);
+        }
+        Assert.Equal(0, RunMain("ProcKiller", "not-running-" + name, name));
         Assert.True(sleeper.WaitForExit(10000));
     }
 
