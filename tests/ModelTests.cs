@@ -103,9 +103,9 @@ public class ModelTests
     /// <summary>
     /// Starts a session and waits until LayerManager reports the SDK up
     /// </summary>
-    static ModelSession Start(int tuners = 2, bool detached = false)
+    static ModelSession Start(int tuners = 2, bool detached = false, string support = "TR BS CS")
     {
-        var session = new ModelSession(tuners, detached);
+        var session = new ModelSession(tuners, detached, support: support);
         Assert.Equal(PixResult.EDTV_SUCCESS, session.InitializeResult);
         session.WaitFor(AppEvent.InitializeComplete);
         Assert.True(session.Model.IsSdkInitialized);
@@ -154,6 +154,7 @@ public class ModelTests
                 Assert.NotNull);
             Assert.Single(lm.AttachedDeviceInfoList);
             Assert.True(lm.IsSupportADTV());
+            Assert.Equal(new[] { RecordMode.DR }, lm.GetSupportRecordQualityList(BroadcastTypes.ADTV).ToArray());
             Assert.Equal(PixResult.EDTV_ALREADY_INITIALIZED, lm.Initialize(false, new InitParameter(), true));
         }
     }
@@ -327,11 +328,15 @@ public class ModelTests
         {
             session.Model.IAppSetting.SkipForwardSec = 45;
             session.Model.IAppSetting.RecordMode = RecordMode.AVC_M;
+            session.Model.IAppSetting.IsShowRecommend = false;
+            session.Model.IAppSetting.IsCheckedNtv4kService = true;
         }
         using (var session = Start())
         {
             Assert.Equal(45u, session.Model.IAppSetting.SkipForwardSec);
             Assert.Equal(RecordMode.AVC_M, session.Model.IAppSetting.RecordMode);
+            Assert.False(session.Model.IAppSetting.IsShowRecommend);
+            Assert.True(session.Model.IAppSetting.IsCheckedNtv4kService);
         }
     }
 
@@ -410,6 +415,25 @@ public class ModelTests
             Assert.Equal(1, lm.CreateViewRecPlayer(Window, out second, false, false, false, false, false));
             Assert.Null(second);
             Assert.Equal(PixResult.EDTV_SUCCESS, first.IRecord.StopRecord());
+        }
+    }
+
+    [Fact]
+    public void PlayersAndRecordQualitiesFollowTheBroadcastsTheBoardReceives()
+    {
+        using (var session = Start(support: "TR"))
+        {
+            var lm = session.Model;
+            Assert.True(lm.CanCreatePlayer(PlayerType.ViewRec, BroadcastResolution.S_ALL, false));
+            Assert.False(lm.CanCreatePlayer(PlayerType.ViewRec, BroadcastResolution.S_HIGH, false));
+            ViewRecPlayer player;
+            Assert.Equal(1, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false, BroadcastResolution.S_HIGH));
+            Assert.Null(player);
+
+            Assert.Equal(new[] { RecordMode.DR, RecordMode.AVC_H, RecordMode.AVC_M, RecordMode.AVC_L, RecordMode.AVC_LL },
+                lm.GetSupportRecordQualityList(BroadcastTypes.TR).ToArray());
+            Assert.Empty(lm.GetSupportRecordQualityList(BroadcastTypes.BS));
+            Assert.Empty(lm.GetSupportRecordQualityList(BroadcastTypes.ADTV));
         }
     }
 

@@ -796,6 +796,12 @@ namespace Ixtevik.DTV_X.DB
 								m_mSettingInfo.LastCSChannel = (int)obj[0];
 								break;
 
+							case Record.LastADTVChannel :
+								AppTrace.Debug("SetValue: MSettingInfo: LastADTVChannel: " + obj[0],
+									"[DB] [Setting]");
+								m_mSettingInfo.LastADTVChannel = (int)obj[0];
+								break;
+
 							case Record.AutoDataCollect :
 								AppTrace.Debug("SetValue: MSettingInfo: IsAutoDataCollect: " + obj[0],
 									"[DB] [Setting]");
@@ -1075,6 +1081,12 @@ namespace Ixtevik.DTV_X.DB
                                 m_mSettingInfo.IsCognitiveEnable = (bool)obj[0];
                                 break;
 
+                            case Record.IsShowRecommend :
+                                AppTrace.Debug("SetValue: MSettingInfo: IsShowRecommend: " + obj[0],
+                                    "[DB] [Setting]");
+                                m_mSettingInfo.IsShowRecommend = (bool)obj[0];
+                                break;
+
                             case Record.IsSmartSpeakerEnable :
                                 AppTrace.Debug("SetValue: MSettingInfo: IsSmartSpeakerEnable: " + obj[0],
                                     "[DB] [Setting]");
@@ -1116,6 +1128,12 @@ namespace Ixtevik.DTV_X.DB
                                 AppTrace.Debug("SetValue: MSettingInfo: AutoBootSetting: " + obj[0],
                                     "[DB] [Setting]");
                                 m_mSettingInfo.AutoBootSetting = (bool)obj[0];
+                                break;
+
+                            case Record.IsCheckedNtv4kService :
+                                AppTrace.Debug("SetValue: MSettingInfo: IsCheckedNtv4kService: " + obj[0],
+                                    "[DB] [Setting]");
+                                m_mSettingInfo.IsCheckedNtv4kService = (bool)obj[0];
                                 break;
 
 							default :
@@ -1799,6 +1817,11 @@ namespace Ixtevik.DTV_X.DB
 								AppTrace.Debug("GetValue: MSettingInfo: LastCSChannel: " + obj[0],
 									"[DB] [Setting]");
 								break;
+							case Record.LastADTVChannel:
+								obj[0] = m_mSettingInfo.LastADTVChannel;
+								AppTrace.Debug("GetValue: MSettingInfo: LastADTVChannel: " + obj[0],
+									"[DB] [Setting]");
+								break;
 							case Record.AutoDataCollect:
 								obj[0] = m_mSettingInfo.IsAutoDataCollect;
 								AppTrace.Debug("GetValue: MSettingInfo: IsAutoDataCollect: " + obj[0],
@@ -2034,6 +2057,11 @@ namespace Ixtevik.DTV_X.DB
                                 AppTrace.Debug("GetValue: MSettingInfo: IsCognitiveEnable: " + obj[0],
                                     "[DB] [Setting]");
                                 break;
+                            case Record.IsShowRecommend:
+                                obj[0] = m_mSettingInfo.IsShowRecommend;
+                                AppTrace.Debug("GetValue: MSettingInfo: IsShowRecommend: " + obj[0],
+                                    "[DB] [Setting]");
+                                break;
                             case Record.IsSmartSpeakerEnable:
                                 obj[0] = m_mSettingInfo.IsSmartSpeakerEnable;
                                 AppTrace.Debug("GetValue: MSettingInfo: IsSmartSpeakerEnable: " + obj[0],
@@ -2068,6 +2096,11 @@ namespace Ixtevik.DTV_X.DB
                             case Record.AutoBootSetting:
                                 obj[0] = m_mSettingInfo.AutoBootSetting;
                                 AppTrace.Debug("GetValue: MSettingInfo: AutoBootSetting: " + obj[0],
+                                    "[DB] [Setting]");
+                                break;
+                            case Record.IsCheckedNtv4kService:
+                                obj[0] = m_mSettingInfo.IsCheckedNtv4kService;
+                                AppTrace.Debug("GetValue: MSettingInfo: IsCheckedNtv4kService: " + obj[0],
                                     "[DB] [Setting]");
                                 break;
 							default:

@@ -34,6 +34,7 @@ namespace Ixtevik.DTV_X.DB
         public int LastTRChannel;
         public int LastBSChannel;
         public int LastCSChannel;
+        public int LastADTVChannel;
         public bool IsAutoDataCollect;
         public int ChannelServiceID;
         public int VideoComponent;
@@ -81,6 +82,7 @@ namespace Ixtevik.DTV_X.DB
         public bool IsLoginPasswordSaved;
         public bool IsFocusProgramPopup;
         public bool IsCognitiveEnable;
+        public bool IsShowRecommend;
         public bool IsSmartSpeakerEnable;
         public string SmartSpeakerDeviceID;
         public string SmartSpeakerDeviceName;
@@ -88,6 +90,7 @@ namespace Ixtevik.DTV_X.DB
         public string SmartSpeakerTokenCache;
         public bool IsProgramThumbnailEnable;
         public bool AutoBootSetting;
+        public bool IsCheckedNtv4kService;
 
         /// <summary>
         /// Sets every field to its default.
@@ -118,6 +121,7 @@ namespace Ixtevik.DTV_X.DB
             LastTRChannel = int.MaxValue;
             LastBSChannel = int.MaxValue;
             LastCSChannel = int.MaxValue;
+            LastADTVChannel = int.MaxValue;
             IsAutoDataCollect = false;
             ChannelServiceID = int.MaxValue;
             VideoComponent = int.MaxValue;
@@ -165,6 +169,7 @@ namespace Ixtevik.DTV_X.DB
             IsLoginPasswordSaved = false;
             IsFocusProgramPopup = true;
             IsCognitiveEnable = false;
+            IsShowRecommend = true;
             IsSmartSpeakerEnable = false;
             SmartSpeakerDeviceID = null;
             SmartSpeakerDeviceName = null;
@@ -172,6 +177,7 @@ namespace Ixtevik.DTV_X.DB
             SmartSpeakerTokenCache = null;
             IsProgramThumbnailEnable = true;
             AutoBootSetting = false;
+            IsCheckedNtv4kService = false;
         }
     }
 }

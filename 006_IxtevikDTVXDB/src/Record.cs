@@ -78,6 +78,7 @@ namespace Ixtevik.DTV_X.DB
         LastTRChannel,
         LastBSChannel,
         LastCSChannel,
+        LastADTVChannel,
         AutoDataCollect,
         ChannelServiceId,
         VideoComponent,
@@ -125,6 +126,7 @@ namespace Ixtevik.DTV_X.DB
         IsLoginPasswordSaved,
         IsFocusProgramPopup,
         IsCognitiveEnable,
+        IsShowRecommend,
         IsSmartSpeakerEnable,
         SmartSpeakerDeviceID,
         SmartSpeakerDeviceName,
@@ -132,6 +134,7 @@ namespace Ixtevik.DTV_X.DB
         SmartSpeakerTokenCache,
         IsProgramThumbnailEnable,
         AutoBootSetting,
+        IsCheckedNtv4kService,
 
         // ReceiveMessageInfo (ReceiveMessageInfo\<id>.db)
         BroadcastTypes,

@@ -54,6 +54,10 @@ namespace Ixtevik.DTV_X.Model
         /// </summary>
         private const bool IS_PROGRAM_THUMBNAIL_DEFAULT = true;
         /// <summary>
+        /// オススメ番組表示デフォルト設定値
+        /// </summary>
+        private const bool IS_SHOW_RECOMMEND_DEFAULT = true;
+        /// <summary>
         /// 郵便番号値: 不明
         /// </summary>
         private const uint ZIP_CODE_DEFAULT = 0;
@@ -443,6 +447,32 @@ namespace Ixtevik.DTV_X.Model
                             WriteLastChannelInfo(value);
                         });
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// 高度BS/CS Ch取得・設定
+        /// </summary>
+        public ChannelInfo LastADTVChannel
+        {
+            get
+            {
+                // 設定値取得
+                ChannelInfo value;
+                // Same fallback as LastTRChannel, restricted to advanced BS/CS services.
+                if (DB.Get(Record.LastADTVChannel, out value))
+                {
+                    return value;
+                }
+                return GetLastChannel(BroadcastTypes.ADTV);
+            }
+            set
+            {
+                // 設定値保存 (保存と最後に見たチャンネル情報の出力は SetLastChannel が行う)
+                if (value != null)
+                {
+                    SetLastChannel(BroadcastTypes.ADTV, value);
                 }
             }
         }
@@ -2516,6 +2546,50 @@ namespace Ixtevik.DTV_X.Model
         }
 
         /// <summary>
+        /// オススメ番組表示取得・設定
+        /// </summary>
+        public bool IsShowRecommend
+        {
+            get
+            {
+                // 設定値取得
+                bool value;
+                if (DB.Get(Record.IsShowRecommend, out value))
+                {
+                    return value;
+                }
+                return IS_SHOW_RECOMMEND_DEFAULT;
+            }
+            set
+            {
+                // 設定値保存
+                DB.Set(Record.IsShowRecommend, value);
+            }
+        }
+
+        /// <summary>
+        /// 新しい高度BS/CS (4K) サービスの検知を済ませたか取得・設定
+        /// </summary>
+        public bool IsCheckedNtv4kService
+        {
+            get
+            {
+                // 設定値取得
+                bool value;
+                if (DB.Get(Record.IsCheckedNtv4kService, out value))
+                {
+                    return value;
+                }
+                return false;
+            }
+            set
+            {
+                // 設定値保存
+                DB.Set(Record.IsCheckedNtv4kService, value);
+            }
+        }
+
+        /// <summary>
         /// スマートスピーカー有効設定値
         /// </summary>
         public bool IsSmartSpeakerEnable
@@ -3108,6 +3182,9 @@ namespace Ixtevik.DTV_X.Model
                 case BroadcastTypes.CS:
                     isGetLastChannel = DB.Get(Record.LastCSChannel, out lastchannel);
                     break;
+                case BroadcastTypes.ADTV:
+                    isGetLastChannel = DB.Get(Record.LastADTVChannel, out lastchannel);
+                    break;
                 default:
                     return null;
             }
@@ -3180,6 +3257,9 @@ namespace Ixtevik.DTV_X.Model
                     break;
                 case BroadcastTypes.CS:
                     isSetLastChannel = DB.Set(Record.LastCSChannel, lastchannel);
+                    break;
+                case BroadcastTypes.ADTV:
+                    isSetLastChannel = DB.Set(Record.LastADTVChannel, lastchannel);
                     break;
                 default:
                     return;
@@ -5499,6 +5579,24 @@ namespace Ixtevik.DTV_X.Model
         }
 
         /// <summary>
+        /// 放送波ごとの録画可能時間計算
+        /// </summary>
+        /// <param name="broadcastTypes">放送波</param>
+        /// <param name="recordMode">画質モード</param>
+        /// <param name="partition">PartitionInfo</param>
+        /// <param name="recordableTime">出力先パラメーター</param>
+        /// <returns>戻り値（成功：kProcSucceeded　若しくはその他エラーコード）</returns>
+        public int GetAvailableRecordingTime(BroadcastTypes broadcastTypes, RecordMode recordMode, PartitionInfo partition, out TimeSpan recordableTime)
+        {
+            // 高度BS/CS は画質を持たず放送のまま録画するので、DR の記録レートで計算する
+            if ((broadcastTypes & BroadcastTypes.ADTV) != 0)
+            {
+                recordMode = RecordMode.DR;
+            }
+            return GetAvailableRecordingTime(recordMode, partition, out recordableTime);
+        }
+
+        /// <summary>
         /// 記録のバイトレイト取得
         /// </summary>
         /// <param name="recordMode">画質モード</param>
@@ -5575,6 +5673,9 @@ namespace Ixtevik.DTV_X.Model
                     break;
                 case BroadcastTypes.CS:
                     isSetLastChannel = DB.Set(Record.LastCSChannel, UInt32.MaxValue);
+                    break;
+                case BroadcastTypes.ADTV:
+                    isSetLastChannel = DB.Set(Record.LastADTVChannel, UInt32.MaxValue);
                     break;
                 default:
                     return;

@@ -536,6 +536,30 @@ namespace Ixtevik.DTV_X.Model
         }
 
 		/// <summary>
+		/// broadcastTypes のどれかを受信できるデバイスだけを残す
+		/// </summary>
+		public static List<DeviceInfo> FilterByBroadcast(List<DeviceInfo> devices, BroadcastTypes broadcastTypes)
+		{
+			return devices.FindAll(d => (d.SupportBroadcast & (uint)broadcastTypes) != 0);
+		}
+
+		/// <summary>
+		/// 放送解像度の放送を受信できるデバイスだけを残す (S__ と Unknown は絞らない)
+		/// </summary>
+		public static List<DeviceInfo> FilterByResolution(List<DeviceInfo> devices, BroadcastResolution resolution)
+		{
+			switch (resolution)
+			{
+				case BroadcastResolution.S_HIGH:
+					return FilterByBroadcast(devices, BroadcastTypes.ADTV);
+				case BroadcastResolution.S_ALL:
+					return FilterByBroadcast(devices, BroadcastTypes.TR | BroadcastTypes.BS | BroadcastTypes.CS);
+				default:
+					return devices;
+			}
+		}
+
+		/// <summary>
         /// DeviceType、KBからPSL、チューナー でソートを行う処理
 		/// </summary>
         /// <param name="devices">ソート対象のデバイス情報リスト</param>
@@ -889,6 +913,7 @@ namespace Ixtevik.DTV_X.Model
 		/// <param name="forDMSRecord">DMS設定レコードの時はtrue</param>
 		/// <param name="forTranscodeRecord">変換可能なレコードの時はtrue</param>
 		/// <param name="isContract">契約状態の取得</param>
+		/// <param name="resolution">この放送解像度を受信できるデバイスを使う</param>
 		/// <param name="defaultSubtitle">字幕初期設定</param>
         /// <param name="defaultTextsuper">文字スーパー初期設定</param>
         /// <returns>
@@ -901,6 +926,7 @@ namespace Ixtevik.DTV_X.Model
 									 bool forDMSRecord,
 									 bool forTranscodeRecord,
 									 bool isContract,
+									 BroadcastResolution resolution,
                                      CaptionParameter defaultSubtitle,
                                      CaptionParameter defaultTextsuper)
 		{
@@ -911,6 +937,7 @@ namespace Ixtevik.DTV_X.Model
             {
                 return result;
             }
+            deviceList = FilterByResolution(deviceList, resolution);
             if (deviceList.Count <= 0)
             {
                 return 1;

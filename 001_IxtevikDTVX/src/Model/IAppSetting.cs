@@ -17,6 +17,7 @@ namespace Ixtevik.DTV_X.Model
 		ChannelInfo LastTRChannel { get; set; }
 		ChannelInfo LastBSChannel { get; set; }
 		ChannelInfo LastCSChannel { get; set; }
+		ChannelInfo LastADTVChannel { get; set; }
 		VideoRenderer VideoRenderer { get; set; }
 		DualMono DualMono { get; set; }
 		int Volume { get; set; }
@@ -53,6 +54,8 @@ namespace Ixtevik.DTV_X.Model
 		uint LimitCountForAutoRsvContents { get; set; }
 		uint LimitDurationForAutoRsvContents { get; set; }
 		bool IsCognitiveEnable { get; set; }
+		bool IsShowRecommend { get; set; }
+		bool IsCheckedNtv4kService { get; set; }
 		string DBBackupTime { get; set; }
 		void CheckCurrentTime();
 		int GetReceiverCurrentTime(out DateTime receiverCurrentTime);
@@ -69,6 +72,7 @@ namespace Ixtevik.DTV_X.Model
 		void CheckExistUnknownCasContractInfo();
 		int GetAvailableRecordingTime(RecordMode recordMode, out TimeSpan primaryTime, out TimeSpan secondaryTime);
 		int GetAvailableRecordingTime(RecordMode recordMode, PartitionInfo partition, out TimeSpan recordableTime);
+		int GetAvailableRecordingTime(BroadcastTypes broadcastTypes, RecordMode recordMode, PartitionInfo partition, out TimeSpan recordableTime);
 		int SetTranscodeParameter(uint index, XmlDocument xml);
 		int GetTranscodeParameter(uint index, out XmlDocument xml);
 		void NotifyAudioVolumeChanged(int val, bool isMute);

@@ -2653,8 +2653,16 @@ namespace Ixtevik.DTV_X.Model
 
 		public bool CanCreatePlayer(PlayerType type, bool isRetry)
 		{
+			return CanCreatePlayer(type, BroadcastResolution.S__, isRetry);
+		}
+
+		/// <summary>
+		/// プレイヤーを作れるか (resolution の放送を受信できるデバイスで)
+		/// </summary>
+		public bool CanCreatePlayer(PlayerType type, BroadcastResolution resolution, bool isRetry)
+		{
 			AppTrace.Debug("Enter CanCreatePlayer: PlayerType = " + type.ToString()
-				+ ", isRetry = " + isRetry, "[M:]");
+				+ ", resolution = " + resolution + ", isRetry = " + isRetry, "[M:]");
 			
 			bool canCreate = false;
 			if (isRetry)
@@ -2663,7 +2671,7 @@ namespace Ixtevik.DTV_X.Model
 				// failing call blocks the caller for about 4 seconds.
 				for (int i = 0; i < 4; i++)
 				{
-					canCreate = CanCreatePlayerPrivate(type);
+					canCreate = CanCreatePlayerPrivate(type, resolution);
 					if (canCreate) { break; }
 
 					Thread.Sleep(1000);
@@ -2671,7 +2679,7 @@ namespace Ixtevik.DTV_X.Model
 			}
 			else
 			{
-				canCreate = CanCreatePlayerPrivate(type);
+				canCreate = CanCreatePlayerPrivate(type, resolution);
 			}
 
 			AppTrace.Debug("Exit CanCreatePlayer: PlayerType = " + type.ToString()
@@ -2679,7 +2687,7 @@ namespace Ixtevik.DTV_X.Model
 			return canCreate;
 		}
 
-		private bool CanCreatePlayerPrivate(PlayerType type)
+		private bool CanCreatePlayerPrivate(PlayerType type, BroadcastResolution resolution)
 		{
 			AppTrace.Debug("Enter CanCreatePlayerPrivate: PlayerType = " + type.ToString(), "[M:]");
 
@@ -2703,6 +2711,7 @@ namespace Ixtevik.DTV_X.Model
 					return false;
 				}
 
+				deviceList = DeviceManager.FilterByResolution(deviceList, resolution);
 				if (deviceList.Count > 0)
 				{
 					AppTrace.Debug("Exit CanCreatePlayerPrivate", "[M:]");
@@ -2824,6 +2833,14 @@ namespace Ixtevik.DTV_X.Model
 		#region Player and device API
 		public int CreateViewRecPlayer(IntPtr videoWndHandle, out ViewRecPlayer viewRecPlayer, bool isForcedFullSoft, bool isVideoEncodeTypeThrough, bool forDMSRecord, bool forTranscodeRecord, bool isContract)
 		{
+			return CreateViewRecPlayer(videoWndHandle, out viewRecPlayer, isForcedFullSoft, isVideoEncodeTypeThrough, forDMSRecord, forTranscodeRecord, isContract, BroadcastResolution.S__);
+		}
+
+		/// <summary>
+		/// ビュー/レック プレーヤーを resolution の放送を受信できるデバイスで作る
+		/// </summary>
+		public int CreateViewRecPlayer(IntPtr videoWndHandle, out ViewRecPlayer viewRecPlayer, bool isForcedFullSoft, bool isVideoEncodeTypeThrough, bool forDMSRecord, bool forTranscodeRecord, bool isContract, BroadcastResolution resolution)
+		{
 			viewRecPlayer = null;
 
 			lock (LayerManager.s_syncSdk)
@@ -2836,7 +2853,7 @@ namespace Ixtevik.DTV_X.Model
 			}
 
 			return DeviceManager.GetInstance().CreateViewRecPlayer(videoWndHandle, out viewRecPlayer, isForcedFullSoft, isVideoEncodeTypeThrough,
-				forDMSRecord, forTranscodeRecord, isContract, DefaultSubtitle, DefaultTextsuper);
+				forDMSRecord, forTranscodeRecord, isContract, resolution, DefaultSubtitle, DefaultTextsuper);
 		}
 
 		public int CreateViewRecPlayer(IntPtr videoWndHandle, out ViewRecPlayer viewRecPlayer, uint deviceId, bool isForcedFullSoft, bool isVideoEncodeTypeThrough)
@@ -2913,11 +2930,51 @@ namespace Ixtevik.DTV_X.Model
 		/// </summary>
 		public bool IsSupportADTV()
 		{
+			return IsSupportBroadcast(BroadcastTypes.ADTV);
+		}
+
+		/// <summary>
+		/// 接続されたデバイスのどれかが broadcastTypes のどれかを受信できるか
+		/// </summary>
+		private bool IsSupportBroadcast(BroadcastTypes broadcastTypes)
+		{
 			lock (LayerManager.s_syncAttachedDeviceInfoList)
 			{
 				return this.AttachedDeviceInfoList != null
-					&& this.AttachedDeviceInfoList.Any(d => (d.SupportBroadcast & (uint)BroadcastTypes.ADTV) != 0);
+					&& DeviceManager.FilterByBroadcast(this.AttachedDeviceInfoList.ToList(), broadcastTypes).Count > 0;
 			}
+		}
+
+		/// <summary>
+		/// 放送波の番組を録画するときに選べる画質 (受信できるデバイスがなければ空)
+		/// </summary>
+		public List<RecordMode> GetSupportRecordQualityList(BroadcastTypes broadcastTypes)
+		{
+			List<RecordMode> list = new List<RecordMode>();
+			if (!IsSupportBroadcast(broadcastTypes))
+			{
+				return list;
+			}
+
+			// 高度BS/CS は放送波ごとの画質を持たないので、放送のまま (DR) だけ
+			if ((broadcastTypes & BroadcastTypes.ADTV) != 0)
+			{
+				list.Add(RecordMode.DR);
+				return list;
+			}
+
+			// DR_FALLBACK は選ぶものではない (DR 録画できないときの代わり)
+			list.AddRange(new RecordMode[] { RecordMode.DR, RecordMode.AVC_H, RecordMode.AVC_M, RecordMode.AVC_L, RecordMode.AVC_LL });
+			if (AppConfig.IsWirelessTuner && !AppConfig.IsEnableDRModeInWirelessTuner)
+			{
+				list.Remove(RecordMode.DR);
+			}
+			// GR を外す構成では長時間モードは HL (AVC_L) だけ
+			if (AppConfig.GetDisabledRecMode == DisabledRecMode.GR)
+			{
+				list.Remove(RecordMode.AVC_LL);
+			}
+			return list;
 		}
 
 		public bool IsSaveLNAInfo()
@@ -3082,7 +3139,7 @@ namespace Ixtevik.DTV_X.Model
 			int result = GetDeviceList(uniqueId, out deviceList);
 			if (deviceList != null && types != BroadcastTypes.None)
 			{
-				deviceList = deviceList.FindAll(d => (d.SupportBroadcast & (uint)types) != 0);
+				deviceList = DeviceManager.FilterByBroadcast(deviceList, types);
 			}
 			return result;
 		}

@@ -156,6 +156,9 @@ namespace Ixtevik.DTV_X.Model
 				case BroadcastTypes.CS:
 					setting.LastCSChannel = info;
 					break;
+				case BroadcastTypes.ADTV:
+					setting.LastADTVChannel = info;
+					break;
 			}
 			setting.LastBroadcastType = info.BroadcastTypes;
 		}
@@ -251,6 +254,7 @@ namespace Ixtevik.DTV_X.Model
 				case BroadcastTypes.TR: channelInfo = setting.LastTRChannel; break;
 				case BroadcastTypes.BS: channelInfo = setting.LastBSChannel; break;
 				case BroadcastTypes.CS: channelInfo = setting.LastCSChannel; break;
+				case BroadcastTypes.ADTV: channelInfo = setting.LastADTVChannel; break;
 			}
 			if (channelInfo == null)
 			{

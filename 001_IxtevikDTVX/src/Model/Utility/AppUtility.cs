@@ -1,4 +1,6 @@
+using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model.Utility.Volume;
+using Ixtevik.DTV_X.Types;
 
 namespace Ixtevik.DTV_X.Model
 {
@@ -26,6 +28,22 @@ namespace Ixtevik.DTV_X.Model
 				return SDK_MAX_VOLUME;
 			}
 			return (uint)(appVolume * SDK_MAX_VOLUME / VolumeUtility.MaxVolume);
+		}
+
+		/// <summary>
+		/// チャンネルの放送波からその放送解像度を求める
+		/// </summary>
+		public static BroadcastResolution ConvertBroadcastTypesToResolution(BroadcastTypes broadcastTypes)
+		{
+			if ((broadcastTypes & BroadcastTypes.ADTV) != 0)
+			{
+				return BroadcastResolution.S_HIGH;
+			}
+			if (broadcastTypes == BroadcastTypes.None)
+			{
+				return BroadcastResolution.Unknown;
+			}
+			return BroadcastResolution.S_ALL;
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Win32;
 using Ixtevik.Tracer;
+using Ixtevik.DTV_X.DB;
 
 namespace Ixtevik.DTV_X.Model.Utility
 {
@@ -15,11 +16,11 @@ namespace Ixtevik.DTV_X.Model.Utility
 	}
 
 	/// <summary>
-	/// アプリのレジストリキー (HKCU\SOFTWARE\IXTEVIK\StationTV_X) の読み書き
+	/// アプリのレジストリキー (HKCU\SOFTWARE\会社名\アプリケーション名、DBManager の定数) の読み書き
 	/// </summary>
 	public static class RegistryUtility
 	{
-		private const string APP_SUB_KEY = @"SOFTWARE\IXTEVIK\StationTV_X";
+		private const string APP_SUB_KEY = @"SOFTWARE\" + DBManager.COMPANY_NAME + @"\" + DBManager.APPLI_NAME;
 
 		/// <summary>
 		/// アプリのキーから値を読む。無いときは default(T)。
