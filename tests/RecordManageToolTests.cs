@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,51 +16,6 @@ using Ixtevik.DTV_X.Model.Utility;
 using RecordManageTool;
 using Xunit;
 using Record = Ixtevik.DTV_X.DB.Record;
-
-/// <summary>
-/// What the tests give the simulated receiver that its data file cannot: recording partitions in
-/// folders of the test, recordings on them, and a full bad group table.
-/// </summary>
-static class ReceiverInternals
-{
-    static object Current
-    {
-        get { return typeof(SdkRoot).Assembly.GetType("Ixtevik.DigitalTV.Stub.Receiver").GetProperty("Current").GetValue(null); }
-    }
-
-    static IDictionary Table(string name)
-    {
-        return (IDictionary)Current.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Current);
-    }
-
-    static T New<T>(params object[] properties) where T : new()
-    {
-        T item = new T();
-        for (int i = 0; i < properties.Length; i += 2)
-        {
-            typeof(T).GetProperty((string)properties[i]).SetValue(item, properties[i + 1]);
-        }
-        return item;
-    }
-
-    public static void AddPartition(uint partitionId, string path)
-    {
-        Table("Partitions")[partitionId] = New<PartitionInfo>("PartitionId", partitionId, "Path", path + Path.DirectorySeparatorChar, "PartitionType", PartitionType.Recording);
-    }
-
-    public static void AddContent(uint contentId, uint partitionId)
-    {
-        Table("Contents")[contentId] = New<ContentInfo>("ContentId", contentId, "PartitionId", partitionId, "Title", "rec", "DeleteState", DeleteState.Existing);
-        Table("ContentStates")[contentId] = new ContentState();
-    }
-
-    public static void FillBadGroupTable(uint deviceId)
-    {
-        object device = Table("Devices")[deviceId];
-        typeof(DeviceInfo).GetProperty("MaxGroupTableNumber").SetValue(device, 8u);
-        typeof(DeviceInfo).GetProperty("BadGroupTableNumber").SetValue(device, 8u);
-    }
-}
 
 /// <summary>
 /// RecordManageTool's jobs over a settings store the tests make (DbFolder), the backup folder
@@ -93,13 +47,14 @@ public class RecordManageToolTests : IDisposable
     }
 
     /// <summary>
-    /// Starts the SDK over a one-board receiver as the tool does: Program lets a bad group table
-    /// through, the form's Load starts the SDK through ContentMoveTool.
+    /// Starts the SDK over the receiver the data file describes (devices and partitions in the
+    /// backup folder) as the tool does: Program lets a bad group table through, the form's Load
+    /// starts the SDK through ContentMoveTool.
     /// </summary>
-    LayerManager StartTool()
+    LayerManager StartTool(string receiver)
     {
         string data = Path.Combine(backupFolder, "receiver.xml");
-        File.WriteAllText(data, "<Receiver><Device UniqueId=\"46313930000000000000000000000001\" Tuners=\"1\" /></Receiver>");
+        File.WriteAllText(data, "<Receiver>" + receiver + "</Receiver>");
         Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", data);
         typeof(LayerManager).GetField("m_layerManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DbFolder.NewInstance();
@@ -220,7 +175,7 @@ public class RecordManageToolTests : IDisposable
     [Fact]
     public unsafe void DeleteAllClearsTheRecordingsDBAndTheBackup()
     {
-        StartTool();
+        StartTool("<Device UniqueId='46313930000000000000000000000001' />");
         Assert.Equal(0, DBManager.GetInstance().SetValue(DBInfo.RecordInfo, 3, Record.IsWatched, new object[] { true }));
         Backup(DateTime.Now);
 
@@ -251,23 +206,21 @@ public class RecordManageToolTests : IDisposable
     [Fact]
     public void MoveCarriesTheRecordingFilesToTheOtherPartitionReportingProgressAndACancelStopsIt()
     {
-        LayerManager model = StartTool();
         string src = Path.Combine(backupFolder, "D");
         string dst = Path.Combine(backupFolder, "E");
         Directory.CreateDirectory(src);
         Directory.CreateDirectory(dst);
-        ReceiverInternals.AddPartition(11, src);
-        ReceiverInternals.AddPartition(12, dst);
-        ReceiverInternals.AddContent(77, 11);
-        File.WriteAllBytes(Path.Combine(src, "rec77.ts"), new byte[3 * 1024 * 1024 + 5]);
-        File.WriteAllText(Path.Combine(src, "rec77.chapter"), "chapters");
+        LayerManager model = StartTool("<Device UniqueId='A' /><Partition Path='D'><Content Title='rec' /></Partition><Partition Path='E' />");
+        File.WriteAllBytes(Path.Combine(src, "rec1.ts"), new byte[3 * 1024 * 1024 + 5]);
+        File.WriteAllText(Path.Combine(src, "rec1.chapter"), "chapters");
 
         // The form's Load: every recording partition is a destination, the one with recordings a source.
         List<PartitionInfo> dstList, srcList;
         Assert.Equal(0, new ContentMoveTool().GetRecordPartitionList(out dstList, out srcList));
-        Assert.Equal(new uint[] { 11, 12 }, dstList.Select(p => p.PartitionId).OrderBy(id => id));
+        Assert.Equal(new[] { src, dst }, dstList.Select(p => p.Path.TrimEnd(Path.DirectorySeparatorChar)).OrderBy(p => p));
         PartitionInfo from = Assert.Single(srcList);
-        PartitionInfo to = dstList.Single(p => p.PartitionId == 12);
+        Assert.Equal(src, from.Path.TrimEnd(Path.DirectorySeparatorChar));
+        PartitionInfo to = dstList.Single(p => p != from);
 
         var progress = new ConcurrentQueue<ProgressChangedEventArgs>();
         var tool = new ContentMoveTool();
@@ -282,11 +235,11 @@ public class RecordManageToolTests : IDisposable
         Assert.False(result.Cancelled);
         Assert.Equal(0, result.Result);
         Assert.Empty(Directory.GetFiles(src));
-        Assert.Equal(3 * 1024 * 1024 + 5, new FileInfo(Path.Combine(dst, "rec77.ts")).Length);
-        Assert.Equal("chapters", File.ReadAllText(Path.Combine(dst, "rec77.chapter")));
-        Ixtevik.DTV_X.Model.RecordInfo record;
-        Assert.Equal(0, model.IContent.GetRecordDetailInfo(77, out record));
-        Assert.Equal(12u, record.Metadata.PartitionId);
+        Assert.Equal(3 * 1024 * 1024 + 5, new FileInfo(Path.Combine(dst, "rec1.ts")).Length);
+        Assert.Equal("chapters", File.ReadAllText(Path.Combine(dst, "rec1.chapter")));
+        List<Ixtevik.DTV_X.Model.RecordInfo> records;
+        Assert.Equal(0, model.IContent.GetRecordInfoList(null, null, out records));
+        Assert.Equal(to.PartitionId, Assert.Single(records).Metadata.PartitionId);
         Assert.True(SpinWait.SpinUntil(() => progress.Any(e => e.ProgressPercentage == 100 && ((ContentMoveProgressData)e.UserState).NumberTransferred == 2), 5000));
         Assert.Contains(progress, e => e.ProgressPercentage > 0 && e.ProgressPercentage < 100);
     }
@@ -294,8 +247,7 @@ public class RecordManageToolTests : IDisposable
     [Fact]
     public void DeviceResetClearsTheDeviceWhoseBadGroupTableIsFull()
     {
-        LayerManager model = StartTool();
-        ReceiverInternals.FillBadGroupTable(1);
+        LayerManager model = StartTool("<Device UniqueId='A' BadGroupTableNumber='8' MaxGroupTableNumber='8' /><Device UniqueId='B' BadGroupTableNumber='3' MaxGroupTableNumber='8' />");
 
         // The form's Shown finds the device, the reset's task clears it.
         Dictionary<uint, DeviceInfo> bgtList;

@@ -1,5 +1,6 @@
 // Stand-in for the receiver's settings store (IConfig): keeps the values in memory for the life of
-// the SdkRoot; partitions are the ready fixed drives of this machine.
+// the SdkRoot; partitions are the data file's partition folders, registered from the start, or when
+// it names none, the ready fixed drives of this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,6 +34,13 @@ namespace Ixtevik.DigitalTV.Stub
         public Config(Receiver receiver)
         {
             this.receiver = receiver;
+            if (receiver.Data.Partitions.Count > 0)
+            {
+                foreach (PartitionInfo found in SearchPartition())
+                {
+                    Register(found);
+                }
+            }
         }
 
         internal uint BitrateForH264Preview { get; private set; }
@@ -159,12 +167,20 @@ namespace Ixtevik.DigitalTV.Stub
         }
 
         /// <summary>
-        /// The ready fixed drives, all usable for recording; a registered one carries its partition
-        /// ID, the others 0
+        /// The data file's partition folders, else the ready fixed drives, all usable for recording;
+        /// a registered one carries its partition ID, the others 0
         /// </summary>
         public PartitionInfo[] SearchPartition()
         {
             List<PartitionInfo> result = new List<PartitionInfo>();
+            foreach (CataloguePartition partition in receiver.Data.Partitions)
+            {
+                result.Add(Found(partition.Path, new DriveInfo(Path.GetPathRoot(partition.Path))));
+            }
+            if (result.Count > 0)
+            {
+                return result.ToArray();
+            }
             foreach (DriveInfo drive in DriveInfo.GetDrives())
             {
                 try
@@ -173,19 +189,7 @@ namespace Ixtevik.DigitalTV.Stub
                     {
                         continue;
                     }
-                    string path = drive.RootDirectory.FullName;
-                    PartitionInfo registered;
-                    lock (receiver.Sync)
-                    {
-                        registered = receiver.Partitions.Values.FirstOrDefault(p => p.Path == path);
-                    }
-                    result.Add(new PartitionInfo
-                    {
-                        PartitionId = registered != null ? registered.PartitionId : 0,
-                        Path = path,
-                        PartitionType = PartitionType.Recording,
-                        TotalSize = (ulong)drive.TotalSize,
-                    });
+                    result.Add(Found(drive.RootDirectory.FullName, drive));
                 }
                 catch (IOException)
                 {
@@ -197,9 +201,22 @@ namespace Ixtevik.DigitalTV.Stub
             return result.ToArray();
         }
 
-        /// <summary>
-        /// The first partition registered becomes the primary one
-        /// </summary>
+        private PartitionInfo Found(string path, DriveInfo drive)
+        {
+            PartitionInfo registered;
+            lock (receiver.Sync)
+            {
+                registered = receiver.Partitions.Values.FirstOrDefault(p => p.Path == path);
+            }
+            return new PartitionInfo
+            {
+                PartitionId = registered != null ? registered.PartitionId : 0,
+                Path = path,
+                PartitionType = PartitionType.Recording,
+                TotalSize = (ulong)drive.TotalSize,
+            };
+        }
+
         public void RegisterPartition(char driveLetter)
         {
             PartitionInfo found = SearchPartition().FirstOrDefault(p => char.ToUpperInvariant(p.Path[0]) == char.ToUpperInvariant(driveLetter));
@@ -210,16 +227,24 @@ namespace Ixtevik.DigitalTV.Stub
                 {
                     throw new ArgumentOutOfRangeException("driveLetter");
                 }
-                if (found.PartitionId != 0)
-                {
-                    return;
-                }
-                found.PartitionId = nextPartitionId++;
-                receiver.Partitions.Add(found.PartitionId, found);
-                if (primaryPartitionId == UInt32.MaxValue)
-                {
-                    primaryPartitionId = found.PartitionId;
-                }
+                Register(found);
+            }
+        }
+
+        /// <summary>
+        /// The first partition registered becomes the primary one
+        /// </summary>
+        private void Register(PartitionInfo found)
+        {
+            if (found.PartitionId != 0)
+            {
+                return;
+            }
+            found.PartitionId = nextPartitionId++;
+            receiver.Partitions.Add(found.PartitionId, found);
+            if (primaryPartitionId == UInt32.MaxValue)
+            {
+                primaryPartitionId = found.PartitionId;
             }
         }
 

@@ -73,7 +73,12 @@ namespace Ixtevik.DigitalTV.Stub
         {
             lock (receiver.Sync)
             {
-                receiver.GetDevice(deviceId).BadGroupTableNumber = 0;
+                // The table is the board's: every tuner of the board is cleared
+                string uniqueId = receiver.GetDevice(deviceId).UniqueId;
+                foreach (DeviceInfo device in receiver.Devices.Values.Where(d => d.UniqueId == uniqueId))
+                {
+                    device.BadGroupTableNumber = 0;
+                }
             }
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for the receiver hardware and the native DTV SDK under the Ixtevik.DigitalTV
 // interfaces: one simulated receiver per SdkRoot. It keeps devices, channels, programmes,
-// reservations, contents, partitions and settings in memory, takes what it receives from its data
-// file (ReceiverData) and raises the SDK events, in order, on its own event thread.
+// reservations, contents, partitions and settings in memory, takes what it receives and holds
+// (devices, partitions and their recordings) from its data file (ReceiverData) and raises the SDK events, in order, on its own event thread.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -86,10 +86,27 @@ namespace Ixtevik.DigitalTV.Stub
                         IsDetached = board.Detached,
                         RemainRecordNumber = 1,
                         MaxRecordNumber = 1,
-                        BadGroupTableNumber = 0,
-                        MaxGroupTableNumber = 0,
+                        BadGroupTableNumber = board.BadGroupTableNumber,
+                        MaxGroupTableNumber = board.MaxGroupTableNumber,
                         DriverVersion = board.DriverVersion,
                     });
+                }
+            }
+            foreach (CataloguePartition partition in data.Partitions)
+            {
+                uint partitionId = Partitions.Values.First(p => p.Path == partition.Path).PartitionId;
+                foreach (string title in partition.Contents)
+                {
+                    Contents.Add(nextContentId, new ContentInfo
+                    {
+                        ContentId = nextContentId,
+                        Title = title,
+                        PartitionId = partitionId,
+                        RecordState = RecordState.Success,
+                        RecordErrorState = RecordErrorState.Success,
+                        DeleteState = DeleteState.Existing,
+                    });
+                    ContentStates.Add(nextContentId++, new ContentState());
                 }
             }
             uint mailId = 1;

@@ -1,5 +1,6 @@
 // Stand-in for the receiver hardware's broadcast: reads the channels, programmes, devices,
-// bulletin boards and mails of the simulated receiver from its data file (receiver.xml beside
+// recording partitions with their recordings, bulletin boards and mails of the simulated receiver
+// from its data file (receiver.xml beside
 // Ixtevik.DigitalTV.dll, or the file the DigitalTvDataFile appSettings key or the
 // IXTEVIK_DTV_DATA environment variable names).
 using System;
@@ -47,6 +48,17 @@ namespace Ixtevik.DigitalTV.Stub
         public uint SupportBroadcast;
         public bool Detached;
         public string DriverVersion;
+        public uint BadGroupTableNumber;
+        public uint MaxGroupTableNumber;
+    }
+
+    /// <summary>
+    /// A recording partition: a folder standing in for a drive, and the titles of the recordings on it
+    /// </summary>
+    internal class CataloguePartition
+    {
+        public string Path;
+        public List<string> Contents;
     }
 
     internal class ReceiverData
@@ -57,6 +69,7 @@ namespace Ixtevik.DigitalTV.Stub
         public readonly List<CatalogueBoard> Boards = new List<CatalogueBoard>();
         public readonly List<CatalogueChannel> Channels = new List<CatalogueChannel>();
         public readonly List<CatalogueProgram> Programs = new List<CatalogueProgram>();
+        public readonly List<CataloguePartition> Partitions = new List<CataloguePartition>();
         public readonly List<BoardInfo> BulletinBoards = new List<BoardInfo>();
         public readonly List<string> Mails = new List<string>();
 
@@ -104,6 +117,8 @@ namespace Ixtevik.DigitalTV.Stub
                     SupportBroadcast = (uint)ParseBroadcastTypes((string)e.Attribute("SupportBroadcast") ?? "TR"),
                     Detached = (bool?)e.Attribute("Detached") ?? false,
                     DriverVersion = (string)e.Attribute("DriverVersion") ?? string.Empty,
+                    BadGroupTableNumber = (uint?)e.Attribute("BadGroupTableNumber") ?? 0,
+                    MaxGroupTableNumber = (uint?)e.Attribute("MaxGroupTableNumber") ?? 0,
                 });
             }
             foreach (XElement e in root.Elements("Channel"))
@@ -145,6 +160,16 @@ namespace Ixtevik.DigitalTV.Stub
                     Genre = ParseByte((string)e.Attribute("Genre") ?? "0xff"),
                     Name = (string)e.Attribute("Name") ?? string.Empty,
                     Description = (string)e.Attribute("Description") ?? string.Empty,
+                });
+            }
+            foreach (XElement e in root.Elements("Partition"))
+            {
+                // A relative path is from the data file's folder; paths end with a separator, as
+                // the root of a drive does
+                data.Partitions.Add(new CataloguePartition
+                {
+                    Path = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), (string)e.Attribute("Path"))).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar,
+                    Contents = e.Elements("Content").Select(c => (string)c.Attribute("Title") ?? string.Empty).ToList(),
                 });
             }
             data.BulletinBoards.AddRange(root.Elements("Board").Select(e => new BoardInfo { Title = (string)e.Attribute("Title") ?? string.Empty, Message = (string)e.Attribute("Text") }));
