@@ -151,6 +151,11 @@ namespace Ixtevik.WebSocket
             {
                 return Error(id, "Not a request: " + ex.Message);
             }
+            catch (Exception ex)
+            {
+                logger_.Error(string.Format("[EXCEPTION] Request {0}: {1}", message, ex), Category);
+                return Error(id, ex.Message);
+            }
         }
 
         // The in-parameters from the arguments (missing trailing ones take their defaults); false when
@@ -182,8 +187,9 @@ namespace Ixtevik.WebSocket
                     }
                 }
             }
-            catch (Exception ex) when (ex is JsonException || ex is ArgumentException || ex is InvalidCastException || ex is FormatException)
+            catch (Exception)
             {
+                // An argument that does not convert to its parameter's type: not this overload.
                 return false;
             }
             return next == args.Count;
