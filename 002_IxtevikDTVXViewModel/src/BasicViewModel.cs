@@ -1,6 +1,4 @@
 using System.Windows;
-using Ixtevik.DTV_X.Util.ViewUtil;
-using Ixtevik.DTV_X.Res;
 using Ixtevik.DTV_X.Model;
 
 namespace Ixtevik.DTV_X.ViewModel

@@ -56,9 +56,9 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 String casIdString = string.Empty;
 
-                // The formatted id is shown only for a card in the Normal state; any other state
+                // The formatted id is shown only for a card in the Valid state; any other state
                 // gives an empty string.
-                if (this.CasState == CasState.Normal)
+                if (this.CasState == CasState.Valid)
                 {
                     casIdString = this.m_casId;
                 }
@@ -82,13 +82,13 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 switch (this.CasState)
                 {
-                    case CasState.InvalidCard:
+                    case CasState.Error:
                         return "使用できないカードです。";
-                    case CasState.InvalidState:
+                    case CasState.Invalid:
                         return "無効なカードです。";
-                    case CasState.Empty:
+                    case CasState.NotInsert:
                         return "カードが挿入されていません。";
-                    case CasState.Normal:
+                    case CasState.Valid:
                         return "正常です。";
                     default:
                         // Any state beyond the four handled ones is logged as an error and shown
@@ -123,13 +123,13 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
-        /// A card counts as valid only in the Normal state.
+        /// A card counts as valid only in the Valid state.
         /// </summary>
         public bool IsValidCard
         {
             get
             {
-                if (this.CasState != CasState.Normal)
+                if (this.CasState != CasState.Valid)
                 {
                     return false;
                 }

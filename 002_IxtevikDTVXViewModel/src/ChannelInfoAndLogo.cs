@@ -7,8 +7,6 @@ namespace Ixtevik.DTV_X.ViewModel {
     using System.IO;
     using Model;
     using Ixtevik;
-    using NtKogC = Ixtevik.DTV_X.Model.NtkogClient;
-    using Ixtevik.Progress;
 
     public class ChannelInfoAndLogo {
 

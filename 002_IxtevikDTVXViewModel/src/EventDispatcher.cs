@@ -965,9 +965,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     break;
 
-                // The enum member and the event have different names here: AribContentError is
-                // raised as AribError.
-                case AppEvent.AribContentError:
+                case AppEvent.AribError:
                     if (AribError != null)
                     {
                         AribError(sender, args);
@@ -995,8 +993,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     break;
 
-                // The names differ in capitalisation: CaSubstitution is raised as CASubstitution.
-                case AppEvent.CaSubstitution:
+                case AppEvent.CASubstitution:
                     if (CASubstitution != null)
                     {
                         CASubstitution(sender, args);
@@ -1118,7 +1115,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     break;
 
-                case AppEvent.ProgramScanAborted:
+                case AppEvent.ProgramScanAbort:
                     if (ProgramScanAborted != null)
                     {
                         ProgramScanAborted(sender, args);
@@ -1391,9 +1388,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         ExtractComplete(sender, args);
                     }
                     break;
-                // EditorUpdate is raised as the EditorUpdatedDB event, so subscribers must attach
-                // to EditorUpdatedDB.
-                case AppEvent.EditorUpdate:
+                case AppEvent.EditorUpdatedDB:
                     if (EditorUpdatedDB != null)
                     {
                         EditorUpdatedDB(sender, args);
@@ -1543,9 +1538,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         ChangeLnbSetting(sender, args);
                     }
                     break;
-                // ChangeAutoStartupSetting is raised as ChangeAutoBootSetting; the enum member and
-                // the event name do not match.
-                case AppEvent.ChangeAutoStartupSetting:
+                case AppEvent.ChangeAutoBootSetting:
                     if (ChangeAutoBootSetting != null)
                     {
                         ChangeAutoBootSetting(sender, args);

@@ -1,7 +1,6 @@
 using Ixtevik.Tracer;
 using System;
 using System.Threading;
-using static Ixtevik.DTV_X.ViewModel.PlayView;
 
 namespace Ixtevik.DTV_X.ViewModel
 {

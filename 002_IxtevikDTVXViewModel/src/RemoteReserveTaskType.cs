@@ -1,13 +1,10 @@
 namespace Ixtevik.DTV_X.ViewModel {
     using Ixtevik.Common;
     using Ixtevik.DigitalTV;
-    using Ixtevik.DigitalTV.RemoteReservation;
     using System.Windows;
     using Ixtevik.DTV_X.Model;
     using Ixtevik;
     using Ixtevik.Tracer;
-    using Ixtevik.Progress;
-    using Ixtevik.DigitalTV.RemoteReservation.TvRock;
 
     /// <summary>
     /// リモート予約タスクの処理の種類

@@ -1,7 +1,5 @@
 namespace Ixtevik.DTV_X.ViewModel {
     using System.Windows;
-    using Ixtevik.CultureResource;
-    using Ixtevik.DigitalTV.Menu;
 
     /// <summary>
     /// 機能選択を表現した VM です

@@ -468,6 +468,8 @@ namespace Ixtevik.DTV_X.Types
         ReceiverInitialized,
         /// <summary>アプリ設定変更を通知する</summary>
         AppSettingChanged,
+        /// <summary>EPG の番組表の一部 (放送種別、サービスID、日付と時間の区切り) が更新されたことを通知する</summary>
+        EventScheduleUpdate,
 
 
     }
