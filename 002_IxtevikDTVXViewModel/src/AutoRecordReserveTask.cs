@@ -7,7 +7,6 @@ using Ixtevik.DTV_X.Types;
 using Ixtevik.DTV_X.ViewModel;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.IntervalList;
 using Ixtevik.Tracer;
 using System;
 using System.Collections.Generic;
@@ -283,7 +282,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 catch (Exception ex)
                 {
                     AppTrace.Error("[EXCEPTION] StartTask: " + ex.ToString(), ViewModelConst.cgAutoRecord);
-                    return PixResult.FAILURE;
+                    return AppConst.kProcFailed;
                 }
             }
 
@@ -298,7 +297,7 @@ namespace Ixtevik.DTV_X.ViewModel
             catch (Exception ex)
             {
                 AppTrace.Debug("StartTask: Task.Factory.StartNew 失敗: " + ex.Message, ViewModelConst.cgAutoRecord );
-                return PixResult.FAILURE;
+                return AppConst.kProcFailed;
             }
 
             // Returns only after the worker reports alive. A StopTask that follows at once then
@@ -311,7 +310,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug("Exit StartTask, reserveTaskType = " + this.ReserveTaskType + ", autoRecordReserveConditionId = " + this.AutoRecordReserveConditionId, ViewModelConst.cgAutoRecord );
 
-            return PixResult.SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -361,7 +360,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             AppTrace.Debug("Exit StopTask", ViewModelConst.cgAutoRecord );
-            return PixResult.SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -462,7 +461,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 catch (Exception ex)
                 {
                     AppTrace.Debug("StopTaskThread: ex.Message = " + ex.Message, ViewModelConst.cgAutoRecord);
-                    return PixResult.FAILURE;
+                    return AppConst.kProcFailed;
                 }
             }
             else
@@ -477,7 +476,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug("Exit StopTaskThread", ViewModelConst.cgAutoRecord);
 
-            return PixResult.SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -593,7 +592,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (programMetadatas == null)
             {
                 AppTrace.Debug("SetReservations: programMetadatas == null", ViewModelConst.cgAutoRecord );
-                return PixResult.INVALID_ARGUMENT;
+                return PixResult.EDTV_ERR_INVALID_ARGUMENT;
             }
 
             AppTrace.Debug(string.Format("おまかせ予約しようとする番組リスト"), ViewModelConst.cgAutoRecord );
@@ -617,7 +616,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 AppTrace.Debug("Exit SetReservations, callTaskCompleteDelegate = " + callTaskCompleteDelegate, ViewModelConst.cgAutoRecord );
-                return PixResult.SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
 
             // Sub compares only against HIGH reservations and Main only against the others, so
@@ -666,10 +665,10 @@ namespace Ixtevik.DTV_X.ViewModel
             // ユーザー個別削除したおまかせ予約録画の番組
             object[] dataArray1 = new object[1];
             int errGetValue = DBManager.GetInstance().GetValue(DBInfo.USER_DATA_INFO, 0, Record.USER_DELETED_AUTO_RECORD_RESERVE_PROGRAM_INFO, ref dataArray1);
-            if (errGetValue != PixResult.SUCCESS)
+            if (errGetValue != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("SetReservations: errGetValue = " + errGetValue, ViewModelConst.cgAutoRecord);
-                return PixResult.FAILURE;
+                return AppConst.kProcFailed;
             }
             Dictionary<uint, DateTime> userDeletedProgramList = (Dictionary<uint, DateTime>)dataArray1[0];
 
@@ -768,7 +767,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             AppTrace.Debug("Exit SetReservations, callTaskCompleteDelegate = " + callTaskCompleteDelegate, ViewModelConst.cgAutoRecord );
-            return PixResult.SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -1159,7 +1158,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             AppTrace.Debug("Exit GetAllReservationList", ViewModelConst.cgAutoRecord );
-            return PixResult.SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -1450,7 +1449,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     AppTrace.Debug("GetAutoRecordListInAscendingOrder: SDK isn't initialized", ViewModelConst.cgAutoRecord );
-                    return PixResult.FAILURE;
+                    return AppConst.kProcFailed;
                 }
 
                 LayerManager.GetInstance().IContent.GetRecordInfoList(null, sortItems, out recordInfoList);
@@ -1465,7 +1464,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (contentsList == null || contentsList.Count == 0)
             {
                 AppTrace.Debug("GetAutoRecordListInAscendingOrder: recordList == null || recordList.Count == 0", ViewModelConst.cgAutoRecord );
-                return PixResult.SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
 
 
@@ -1473,7 +1472,7 @@ namespace Ixtevik.DTV_X.ViewModel
             autoRecordList = contentsList.FindAll( info => info.AppReservationType == AppReservationType.AutoRecord && info.DeleteProtected == false );
 
             AppTrace.Debug("Exit GetAutoRecordListInAscendingOrder, autoRecordList.Count = " + autoRecordList.Count, ViewModelConst.cgAutoRecord );
-            return PixResult.SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         #endregion

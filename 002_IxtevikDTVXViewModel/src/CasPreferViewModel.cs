@@ -7,15 +7,10 @@ using System.Diagnostics;
 // AppModel
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.Common.Calendars;
-using Ixtevik.Common.Colors;
 
 using Ixtevik.DigitalTV;
-using Ixtevik.DigitalTV.Data;
 using Ixtevik.DigitalTV.Type;
 
-using Ixtevik.DTV_X.Player;
-using Ixtevik.DigitalTV.Event;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.Tracer;
 namespace Ixtevik.DTV_X.ViewModel

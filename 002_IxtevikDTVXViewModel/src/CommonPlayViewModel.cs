@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Ixtevik.DTV_X.Utility;
-using Ixtevik.Common.Model.PXDTVService.BML;
 using Ixtevik.Tracer;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.DigitalTV;
@@ -163,7 +161,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         AppTrace.Debug("Volume: GetVolume, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errGetVolume = this.m_mediaPlayer.IOutput.GetVolume(out volume);
 
-                        if (errGetVolume != PixResult.SUCCESS)
+                        if (errGetVolume != PixResult.EDTV_SUCCESS)
                         {
                             volume = -1;
                         }
@@ -191,7 +189,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         AppTrace.Debug("Volume: SetVolume, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errSetVolume = this.m_mediaPlayer.IOutput.SetVolume(volumeValue);
 
-                        if (errSetVolume != PixResult.SUCCESS)
+                        if (errSetVolume != PixResult.EDTV_SUCCESS)
                         {
                             return;
                         }
@@ -227,7 +225,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         AppTrace.Debug("IsMute: GetMute, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errGetMute = this.m_mediaPlayer.IOutput.GetMute(out ret);
-                        if (errGetMute != PixResult.SUCCESS)
+                        if (errGetMute != PixResult.EDTV_SUCCESS)
                         {
                             return ret;
                         }
@@ -251,7 +249,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         AppTrace.Debug("IsMute: SetMute, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errSetMute = this.m_mediaPlayer.IOutput.SetMute(isMute);
-                        if (errSetMute != PixResult.SUCCESS)
+                        if (errSetMute != PixResult.EDTV_SUCCESS)
                         {
                             return;
                         }
@@ -281,7 +279,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         // VOLUME_TYPE_SELECTED addresses the application-level mute, separate from
                         // the output mute used by IsMute.
                         int errGetMute = this.m_mediaPlayer.IOutput.GetMute(out ret, Ixtevik.DTV_X.Model.Utility.Volume.VolumeType.VOLUME_TYPE_SELECTED);
-                        if (errGetMute != PixResult.SUCCESS)
+                        if (errGetMute != PixResult.EDTV_SUCCESS)
                         {
                             return ret;
                         }
@@ -303,7 +301,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         AppTrace.Debug("IsAppMute: SetMute, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errSetMute = this.m_mediaPlayer.IOutput.SetMute(isMute, Ixtevik.DTV_X.Model.Utility.Volume.VolumeType.VOLUME_TYPE_SELECTED);
-                        if (errSetMute != PixResult.SUCCESS)
+                        if (errSetMute != PixResult.EDTV_SUCCESS)
                         {
                             return;
                         }
@@ -336,7 +334,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         AppTrace.Debug("TextSuper: GetTextSuper, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errGetCaptionSetting = this.m_mediaPlayer.IOutput.GetTextSuper(out captionParameter);
 
-                        if (errGetCaptionSetting != PixResult.SUCCESS)
+                        if (errGetCaptionSetting != PixResult.EDTV_SUCCESS)
                         {
                             return textSuper;
                         }
@@ -432,7 +430,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         AppTrace.Debug("TextSuper: SetTextSuper, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errSetCaptionSetting = this.m_mediaPlayer.IOutput.SetTextSuper(captionParameter);
 
-                        if (errSetCaptionSetting != PixResult.SUCCESS)
+                        if (errSetCaptionSetting != PixResult.EDTV_SUCCESS)
                         {
                             return;
                         }
@@ -464,7 +462,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         AppTrace.Debug("AudioDecodeModeType: GetAudioDecodeMode, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errGetAudioDecodeMode = this.m_mediaPlayer.IOutput.GetAudioDecodeMode(out audioDecodeMode);
-                        if (errGetAudioDecodeMode != PixResult.SUCCESS)
+                        if (errGetAudioDecodeMode != PixResult.EDTV_SUCCESS)
                         {
                             return audioDecodeModeType;
                         }
@@ -534,7 +532,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         AppTrace.Debug("AudioDecodeModeType: SetAudioDecodeMode, deviceID=" + this.m_mediaPlayer.DeviceID + "AudioDecodeModeType : " + audioDecodeMode, "[VM:CommonPlay]");
                         int errSetAudioDecodeMode = this.m_mediaPlayer.IOutput.SetAudioDecodeMode(audioDecodeMode);
 
-                        if (errSetAudioDecodeMode != PixResult.SUCCESS)
+                        if (errSetAudioDecodeMode != PixResult.EDTV_SUCCESS)
                         {
                             return;
                         }
@@ -565,7 +563,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         AppTrace.Debug("IsDownMix: GetDownmix, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errGetDownmix = this.m_mediaPlayer.IOutput.GetDownmix(out ret);
-                        if (errGetDownmix != PixResult.SUCCESS)
+                        if (errGetDownmix != PixResult.EDTV_SUCCESS)
                         {
                             return ret;
                         }
@@ -589,7 +587,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         AppTrace.Debug("IsDownMix: SetDownmix, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errSetDownmix = this.m_mediaPlayer.IOutput.SetDownmix(downMix);
                         AppTrace.Debug("SetDownmix_result = " + errSetDownmix, "[VM:CommonPlay]");
-                        if (errSetDownmix != PixResult.SUCCESS)
+                        if (errSetDownmix != PixResult.EDTV_SUCCESS)
                         {
                             return;
                         }
@@ -621,7 +619,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         AppTrace.Debug("VideoWideModeType: GetVideoWideMode, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errGetVideoWideMode = this.m_mediaPlayer.IOutput.GetVideoWideMode(out videoWideMode);
-                        if (errGetVideoWideMode != PixResult.SUCCESS)
+                        if (errGetVideoWideMode != PixResult.EDTV_SUCCESS)
                         {
                             return videoWideModeType;
                         }
@@ -698,7 +696,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         AppTrace.Debug("VideoWideModeType: SetVideoWideMode, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         int errSetVideoWideMode = this.m_mediaPlayer.IOutput.SetVideoWideMode(videoWideMode);
 
-                        if (errSetVideoWideMode != PixResult.SUCCESS)
+                        if (errSetVideoWideMode != PixResult.EDTV_SUCCESS)
                         {
                             return;
                         }
@@ -733,7 +731,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("Subtitles: GetSubtitleList, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                     int errGetSubtitleList = this.m_mediaPlayer.IOutput.GetSubtitleList(out subtitles);
 
-                    if (errGetSubtitleList != PixResult.SUCCESS || subtitles == null || subtitles.Count == 0)
+                    if (errGetSubtitleList != PixResult.EDTV_SUCCESS || subtitles == null || subtitles.Count == 0)
                     {
                         AppTrace.Debug("Subtitles:errGetSubtitleList=" + errGetSubtitleList + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return subtitleComponentInfos;
@@ -778,7 +776,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("Subtitles: GetSubtitleList, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                     int errGetSubtitleList = this.m_mediaPlayer.IOutput.GetSubtitleList(out captionLanguages);
 
-                    if (errGetSubtitleList != PixResult.SUCCESS || captionLanguages == null || captionLanguages.Count == 0)
+                    if (errGetSubtitleList != PixResult.EDTV_SUCCESS || captionLanguages == null || captionLanguages.Count == 0)
                     {
                         AppTrace.Debug("Subtitles:errGetSubtitleList=" + errGetSubtitleList + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return subtitles;
@@ -847,7 +845,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("ActiveSubtitle get: GetSubtitle, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                     int errGetSubtitle = this.m_mediaPlayer.IOutput.GetSubtitle(out captionParameter);
 
-                    if (errGetSubtitle != PixResult.SUCCESS || captionParameter == null)
+                    if (errGetSubtitle != PixResult.EDTV_SUCCESS || captionParameter == null)
                     {
                         AppTrace.Debug("ActiveSubtitle get:errGetSubtitle=" + errGetSubtitle + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return activeSubtitle;
@@ -952,7 +950,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     AppTrace.Debug("Subtitles: SetSubtitle set(" + newSubtitleIndex + ") deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                     int ret = this.m_mediaPlayer.IOutput.SetSubtitle(setting);
-                    if (ret != PixResult.SUCCESS)
+                    if (ret != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("ActiveSubtitle set:errSetSubtitle=" + ret + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return;
@@ -992,7 +990,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 int errGetProgramInfo = this.m_mediaPlayer.IOutput.GetProgramInfo(out current, out next);
 
 
-                if (errGetProgramInfo != PixResult.SUCCESS || current == null)
+                if (errGetProgramInfo != PixResult.EDTV_SUCCESS || current == null)
                 {
                     AppTrace.Debug("[ERROR] GetOutputProgramInfo:errGetProgramInfo=" + errGetProgramInfo + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
 
@@ -1069,7 +1067,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     AppTrace.Debug("AudioTypeInfos: GetProgramInfo, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                     int errGetProgramInfo = this.m_mediaPlayer.IOutput.GetProgramInfo(out currentProgramInfo, out nextProgramInfo);
-                    if (errGetProgramInfo != PixResult.SUCCESS || currentProgramInfo == null)
+                    if (errGetProgramInfo != PixResult.EDTV_SUCCESS || currentProgramInfo == null)
                     {
                         AppTrace.Debug("[ERROR] AudioTypeInfos:errGetProgramInfo=" + errGetProgramInfo + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return audioTypeInfos;
@@ -1232,7 +1230,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // SetAudioComponent, the output has already switched component while
                     // m_activeAudioTypeInfo still holds the old value.
                     int errSetAudioComponent = this.m_mediaPlayer.IOutput.SetAudioComponent(audioTypeInfo.AudioComponentTag);
-                    if (errSetAudioComponent != PixResult.SUCCESS)
+                    if (errSetAudioComponent != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("[ERROR] AudioTypeInfos:errSetAudioComponent=" + errSetAudioComponent + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return;
@@ -1240,7 +1238,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     AppTrace.Debug(String.Format( "[INFO] ActiveAudioTypeInfo: SetDualMono({0}), deviceId:{1}", audioTypeInfo.DualMono, this.m_mediaPlayer.DeviceID), "[VM:CommonPlay]" );
                     int errSetDualMono = this.m_mediaPlayer.IOutput.SetDualMono(audioTypeInfo.DualMono);
-                    if (errSetDualMono != PixResult.SUCCESS)
+                    if (errSetDualMono != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("[ERROR] AudioTypeInfos:errSetDualMono=" + errSetDualMono + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return;
@@ -1292,7 +1290,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     AppTrace.Debug("VideoComponentTags: GetProgramInfo, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                     int errGetProgramInfo = this.m_mediaPlayer.IOutput.GetProgramInfo(out currentProgramInfo, out nextProgramInfo);
-                    if (errGetProgramInfo != PixResult.SUCCESS || currentProgramInfo == null)
+                    if (errGetProgramInfo != PixResult.EDTV_SUCCESS || currentProgramInfo == null)
                     {
                         AppTrace.Debug("VideoComponentTags:errGetProgramInfo=" + errGetProgramInfo + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return videoComponentTags;
@@ -1348,7 +1346,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     AppTrace.Debug("ActiveVideoComponentTag: SetVideoComponent, deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                     int errSetVideoComponent = this.m_mediaPlayer.IOutput.SetVideoComponent(videoComponentTag);
-                    if (errSetVideoComponent != PixResult.SUCCESS)
+                    if (errSetVideoComponent != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("ActiveVideoComponentTag:errSetVideoComponent=" + errSetVideoComponent + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                         return;
@@ -2105,7 +2103,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 AppTrace.Debug("SetBmlConfirmation parameter : args.IsOKCancel = " + args.IsOKCancel, "[VM:Event]");
                 int result = this.m_mediaPlayer.IOutput.SetBmlConfirmation(args.IsOKCancel);
-                if (result != PixResult.SUCCESS)
+                if (result != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SetBmlConfirmation : result = " + result, "[VM:Event]");
                     return;
@@ -2971,7 +2969,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         // The dialog closes on success or on this other code. Play restarts and
                         // the PIN is stored only on success. Any other result beeps and shakes the
                         // still-open dialog, so the user can try again.
-                        if (result == PixResult.SUCCESS || result == 16)
+                        if (result == PixResult.EDTV_SUCCESS || result == 16)
                         {
                             if (this.m_tabViewModel.MainWindowViewModel.CheckSameDialogCreated(MessageID.MSG05_01))
                             {

@@ -10,8 +10,6 @@ using Ixtevik;
 using Ixtevik . DigitalTV ;
 using Ixtevik . DigitalTV . Type ;
 using Ixtevik . DTV_X . Model ;
-using Ixtevik . DTV_X . Model . Manager ;
-using Ixtevik . IntervalList;
 using Ixtevik . Tracer ;
 using System . Diagnostics ;
 using Ixtevik . Common;

@@ -1,5 +1,4 @@
 using System.Windows;
-using Ixtevik.Cognitive.Model;
 using Ixtevik.Common;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.Tracer;

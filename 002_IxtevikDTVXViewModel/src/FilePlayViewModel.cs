@@ -3926,7 +3926,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 intervalsListModel = new IxtevikModel.IntervalsListModel(contentId, true, out result);
                 switch (result)
                 {
-                case (int)IxtevikModel.PixResult.RESULT_SUCCESS:             // 区間一覧オブジェクトが生成された
+                case (int)IxtevikModel.PixResult.EDTV_SUCCESS:             // 区間一覧オブジェクトが生成された
                 case (int)IxtevikModel.PixResult.RESULT_INFO_IGNORED_DATA:   // 一部の情報が欠落しているが、問題ない
                     break;
                 default:
@@ -3942,7 +3942,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 intervalsListModel = new IxtevikModel.IntervalsListModel(contentId, false, out result);
                 switch (result)
                 {
-                case (int)IxtevikModel.PixResult.RESULT_SUCCESS:             // 区間一覧オブジェクトが生成された
+                case (int)IxtevikModel.PixResult.EDTV_SUCCESS:             // 区間一覧オブジェクトが生成された
                     AppTrace.Debug(this.DebugInfo("CreateIntervalsListViewModel: "
                         + "Databaseからの区間一覧の取得に成功"), TraceCategory.VM_FILE_PLAY);
                     break;
@@ -4642,7 +4642,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             switch (result)
             {
-                case (int)IxtevikModel.PixResult.RESULT_SUCCESS:             // 区間一覧オブジェクトが生成された
+                case (int)IxtevikModel.PixResult.EDTV_SUCCESS:             // 区間一覧オブジェクトが生成された
                 case (int)IxtevikModel.PixResult.RESULT_INFO_IGNORED_DATA:   // 一部の情報が欠落しているが、問題ない
                     m_intervalsListViewModel = new IntervalsListViewModel(intervalsListModel, this);
                     m_tabViewModel.NotifyIntervalsListViewModelChanged();

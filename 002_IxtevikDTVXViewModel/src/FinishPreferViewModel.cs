@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.Common.Calendars;
 #endregion
 
 namespace Ixtevik.DTV_X.ViewModel

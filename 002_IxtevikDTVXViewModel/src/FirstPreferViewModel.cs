@@ -15,12 +15,7 @@ using Ixtevik.DTV_X.Types;
 using Ixtevik.DTV_X.Model;
 
 using Ixtevik.DigitalTV;
-using Ixtevik.DigitalTV.Event;
-using Ixtevik.DigitalTV.Data;
-using Ixtevik.DigitalTV.Filter.ProgramContents;
-using Ixtevik.DigitalTV.Filter.ProgramSelection;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.Common.Calendars;
 using Ixtevik.Tracer;
 #endregion
 

@@ -11,33 +11,13 @@ using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.Model.ChannelUtility;
-using Ixtevik.DTV_X.Model.ExtractMetaUtility;
-using Ixtevik.DTV_X.Model.FirmwareUpdateUtility;
-using Ixtevik.DTV_X.Model.LayerChecker;
-using Ixtevik.DTV_X.Model.PrefConfigUtility;
-using Ixtevik.DTV_X.Model.ProgramListUtility;
-using Ixtevik.DTV_X.Model.Utility.AppCore;
-using Ixtevik.DTV_X.Model.Utility.FileAccess;
-using Ixtevik.DTV_X.Model.Utility.Udp;
-using Ixtevik.DTV_X.P2p;
-using Ixtevik.DTV_X.PxDTVSDKWrapper;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.View.Common;
-using Ixtevik.DTV_X.View.DMSStatusIndicator;
-using Ixtevik.HttpPostClient;
 using Ixtevik.Tracer;
 using Ixtevik.WebSocket;
 using ChannelInfo = Ixtevik.DigitalTV.ChannelInfo;
-using StateCode = Ixtevik.DTV_X.Model.Utility.WebUI.StateCode;
 using Ixtevik.DTV_X.Model.Utility.Volume;
-using Ixtevik.DTV_X.Model.Player;
-using Ixtevik.IntervalList.Model;
 using Ixtevik.DTV_X.Model.Utility;
-using Ixtevik.DTV_X.Model.DMSProvisioning;
 using System.Collections.Concurrent;
-using Ixtevik.DTV_X.DB.Model;
-using Ixtevik.DTV_X.Model.DIGAClient;
 
 namespace Ixtevik.DTV_X.ViewModel
 {
@@ -192,7 +172,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // Only Main mode owns the server and the SDK control wrapper.
                     // DTVAccess.DtvControl is cleared before the wrapper is disposed, so that
                     // wrapper is not reached through it afterwards.
-                    if (ApplicationMode.Main == m_applicationMode)
+                    if (ApplicationMode.MainApplicationMode == m_applicationMode)
                     {
                         if (m_server != null)
                         {
@@ -252,7 +232,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // Main mode runs without PxDMS and without the registered partition check; every
                 // other mode turns both on. The tuner detach message is off in both.
-                if (ApplicationMode.Main == m_applicationMode)
+                if (ApplicationMode.MainApplicationMode == m_applicationMode)
                 {
                     s_isPxDMSEnable = false;
                     isDetectRegisteredPartition = false;
@@ -266,7 +246,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
 
-                int resultInitialize = (int)PixResult.SUCCESS;
+                int resultInitialize = (int)PixResult.EDTV_SUCCESS;
 
                 bool IsLaunchedWithoutSDK = false;  //SDKなしで起動したか
 
@@ -366,7 +346,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public int StartApplication(bool isFirst)
         {
             AppTrace.Debug($"Enter StartApplication: isFirst={isFirst}", CATEGORY);
-            int result = (int)PixResult.SUCCESS;
+            int result = (int)PixResult.EDTV_SUCCESS;
 
             if (isFirst)
             {
@@ -868,7 +848,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 m_startPreviewParameter.ServiceId = serviceId;
                 // A deferred DMS record start reports SUCCESS even for NO_EPGINFO, because the
                 // real start only comes later from StartApplication.
-                result = (int)PixResult.SUCCESS;
+                result = (int)PixResult.EDTV_SUCCESS;
             }
 
             AppTrace.Debug($"Exit StartApplicationToStartDMSRecord", CATEGORY);
@@ -895,7 +875,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 m_startLiveRecParameter.EventId = eventId;
                 // As with DMS records, NO_EPGINFO is turned into SUCCESS when the start is
                 // deferred.
-                result = (int)PixResult.SUCCESS;
+                result = (int)PixResult.EDTV_SUCCESS;
             }
             AppTrace.Debug($"Exit StartApplicationToStartLiveRecord", CATEGORY);
             return result;

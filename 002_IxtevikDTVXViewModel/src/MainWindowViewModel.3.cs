@@ -451,7 +451,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 foreach (TabViewModel tabViewModel in this.TabViewModels)
                 {
                     err = this.RemoveTabViewModel(tabViewModel);
-                    if (err != PixResult.STVDBED_SUCCESS)
+                    if (err != PixResult.EDTV_SUCCESS)
                     {
                         // A tab that fails to close leaves LayerManager not disposed.
                         return;
@@ -649,7 +649,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             Ixtevik.Tracer.AppTrace.Debug("Enter RemoveTabViewModel", CATEGORY);
             int err = tabViewModel.CloseTabViewModel(isFatalError);
-            if (err != Ixtevik.DTV_X.Model.PixResult.STVDBED_SUCCESS)
+            if (err != Ixtevik.DTV_X.Model.PixResult.EDTV_SUCCESS)
             {
                 Ixtevik.Tracer.AppTrace.Debug("RemoveTabViewModel: errCloseTabViewModel=" + err, CATEGORY);
                 return err;
@@ -672,7 +672,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             NotifyTabViewModelListChanged();
             Ixtevik.Tracer.AppTrace.Debug("Exit RemoveTabViewModel", CATEGORY);
-            return Ixtevik.DTV_X.Model.PixResult.STVDBED_SUCCESS;
+            return Ixtevik.DTV_X.Model.PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -702,7 +702,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             name = AppConfig.AppName;
             version = AppConfig.AppVersion;
-            return Ixtevik.DTV_X.Model.PixResult.STVDBED_SUCCESS;
+            return Ixtevik.DTV_X.Model.PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>

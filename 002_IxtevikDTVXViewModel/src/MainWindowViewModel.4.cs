@@ -81,7 +81,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return PixResult.E_COMMON_SYSTEMERROR;
                 }
 
-                return PixResult.E_OK;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -603,7 +603,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 serviceId = channelInfo.ServiceId;
             }
             AppTrace.Debug("Exit GetLastChannelServiceId", CATEGORY);
-            return PixResult.E_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -655,7 +655,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             AppTrace.Debug("Exit GetOnAirProgramInfoFromCompeting", CATEGORY);
 
-            return PixResult.E_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -974,7 +974,7 @@ namespace Ixtevik.DTV_X.ViewModel
             //録画一覧ウィンドウに含まれる最前面フラグを受け取る
             var result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.Topmost, ref fileList);
             // The flag is taken only on an exact E_OK; any other code leaves isTopmost false.
-            if (result == (int)PixResult.E_OK)
+            if (result == (int)PixResult.EDTV_SUCCESS)
             {
                 isTopmost = (bool)fileList[0];
             }
@@ -993,7 +993,7 @@ namespace Ixtevik.DTV_X.ViewModel
             var result = GetTopmostDB(out isTopmost);
             // Topmost keeps its current value when the read fails, rather than falling back to
             // false.
-            if (result == (int)PixResult.E_OK)
+            if (result == (int)PixResult.EDTV_SUCCESS)
             {
                 //Topmostを更新する
                 Topmost = isTopmost;

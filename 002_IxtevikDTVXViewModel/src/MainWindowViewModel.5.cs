@@ -9,15 +9,10 @@ using Ixtevik.Tracer;
 using Ixtevik.Common;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.DigitalTV.Data;
 using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.ModelInterface;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.View;
-using Ixtevik.DTV_X.Resources;
 using Ixtevik.DTV_X.Collaboration;
-using Ixtevik.DTV_X.Collaboration.CognitiveExchangeData;
 using Ixtevik.WebSocket;
 using Ixtevik.WebSocket.Data;
 
@@ -118,7 +113,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // The WebSocket server on port 51000, and the DtvControl wrapper that window events
             // depend on, exist only in DTV mode. The ShowWindow calls below guard on the same mode
             // before using DTVAccess.DtvControl.
-            if (m_applicationMode == ApplicationMode.DTV)
+            if (m_applicationMode == ApplicationMode.MainApplicationMode)
             {
                 // WebSocketサーバーの立ち上げ
 
@@ -186,7 +181,7 @@ namespace Ixtevik.DTV_X.ViewModel
             EventDispatcher.ServiceDisappeared += EventDispatcher_ServiceDisappeared;
             // 利用者への通知が必要なチャンネル再探索
             EventDispatcher.RequireChannelScan += EventDispatcher_RequireChannelScan;
-            if (m_applicationMode == ApplicationMode.DTV)
+            if (m_applicationMode == ApplicationMode.MainApplicationMode)
             {
                 EventDispatcher.PrepareReservation += EventDispatcher_PrepareReservation;
 
@@ -718,7 +713,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // ブラウザ対応
             // 最後に視聴した物理につなぎながら、ホーム画面をBrowserViewに表示する。
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 string param = "";
                 if (DTVAccess.DtvControl.IWindowControl.ShowWindow(WindowType.Browser, out param, true) == false)
@@ -742,7 +737,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 画面遷移に関わる処理を行う*****************************************************
             //ウィンドウ制御をする
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 // 共通ブラウザを起動する
                 string param = "";
@@ -766,7 +761,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 画面遷移に関わる処理を行う*****************************************************
             //ウィンドウ制御をする
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 // 予約一覧を起動する
                 string param = "";
@@ -791,7 +786,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 画面遷移に関わる処理を行う*****************************************************
             //ウィンドウ制御をする
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 // 番組検索を起動する
                 string param = "";
@@ -836,7 +831,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 画面遷移に関わる処理を行う*****************************************************
             //ウィンドウ制御をする
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 // 番組表を起動する
                 string param = "";

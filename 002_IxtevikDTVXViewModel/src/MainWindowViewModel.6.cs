@@ -13,18 +13,9 @@ using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X;
 using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.Locale;
-using Ixtevik.DTV_X.Locale.LocaleStrings;
-using Ixtevik.DTV_X.View;
-using Ixtevik.DTV_X.View.Dialog;
-using Ixtevik.DTV_X.Http;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.Util;
-using Configuration = Ixtevik.DTV_X.Config.Configuration;
 using Ixtevik.WebSocket;
-using Ixtevik.EEWMonitor;
 using data = Ixtevik.WebSocket.Data;
-using Ixtevik.DTV_X.DBMaintenance;
 using Ixtevik.DTV_X.Config;
 
 namespace Ixtevik.DTV_X.ViewModel
@@ -105,7 +96,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // Subwindows are closed only in live-watch mode and only when the WebSocket control
             // object exists. A failed close is logged and does not stop the shutdown.
-            if( (m_applicationMode == ApplicationMode.LiveWatch) && (Ixtevik.WebSocket.DTVAccess.DtvControl != null) )
+            if( (m_applicationMode == ApplicationMode.MainApplicationMode) && (Ixtevik.WebSocket.DTVAccess.DtvControl != null) )
             {
                 string pResult;
                 bool isClosed = Ixtevik.WebSocket.DTVAccess.DtvControl.IWindowControl.CloseWindow(data.WindowType.Subwindow_All, out pResult);
@@ -261,7 +252,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 isVerifyByScan:false,
                 isTunerlessErrorDisable: false
                 );
-            if (errSDKActivate != PixResult.SUCCEED)
+            if (errSDKActivate != PixResult.EDTV_SUCCESS)
             {
                 Tracer.AppTrace.Debug("StartUpForReservation:errSDKActivate=" + errSDKActivate, "[VM:Boot]");
 
@@ -345,7 +336,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             // サブウインドウの表示ステータス
             // サブウインドウは一つだけなので、一つでも Open しているウインドウがあれば表示中
-            if(m_applicationMode == ApplicationMode.LiveWatch)
+            if(m_applicationMode == ApplicationMode.MainApplicationMode)
             {
                 // This is read only in live-watch mode, where the WebSocket control object is
                 // expected; in other modes the flag keeps its previous value.
@@ -593,7 +584,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 m_isShowDialogOfflineModeInitializingSDK = false;
             }
 
-            if (m_applicationMode == ApplicationMode.LiveWatch)
+            if (m_applicationMode == ApplicationMode.MainApplicationMode)
             {
                 //子機起動でないときのみ
                 if (!LayerManager.GetInstance().IsSlave)
@@ -642,7 +633,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // The editing content ID is stored under key 0 of the local store before the
                 // editor event is raised; if the store fails, the method still continues.
                 int ret1 = DBManager.GetInstance().SetValue(DBInfo.LOCAL_STORE_INFO, 0,  Record.EDITING_CONTENT_ID, fEditingContentId);
-                if (ret1 != PixResult.SUCCEED)
+                if (ret1 != PixResult.EDTV_SUCCESS)
                 {
                     Tracer.AppTrace.Debug("EventDispatcher_InitializeComplete : errSetValue="+ret1
                                                                         + ", contentId="+m_contentIdForEdit, "[VM:Event]");

@@ -454,7 +454,7 @@ namespace Ixtevik.DTV_X.ViewModel
             bool result = false;
 
             // 視聴アプリケーション以外の場合
-            if (ApplicationMode != ApplicationMode.Viewing)
+            if (ApplicationMode != ApplicationMode.MainApplicationMode)
             {
                 return result;
             }
@@ -775,7 +775,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             // Non-viewing modes always report a drive as present, so they never show the loss
             // message.
-            if (m_applicationMode != ApplicationMode.Viewing)
+            if (m_applicationMode != ApplicationMode.MainApplicationMode)
             {
                 AppTrace.Debug("編集アプリではパーティションの接続チェックを行えない。", "[VM:]");
                 return true;
@@ -915,7 +915,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 // 編集アプリは、通常表示画面でGoToTaskTrayがトリガーになっているようなので、このブロックにいないようにする
-                if (m_applicationMode == ApplicationMode.Viewing)
+                if (m_applicationMode == ApplicationMode.MainApplicationMode)
                 {
                     // 単独ならば強制的にタスクトレイに切り替え
                     if (isGoToTaskTray == true)

@@ -3,21 +3,17 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
 
-using Ixtevik.DTV_X.Control;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.Tracer;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.DTV_X.Util;
 using System.Diagnostics;
 using Ixtevik.DTV_X.Config;
-using Ixtevik.IntervalList;
 
 using System.Threading;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 
-using Ixtevik.DTV_X.Plugin;
 using Ixtevik.DigitalTV;
 
 namespace Ixtevik.DTV_X.ViewModel
@@ -48,7 +44,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             else if (severity == Severity.Warning)
             {
-                if (m_applicationMode == ApplicationMode.NormalApplicationMode)
+                if (m_applicationMode == ApplicationMode.MainApplicationMode)
                 {
                     // Tabs are removed while TabViewModels is enumerated. That works only if
                     // RemoveTabViewModel does not change this collection during the loop.
@@ -65,7 +61,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             else
             {
-                if (m_applicationMode == ApplicationMode.NormalApplicationMode)
+                if (m_applicationMode == ApplicationMode.MainApplicationMode)
                 {
                     foreach (TabViewModel tab in TabViewModels)
                     {

@@ -16,7 +16,6 @@ using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.Tracer;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.View;
 
 namespace Ixtevik.DTV_X.ViewModel
 {
@@ -553,7 +552,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return false;
                 }
 
-                if (m_applicationMode != ApplicationMode.NormalApplicationMode)
+                if (m_applicationMode != ApplicationMode.MainApplicationMode)
                     return false;
 
                 // Initialization is attempted only in normal mode and only when some device

@@ -148,7 +148,7 @@ namespace Ixtevik.DTV_X.ViewModel
         private bool m_isShowWifiSetupErrorMessage;
 
         /// <summary> ブロック要因の表示 </summary>
-        private MessageID m_blockReasonMessageID = MessageID.None;
+        private MessageID m_blockReasonMessageID = MessageID.NONE;
 
         /// <summary> タスクトレイまで格納された状態で、録画情報削除アプリを起動するか </summary>
         private bool m_isErrorOccurredGoToTaskTray;
@@ -255,7 +255,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public void MainWindow_StartSizeChanging()
         {
             // Only in normal application mode is the external side told that resizing has begun.
-            if (this.ApplicationMode == ApplicationMode.NormalApplicationMode)
+            if (this.ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 IWindowControl.OnStartWindowSizeChanging();
             }

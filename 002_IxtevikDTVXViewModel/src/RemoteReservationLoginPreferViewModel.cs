@@ -5,7 +5,6 @@ using Ixtevik.DTV_X.Config;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.ViewModel.common;
 using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics;

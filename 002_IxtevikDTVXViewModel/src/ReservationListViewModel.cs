@@ -333,7 +333,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (metadata == null)
             {
                 AppTrace.Warn("metadata == null", "[VM:SearchProgramList]");
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
             // Only the reservation ID is stored. GetFocusedContentMetadataBeforeReboot later
@@ -418,10 +418,10 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // Null input is reported as E_FAIL and nothing is touched.
                 AppTrace.Debug("GetDetailInfoinContentMetadata : contentMetadataList == null", CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             bool isProgramReservation = contentMetadata.IsProgramReservation;
             // Programme reservations whose details are already fetched are never fetched again.
             // Other kinds are fetched again only when isUpdated is true.
@@ -429,7 +429,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 if (isProgramReservation || !isUpdated)
                 {
-                    return PixResult.S_OK;
+                    return PixResult.EDTV_SUCCESS;
                 }
             }
 
@@ -450,10 +450,10 @@ namespace Ixtevik.DTV_X.ViewModel
                     uint programId = contentMetadata.ReserveRecordParameter.TargetId;
                     ProgramInfo programInfo = null;
                     result = LayerManager.GetInstance().IProgram.GetProgramInfo(programId, out programInfo);
-                    if (result != PixResult.S_OK || programInfo == null)
+                    if (result != PixResult.EDTV_SUCCESS || programInfo == null)
                     {
                         AppTrace.Debug("GetDetailInfoinContentMetadata : errGetProgramInfo=" + result + ", programId=" + programId, CATEGORY);
-                        return PixResult.E_FAIL;
+                        return AppConst.kProcFailed;
                     }
 
                     // The programme information is copied in before the duplicate check, so the
@@ -518,7 +518,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 if (isChannelReservation || !isUpdated)
                 {
-                    return PixResult.S_OK;
+                    return PixResult.EDTV_SUCCESS;
                 }
             }
 
@@ -532,10 +532,10 @@ namespace Ixtevik.DTV_X.ViewModel
                     // Channel lookup by the broadcast type converted from BroadcastingType
                     // together with the 16-bit service ID.
                     result = LayerManager.GetInstance().IProgram.GetChannelInfo(types, contentMetadata.ServiceId, out channelInfo);
-                    if (result != PixResult.S_OK || channelInfo == null)
+                    if (result != PixResult.EDTV_SUCCESS || channelInfo == null)
                     {
                         AppTrace.Debug("GetDetailInfoinContentMetadata : errGetChannelInfo=" + result, CATEGORY);
-                        return PixResult.E_FAIL;
+                        return AppConst.kProcFailed;
                     }
                 }
                 else
@@ -543,17 +543,17 @@ namespace Ixtevik.DTV_X.ViewModel
                     // For timer-style reservations, TargetId holds the channel-service ID.
                     uint channelServiceId = contentMetadata.ReserveRecordParameter.TargetId;
                     result = LayerManager.GetInstance().IProgram.GetChannelInfo(channelServiceId, out channelInfo);
-                    if (result != PixResult.S_OK || channelInfo == null)
+                    if (result != PixResult.EDTV_SUCCESS || channelInfo == null)
                     {
                         AppTrace.Debug("GetDetailInfoinContentMetadata : errGetChannelInfo=" + result + ", channelServiceId=" + channelServiceId, CATEGORY);
-                        return PixResult.E_FAIL;
+                        return AppConst.kProcFailed;
                     }
                 }
             }
             catch (Exception e)
             {
                 AppTrace.Debug("[EXCEPTION] GetDetailInfoinContentMetadata : " + e.ToString(), CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
             contentMetadata.UpdateContentMetadata(channelInfo);
@@ -576,7 +576,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (contentMetadataList == null)
             {
                 AppTrace.Debug("GetDetailInfoinContentMetadataList : contentMetadataList == null", CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
             // チャンネル一覧取得
@@ -659,7 +659,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // Always S_OK once the loop starts. Failures for single entries are not reported.
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -710,10 +710,10 @@ namespace Ixtevik.DTV_X.ViewModel
             if (appReservationType != AppReservationType.TimerManualReservation && appReservationType != AppReservationType.CustomReservation)
             {
                 AppTrace.Debug("SetTimerReservation:appReservationType != TimerRecord", CATEGORY);
-                return PixResult.E_INVALIDARG;
+                return PixResult.EDTV_ERR_INVALID_ARGUMENT;
             }
 
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             DialogViewModel diag = null;
 
             lock (MainWindowViewModel.s_syncModel)
@@ -967,7 +967,7 @@ namespace Ixtevik.DTV_X.ViewModel
             //予約リスト一覧の情報は更新イベントで取得する
 
             AppTrace.Debug("Exit SetTimerReservation", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -1030,7 +1030,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             AppTrace.Debug("Enter ChangeTimerReservation", CATEGORY);
 
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             DialogViewModel diag = null;
 
             lock (MainWindowViewModel.s_syncModel)
@@ -1045,7 +1045,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 ContentMetadata metadata = null;
                 // Fetches details because the state checks below read ReservationInfo.
                 result = GetReservationMetadata(reservationId, out metadata, true);
-                if (result != PixResult.S_OK || metadata == null)
+                if (result != PixResult.EDTV_SUCCESS || metadata == null)
                 {
                     if (isShowMessage)
                     {
@@ -1313,7 +1313,7 @@ namespace Ixtevik.DTV_X.ViewModel
             //予約リスト一覧の情報は更新イベントで取得する
 
             AppTrace.Debug("Exit ChangeTimerReservation", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -1376,7 +1376,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // uint.MaxValue stays in the out value on every failure path.
             reservationId = UInt32.MaxValue;
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             if (appReservationType == AppReservationType.ProgramManualReservation ||
                 appReservationType == AppReservationType.ProgramReservation)
             {
@@ -1384,7 +1384,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (appReservationType == AppReservationType.ProgramReservation && autoRecordReserveConditionId <= 0)
                 {
                     AppTrace.Debug("SetProgramReservation:INVALID_PARAMETER, autoRecordReserveConditionId=" + autoRecordReserveConditionId, CATEGORY);
-                    return PixResult.E_INVALIDARG;
+                    return PixResult.EDTV_ERR_INVALID_ARGUMENT;
                 }
 
                 lock (MainWindowViewModel.s_syncModel)
@@ -1409,7 +1409,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // The programme is looked up before the service check, because the check needs
                     // its broadcast type and service ID.
                     result = LayerManager.GetInstance().IProgram.GetProgramInfo(programId, out programInfo);
-                    if (result != PixResult.S_OK || programInfo == null)
+                    if (result != PixResult.EDTV_SUCCESS || programInfo == null)
                     {
                         AppTrace.Debug("SetProgramReservation:errGetProgramInfo=" + result, CATEGORY);
                         return result;
@@ -1592,7 +1592,7 @@ namespace Ixtevik.DTV_X.ViewModel
             else
             {
                 AppTrace.Debug("SetProgramReservation:INVALID_PARAMETER, appReservationType=" + appReservationType, CATEGORY);
-                return PixResult.E_INVALIDARG;
+                return PixResult.EDTV_ERR_INVALID_ARGUMENT;
             }
 
             if (result == PixResult.E_PIXERROR_NOT_CONTRACTED_PROGRAM)
@@ -1654,7 +1654,7 @@ namespace Ixtevik.DTV_X.ViewModel
             //予約リスト一覧の情報は更新イベントで取得する
 
             AppTrace.Debug("Exit SetProgramReservation", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -1710,12 +1710,12 @@ namespace Ixtevik.DTV_X.ViewModel
                     return PixResult.E_NOT_INITIALIZED;
                 }
 
-                int result = PixResult.S_OK;
+                int result = PixResult.EDTV_SUCCESS;
                 DialogViewModel diag = null;
 
                 ContentMetadata metadata = null;
                 result = GetReservationMetadata(reservationId, out metadata, true);
-                if (result != PixResult.S_OK || metadata == null)
+                if (result != PixResult.EDTV_SUCCESS || metadata == null)
                 {
                     if (isShowMessage)
                     {
@@ -1853,7 +1853,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return result;
                 }
                 //予約リスト一覧の情報は更新イベントで取得する
-                return PixResult.S_OK;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -1866,7 +1866,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             AppTrace.Debug("Enter SetIEPGReservation: path = " + path, CATEGORY);
 
-            int result = PixResult.E_FAIL;
+            int result = AppConst.kProcFailed;
             // Defaults that apply only when the SDK settings cannot be read. Both are overwritten
             // under the lock.
             RecordMode recordMode = RecordMode.Every;
@@ -1960,7 +1960,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             AppTrace.Debug("Exit SetIEPGReservation", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -1972,7 +1972,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             AppTrace.Debug(string.Format("Enter SkipRepeatReservation(reservationId:{0})", reservationId), "[VM:ReserveList]");
 
-            int result = PixResult.E_FAIL;
+            int result = AppConst.kProcFailed;
             
             try
             {
@@ -2007,7 +2007,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <returns>結果</returns>
         public int CopyReservation(uint reservationId)
         {
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
 
             ContentMetadata metadata;
             // Fetches details so that the copy can use the programme, channel and time fields.
@@ -2020,7 +2020,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (metadata == null)
             {
                 AppTrace.Info("CopyReservation:ReservationInfo is null", CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
             if (metadata.ReservationInfo.AppReservationType == AppReservationType.ProgramManualReservation)
@@ -2044,12 +2044,12 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // Automatic reservations cannot be copied.
                 AppTrace.Info("CopyReservation : おまかせ予約は複製できない", CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
             else
             {
                 AppTrace.Info("CopyReservation:Invalid AppReservationType, type = " + metadata.ReservationInfo.AppReservationType, CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
             AppTrace.Info("CopyReservation:result = " + result, CATEGORY);
             return result;
@@ -2071,11 +2071,11 @@ namespace Ixtevik.DTV_X.ViewModel
                 // than E_NO_DATA.
                 if (this.m_allReservationMetadatas == null && !PixResult.IsSuccess(this.GetAllReservationList()))
                 {
-                    return PixResult.E_FAIL;
+                    return AppConst.kProcFailed;
                 }
 
                 // E_NO_DATA means the cache is loaded but does not contain the ID.
-                int result = PixResult.E_NO_DATA;
+                int result = AppConst.kProcNoData;
                 foreach (ContentMetadata metadata in m_allReservationMetadatas)
                 {
                     if (reservationId == metadata.ReservationInfo.ReservationId)
@@ -2090,7 +2090,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                 this.GetDetailInfoinContentMetadata(reservationMetadata, true, false);
                             }
                         }
-                        result = PixResult.S_OK;
+                        result = PixResult.EDTV_SUCCESS;
                         break;
                     }
                 }
@@ -2109,10 +2109,10 @@ namespace Ixtevik.DTV_X.ViewModel
             lock (MainWindowViewModel.s_syncModel)
             {
                 reservationMetadata = null;
-                int result = PixResult.E_FAIL;
+                int result = AppConst.kProcFailed;
                 if (this.m_allReservationMetadatas == null && !PixResult.IsSuccess(this.GetAllReservationList()))
                 {
-                    return PixResult.E_FAIL;
+                    return AppConst.kProcFailed;
                 }
                 foreach (ContentMetadata metadata in m_allReservationMetadatas)
                 {
@@ -2123,7 +2123,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         if (reservationMetadata == null || metadata.ReservationInfo.StartTime < reservationMetadata.ReservationInfo.StartTime)
                         {
                             reservationMetadata = metadata;
-                            result = PixResult.S_OK;
+                            result = PixResult.EDTV_SUCCESS;
                         }
                     }
                 }
@@ -2146,7 +2146,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (m_searchReservationMetadatas == null)
             {
                 AppTrace.Debug("GetReservationMetadataInSearchResultList : m_searchReservationMetadatas == null", CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
             int result = PixResult.E_NO_DATA_HAVING_PROGRAM_ID;
@@ -2163,7 +2163,7 @@ namespace Ixtevik.DTV_X.ViewModel
                             // isGetDetailInfo switch of the ID lookup.
                             this.GetDetailInfoinContentMetadata(reservationMetadata, true, false);
                         }
-                        result = PixResult.S_OK;
+                        result = PixResult.EDTV_SUCCESS;
                         break;
                     }
                 }
@@ -2213,7 +2213,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 DialogViewModel dviewmodel = this.SubWindowViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG01_10);
                 dviewmodel.CloseDialog();
             }
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             lock (MainWindowViewModel.s_syncModel)
             {
                 if (this.m_allReservationMetadatas == null)
@@ -2271,7 +2271,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 this.NotifyReservationListChanged();
             }
 
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
         /// <summary>
         /// 複数の選択した予約をSDKのメモリから削除する
@@ -2288,7 +2288,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (reservationIds == null || reservationIds.Length <= 0)
             {
                 AppTrace.Debug("DeleteReservationsFromSDK: reservationIds == null || reservationIds.Length <= 0", CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
             if (!isMultipleSelection)
@@ -2346,13 +2346,13 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 AppTrace.Debug("DeleteReservationFromSDK:reservationId=" + reservationId + ", isDeleteByUser=" + isDeleteByUser + ", isShowMessage=" + isShowMessage, CATEGORY);
 
-                int result = PixResult.E_FAIL;
+                int result = AppConst.kProcFailed;
                 ContentMetadata metadata = null;
                 DialogViewModel diag = null;
 
                 // Details are not fetched here. See the note at the end of this line.
                 result = GetReservationMetadata(reservationId, out metadata, false); // 予約キャンセルの判定のため、取得処理をここで行わない。設定する場合はeventDispatcher_ReservationDeletedに取得処理が必要
-                if (result != PixResult.S_OK || metadata == null)
+                if (result != PixResult.EDTV_SUCCESS || metadata == null)
                 {
                     if (isShowMessage)
                     {
@@ -2428,7 +2428,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return result;
                 }
-                else if (result == PixResult.E_NO_DATA)
+                else if (result == AppConst.kProcNoData)
                 {
                     if (isShowMessage)
                     {
@@ -2482,7 +2482,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                 }
                 //予約リスト一覧の情報は更新イベントで取得する
-                return PixResult.S_OK;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -2498,7 +2498,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // The array must not be null, because its length is read before any check.
                 AppTrace.Debug("Enter DeleteReservationsFromSDK, reservationIds.Length:" + reservationIds.Length, CATEGORY);
 
-                int result = PixResult.S_OK;
+                int result = PixResult.EDTV_SUCCESS;
 
                 // まだ初期化されていない場合はスキップ
                 if (!LayerManager.GetInstance().IsSdkInitialized)
@@ -2565,7 +2565,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (this.m_allReservationMetadatas == null)
                 {
                     AppTrace.Debug("予約一覧リスト未作成", CATEGORY);
-                    return PixResult.E_FAIL;
+                    return AppConst.kProcFailed;
                 }
                 // The copy is taken under the lock. Each duplicate query then runs outside the
                 // lock, so events can interleave with the loop.
@@ -2580,7 +2580,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // The flag is set even if individual queries failed.
             this.IsStartDuplicateSearch = true;
             AppTrace.Debug("Exit GetAllDuplicatedReservation()", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -2721,7 +2721,7 @@ namespace Ixtevik.DTV_X.ViewModel
             object[] properties = new object[1];
 
             int result = DBManager.GetInstance().GetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.RightAfterReservationStartTimeBeforeReboot, ref properties);
-            if (result == PixResult.S_OK)
+            if (result == PixResult.EDTV_SUCCESS)
             {
                 DateTime rightAfterReservationStartTime = (DateTime)properties[0];
                 // Only a time that is still in the future is handed to LayerManager. Past times
@@ -2743,7 +2743,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             ChannelInfo channelInfo = null;
             int ret = LayerManager.GetInstance().IProgram.GetChannelInfo(channelServiceId, out channelInfo);
-            if (ret != PixResult.S_OK)
+            if (ret != PixResult.EDTV_SUCCESS)
             {
                 // Any channel lookup failure counts as not recordable, and no dialog is shown for
                 // it.
@@ -2759,7 +2759,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             ChannelInfo channelInfo = null;
             int ret = LayerManager.GetInstance().IProgram.GetChannelInfo(type, serviceId, out channelInfo);
-            if (ret != PixResult.S_OK)
+            if (ret != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("[ERROR] SetProgramReservation, GetChannelInfo returned =" + ret, CATEGORY);
                 return false;
@@ -2868,7 +2868,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // The null arguments are passed through as-is, which is how the full list is
                 // requested here.
                 int result = layerManager.IReserve.GetReservationList(null, null, out reservationInfoList);                
-                if (result != PixResult.S_OK || reservationInfoList == null)
+                if (result != PixResult.EDTV_SUCCESS || reservationInfoList == null)
                 {
                     AppTrace.Debug("GetAllReservationList:errGetReservationList=" + result, CATEGORY);
                     return result;
@@ -2886,7 +2886,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug("コンテンツ数: " + m_allReservationMetadatas.Count, CATEGORY);
 
                 AppTrace.Debug("Exit GetAllReservationList", CATEGORY);
-                return PixResult.S_OK;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -2924,7 +2924,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             lock (MainWindowViewModel.s_syncModel)
             {
-                int result = PixResult.S_OK;
+                int result = PixResult.EDTV_SUCCESS;
 
                 ContentMetadata metadata = null;
                 ReservationInfoEx reservationInfo = null;
@@ -2941,7 +2941,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 reservationInfo = null;
                 IReserve reserve = LayerManager.GetInstance().IReserve;
                 result = reserve.GetReservationInfo(reservationId, out reservationInfo);
-                if (result != PixResult.S_OK || reservationInfo == null)
+                if (result != PixResult.EDTV_SUCCESS || reservationInfo == null)
                 {
                     AppTrace.Debug("UpdateReservation:errGetReservationInfo=" + result, CATEGORY);
                     return result;
@@ -2951,7 +2951,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Detail fetching is skipped here, and a reservation missing from the cache is not
                 // added by this method.
                 result = GetReservationMetadata(reservationInfo.ReservationId, out metadata, false); // 予約で番組が切り替わった時の更新では番組情報取得処理を行わない
-                if (result != PixResult.S_OK || metadata == null)
+                if (result != PixResult.EDTV_SUCCESS || metadata == null)
                 {
                     AppTrace.Debug("UpdateReservation:errGetReservationMetadata=" + result, CATEGORY);
                     return result;
@@ -2966,7 +2966,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             // Notifies outside the lock.
             this.NotifyReservationListChanged();
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
         /// <summary>
         /// 予約リスト変更の通知する
@@ -2991,7 +2991,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <returns>結果</returns>
         private int DeleteReservationFromReservationList(uint reservationId)
         {
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             ContentMetadata deleteMetadata = null;
 
             lock (MainWindowViewModel.s_syncModel)
@@ -3001,11 +3001,11 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (m_allReservationMetadatas == null)
                 {
                     AppTrace.Debug("DeleteReservationFromReservationList:this.m_allReservationMetadatas == null", CATEGORY);
-                    return PixResult.S_OK;
+                    return PixResult.EDTV_SUCCESS;
                 }
                 // Details are fetched here. See the note at the end of this line.
                 result = GetReservationMetadata(reservationId, out deleteMetadata, true); // 重複予約判定のため、取得処理をここで行う。必要ない場合は、リファクタリングを行う
-                if (result != PixResult.S_OK || deleteMetadata == null)
+                if (result != PixResult.EDTV_SUCCESS || deleteMetadata == null)
                 {
                     AppTrace.Debug("DeleteReservationFromReservationList:errGetReservationMetadata=" + result, CATEGORY);
                     return result;
@@ -3035,7 +3035,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 予約一覧削除後、重複予約情報を更新する。
             result = this.UpdateDuplicatedReservation(reservationId, deleteMetadata.ReserveStartTime, deleteMetadata.ReserveEndTime);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("DeleteReservationFromReservationList:errUpdateDuplicatedReservation=" + result, CATEGORY);
                 return result;
@@ -3044,7 +3044,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // the next duplicate event can show a dialog.
             this.CheckAndClearPreviousDuplicatedReservationIds();
             this.NotifyReservationListChanged();
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -3059,10 +3059,10 @@ namespace Ixtevik.DTV_X.ViewModel
             if (reservationIds == null)
             {
                 AppTrace.Debug("DeleteReservationsFromReservationList, reservationIds is null.", CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             List<ContentMetadata> metadatas = null;
 
             AppTrace.Debug("DeleteReservationsFromReservationList, MainWindowViewModel.s_syncModel locking", CATEGORY);
@@ -3072,7 +3072,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (m_allReservationMetadatas == null)
                 {
                     AppTrace.Debug("DeleteReservationsFromReservationList:this.m_allReservationMetadatas == null", CATEGORY);
-                    return PixResult.S_OK;
+                    return PixResult.EDTV_SUCCESS;
                 }
 
                 // The removed entries are captured before RemoveWhere, so their time windows can
@@ -3115,7 +3115,7 @@ namespace Ixtevik.DTV_X.ViewModel
                             // Passes notifyChanged false, so these background rechecks raise no
                             // list notification of their own.
                             result = this.UpdateDuplicatedReservation(metadata.ReservationId, metadata.ReserveStartTime, metadata.ReserveEndTime, false); // 上の通知で呼び出しているので呼ばれない
-                            if (result != PixResult.S_OK)
+                            if (result != PixResult.EDTV_SUCCESS)
                             {
                                 AppTrace.Debug("DeleteReservationsFromReservationList:errUpdateDuplicatedReservation=" + result, CATEGORY);
                             }
@@ -3131,7 +3131,7 @@ namespace Ixtevik.DTV_X.ViewModel
             });
 
             AppTrace.Debug("Exit DeleteReservationsFromReservationList", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -3170,7 +3170,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     AppTrace.Debug("UpdateDuplicatedReservation:this.m_allReservationMetadatas == null", CATEGORY);
                     // 予約一覧を保持していないとき、重複予約情報が更新できないので終了します
-                    return PixResult.E_FAIL;
+                    return AppConst.kProcFailed;
                 }
                 // The snapshot lets the SDK be queried per entry without holding the lock for the
                 // whole loop.
@@ -3214,7 +3214,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
                 // 予約一覧から削除した時点で、IsDuplicatedがtrueのやつはそれ自身も重複予約にはならないのでコールバック自体が呼ばれない。
                 // 存在しません（42）になることは不適当なので基本的にないはずだが、今起こると原因がよくわからなくなってしまう変な終了をしてしまうので見送り
-                if ((result != PixResult.S_OK && result != PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS) || duplicatedReservationIds == null)
+                if ((result != PixResult.EDTV_SUCCESS && result != PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS) || duplicatedReservationIds == null)
                 {
                     AppTrace.Debug("UpdateDuplicatedReservation:errGetDuplicatedReservation=" + result + ", reservationId=" + metadata.ReservationId, CATEGORY);
                     // Any failure stops the whole recheck, and the later entries keep their old
@@ -3249,7 +3249,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     IReserve reserve = LayerManager.GetInstance().IReserve;
                     result = reserve.GetDuplicatedReservation(changedMetadata.ReservationId, out duplicatedReservationIds);
                 }
-                if ((result != PixResult.S_OK && result != PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS) || duplicatedReservationIds == null)
+                if ((result != PixResult.EDTV_SUCCESS && result != PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS) || duplicatedReservationIds == null)
                 {
                     AppTrace.Debug("UpdateDuplicatedReservation:errGetDuplicatedReservation=" + result + ", changedReservationId=" + changedMetadata.ReservationId, CATEGORY);
                     return result;
@@ -3270,7 +3270,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 this.NotifyReservationListChanged();
             }
             AppTrace.Debug("Exit UpdateDuplicatedReservation", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -3353,14 +3353,14 @@ namespace Ixtevik.DTV_X.ViewModel
             catch (Exception e)
             {
                 AppTrace.Error("[EXCEPTION] GetDuplicatedReservation : " + e.ToString(), CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
             // E_NO_DUPLICATED_RESERVATION_EXISTS is handled as a normal result, as long as a list
             // comes back.
-            if ((result != PixResult.S_OK && result != PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS) || duplicatedReservationIds == null)
+            if ((result != PixResult.EDTV_SUCCESS && result != PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS) || duplicatedReservationIds == null)
             {
                 AppTrace.Debug("GetDuplicatedReservation : errGetDuplicatedReservation=" + result, CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
             // An empty ID list clears the flag, and a non-empty one sets it.
@@ -3385,7 +3385,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (reservationMetadata == null || reservationMetadata.ProgramId == uint.MaxValue)
             {
                 AppTrace.Debug("SetUserDeleteAutoRecordReserveProgramIdAndEndTimeToDB: reservationMetadata == null || reservationMetadata.ProgramId == uint.MaxValue, ProgramId = " + (reservationMetadata == null ? "null" : reservationMetadata.ProgramId.ToString()), CATEGORY);
-                return PixResult.E_INVALIDARG;
+                return PixResult.EDTV_ERR_INVALID_ARGUMENT;
             }
 
             AppTrace.Debug("SetUserDeleteAutoRecordReserveProgramIdAndEndTimeToDB: programId = " + reservationMetadata.ProgramId, CATEGORY);
@@ -3396,10 +3396,10 @@ namespace Ixtevik.DTV_X.ViewModel
                 object[] properties = new object[1];
                 int result = DBManager.GetInstance().GetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0,
                     Record.AutoRecordReserveUserDeleteProgramIdAndEndTime, ref properties);
-                if (result != PixResult.S_OK)
+                if (result != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SetUserDeleteAutoRecordReserveProgramIdAndEndTimeToDB: errGetValue = " + result, CATEGORY);
-                    return PixResult.E_FAIL;
+                    return AppConst.kProcFailed;
                 }
                 // The stored value is a programme-ID to end-time dictionary. A missing value
                 // starts as an empty one.
@@ -3425,15 +3425,15 @@ namespace Ixtevik.DTV_X.ViewModel
                 // here, never expired.
                 result = DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0,
                     Record.AutoRecordReserveUserDeleteProgramIdAndEndTime, properties);
-                if (result != PixResult.S_OK)
+                if (result != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SetUserDeleteAutoRecordReserveProgramIdAndEndTimeToDB: errSetValue = " + result, CATEGORY);
-                    return PixResult.E_FAIL;
+                    return AppConst.kProcFailed;
                 }
             }
 
             AppTrace.Debug("Exit SetUserDeleteAutoRecordReserveProgramIdAndEndTimeToDB", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -3473,7 +3473,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (String.IsNullOrEmpty(path))
             {
                 AppTrace.Debug("DeleteFile: IsNullOrEmpty == true", CATEGORY);
-                return PixResult.E_FAIL;
+                return AppConst.kProcFailed;
             }
 
             if (!System.IO.File.Exists(path))
@@ -3493,7 +3493,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             AppTrace.Debug("Exit DeleteFile", CATEGORY);
-            return PixResult.S_OK;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -3526,7 +3526,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             // args[0] is the reservation ID.
             uint reservationId = (uint)args[0];
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             ReservationInfoEx info = null;
 
             AppTrace.Debug("Enter EventDispatcher_ReservationUpdate: reservationId=" + reservationId, CATEGORY);
@@ -3580,7 +3580,7 @@ namespace Ixtevik.DTV_X.ViewModel
             DateTime oldReserveEndTime = DateTime.MinValue;
             ContentMetadata nowMetadata = null;
             result = GetReservationMetadata(reservationId, out nowMetadata, false); // 予約一覧を持っていないと重複予約情報が消せないので持つ
-            if (result != PixResult.S_OK || nowMetadata == null)
+            if (result != PixResult.EDTV_SUCCESS || nowMetadata == null)
             {
                 AppTrace.Debug("UpdateReservation:errGetReservationMetadata=" + result, CATEGORY);
             }
@@ -3592,14 +3592,14 @@ namespace Ixtevik.DTV_X.ViewModel
             // The old window is read before the update, because UpdateReservation overwrites the
             // cached start and end times.
             result = UpdateReservation(reservationId);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_ReservationUpdate:errUpdateReservation=" + result, CATEGORY);
                 return;
             }
             // Runs after the update, so the changed reservation is queried with its new times.
             result = UpdateDuplicatedReservation(reservationId, oldReserveStartTime, oldReserveEndTime);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_ReservationUpdate:errUpdateDuplicatedReservation=" + result, CATEGORY);
                 return;
@@ -3633,7 +3633,7 @@ namespace Ixtevik.DTV_X.ViewModel
             uint reservationId = (uint)args[0];
             AppTrace.Debug("EventDispatcher_ReservationDeleted: reservationId=" + reservationId, "[VM:Event]");
             int result = DeleteReservationFromReservationList(reservationId);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_ReservationDeleted:errDeleteReservationFromReservationList=" + result, "[VM:Event]");
             }
@@ -3658,7 +3658,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // args[0] is the uint[] of deleted IDs. A wrong type becomes null and is refused with
             // E_FAIL.
             int result = DeleteReservationsFromReservationList(args[0] as uint[]);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_ReservationDeleted:errDeleteReservationFromReservationList=" + result, "[VM:Event]");
             }
@@ -3695,7 +3695,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 ContentMetadata nowMetadata = null;
                 // The old window is read before UpdateReservation overwrites it.
                 int result = GetReservationMetadata(reservationId, out nowMetadata, false);  // 予約一覧を持っていないと重複予約情報が消せないので持つ
-                if (result != PixResult.S_OK || nowMetadata == null)
+                if (result != PixResult.EDTV_SUCCESS || nowMetadata == null)
                 {
                     AppTrace.Debug("UpdateReservation:errGetReservationMetadata=" + result, CATEGORY);
                 }
@@ -3706,13 +3706,13 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 result = UpdateReservation(reservationId);
-                if (result != PixResult.S_OK)
+                if (result != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("EventDispatcher_StartTrackingEvent:errUpdateReservation=" + result, "[VM:Event]");
                     return;
                 }
                 result = UpdateDuplicatedReservation(reservationId, oldReserveStartTime, oldReserveEndTime);
-                if (result != PixResult.S_OK)
+                if (result != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("EventDispatcher_StartTrackingEvent:errUpdateDuplicatedReservation=" + result, "[VM:Event]");
                 }
@@ -3742,7 +3742,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
             }
 
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             uint reservationId = UInt32.MaxValue;
 
             // 予約ID取得用の番組ID（contentId）を元に予約IDを取得する
@@ -3759,7 +3759,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             RecordInfo recordInfo = null;
             result = LayerManager.GetInstance().IContent.GetRecordDetailInfo(nextContentId, out recordInfo);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_RecordEventRelay:errGetRecordDetailInfo=" + result, "[VM:Event]");
                 return;
@@ -3775,7 +3775,7 @@ namespace Ixtevik.DTV_X.ViewModel
             DateTime oldReserveEndTime = DateTime.MinValue;
             ContentMetadata nowMetadata = null;
             result = GetReservationMetadata(reservationId, out nowMetadata, false);  // 予約一覧を持っていないと重複予約情報が消せないので持つ
-            if (result != PixResult.S_OK || nowMetadata == null)
+            if (result != PixResult.EDTV_SUCCESS || nowMetadata == null)
             {
                 AppTrace.Debug("UpdateReservation:errGetReservationMetadata=" + result, CATEGORY);
             }
@@ -3786,13 +3786,13 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             result = UpdateReservation(reservationId);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_RecordEventRelay:errUpdateReservation=" + result, "[VM:Event]");
                 return;
             }
             result = UpdateDuplicatedReservation(reservationId, oldReserveStartTime, oldReserveEndTime);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_RecordEventRelay:errUpdateDuplicatedReservation=" + result, "[VM:Event]");
             }
@@ -3962,7 +3962,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // Runs outside the lock. UpdateReservation takes the lock itself and then notifies.
             int result = UpdateReservation(reservationId);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("PrepareReservation:errUpdateReservation=" + result, CATEGORY);
                 return;
@@ -3994,7 +3994,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug("EventDispatcher_StartRecord: reservationId=" + reservationId, CATEGORY);
 
             int result = UpdateReservation(reservationId);
-            if (result != PixResult.S_OK)
+            if (result != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_StartRecord:errUpdateReservation=" + result, CATEGORY);
                 return;
@@ -4012,7 +4012,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             AppTrace.Debug("Enter EventDispatcher_StopRecord", CATEGORY);
 
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             uint reservationId = UInt32.MaxValue;
 
             lock (MainWindowViewModel.s_syncModel)
@@ -4039,7 +4039,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 RecordInfo recordInfo = null;
                 result = LayerManager.GetInstance().IContent.GetRecordDetailInfo(contentId, out recordInfo);
-                if (result != PixResult.S_OK)
+                if (result != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("EventDispatcher_StopRecord:errGetRecordDetailInfo=" + result, CATEGORY);
                     return;
@@ -4052,7 +4052,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // A stopped recording removes its reservation from the cache and then rechecks the
             // duplicates around it.
             int deleteResult = DeleteReservationFromReservationList(reservationId);
-            if (deleteResult != PixResult.S_OK)
+            if (deleteResult != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("EventDispatcher_StopRecord:errDeleteReservationFromReservationList=" + deleteResult, CATEGORY);
                 return;
@@ -4088,7 +4088,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return;
                 }
 
-                int result = PixResult.S_OK;
+                int result = PixResult.EDTV_SUCCESS;
 
                 // args[1] is the target reservation and args[2] the overlapping IDs as a uint[].
                 uint reservationId = (uint)args[1];
@@ -4109,7 +4109,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     ReservationInfoEx info = null;
                     result = LayerManager.GetInstance().IReserve.GetReservationInfo(duplicatedReservationId, out info);
-                    if (result != PixResult.S_OK || info == null)
+                    if (result != PixResult.EDTV_SUCCESS || info == null)
                     {
                         AppTrace.Debug("EventDispatcher_DuplicatedExecutableReservation(for log):errGetReservationInfo=" + result, "[VM:Event]");
                         continue;
@@ -4162,7 +4162,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         ReservationInfoEx info = null;
                         result = LayerManager.GetInstance().IReserve.GetReservationInfo(duplicatedReservationId, out info);
-                        if (result != PixResult.S_OK || info == null)
+                        if (result != PixResult.EDTV_SUCCESS || info == null)
                         {
                             AppTrace.Debug("EventDispatcher_DuplicatedExecutableReservation:errGetReservationInfo=" + result, "[VM:Event]");
                             return;
@@ -4264,7 +4264,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <param name="args">引数</param>
         private void EventDispatcher_DeviceDetectOrRemoved(object sender, ReadOnlyCollection<object> args)
         {
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             AppTrace.Debug("Enter EventDispatcher_DeviceDetectOrRemoved", CATEGORY);
             lock (MainWindowViewModel.s_syncModel)
             {
@@ -4290,7 +4290,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // 重複予約情報が変わる可能性があるので、一応更新
                 result = UpdateDuplicatedReservation(reservationId, metadata.ReserveStartTime, metadata.ReserveEndTime);
-                if (result != PixResult.S_OK)
+                if (result != PixResult.EDTV_SUCCESS)
                 {
                     // The first failure stops the remaining rechecks.
                     AppTrace.Debug("EventDispatcher_DeviceDetectOrRemoved:errUpdateDuplicatedReservation=" + result, CATEGORY);
@@ -4315,7 +4315,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             // args[0] is the reservation ID.
             uint reservationId = (uint)args[0];
-            int result = PixResult.S_OK;
+            int result = PixResult.EDTV_SUCCESS;
             ReservationInfoEx info = null;
             ContentMetadata searchResultMetadata = null;
 
@@ -4342,7 +4342,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 result = LayerManager.GetInstance().IReserve.GetReservationInfo(reservationId, out info);
-                if (result != PixResult.S_OK || info == null)
+                if (result != PixResult.EDTV_SUCCESS || info == null)
                 {
                     AppTrace.Debug("EventDispatcher_ReservationAdd:errGetReservationInfo=" + result, "[VM:Event]");
                     return;
@@ -4378,7 +4378,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 result = this.GetReservationMetadata(reservationId, out searchResultMetadata, false);  // あくまでも既存に存在するかどうかの確認なので、健在の状態を見ていれば良く、番組情報取得処理はしない
                 // An ID that is already cached is ignored, so a repeated add event never creates a
                 // second entry.
-                if (result == PixResult.S_OK && searchResultMetadata != null)
+                if (result == PixResult.EDTV_SUCCESS && searchResultMetadata != null)
                 {
                     AppTrace.Debug("EventDispatcher_ReservationAdd:The same reservation already exists, result=" + result, "[VM:Event]");
                     return;
@@ -4399,7 +4399,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // 自分自身に重複判定の要求が来ない
                 List<uint> duplicatedReservationIds = null;
                 result = LayerManager.GetInstance().IReserve.GetDuplicatedReservation(info.ReservationId, out duplicatedReservationIds);
-                if ((result != PixResult.S_OK && result != PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS) || duplicatedReservationIds == null)
+                if ((result != PixResult.EDTV_SUCCESS && result != PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS) || duplicatedReservationIds == null)
                 {
                     AppTrace.Debug("EventDispatcher_ReservationAdd:errGetDuplicatedReservation=" + result, "[VM:Event]");
                     return;

@@ -12,7 +12,6 @@ using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Config;
 using System.Windows.Threading;
 using System.Linq;
-using Ixtevik.DigitalTV.Channel;
 
 namespace Ixtevik.DTV_X.ViewModel
 {

@@ -1,13 +1,10 @@
 using System;
 using System.Windows;
 
-using Ixtevik.DTV_X.View;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.Common;
 using Ixtevik.Tracer;
-using Ixtevik.WebSocket.Client;
-using Ixtevik.Cognitive.Model;
 
 namespace Ixtevik.DTV_X.ViewModel
 {

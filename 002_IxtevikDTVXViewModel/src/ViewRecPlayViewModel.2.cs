@@ -1,18 +1,13 @@
 ///
 /// ViewRecPlayViewModel.cs
 ///
-using AppDB;
-using AppDB.Localize;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.DigitalTV.Helper;
-using Ixtevik.DTV_X.Helper;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.Tracer;
 using System;
 using System.Windows.Media;
 using System.Windows.Threading;
-using AppConfig;
 
 namespace Ixtevik.DTV_X.ViewModel
 {
@@ -42,7 +37,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // returned, so a later preview restart does not try to release a device that
                     // no longer exists.
                     m_mediaPlayer = null;
-                    return (int)PixResult.ERROR_SUCCESS;
+                    return (int)PixResult.EDTV_SUCCESS;
                 }
                 if (ViewRecPlayViewModelState == State.ViewRecPlayerNotCreatedState)
                 {
@@ -72,7 +67,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // fails.
                     ViewRecPlayViewModelState = State.ViewRecPlayerNotCreatedState;
                     int result = LayerManager.GetInstance().DeleteViewRecPlayer(m_mediaPlayer.DeviceID, false);
-                    if (result != (int)PixResult.ERROR_SUCCESS) {
+                    if (result != (int)PixResult.EDTV_SUCCESS) {
                         AppTrace.Debug("DeleteViewRecPlayer: result = " + result, "[VM:PreviewRecord]");
                     }
                     m_mediaPlayer = null;
@@ -82,7 +77,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (ViewRecPlayViewModelState == State.PreviewState)
                 {                    
                     int errStopPreview = StopPreview();
-                    if (errStopPreview != (int)PixResult.ERROR_SUCCESS)
+                    if (errStopPreview != (int)PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errStopPreview=" + errStopPreview
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -99,7 +94,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (ViewRecPlayViewModelState == State.ViewRecPlayerCreatedState)
                 {
                     int errStopPreview = StopPreview();
-                    if (errStopPreview != (int)PixResult.ERROR_SUCCESS)
+                    if (errStopPreview != (int)PixResult.EDTV_SUCCESS)
                     {
                         // continue
                         AppTrace.Debug("FinishPreviewRecord:(no problem)errStopPreview=" + errStopPreview
@@ -116,7 +111,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     if (errDeleteViewRecPlayer == 53)    // デバイス開放済みの場合は問題なし
                     {
                         AppTrace.Debug("FinishPreviewRecord:デバイス開放済み(問題なし), State=" + ViewRecPlayViewModelState, "[VM:PreviewRecord]");
-                    }else if (errDeleteViewRecPlayer != (int)PixResult.ERROR_SUCCESS)
+                    }else if (errDeleteViewRecPlayer != (int)PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errDeleteViewRecPlayer=" + errDeleteViewRecPlayer + ", State=" + ViewRecPlayViewModelState, "[VM:PreviewRecord]");
                         // On any other delete failure m_mediaPlayer is kept, even though the state
@@ -134,7 +129,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // failure returns at once with the state and player left as they are, so the
                     // caller can retry.
                     int errStopPreview = StopPreview();
-                    if (errStopPreview != (int)PixResult.ERROR_SUCCESS)
+                    if (errStopPreview != (int)PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errStopPreview=" + errStopPreview
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -145,7 +140,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // The recording branches stop the recording only. The player is not deleted
                     // and m_mediaPlayer stays set.
                     int errStopRecord = StopRecord(true); // 緊急録画停止
-                    if (errStopRecord != (int)PixResult.ERROR_SUCCESS)
+                    if (errStopRecord != (int)PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errStopRecord=" + errStopRecord
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -159,7 +154,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         ViewRecPlayViewModelState == State.PrepareBackgroundReserveRecordState)
                 {
                     int errStopRecord = StopRecord(true); // 緊急録画停止
-                    if (errStopRecord != (int)PixResult.ERROR_SUCCESS)
+                    if (errStopRecord != (int)PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errStopRecord=" + errStopRecord
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -169,7 +164,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 AppTrace.Debug("Exit FinishPreviewRecord, isDeleteDevice = " + isDeleteDevice + ", isFatalError = " + isFatalError, "[VM:PreviewRecord]");
-                return (int)PixResult.ERROR_SUCCESS;
+                return (int)PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -210,7 +205,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // A failed lookup is only logged. The metadata is still updated with the
                     // (possibly null) result, so the channel switch itself is never blocked by
                     // missing channel info.
-                    if (errGetChannelInfo != (int)PixResult.ERROR_SUCCESS || toBeSetChannelinfo == null)
+                    if (errGetChannelInfo != (int)PixResult.EDTV_SUCCESS || toBeSetChannelinfo == null)
                     {
                         AppTrace.Debug("SelectDirectChannel:errGetChannelInfo=" + errGetChannelInfo
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -229,7 +224,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 m_tabViewModel.ScreenViewModel.IsScreenVisible = false;
                 // [左上チャンネル表示切替] ▲
                 int errSelectDirectChannel = viewRecPlayer.ITuner.SelectDirectChannel(channelServiceId);
-                if (errSelectDirectChannel != (int)PixResult.ERROR_SUCCESS)
+                if (errSelectDirectChannel != (int)PixResult.EDTV_SUCCESS)
                 {
                     // When isUpdateContentMetadata is false, OldChannelInfo stays null and nothing
                     // needs to be restored.
@@ -242,7 +237,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                         , "[VM:Preview]");
                     return errSelectDirectChannel;
                 }
-                return (int)PixResult.ERROR_SUCCESS;
+                return (int)PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -275,7 +270,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // A success code with a null channel also counts as failure. In that case the
                 // tuner's code, which may be success, is returned with channelInfo null, so
                 // callers have to check channelInfo as well.
-                if (errGetNextChannel != (int)PixResult.ERROR_SUCCESS || channelInfo == null)
+                if (errGetNextChannel != (int)PixResult.EDTV_SUCCESS || channelInfo == null)
                 {
                     AppTrace.Debug("GetUpDownChannel:errGetNextChannel=" + errGetNextChannel
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -283,7 +278,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                         , "[VM:Preview]");
                     return errGetNextChannel;
                 }
-                return (int)PixResult.ERROR_SUCCESS;
+                return (int)PixResult.EDTV_SUCCESS;
             }
         }        
         // [テレポーテーション]
@@ -312,7 +307,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Both a failed lookup and an unassigned remote key show a close-only message that
                 // closes itself after 5 seconds. The method waits for neither the dialog nor its
                 // timer.
-                if (errGetOneTouchChannel != (int)PixResult.ERROR_SUCCESS || channelInfo == null)
+                if (errGetOneTouchChannel != (int)PixResult.EDTV_SUCCESS || channelInfo == null)
                 {
                     AppTrace.Debug("GetOneTouchChannel:errGetOneTouchChannel=" + errGetOneTouchChannel
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -328,7 +323,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return errGetOneTouchChannel;
                 }
-                return (int)PixResult.ERROR_SUCCESS;
+                return (int)PixResult.EDTV_SUCCESS;
             }
         }
         // [テレポーテーション]
@@ -354,7 +349,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                 , "[VM:Preview]");
 
                 int errGetChannelFromDigitalNumber = viewRecPlayer.ITuner.GetChannelFromDigitalNumber(digitalNumber, branchNumber, out channelInfo);
-                if (errGetChannelFromDigitalNumber != (int)PixResult.ERROR_SUCCESS || channelInfo == null)
+                if (errGetChannelFromDigitalNumber != (int)PixResult.EDTV_SUCCESS || channelInfo == null)
                 {
                     AppTrace.Debug("GetChannelFromDigitalNumber:errGetChannelFromDigitalNumber=" + errGetChannelFromDigitalNumber
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -362,7 +357,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                         , "[VM:Preview]");
                     return errGetChannelFromDigitalNumber;
                 }
-                return (int)PixResult.ERROR_SUCCESS;
+                return (int)PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -409,7 +404,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         break;
                 }
 
-                return (int)PixResult.ERROR_SUCCESS;
+                return (int)PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -463,7 +458,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug("Enter SpecifiedEventUpdate", "[VM:Event]");
             ProgramInfo currentProgramInfo = null;
             ProgramInfo nextProgramInfo = null;
-            int iRet = (int)PixResult.ERROR_SUCCESS;
+            int iRet = (int)PixResult.EDTV_SUCCESS;
 
             #region PROGRAM_INFO
             // The program info is read under the lock. The audio and video defaults below are
@@ -483,7 +478,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug("SpecifiedEventUpdate: deviceID=" + m_mediaPlayer.DeviceID
                                     + ", State=" + ViewRecPlayViewModelState, "[VM:Event]");
                 iRet = m_mediaPlayer.IOutput.GetProgramInfo(out currentProgramInfo, out nextProgramInfo);
-                if (iRet != (int)PixResult.ERROR_SUCCESS || currentProgramInfo == null)
+                if (iRet != (int)PixResult.EDTV_SUCCESS || currentProgramInfo == null)
                 {
                     AppTrace.Debug("SpecifiedEventUpdate:errGetProgramInfo=" + iRet
                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -525,7 +520,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
                 ChannelInfo newChannelInfo = null;
                 iRet = m_mediaPlayer.IOutput.GetChannelInfo(out newChannelInfo);
-                if (iRet != (int)PixResult.ERROR_SUCCESS || newChannelInfo == null)
+                if (iRet != (int)PixResult.EDTV_SUCCESS || newChannelInfo == null)
                 {
                     AppTrace.Debug("SpecifiedEventUpdate:errGetChannelInfo=" + iRet
                             + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -626,7 +621,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             lock (MainWindowViewModel.s_syncModel)
             {
-                int retVal = (int)PixResult.ERROR_SUCCESS;
+                int retVal = (int)PixResult.EDTV_SUCCESS;
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("SaveCaptionParameterTemporarily:SDK isn't initialized, state=" + ViewRecPlayViewModelState, "[VM:Preview]");
@@ -645,13 +640,13 @@ namespace Ixtevik.DTV_X.ViewModel
                 IOutput iOutput = (viewRecPlayer as MediaPlayer).IOutput;
                 CaptionParameter captionParameter = null;
                 retVal = iOutput.GetSubtitle(out captionParameter);
-                if (retVal != (int)PixResult.ERROR_SUCCESS)
+                if (retVal != (int)PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SaveCaptionParameterTemporarily:GetSubtitle result = " + retVal, "[VM:Preview]");
                     return 1;
                 }
                 retVal = iOutput.GetTextSuper(out CaptionParameter textCaptionParameter);
-                if (retVal != (int)PixResult.ERROR_SUCCESS)
+                if (retVal != (int)PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SaveCaptionParameterTemporarily:GetTextSuper result = " + retVal, "[VM:Preview]");
                     return 1;
@@ -659,7 +654,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // LayerManagerにそのまま保存
                 LayerManager.GetInstance().DefaultSubtitle = captionParameter;
                 LayerManager.GetInstance().DefaultTextsuper = textCaptionParameter;
-                return (int)PixResult.ERROR_SUCCESS;
+                return (int)PixResult.EDTV_SUCCESS;
             }
         }
 

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
-using AppConfig;
-using AppDB;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.DTV_X.Events;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.ViewModel.Parameters;
 using Ixtevik.Tracer;
 
 namespace Ixtevik.DTV_X.ViewModel

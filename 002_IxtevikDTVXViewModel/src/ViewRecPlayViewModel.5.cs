@@ -7,7 +7,6 @@ using System.Windows;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
 using DigitalTV_X = Ixtevik.DigitalTV;
-using Ixtevik.MediaPlayer;
 using Ixtevik.Tracer;
 using Ixtevik.DTV_X.Config;
 

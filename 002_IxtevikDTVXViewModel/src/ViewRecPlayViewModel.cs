@@ -2,14 +2,11 @@ using System;
 using Ixtevik.DigitalTV;
 using Ixtevik.Tracer;
 
-using Ixtevik.Script;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.Common;
 using Ixtevik.DTV_X.Model;
 using System.Threading;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.DigitalTV.DataBroadcast;
-using Ixtevik.DTV.CAPI;
 
 namespace Ixtevik.DTV_X.ViewModel
 {

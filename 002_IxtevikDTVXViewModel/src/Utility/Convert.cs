@@ -1,10 +1,8 @@
-using Ixtevik.Cognitive.Logic;
 using Ixtevik.CognitiveModel;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.Tracer;
 using Ixtevik.WebSocket.Data;
-using Profile.DTV_X.Logic;
 using Ixtevik.DTV_X.Model;
 using System;
 using System.Collections.Generic;
@@ -12,11 +10,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Ixtevik.Common;
 using System.Text.RegularExpressions;
-using Constraint = AppDB.ConstraintManager.Constraint;
 using System.Windows;
-using Ixtevik.DTV_X.Logic;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.ViewModel.RecordingReservation;
 using LanguageCode = Ixtevik.DigitalTV.Type.LanguageCode;
 using LanguageTag = Ixtevik.DigitalTV.Type.LanguageTag;
 using ChangedAppSettingType = Ixtevik.DTV_X.Types.ChangedAppSettingType;
@@ -339,7 +334,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// isSimple leaves out the description and the extended items to keep the message smaller.
         /// pixRecommend is passed through unchanged.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.Program ToProgram(Ixtevik.DigitalTV.ContentMetadata cm, bool isSimple = false, bool? pixRecommend = null)
+        public static Ixtevik.WebSocket.Data.Program ToProgram(ContentMetadata cm, bool isSimple = false, bool? pixRecommend = null)
         {
             var program = new Ixtevik.WebSocket.Data.Program
             {
@@ -364,7 +359,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             return program;
         }
 
-        public static Ixtevik.WebSocket.Data.RecommendInfo ToRecommendInfo(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.RecommendInfo ToRecommendInfo(ContentMetadata cm)
         {
             RecommendInfo recommendInfo = new RecommendInfo
             {
@@ -417,7 +412,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             return standbyInfo;
         }
 
-        public static Ixtevik.WebSocket.Data.StandbyInfo ToStandbyInfo(Ixtevik.WebSocket.Data.ProgramType type, Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.StandbyInfo ToStandbyInfo(Ixtevik.WebSocket.Data.ProgramType type, ContentMetadata cm)
         {
             StandbyInfo standbyInfo = new StandbyInfo
             {
@@ -486,7 +481,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// A ChannelServiceId of UInt32.MaxValue means there is no channel, so the result is null.
         /// Callers then place that null directly into serviceInfo.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.Service ToService(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.Service ToService(ContentMetadata cm)
         {
             if (cm.ChannelServiceId == UInt32.MaxValue)
             {
@@ -551,7 +546,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// detailed info is read only when IsGetDetailRecordInfo is set. If neither is present the
         /// result is 0, never UInt32.MaxValue.
         /// </summary>
-        private static uint ToReservationId(Ixtevik.DigitalTV.ContentMetadata cm)
+        private static uint ToReservationId(ContentMetadata cm)
         {
             uint reservationId = 0;
             if (cm.ReservationId != UInt32.MaxValue)
@@ -569,7 +564,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// Same fallback order as ToReservationId, using the program id. The result is 0 when
         /// neither source has one.
         /// </summary>
-        private static uint ToProgramId(Ixtevik.DigitalTV.ContentMetadata cm)
+        private static uint ToProgramId(ContentMetadata cm)
         {
             uint programId = 0;
             if (cm.ProgramId != UInt32.MaxValue)
@@ -670,7 +665,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// Builds the wire content for a recorded item. A null cm or any exception while building
         /// it is logged and gives null, so callers must check for null.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.Content ToContent(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.Content ToContent(ContentMetadata cm)
         {
             if (cm == null)
             {
@@ -1646,7 +1641,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// Builds the move-possible info for a content. A null cm yields a default WritableInfo and
         /// does not throw, so ToContent still gets a value.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.WritableInfo ToWritableInfo(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.WritableInfo ToWritableInfo(ContentMetadata cm)
         {
             if (cm == null)
             {
@@ -1750,7 +1745,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// Follows the same rules as ToWritableInfo: a null cm gives a default EditableInfo, and
         /// pairs that do not map are dropped. No reason is skipped here, though.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.EditableInfo ToEditableInfo(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.EditableInfo ToEditableInfo(ContentMetadata cm)
         {
             if (cm == null)
             {
