@@ -664,7 +664,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // ユーザー個別削除したおまかせ予約録画の番組
             object[] dataArray1 = new object[1];
-            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.USER_DATA_INFO, 0, Record.USER_DELETED_AUTO_RECORD_RESERVE_PROGRAM_INFO, ref dataArray1);
+            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.UserDeleteAutoRecordReserveProgramIdAndEndTimes, ref dataArray1);
             if (errGetValue != PixResult.EDTV_SUCCESS)
             {
                 AppTrace.Debug("SetReservations: errGetValue = " + errGetValue, ViewModelConst.cgAutoRecord);

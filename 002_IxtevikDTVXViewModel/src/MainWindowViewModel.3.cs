@@ -496,7 +496,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // uint.MaxValue is written as the edit control ID, which may mean that no
                     // content is open for editing.
                     object[] contentIds = { uint.MaxValue };
-                    err = DBManager.GetInstance().SetValue(DBInfo.EDITCTRL, 0, Record.EDITCTRL_ID_EDITCTRL_ID, contentIds);
+                    err = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.ContentIdForEdit, contentIds);
                     if (err != (int)DBResult.STVDBED_SUCCESS)
                     {
                         Ixtevik.Tracer.AppTrace.Debug("FinishApplication : errSetValue=" + err + ", contentId=" + m_contentIdForEdit, CATEGORY);

@@ -215,7 +215,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // The settings database takes values as an object array; a single-element array holds
             // one boolean record.
             object[] boolList = new object[] { displaying };
-            return DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.DisplayingWriteEndBalloon, boolList);
+            return DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.DisplayingWriteEndBalloon, boolList);
         }
 
         /// <summary>
@@ -228,11 +228,11 @@ namespace Ixtevik.DTV_X.ViewModel
             // GetValue's result is not checked. The cast below assumes the slot was filled with a
             // boolean, and an empty slot would make the unboxing throw.
             object[] boolList = new object[1];
-            DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.DisplayingWriteEndBalloon, ref boolList);
+            DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.DisplayingWriteEndBalloon, ref boolList);
             bool displaying = (bool)boolList[0];
 
             // 取得したら非表示にする
-            DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.DisplayingWriteEndBalloon, new object[] { false });
+            DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.DisplayingWriteEndBalloon, new object[] { false });
             return displaying;
         }
         #region CreateDialog
@@ -690,7 +690,7 @@ namespace Ixtevik.DTV_X.ViewModel
             boolList[0] = isFirstLaunchApp;
 
             AppTrace.Debug($"初回起動フラグをDBにセット: isFirstLaunchApp = {isFirstLaunchApp}", CATEGORY);
-            var result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.FirstLaunchApp, boolList);
+            var result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.FirstLaunchApp, boolList);
             if (PixResult.IsSuccess(result))
             {
                 AppTrace.Debug("初回起動フラグをDBにセット成功", CATEGORY);
@@ -713,7 +713,7 @@ namespace Ixtevik.DTV_X.ViewModel
             object[] boolList = new object[1];
 
             AppTrace.Debug($"初回起動フラグをDBから取得", CATEGORY);
-            var result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.FirstLaunchApp, ref boolList);
+            var result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.FirstLaunchApp, ref boolList);
             // The value is unboxed before the result is checked, so a failed read that leaves the
             // slot empty throws here instead of returning the error code.
             isFirstLaunchApp = (bool)boolList[0];
@@ -740,7 +740,7 @@ namespace Ixtevik.DTV_X.ViewModel
             boolList[0] = isFinishFirstSetting;
 
             AppTrace.Debug($"初回設定フラグをDBにセット: isFinishFirstSetting = {isFinishFirstSetting}", CATEGORY);
-            var result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.FinishFirstSetting, boolList);
+            var result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.FinishFirstSetting, boolList);
             if (PixResult.IsSuccess(result))
             {
                 AppTrace.Debug("初回設定フラグをDBにセット成功", CATEGORY);
@@ -763,7 +763,7 @@ namespace Ixtevik.DTV_X.ViewModel
             object[] boolList = new object[1];
 
             AppTrace.Debug($"初回設定フラグをDBから取得", CATEGORY);
-            var result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.FinishFirstSetting, ref boolList);
+            var result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.FinishFirstSetting, ref boolList);
             // As with the first-launch flag, the unboxing comes before the success check, so a
             // failed read can throw.
             isFinishFirstSetting = (bool)boolList[0];
@@ -803,17 +803,17 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // The three reads stop at the first non-zero result, and nothing is cast until all
             // three succeed, so the out values are either all from the database or all defaults.
-            int result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.WindowPoint, ref pointList);
+            int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastMainWindowPoint, ref pointList);
             if (result != 0)
             {
                 return result;
             }
-            result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.WindowSize, ref sizeList);
+            result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastMainWindowSize, ref sizeList);
             if (result != 0)
             {
                 return result;
             }
-            result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.WindowState, ref stateList);
+            result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastWindowState, ref stateList);
             if (result != 0)
             {
                 return result;
@@ -845,19 +845,19 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // The writes are not atomic: if a later write fails, the earlier records keep their
             // new values and the stored window info is mixed.
-            int result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.WindowPoint, pointList);
+            int result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastMainWindowPoint, pointList);
             if (result != 0)
             {
                 return result;
             }
 
-            result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.WindowSize, sizeList);
+            result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastMainWindowSize, sizeList);
             if (result != 0)
             {
                 return result;
             }
 
-            result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.WindowState, stateList);
+            result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastWindowState, stateList);
 
             return result;
         }
@@ -881,12 +881,12 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // The out values are set from the database only when both reads succeed; otherwise the
             // defaults stay.
-            int result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.SubWindowPoint, ref pointList);
+            int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastSubWindowPoint, ref pointList);
             if (result != 0)
             {
                 return result;
             }
-            result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.SubWindowSize, ref sizeList);
+            result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastSubWindowSize, ref sizeList);
             if (result != 0)
             {
                 return result;
@@ -914,13 +914,13 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // If the size write fails after the point write succeeds, the stored point is already
             // updated.
-            int result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.SubWindowPoint, pointList);
+            int result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastSubWindowPoint, pointList);
             if (result != 0)
             {
                 return result;
             }
 
-            result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.SubWindowSize, sizeList);
+            result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastSubWindowSize, sizeList);
 
             return result;
         }
@@ -939,7 +939,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             object[] pointList = new object[1];
 
-            int result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.WritingWindowPoint, ref pointList);
+            int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastWritingWindowPoint, ref pointList);
             if (result != 0)
             {
                 return result;
@@ -958,7 +958,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public int SetWritingWindowInfoinDB(Point winPoint)
         {
             object[] pointList = new object[] { winPoint };
-            return DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.WritingWindowPoint, pointList);
+            return DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastWritingWindowPoint, pointList);
         }
 
         /// <summary>
@@ -972,7 +972,7 @@ namespace Ixtevik.DTV_X.ViewModel
             object[] fileList = new object[1];
 
             //録画一覧ウィンドウに含まれる最前面フラグを受け取る
-            var result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.Topmost, ref fileList);
+            var result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.IsTopmost, ref fileList);
             // The flag is taken only on an exact E_OK; any other code leaves isTopmost false.
             if (result == (int)PixResult.EDTV_SUCCESS)
             {
@@ -1009,7 +1009,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public int SetTopmostDB(bool isTopmost)
         {
             object[] fileList = new object[] { isTopmost };
-            return DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.Topmost, fileList);
+            return DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.IsTopmost, fileList);
         }
         #endregion
 
@@ -1031,12 +1031,12 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // Like the other window records, the values are cast only after both reads return
             // zero.
-            int result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.EditWindowPoint, ref pointList);
+            int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastEditWindowPoint, ref pointList);
             if (result != 0)
             {
                 return result;
             }
-            result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.EditWindowSize, ref sizeList);
+            result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastEditWindowSize, ref sizeList);
             if (result != 0)
             {
                 return result;
@@ -1063,13 +1063,13 @@ namespace Ixtevik.DTV_X.ViewModel
             sizeList[0] = winSize;
 
             // The point is written first, and the size write is skipped if it fails.
-            int result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.EditWindowPoint, pointList);
+            int result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastEditWindowPoint, pointList);
             if (result != 0)
             {
                 return result;
             }
 
-            result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.EditWindowSize, sizeList);
+            result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastEditWindowSize, sizeList);
 
             return result;
         }
@@ -1085,7 +1085,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public int GetShowWritingProgress(out bool displayWritingProgress)
         {
             object[] boolList = new object[1];
-            var result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.DisplayWritingProgress, ref boolList);
+            var result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.ShowWritingProgress, ref boolList);
             // The unboxing comes before the result check, so a failed read with an empty slot
             // throws instead of returning the code.
             displayWritingProgress = (bool)boolList[0];
@@ -1113,7 +1113,7 @@ namespace Ixtevik.DTV_X.ViewModel
             boolList[0] = displayWritingProgress;
 
             AppTrace.Debug($"書き出し進捗表示有無をDBにセット: displayWritingProgress = {displayWritingProgress}", CATEGORY);
-            var result = DBManager.GetInstance().SetValue(DBInfo.Com, 0, Record.DisplayWritingProgress, boolList);
+            var result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.ShowWritingProgress, boolList);
             if (PixResult.IsSuccess(result))
             {
                 AppTrace.Debug("書き出し進捗表示有無をDBにセット成功", CATEGORY);
@@ -1135,7 +1135,7 @@ namespace Ixtevik.DTV_X.ViewModel
             object[] boolList = new object[1];
 
             AppTrace.Debug($"書き出し完了表示継続有無をDBから取得", CATEGORY);
-            var result = DBManager.GetInstance().GetValue(DBInfo.Com, 0, Record.RemainWritingComplete, ref boolList);
+            var result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.RemainWritingComplete, ref boolList);
             // The unboxing comes before the result check, so a failed read with an empty slot
             // throws.
             remainDisplayWritingComplete = (bool)boolList[0];

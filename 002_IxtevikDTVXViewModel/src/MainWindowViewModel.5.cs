@@ -32,7 +32,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             object[] param = new object[] { remainDisplayWritingComplete };
             AppTrace.Debug("書き出し完了表示継続有無をDBにセット: displayWritingComplete = " + remainDisplayWritingComplete.ToString(), CATEGORY);
-            int result = DBManager.GetInstance().SetValue(DBInfo.SYSTEM, 0, Record.REMAIN_WRITING_COMPLETE_DISPLAY, param);
+            int result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.RemainWritingComplete, param);
             if (PixResult.IsSuccess(result))
             {
                 AppTrace.Debug("書き出し完了表示継続有無をDBにセット成功", CATEGORY);
@@ -373,7 +373,7 @@ namespace Ixtevik.DTV_X.ViewModel
             CaptionMode captionMode = CaptionMode.Caption;
             LanguageTag languageTag = LanguageTag.First;
             TextSuperType textSuperType = TextSuperType.Unknown;
-            int getErr = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.CAPMON, ref getValue);
+            int getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.Subtitle, ref getValue);
             if (getErr != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -387,7 +387,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 captionMode = CaptionMode.Caption;
             }
-            getErr = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.LASTMOD2, ref getLanguageValue);
+            getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.SubtitleLanguage, ref getLanguageValue);
             if (getErr != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -397,7 +397,7 @@ namespace Ixtevik.DTV_X.ViewModel
             languageTag = (LanguageTag)getLanguageValue[0];
             // 次回起動時に言語切替情報を引き継がない
             // DBに書き戻す必要はなし
-            getErr = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.SUPP2OVER, ref getSuperValue);
+            getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.SUPP2OVER, ref getSuperValue);
             if (getErr != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -456,7 +456,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // DBから音声デコードモードを取得
             object[] getValue = new object[] { null };
             AudioDecodeModeType audioDecodeModeType = AudioDecodeModeType.Unknown;
-            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.FRC_MONO, ref getValue);
+            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.AudioDecodeMode, ref getValue);
             if (errGetValue != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -481,7 +481,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // DBからダウンミックスの情報を取得
             object[] getValue = new object[] { null };
             bool isDownMix = false;
-            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.INTERCONNECT, ref getValue);
+            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.DownMix, ref getValue);
             if (errGetValue != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;

@@ -384,12 +384,12 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             switch (e.record)
             {
-                case Record.IPG_LIST_SEARCH_DEVICE_ID:
-                case Record.ADDITIONAL_INSTALL_LIST_DEVICE_ID:
+                case Record.Subtitle:
+                case Record.SubtitleLanguage:
                     // 番組選択(字幕/解析結果)を再描画する
                     SetTextSuper();
                     break;
-                case Record.LAN_STATUS_FOR_WEBBROWSER:
+                case Record.IsPermitBrowserConnect:
                     // Webブラウザ呼び出し権限を設定し直す
                     SetPermitBrowserConnect();
                     break;
@@ -632,7 +632,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 object[] fEditingContentId = new object[]{m_contentIdForEdit};
                 // The editing content ID is stored under key 0 of the local store before the
                 // editor event is raised; if the store fails, the method still continues.
-                int ret1 = DBManager.GetInstance().SetValue(DBInfo.LOCAL_STORE_INFO, 0,  Record.EDITING_CONTENT_ID, fEditingContentId);
+                int ret1 = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0,  Record.ContentIdForEdit, fEditingContentId);
                 if (ret1 != PixResult.EDTV_SUCCESS)
                 {
                     Tracer.AppTrace.Debug("EventDispatcher_InitializeComplete : errSetValue="+ret1

@@ -950,9 +950,9 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 object[] getValue = new object[1];
                 int err = DBManager.GetInstance().GetValue(
-                        DBInfo.UserData,
+                        DBInfo.ViewModelSettingInfo,
                         0,
-                        Ixtevik.DTV_X.DB.Record.EditingContentId,
+                        Ixtevik.DTV_X.DB.Record.ContentIdForEdit,
                         ref getValue);
                 // A DB read error or a null result is treated as not editing.
                 if (err != 0)
@@ -980,9 +980,9 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // プロセス不一致のため、初期化
                     err = DBManager.GetInstance().SetValue(
-                        DBInfo.UserData, // ユーザーデータ
+                        DBInfo.ViewModelSettingInfo, // ユーザーデータ
                         0,               // 使用頻度
-                        Ixtevik.DTV_X.DB.Record.EditingContentId,         // 現在編集中のコンテンツID　(SP1LKDC-627対応)
+                        Ixtevik.DTV_X.DB.Record.ContentIdForEdit,         // 現在編集中のコンテンツID　(SP1LKDC-627対応)
                         new object[] { uint.MaxValue });
                     AppTrace.Warn("編集中 content" + " id がDBに残ったままなので初期化:" + err, CATEGORY);
                     return false;

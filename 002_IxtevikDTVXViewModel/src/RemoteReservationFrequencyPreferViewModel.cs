@@ -330,7 +330,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // ***   アプリDBから設定値を取得
             object[] dbParams = new object[1];
-            int intResult = DBManager.GetInstance().GetValue(DBInfo.ApplicationDB, 0, Record.RemoteReservation_AssignedTime, ref dbParams);
+            int intResult = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.RemoteRsvAssainTimeList, ref dbParams);
 
             if (intResult != 0)
             {
@@ -473,7 +473,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     settingValueList.Add(m_assignedTime3);
                     object[] dbParams = new object[1];
                     dbParams[0] = settingValueList;
-                    int intResult = DBManager.GetInstance().SetValue(DBInfo.ApplicationDB, 0, Record.RemoteReservation_AssignedTime, dbParams);
+                    int intResult = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.RemoteRsvAssainTimeList, dbParams);
                     if (intResult != 0)
                     {
                         AppTrace.Debug("RefreshICommandParameter : 指定時間をアプリDBに保存失敗 = " + intResult, "[Setting] [RemoteReservation]");

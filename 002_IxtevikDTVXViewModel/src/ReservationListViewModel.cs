@@ -339,7 +339,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // Only the reservation ID is stored. GetFocusedContentMetadataBeforeReboot later
             // resolves it back to metadata.
             object[] properties = new object[] { metadata.ReservationId };
-            return DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.ReservationId, properties);
+            return DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.FocusedReservationIdOnReservationList, properties);
         }
 
         /// <summary>
@@ -349,7 +349,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public ContentMetadata GetFocusedContentMetadataBeforeReboot()
         {
             object[] properties = new object[1];
-            int result = DBManager.GetInstance().GetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.ReservationId, ref properties);
+            int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.FocusedReservationIdOnReservationList, ref properties);
 
             // uint.MaxValue in this record means "no focused reservation stored".
             uint focusedId = (uint)properties[0];
@@ -361,7 +361,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             // The stored ID is reset to uint.MaxValue as soon as it is read. The focus is used at
             // most once, even when the lookup below fails.
-            DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.ReservationId, new object[] { uint.MaxValue });
+            DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.FocusedReservationIdOnReservationList, new object[] { uint.MaxValue });
 
             ReservationInfoEx resEx = new ReservationInfoEx(null);
             lock (MainWindowViewModel.s_syncModel)
@@ -2656,7 +2656,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             object[] properties = new object[] { index };
             // Stored for the next start. The getter resets it to -1 after one read.
-            return DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.ReservationSortId, properties);
+            return DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.SelectedSortItemOnReservationList, properties);
         }
 
         /// <summary>
@@ -2666,11 +2666,11 @@ namespace Ixtevik.DTV_X.ViewModel
         public int GetSelectedSortItemBeforeReboot()
         {
             object[] properties = new object[1];
-            DBManager.GetInstance().GetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.ReservationSortId, ref properties);
+            DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.SelectedSortItemOnReservationList, ref properties);
             int selectedSortItemIndex = (int)properties[0];
 
-            DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0,
-                Record.ReservationSortId, new object[] { (int)-1 });  // 遷移したら消去します。
+            DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0,
+                Record.SelectedSortItemOnReservationList, new object[] { (int)-1 });  // 遷移したら消去します。
             return selectedSortItemIndex;
         }
 
@@ -2682,7 +2682,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public int SetSelectedSearchConditionBeforeReboot(int index)
         {
             object[] properties = new object[] { index };
-            return DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.ReservationSearchConditionId, properties);
+            return DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.SelectedSearchConditionOnReservationList, properties);
         }
 
         /// <summary>
@@ -2692,11 +2692,11 @@ namespace Ixtevik.DTV_X.ViewModel
         public int GetSelectedSearchConditionBeforeReboot()
         {
             object[] properties = new object[1];
-            DBManager.GetInstance().GetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.ReservationSearchConditionId, ref properties);
+            DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.SelectedSearchConditionOnReservationList, ref properties);
             int selectedSearchConditionIndex = (int)properties[0];
 
-            DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0,
-                Record.ReservationSearchConditionId, new object[] { (int)-1 });  // 遷移したら消去します。
+            DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0,
+                Record.SelectedSearchConditionOnReservationList, new object[] { (int)-1 });  // 遷移したら消去します。
             return selectedSearchConditionIndex;
         }
 
@@ -2709,7 +2709,7 @@ namespace Ixtevik.DTV_X.ViewModel
             ReservationInfoEx nearestReserve = LayerManager.GetInstance().NearestReservation;
             // DateTime.MaxValue is stored when no reservation is pending.
             object[] properties = new object[] { nearestReserve == null ? DateTime.MaxValue : nearestReserve.StartTime };
-            return DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.RightAfterReservationStartTimeBeforeReboot, properties);
+            return DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.NearestReservationStartTime, properties);
         }
 
         /// <summary>
@@ -2720,7 +2720,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             object[] properties = new object[1];
 
-            int result = DBManager.GetInstance().GetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0, Record.RightAfterReservationStartTimeBeforeReboot, ref properties);
+            int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.NearestReservationStartTime, ref properties);
             if (result == PixResult.EDTV_SUCCESS)
             {
                 DateTime rightAfterReservationStartTime = (DateTime)properties[0];
@@ -2731,8 +2731,8 @@ namespace Ixtevik.DTV_X.ViewModel
                     LayerManager.GetInstance().NearestReservationStartTimeBeforeReboot = rightAfterReservationStartTime;
                 }
                 // Cleared on every successful read, whether or not the time was used.
-                DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0,
-                    Record.RightAfterReservationStartTimeBeforeReboot, new object[] { DateTime.MaxValue });  // 遷移したら消去します。
+                DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0,
+                    Record.NearestReservationStartTime, new object[] { DateTime.MaxValue });  // 遷移したら消去します。
             }
             return result;
         }
@@ -3394,8 +3394,8 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // 以下5行はDictinary削除時に必要な情報
                 object[] properties = new object[1];
-                int result = DBManager.GetInstance().GetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0,
-                    Record.AutoRecordReserveUserDeleteProgramIdAndEndTime, ref properties);
+                int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0,
+                    Record.UserDeleteAutoRecordReserveProgramIdAndEndTimes, ref properties);
                 if (result != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SetUserDeleteAutoRecordReserveProgramIdAndEndTimeToDB: errGetValue = " + result, CATEGORY);
@@ -3423,8 +3423,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 properties = new object[] { hasHasAutoRecordReserveProgramIdAndEndTimeDictionary };
                 // The whole dictionary is written back. Entries are only ever added or replaced
                 // here, never expired.
-                result = DBManager.GetInstance().SetValue(DBInfo.Ixtevik_DTV_System_DataBase, 0,
-                    Record.AutoRecordReserveUserDeleteProgramIdAndEndTime, properties);
+                result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0,
+                    Record.UserDeleteAutoRecordReserveProgramIdAndEndTimes, properties);
                 if (result != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SetUserDeleteAutoRecordReserveProgramIdAndEndTimeToDB: errSetValue = " + result, CATEGORY);

@@ -727,7 +727,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             object[] value = new object[1];
 
-            Record recid = Record.A_ContentsSearchConditions;
+            Record recid = Record.SearchContentsConditions;
             Dictionary<string, object> SearchContentsList = new Dictionary<string, object>();
 
             KeyValuePair<string, Ixtevik.DTV_X.Model.CommonSearchCondition> data;
@@ -737,13 +737,13 @@ namespace Ixtevik.DTV_X.ViewModel
             switch (type)
             {
                 case SearchType.ContentList:
-                    recid = Record.A_ContentsSearchConditions;
+                    recid = Record.SearchContentsConditions;
                     break;
                 case SearchType.ReservationList:
-                    recid = Record.A_ReservationSearchConditions;
+                    recid = Record.SearchReservationConditions;
                     break;
                 case SearchType.ProgramList:
-                    recid = Record.A_ProgramSearchConditions;
+                    recid = Record.SearchProgramConditions;
                     break;
             }
 
@@ -765,7 +765,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             value[0] = SearchContentsList;
 
-            DBManager.GetInstance().SetValue(DBInfo.AppInfo, 0, recid, value);
+            DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, recid, value);
         }
 
         /// <summary>
@@ -777,22 +777,22 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             object[] value = new object[1];
 
-            Record recid = Record.A_ContentsSearchConditions;
+            Record recid = Record.SearchContentsConditions;
 
             switch (type)
             {
                 case SearchType.ContentList:
-                    recid = Record.A_ContentsSearchConditions;
+                    recid = Record.SearchContentsConditions;
                     break;
                 case SearchType.ReservationList:
-                    recid = Record.A_ReservationSearchConditions;
+                    recid = Record.SearchReservationConditions;
                     break;
                 case SearchType.ProgramList:
-                    recid = Record.A_ProgramSearchConditions;
+                    recid = Record.SearchProgramConditions;
                     break;
             }
 
-            DBManager.GetInstance().GetValue(DBInfo.AppInfo, 0, recid, ref value);
+            DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, recid, ref value);
 
             // A record holding something other than this dictionary type makes the cast throw; a
             // null value gives an empty result.
