@@ -733,7 +733,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 ReservationListViewModel reservationListViewModel = this.ReservationListViewModel;
                 int errSetProgramReservation = reservationListViewModel.SetProgramReservation(AppReservationType.AutoRecord,
                                                                                                 programMetadata.ProgramId,
-                                                                                                AppRepeatType.Nothing,
+                                                                                                AppRepeatType.Once,
                                                                                                 recordMode,
                                                                                                 isDetachableContents,
                                                                                                 this.AutoRecordReserveConditionId,

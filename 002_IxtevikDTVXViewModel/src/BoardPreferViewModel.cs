@@ -154,7 +154,7 @@ namespace Ixtevik.DTV_X.ViewModel
             switch (e.AppEvent)
             {
                 // 掲示板収集完了
-                case AppEvent.NotifyCompleteArib:
+                case AppEvent.BoardScanComplete:
                     AppTrace.Debug("掲示板収集完了通知", CATEGORY);
                     {
                         List<BoardInfo> resultBoards = new List<BoardInfo>();
@@ -183,7 +183,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     break;
                 // tunerless
-                case AppEvent.NotifyPhysicsDeviceTunerlessMode:
+                case AppEvent.TunerDetached:
                     // The handler removes itself here, so no later completion notice is handled
                     // until the page is activated again.
                     LayerManager.GetInstance().NotifyAppEvent -= BoardPreferViewModel_NotifyAppEvent;

@@ -357,7 +357,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             switch (e.AppEvent)
             {
-                case AppEvent.NotifyEventCasChanged:
+                case AppEvent.CasStateChanged:
                     UpdateCasInfoAndCasState();
                     break;
 

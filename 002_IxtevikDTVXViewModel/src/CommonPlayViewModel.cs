@@ -454,7 +454,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         return Ixtevik.DTV_X.ViewModel.AudioDecodeModeType.Unknown;
                     }
 
-                    AudioDecodeMode audioDecodeMode = AudioDecodeMode.AUDIO_DECODE_NONE;
+                    AudioDecodeMode audioDecodeMode = AudioDecodeMode.None;
 
                     Ixtevik.DTV_X.ViewModel.AudioDecodeModeType audioDecodeModeType = Ixtevik.DTV_X.ViewModel.AudioDecodeModeType.Unknown;
 
@@ -469,19 +469,19 @@ namespace Ixtevik.DTV_X.ViewModel
 
                         switch (audioDecodeMode)
                         {
-                            case AudioDecodeMode.AUDIO_DECODE_NONE:
+                            case AudioDecodeMode.None:
                                 {
                                     audioDecodeModeType = Ixtevik.DTV_X.ViewModel.AudioDecodeModeType.Unknown;
                                 }
                                 break;
 
-                            case AudioDecodeMode.AUDIO_DECODE_AAC:
+                            case AudioDecodeMode.AAC:
                                 {
                                     audioDecodeModeType = Ixtevik.DTV_X.ViewModel.AudioDecodeModeType.AAC;
                                 }
                                 break;
 
-                            case AudioDecodeMode.AUDIO_DECODE_PCM:
+                            case AudioDecodeMode.PCM:
                                 {
                                     audioDecodeModeType = Ixtevik.DTV_X.ViewModel.AudioDecodeModeType.PCM;
                                 }
@@ -510,19 +510,19 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         case Ixtevik.DTV_X.ViewModel.AudioDecodeModeType.Unknown:
                             {
-                                audioDecodeMode = Ixtevik.DigitalTV.Type.AudioDecodeMode.AUDIO_DECODE_NONE;
+                                audioDecodeMode = Ixtevik.DigitalTV.Type.AudioDecodeMode.None;
                             }
                             break;
 
                         case Ixtevik.DTV_X.ViewModel.AudioDecodeModeType.AAC:
                             {
-                                audioDecodeMode = Ixtevik.DigitalTV.Type.AudioDecodeMode.AUDIO_DECODE_AAC;
+                                audioDecodeMode = Ixtevik.DigitalTV.Type.AudioDecodeMode.AAC;
                             }
                             break;
 
                         case Ixtevik.DTV_X.ViewModel.AudioDecodeModeType.PCM:
                             {
-                                audioDecodeMode = Ixtevik.DigitalTV.Type.AudioDecodeMode.AUDIO_DECODE_PCM;
+                                audioDecodeMode = Ixtevik.DigitalTV.Type.AudioDecodeMode.PCM;
                             }
                             break;
                     }
@@ -611,7 +611,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
 
-                    VideoWideMode videoWideMode = VideoWideMode.VIDEOWIDE_NORMAL;
+                    VideoWideMode videoWideMode = VideoWideMode.Normal;
 
                     VideoWideModeType videoWideModeType = Ixtevik.DTV_X.ViewModel.VideoWideModeType.Normal;
 
@@ -626,19 +626,19 @@ namespace Ixtevik.DTV_X.ViewModel
 
                         switch (videoWideMode)
                         {
-                            case VideoWideMode.VIDEOWIDE_NORMAL:
+                            case VideoWideMode.Normal:
                                 {
                                     videoWideModeType = Ixtevik.DTV_X.ViewModel.VideoWideModeType.Normal;
                                 }
                                 break;
 
-                            case VideoWideMode.VIDEOWIDE_WIDEZOOM:
+                            case VideoWideMode.WideZoom:
                                 {
                                     videoWideModeType = Ixtevik.DTV_X.ViewModel.VideoWideModeType.WideZoom;
                                 }
                                 break;
 
-                            case VideoWideMode.VIDEOWIDE_FIT:
+                            case VideoWideMode.Fit:
                                 {
                                     videoWideModeType = Ixtevik.DTV_X.ViewModel.VideoWideModeType.Fit;
                                 }
@@ -667,26 +667,26 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         case VideoWideModeType.Normal:
                             {
-                                videoWideMode = VideoWideMode.VIDEOWIDE_NORMAL;
+                                videoWideMode = VideoWideMode.Normal;
                             }
                             break;
 
                         case VideoWideModeType.WideZoom:
                             {
-                                videoWideMode = VideoWideMode.VIDEOWIDE_WIDEZOOM;
+                                videoWideMode = VideoWideMode.WideZoom;
                             }
                             break;
 
                         case VideoWideModeType.Fit:
                             {
-                                videoWideMode = VideoWideMode.VIDEOWIDE_FIT;
+                                videoWideMode = VideoWideMode.Fit;
                             }
                             break;
 
                         // Unmapped values fall back to the normal wide mode.
                         default:
                             {
-                                videoWideMode = VideoWideMode.VIDEOWIDE_NORMAL;
+                                videoWideMode = VideoWideMode.Normal;
                             }
                             break;
                     }
@@ -1099,13 +1099,13 @@ namespace Ixtevik.DTV_X.ViewModel
                         // RECのときに音声が固定されてしまうときがあるため、実装を追加
                         if (this.ActiveAudioTypeInfo != null && this.ActiveAudioTypeInfo.AudioComponentTag == audioComponent.ComponentTag)
                         {
-                            AudioChannel audioChannel = AudioChannel.NONE;
+                            AudioChannel audioChannel = AudioChannel.Unknown;
                             int errorResult = this.m_mediaPlayer.IOutput.GetSourceAudioInfo(out audioChannel);
-                            if (!PixResult.IsSuccess(errorResult) || audioChannel == AudioChannel.NONE)
+                            if (!PixResult.IsSuccess(errorResult) || audioChannel == AudioChannel.Unknown)
                             {
                                 AppTrace.Debug("[ERROR] AudioTypeInfos:errGetSourceAudioInfo=" + errorResult + ", deviceID=" + this.m_mediaPlayer.DeviceID, "[VM:CommonPlay]");
                             }
-                            else if (audioChannel == AudioChannel.ONLYOUTPUT_BILINGUAL)
+                            else if (audioChannel == AudioChannel.DualMonoral)
                             {
                                 isMono = true;
                             }
@@ -1122,22 +1122,22 @@ namespace Ixtevik.DTV_X.ViewModel
                         // change.
                         if (isMono)
                         {
-                            // DualMono.STEREO：二ヶ国語-主+副
-                            AudioTypeInfo audioTypeInfo1 = new AudioTypeInfo(audioComponent.ComponentTag, DualMono.STEREO);
+                            // DualMono.MainSub：二ヶ国語-主+副
+                            AudioTypeInfo audioTypeInfo1 = new AudioTypeInfo(audioComponent.ComponentTag, DualMono.MainSub);
                             audioTypeInfos.Add(audioTypeInfo1);
 
-                            // DualMono.LEFT：二ヶ国語-主
-                            AudioTypeInfo audioTypeInfo2 = new AudioTypeInfo(audioComponent.ComponentTag, DualMono.LEFT);
+                            // DualMono.Main：二ヶ国語-主
+                            AudioTypeInfo audioTypeInfo2 = new AudioTypeInfo(audioComponent.ComponentTag, DualMono.Main);
                             audioTypeInfos.Add(audioTypeInfo2);
 
-                            // DualMono.RIGHT：二ヶ国語-副
-                            AudioTypeInfo audioTypeInfo3 = new AudioTypeInfo(audioComponent.ComponentTag, DualMono.RIGHT);
+                            // DualMono.Sub：二ヶ国語-副
+                            AudioTypeInfo audioTypeInfo3 = new AudioTypeInfo(audioComponent.ComponentTag, DualMono.Sub);
                             audioTypeInfos.Add(audioTypeInfo3);
                         }
                         else
                         {
-                            // DualMono.STEREO：ステレオ等
-                            AudioTypeInfo audioTypeInfo1 = new AudioTypeInfo(audioComponent.ComponentTag, DualMono.STEREO);
+                            // DualMono.MainSub：ステレオ等
+                            AudioTypeInfo audioTypeInfo1 = new AudioTypeInfo(audioComponent.ComponentTag, DualMono.MainSub);
                             audioTypeInfos.Add(audioTypeInfo1);
                         }
                     }
@@ -1822,7 +1822,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
         protected void ApplyActiveSubtitleFromAppSetting()
         {
-            CaptionMode captionMode = CaptionMode.OFF;
+            CaptionMode captionMode = CaptionMode.Disable;
             LanguageTag subtitleLanguageTag = LanguageTag.TAG_0;
 
             // Only the reading of the app setting is under the lock. The Subtitles and
@@ -1843,7 +1843,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // TAG_1 gives 2. For example, ON with TAG_1 and a list [Off, Jpn] gives index 2, which
             // is out of range, so nothing is applied.
             int index = 0;
-            if (captionMode == CaptionMode.ON)
+            if (captionMode == CaptionMode.Enable)
             {
                 switch (subtitleLanguageTag)
                 {
@@ -2257,7 +2257,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // The switch to PCM is saved to the app setting, so it persists. Other modes are
             // neither shown nor saved.
-            if (audioDecodeMode == AudioDecodeMode.AUDIO_DECODE_PCM)
+            if (audioDecodeMode == AudioDecodeMode.PCM)
             {
                 DialogViewModel bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG13_06, DialogType.Yes);
                 if (bmlDialog != null)
@@ -2265,7 +2265,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     bmlDialog.ShowMessageAsync(null);
                 }
 
-                LayerManager.GetInstance().IAppSetting.AudioDecodeMode = AudioDecodeMode.AUDIO_DECODE_PCM;
+                LayerManager.GetInstance().IAppSetting.AudioDecodeMode = AudioDecodeMode.PCM;
             }
 
             AppTrace.Debug("Exit EventDispatcher_AudioDecodeModeChanged", "[VM:Event]");

@@ -374,7 +374,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 m_startTime = metaData.ProgramStartTime;
                 m_duration = metaData.ProgramDuration;
-                m_repeatType = AppRepeatType.eOneTime;
+                m_repeatType = AppRepeatType.Once;
                 
                 m_title = CUSTOM_TITLE;
                 
@@ -431,7 +431,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // 番組時間（30分）
             m_duration = TimeSpan.FromMinutes(DEFAULT_DURATION);
             
-            m_repeatType = AppRepeatType.eOneTime;
+            m_repeatType = AppRepeatType.Once;
 
             m_title = CUSTOM_TITLE;
             

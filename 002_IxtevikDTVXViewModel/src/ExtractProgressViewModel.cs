@@ -235,7 +235,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
 			m_mainWindowViewModel.CancelAwayMode();
 
-			// Values outside the switch cases map to AppExtractionState.None.
+			// Values outside the switch cases map to AppExtractionState.Unknown.
 			ExtractErrorCode	result = (ExtractErrorCode)args[1];
 			AppTrace.Debug("ExtractComplete: ErrorCode = " + (int)result, "[VM:Event]");
 
@@ -243,24 +243,24 @@ namespace Ixtevik.DTV_X.ViewModel
 			switch (result)
 			{
 			case ExtractErrorCode.Abort:
-				state = AppExtractionState.Aborted;
+				state = AppExtractionState.ExtractFailed;
 				break;
 
 			case ExtractErrorCode.SaveError:
 			case ExtractErrorCode.FileError:
-				state = AppExtractionState.Error;
+				state = AppExtractionState.ExtractFailed;
 				break;
 
-			case ExtractErrorCode.NoError:
-				state = AppExtractionState.Completed;
+			case ExtractErrorCode.Success:
+				state = AppExtractionState.Extracted;
 				break;
 
 			case ExtractErrorCode.Unrecoverable:
-				state = AppExtractionState.Unrecoverable;
+				state = AppExtractionState.CanNotExtract;
 				break;
 
 			default:
-				state = AppExtractionState.None;
+				state = AppExtractionState.Unknown;
 				break;
 			}
 
@@ -322,7 +322,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
 			// NULL解析でエラーなしの場合はインターバルは作成されているので取得する
 			if ((m_extractMode == ExtractMode.Null) &&
-			    (result == ExtractErrorCode.NoError))
+			    (result == ExtractErrorCode.Success))
 			{
 				// A Null-mode run that ended without error has produced the intervals, so the list
 				// is rebuilt from them; other modes or results leave the tab unchanged.
@@ -346,7 +346,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
 			// m_extractMode stays at its default if StartExtract returned before GetExtractMode.
 			if (m_extractMode == ExtractMode.None &&
-			    result == ExtractErrorCode.NoError)
+			    result == ExtractErrorCode.Success)
 			{
 				// 解析終了後に更新をかける
 				m_mainWindowViewModel.SubWindowViewModel.ContentsListViewModel.UpdateExtractionState(m_contentId);

@@ -483,7 +483,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // PlayerPool管理
 
                 bool canCreatePlayer = layerManager.CanCreatePlayer(
-                    PlayerType.PlayerFilePlay,
+                    PlayerType.FilePlay,
                     BroadcastResolution.Unknown,
                     true);
                 if (!canCreatePlayer)
@@ -1414,7 +1414,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     case TrickPlayMode.Pause:
                         // Resuming from a pause keeps slow play if the rate was 1.5x; any other
                         // rate resumes at normal speed.
-                        if (m_playRate != PlayRateType.Play1p5x)
+                        if (m_playRate != PlayRateType.Rapid_15)
                         {
                             errPlay = this.Normalplay();
                         }
@@ -1567,16 +1567,16 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Only two transitions are allowed: from Play to 1.5x, and back to 1.5x from a
                 // pause taken at 1.5x. Every other starting point returns OTHER without touching
                 // the SDK.
-                PlayRateType playRate = PlayRateType.Play1x;
+                PlayRateType playRate = PlayRateType.Normal;
                 if (m_trickPlayMode == TrickPlayMode.Play)
                 {
-                    playRate = PlayRateType.Play1p5x;
+                    playRate = PlayRateType.Rapid_15;
                 }
                 else if (m_trickPlayMode == TrickPlayMode.Pause)
                 {
-                    if (m_playRate == PlayRateType.Play1p5x)
+                    if (m_playRate == PlayRateType.Rapid_15)
                     {
-                        playRate = PlayRateType.Play1p5x;
+                        playRate = PlayRateType.Rapid_15;
                     }
                     else
                     {
@@ -1638,7 +1638,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return this.GotoHeadPosition(true);
                 }
 
-                PlayRateType playRate = PlayRateType.Play1x;
+                PlayRateType playRate = PlayRateType.Normal;
 
                 IxtevikModel.FilePlayer filePlayer = m_mediaPlayer as IxtevikModel.FilePlayer;
                 if (filePlayer == null)
@@ -1695,7 +1695,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return (int)VMErrorCode.OTHER;
                 }
 
-                PlayRateType reversePlayRate = PlayRateType.Play1x;
+                PlayRateType reversePlayRate = PlayRateType.Normal;
 
                 IxtevikModel.FilePlayer filePlayer = m_mediaPlayer as IxtevikModel.FilePlayer;
                 if (filePlayer == null)
@@ -2302,7 +2302,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // then reports.
                 if (isChangeNormalPlayMode)
                 {
-                    filePlayer.ITricPlay.PlayRate = PlayRateType.Play1x;
+                    filePlayer.ITricPlay.PlayRate = PlayRateType.Normal;
 
                     m_playRate = filePlayer.ITricPlay.PlayRate;
                     this.SetTrickPlayMode(m_playRate);
@@ -2381,7 +2381,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 if (isChangeNormalPlayMode)
                 {
-                    filePlayer.ITricPlay.PlayRate = PlayRateType.Play1x;
+                    filePlayer.ITricPlay.PlayRate = PlayRateType.Normal;
 
                     m_playRate = filePlayer.ITricPlay.PlayRate;
                     this.SetTrickPlayMode(m_playRate);
@@ -3249,12 +3249,12 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Rates not listed here, including 1x reverse, leave the mode unchanged.
                 switch (playRate)
                 {
-                    case PlayRateType.Play1p5x:
+                    case PlayRateType.Rapid_15:
                         {
                             m_trickPlayMode = TrickPlayMode.SlowPlay;
                             break;
                         }
-                    case PlayRateType.Play1x:
+                    case PlayRateType.Normal:
                         {
                             m_trickPlayMode = TrickPlayMode.Play;
                             break;
@@ -3728,7 +3728,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <returns>QuickPlayが許可される場合の、次に移動する再生速度</returns>
         private PlayRateType GetFastFowardPlayRateInCaseOfPermittedQuickPlay()
         {
-            PlayRateType playRate = PlayRateType.Play1x;
+            PlayRateType playRate = PlayRateType.Normal;
 
             IxtevikModel.FilePlayer filePlayer = m_mediaPlayer as IxtevikModel.FilePlayer;
             if (filePlayer == null)
@@ -3821,7 +3821,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <returns>QuickPlayが許可されない場合の、次に移動する再生速度</returns>
         private PlayRateType GetFastFowardPlayRateInCaseOfForbidQuickPlay()
         {
-            PlayRateType playRate = PlayRateType.Play1x;
+            PlayRateType playRate = PlayRateType.Normal;
 
             IxtevikModel.FilePlayer filePlayer = m_mediaPlayer as IxtevikModel.FilePlayer;
             if (filePlayer == null)

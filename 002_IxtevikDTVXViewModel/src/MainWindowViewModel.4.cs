@@ -74,7 +74,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 // DBの特徴量抽出状態更新
-                result = layerMgr.IContent.SetAppExtractionState(contentId, AppExtractionState.STATE_NOT_YET);
+                result = layerMgr.IContent.SetAppExtractionState(contentId, AppExtractionState.NotExtracted);
                 if (!PixResult.IsSuccess(result))
                 {
                     AppTrace.Debug($"DeleteFeatureValue :failed result={result}", "[VM:Extract]");

@@ -474,7 +474,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     dvm = CreateDialog((IsOfflineMode) ? MessageID.MSG01_46:MessageID.MSG01_14, DialogType.Yes);
                     break;
                 case "MSG01_19":
-                    if (AppConfig.AppDestination == AppDestination.RETAIL)
+                    if (AppConfig.AppDestination == AppDestination.Retail)
                     {
                         dvm = CreateDialog(MessageID.MSG01_19_RETAIL, DialogType.Yes);
                     }
@@ -675,7 +675,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                                                     + ", contentId="+m_contentIdForEdit, "[VM:Event]");
                         // The previous editorial state is set to Invalid when the details cannot
                         // be read, so later code can tell that no earlier state was captured.
-                        m_editingContentPreviousEditorialState = EditorialState.Invalid;
+                        m_editingContentPreviousEditorialState = EditorialState.Unknown;
                     }
                     else
                     {

@@ -833,7 +833,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // Manual and review reservations store a channel as TargetId. All other types
                 // store a program, which is resolved to its broadcast type and service first.
-                if (reservationInfo.AppReservationType == AppReservationType.ManualReservationProgram ||
+                if (reservationInfo.AppReservationType == AppReservationType.ProgramRecord ||
                     reservationInfo.AppReservationType == AppReservationType.ReviewHandling ||
                     reservationInfo.AppReservationType == AppReservationType.ReviewHandlingLd)
                 {

@@ -507,7 +507,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // is resolved through broadcast type plus service ID.
             bool isChannelReservation = true;
             if (contentMetadata.AppReservationType == AppReservationType.CustomReservation ||
-                            contentMetadata.AppReservationType == AppReservationType.TimerManualReservation)
+                            contentMetadata.AppReservationType == AppReservationType.TimerRecord)
             {
                 isChannelReservation = false;
             }
@@ -680,7 +680,7 @@ namespace Ixtevik.DTV_X.ViewModel
             bool trackEvent = false;
             // Always shows dialogs on failure and registers as a timer-manual reservation titled
             // CUSTOM_TITLE.
-            return this.SetTimerReservation(AppReservationType.TimerManualReservation,
+            return this.SetTimerReservation(AppReservationType.TimerRecord,
                 channelServiceId, startTime, duration, repeatType, recordMode, isDetachable, title, trackEvent, true, out reservationId);
         }
 
@@ -707,7 +707,7 @@ namespace Ixtevik.DTV_X.ViewModel
             reservationId = UInt32.MaxValue;
             // Only timer-manual and custom reservations go through this path. Programme
             // reservations use SetProgramReservation.
-            if (appReservationType != AppReservationType.TimerManualReservation && appReservationType != AppReservationType.CustomReservation)
+            if (appReservationType != AppReservationType.TimerRecord && appReservationType != AppReservationType.CustomReservation)
             {
                 AppTrace.Debug("SetTimerReservation:appReservationType != TimerRecord", CATEGORY);
                 return PixResult.EDTV_ERR_INVALID_ARGUMENT;
@@ -831,7 +831,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 if (m_allReservationMetadatas != null)
                 {
-                    var autoReservations = m_allReservationMetadatas.Where(metadata => (metadata.AppReservationType == AppReservationType.ProgramReservation)).ToList();
+                    var autoReservations = m_allReservationMetadatas.Where(metadata => (metadata.AppReservationType == AppReservationType.AutoRecord)).ToList();
                     // Example: with 320 cached reservations, 25 of them automatic, the manual
                     // count is 295, which is below 300, so registration is allowed.
                     if ((m_allReservationMetadatas.Count - autoReservations.Count) >= RESERVATION_MAX_NUM)
@@ -1330,7 +1330,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // Manual programme reservations from this overload have no condition ID (0), always
             // show dialogs, and are not marked as copies.
             return this.SetProgramReservation(
-                AppReservationType.ProgramManualReservation, programId, repeatType, recordMode, isDetachable, 0, true, false, isFollowRelayProgram, out reservationId);
+                AppReservationType.ProgramRecord, programId, repeatType, recordMode, isDetachable, 0, true, false, isFollowRelayProgram, out reservationId);
         }
 
         /// <summary>
@@ -1377,11 +1377,11 @@ namespace Ixtevik.DTV_X.ViewModel
             // uint.MaxValue stays in the out value on every failure path.
             reservationId = UInt32.MaxValue;
             int result = PixResult.EDTV_SUCCESS;
-            if (appReservationType == AppReservationType.ProgramManualReservation ||
-                appReservationType == AppReservationType.ProgramReservation)
+            if (appReservationType == AppReservationType.ProgramRecord ||
+                appReservationType == AppReservationType.AutoRecord)
             {
                 // 自動予約の場合は条件IDが1以上のはずなので、チェックする
-                if (appReservationType == AppReservationType.ProgramReservation && autoRecordReserveConditionId <= 0)
+                if (appReservationType == AppReservationType.AutoRecord && autoRecordReserveConditionId <= 0)
                 {
                     AppTrace.Debug("SetProgramReservation:INVALID_PARAMETER, autoRecordReserveConditionId=" + autoRecordReserveConditionId, CATEGORY);
                     return PixResult.EDTV_ERR_INVALID_ARGUMENT;
@@ -1428,7 +1428,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // Automatic reservations skip the end-time checks and use their own rule: a
                     // programme starting within two minutes is declined with S_FALSE and no
                     // dialog.
-                    if (appReservationType == AppReservationType.ProgramReservation)
+                    if (appReservationType == AppReservationType.AutoRecord)
                     {
                         // Example: for a programme starting at 20:00:00, automatic registration is
                         // declined from 19:58:00 onward.
@@ -1526,10 +1526,10 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     if (m_allReservationMetadatas != null)
                     {
-                        List<ContentMetadata> autoReservations = m_allReservationMetadatas.Where(metadata => (metadata.AppReservationType == AppReservationType.ProgramReservation)).ToList();
+                        List<ContentMetadata> autoReservations = m_allReservationMetadatas.Where(metadata => (metadata.AppReservationType == AppReservationType.AutoRecord)).ToList();
 
                         // 自動予約
-                        if (appReservationType == AppReservationType.ProgramReservation)
+                        if (appReservationType == AppReservationType.AutoRecord)
                         {
                             if (autoReservations.Count >= AUTORESERVATION_MAX_NUM)
                             {
@@ -1580,7 +1580,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     // Passed as false only for automatic reservations.
                     bool isPossibleRecording = true;
-                    if (appReservationType == AppReservationType.ProgramReservation)
+                    if (appReservationType == AppReservationType.AutoRecord)
                     {
                         isPossibleRecording = false;
                     }
@@ -1732,7 +1732,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppReservationType appReservationType = metadata.AppReservationType;
                 // Plain timer reservations cannot be turned into programme reservations.
                 // Timer-manual and custom reservations are not refused by this check.
-                if (appReservationType == AppReservationType.TimerReservation)
+                if (appReservationType == AppReservationType.TimerRecord)
                 {
                     if (isShowMessage)
                     {
@@ -1952,7 +1952,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // At this point the list holds exactly one programme.
             ProgramInfo programInfo = programInfoList[0];
             // Registered as a one-time manual programme reservation with dialogs enabled.
-            result = this.SetProgramReservation(AppReservationType.ProgramManualReservation, programInfo.ProgramId, AppRepeatType.OnlyOne, recordMode, isDetachable, 0, true);
+            result = this.SetProgramReservation(AppReservationType.ProgramRecord, programInfo.ProgramId, AppRepeatType.Once, recordMode, isDetachable, 0, true);
             if (!PixResult.IsSuccess(result))
             {
                 AppTrace.Debug("SetIEPGReservation: errSetProgramReservation = " + result, CATEGORY);
@@ -2023,14 +2023,14 @@ namespace Ixtevik.DTV_X.ViewModel
                 return AppConst.kProcFailed;
             }
 
-            if (metadata.ReservationInfo.AppReservationType == AppReservationType.ProgramManualReservation)
+            if (metadata.ReservationInfo.AppReservationType == AppReservationType.ProgramRecord)
             {
                 // The copy is marked as a duplicate registration (isDuplicate true) and keeps the
                 // original's programme-tracking setting.
-                result = this.SetProgramReservation(AppReservationType.ProgramManualReservation, metadata.ProgramId, metadata.ReserveRepeatType,
+                result = this.SetProgramReservation(AppReservationType.ProgramRecord, metadata.ProgramId, metadata.ReserveRepeatType,
                     metadata.ReserveRecordMode, metadata.ReserveIsDetachable, 0, true, true, metadata.ReservationInfo.RecordParameter.TrackingEvent, out reservationId);
             }
-            else if (metadata.ReservationInfo.AppReservationType == AppReservationType.TimerManualReservation ||
+            else if (metadata.ReservationInfo.AppReservationType == AppReservationType.TimerRecord ||
                     metadata.ReservationInfo.AppReservationType == AppReservationType.CustomReservation)
             {
                 string newTitle = String.Empty;
@@ -2040,7 +2040,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 result = this.SetTimerReservation(metadata.ReservationInfo.AppReservationType, metadata.ChannelServiceId, metadata.ReserveStartTime,
                     metadata.ReserveDuration, metadata.ReserveRepeatType, metadata.ReserveRecordMode, metadata.ReserveIsDetachable, metadata.ReserveTitle, metadata.ReserveRecordParameter.TrackingEvent, true, out reservationId);
             }
-            else if (metadata.ReservationInfo.AppReservationType == AppReservationType.ProgramReservation)
+            else if (metadata.ReservationInfo.AppReservationType == AppReservationType.AutoRecord)
             {
                 // Automatic reservations cannot be copied.
                 AppTrace.Info("CopyReservation : おまかせ予約は複製できない", CATEGORY);
@@ -2459,7 +2459,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // stored, so the same programme is not reserved automatically again.
                 if (isDeleteByUser)
                 {
-                    if (metadata.AppReservationType == AppReservationType.ProgramReservation) // 番組予約
+                    if (metadata.AppReservationType == AppReservationType.AutoRecord) // 番組予約
                     {
                         // 自動予約をユーザがキャンセルした場合の処理を行う
                         result = SetUserDeleteAutoRecordReserveProgramIdAndEndTimeToDB(metadata);
@@ -3558,7 +3558,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // The wait happens outside the lock and applies only to automatic programme
             // reservations. Other work can take the lock meanwhile.
-            if (info.AppReservationType == AppReservationType.ProgramReservation)
+            if (info.AppReservationType == AppReservationType.AutoRecord)
             {
                 Thread.Sleep(1500);
             }
@@ -4151,7 +4151,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 //対象の予約が自動予約の場合と、番組予約の対象の予約が未契約で再契約したことで番組予約も再起動した場合は表示しない
-                if (!isSameDuplicatedReservationIds && !(targetInfo.AppReservationType == AppReservationType.ProgramReservation || (int)targetInfo.AppReservationType == int.MaxValue))
+                if (!isSameDuplicatedReservationIds && !(targetInfo.AppReservationType == AppReservationType.AutoRecord || (int)targetInfo.AppReservationType == int.MaxValue))
                 {
                     AppTrace.Debug("EventDispatcher_DuplicatedExecutableReservation:isSameDuplicatedReservationIds == false", "[VM:Event]");
                     // 現在のIdを更新
@@ -4350,7 +4350,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // 取得が早くて番組情報が取れないことがあるので、0.5秒待つ
-            if (info.AppReservationType == AppReservationType.ProgramReservation)
+            if (info.AppReservationType == AppReservationType.AutoRecord)
             {
                 Thread.Sleep(500);
             }

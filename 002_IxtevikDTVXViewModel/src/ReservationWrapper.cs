@@ -632,7 +632,7 @@ namespace Ixtevik.DTV_X.ViewModel
             out string errorInfo)
         {
             // 戻り値
-            repType = AppRepeatType.REPEATTYPE_NOLOOP;
+            repType = AppRepeatType.Once;
             // RECMODE_NUM marks an unconverted quality; it is checked below to reject a value that
             // cannot be converted.
             mode = RecordMode.RECMODE_NUM;

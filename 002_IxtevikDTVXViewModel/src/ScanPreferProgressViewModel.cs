@@ -224,7 +224,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             switch (e.AppEvent)
             {
-                case AppEvent.ScanProgress:
+                case AppEvent.ChannelScanProgress:
                     // Args[1] and Args[2] must be boxed uint; any other type throws and is caught
                     // by EventHandler.
                     uint MaxProgress = (uint)e.Args[1];
@@ -308,8 +308,8 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Info("ChannelScanProgress: " + ScanningProgress + "/" + (ProgressMaximum - ProgressMinimum), CATEGORY);
                     break;
 
-                case AppEvent.ScanComplete:
-                case AppEvent.ScanCancel:
+                case AppEvent.ChannelScanComplete:
+                case AppEvent.ChannelScanAbort:
                     // Both completion and cancellation disable the cancel button.
                     IsEnableScanReady = false;
                     break;

@@ -890,7 +890,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return true;  // 条件を満たす
 
                 case CommonSearchCondition.ReservationType.AUTO:
-                    if (content.AppReservationType == AppReservationType.AUTO)
+                    if (content.AppReservationType == AppReservationType.AutoRecord)
                     {
                         return true;
                     }
@@ -906,7 +906,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 case CommonSearchCondition.ReservationType.PROGRAM:
                     // PROGRAM matches content that has no app reservation type.
-                    if (content.AppReservationType == AppReservationType.NONE)
+                    if (content.AppReservationType == AppReservationType.Unknown)
                     {
                         return true;
                     }

@@ -396,7 +396,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
                 // おまかせ予約
                 case CommonSearchCondition.ReservationType.AUTO:
-                    if (appReservationType == AppReservationType.AutoRecordReserve)
+                    if (appReservationType == AppReservationType.AutoRecord)
                     {
                         return true;
                     }

@@ -185,7 +185,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // ForcedOn has no choice on this screen. It is changed to On in the stored
                     // settings themselves, before loading.
-                    AppSetting.SubtitleMode = CaptionMode.On;
+                    AppSetting.SubtitleMode = CaptionMode.Enable;
                 }
 
                 // The fields are set directly so loading does not set IsSettingChanged. All four

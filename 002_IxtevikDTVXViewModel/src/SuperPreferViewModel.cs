@@ -185,7 +185,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // ForcedOn is not offered. It is rewritten to On in the stored settings before
                 // loading, so opening this screen changes the saved value.
-                AppSetting.TextSuperMode = CaptionMode.On;
+                AppSetting.TextSuperMode = CaptionMode.Enable;
             }
 
             // Direct field assignment keeps loading from marking the screen as changed.

@@ -85,7 +85,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // 放送解像度を取得
                 BroadcastResolution brdRsl = AppUtility.ConvertBroadcastTypesToResolution(channelInfo.BroadcastTypes);
                 //生成可能かどうか
-                bool availableCreate = LayerManager.GetInstance().CanCreatePlayer(PlayerType.ViewRecPlayer, brdRsl, true);
+                bool availableCreate = LayerManager.GetInstance().CanCreatePlayer(PlayerType.ViewRec, brdRsl, true);
                 if (!availableCreate)
                 {
                     AppTrace.Debug(DebugInfo("StartDMSRecord: CanCreatePlayer == false"), "[ViewModel_] [ViewRecPlay]");
@@ -299,8 +299,8 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     // In decode mode 9, a player that was decoding in hardware is recreated with
                     // software decoding.
-                    if (layerManager.IAppSetting.DxvaMode == DecodeMode.DECODE_MODE_9
-                        && m_mediaPlayer.IOutput.GetDxvaMode() == DxvaMode.VIDEO_DECODE_MODE_HW)
+                    if (layerManager.IAppSetting.DxvaMode == DecodeMode.Auto
+                        && m_mediaPlayer.IOutput.GetDxvaMode() == DxvaMode.DXVA)
                     {
                         AppTrace.Info("CreateViewRecPlayer:Set SoftDecode", TraceID.FOR_VM_RESERVATION);
                         needSoftDecode = true;
@@ -738,17 +738,17 @@ namespace Ixtevik.DTV_X.ViewModel
         private RecordTimerType ConvertRecTimertParam(RecOffTimerType recOffTimerType)
         {
             // Any value not listed below maps to RECORD_TIMER_EVENT, the same as EndOfEvent.
-            RecordTimerType result = RecordTimerType.RECORD_TIMER_EVENT;
+            RecordTimerType result = RecordTimerType.EndOfEvent;
             switch (recOffTimerType)
             {
                 case RecOffTimerType.UnLimited:
-                    result = RecordTimerType.RECORD_TIMER_NONE;
+                    result = RecordTimerType.Unlimited;
                     break;
                 case RecOffTimerType.EndOfEvent:
-                    result = RecordTimerType.RECORD_TIMER_EVENT;
+                    result = RecordTimerType.EndOfEvent;
                     break;
                 case RecOffTimerType.EndOfNextEvent:
-                    result = RecordTimerType.RECORD_TIMER_NEXT_EVENT;
+                    result = RecordTimerType.EndOfNextEvent;
                     break;
             }
             return result;

@@ -658,7 +658,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // A content already in real-time extraction is not started again. This avoids a
                 // duplicate entry in ExtractViewModelList, whose Add uses m_contentsId as its key.
-                if (m_contentMetadata.AppExtractionState == AppExtractionState.Extracting_Priority_RealTime)
+                if (m_contentMetadata.AppExtractionState == AppExtractionState.Extracting)
                 {
                     AppTrace.Info("StartRealtimeExtract(ViewRecPlayViewModel):Extracting", "[VM:Extract]");
                     return;
@@ -701,7 +701,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {   // 音声データ等、抽出対象外
                         // A content that cannot be extracted is marked SkipRealTimeExtract, so its
                         // state is recorded and not left unset.
-                        LayerManager.GetInstance().IContent.SetAppExtractionState(m_contentsId, AppExtractionState.SkipRealTimeExtract);
+                        LayerManager.GetInstance().IContent.SetAppExtractionState(m_contentsId, AppExtractionState.CanNotExtract);
                         AppTrace.Debug("StartRealtimeExtract(ViewRecPlayViewModel):Not Extractable", "[VM:Extract]");
                     }
                 }

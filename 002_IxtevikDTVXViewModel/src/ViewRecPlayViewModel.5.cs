@@ -524,14 +524,14 @@ namespace Ixtevik.DTV_X.ViewModel
                         result = LayerManager.GetInstance().IContent.GetRecordDetailInfo((uint)args[1], out oContentInfo);
                         if (PixResult.IsSuccess(result) == true && null != oContentInfo)
                         {
-                            if (AppReservationType.TIMER_RECORD == oContentInfo.AppReservationType ||
-                                AppReservationType.AUTO_KEYWORD_RECORD == oContentInfo.AppReservationType ||
+                            if (AppReservationType.TimerRecord == oContentInfo.AppReservationType ||
+                                AppReservationType.AutoRecord == oContentInfo.AppReservationType ||
                                 AppReservationType.AUTO_RECORD_BY_DISK_CAPACITY == oContentInfo.AppReservationType)
                             {
                                 //タイマー録画予約のときだけ、AppRecordState.SuccessをアプリDBに保存する。
                                 //※画リレー設定がONかつダイレクトレック中に予約録画が開始された場合は、ここには入らなくする。
                                 AppTrace.Debug("EventDispatcher_StopRecord: タイマー録画予約のときだけ、AppRecordState.SuccessをアプリDBに保存する。", "[VM:Event]");
-                                LayerManager.GetInstance().IContent.SetAppRecordState((uint)args[1], AppRecordState.SUCCESS);
+                                LayerManager.GetInstance().IContent.SetAppRecordState((uint)args[1], AppRecordState.Success);
                             }
                         }
                         else

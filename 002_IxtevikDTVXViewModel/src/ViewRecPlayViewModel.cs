@@ -160,19 +160,19 @@ namespace Ixtevik.DTV_X.ViewModel
                     if (LayerManager.GetInstance().IsSdkInitialized == false)
                     {
                         AppTrace.Debug(DebugInfo("Dxva: SDK isn't initialized"), VMTRC_ViewRecPlay);
-                        return DxvaMode.Soft;
+                        return DxvaMode.FullSoft;
                     }
 
                     if (ViewRecPlayViewModelState == State.ViewRecPlayerNotCreatedState)
                     {
                         AppTrace.Debug(DebugInfo("Dxva: this.ViewRecPlayViewModelState == State.ViewRecPlayerNotCreatedState"), VMTRC_ViewRecPlay);
-                        return DxvaMode.Soft;
+                        return DxvaMode.FullSoft;
                     }
 
                     if (m_mediaPlayer == null)
                     {
                         AppTrace.Debug(DebugInfo("Dxva: m_mediaPlayer == null"), VMTRC_ViewRecPlay);
-                        return DxvaMode.Soft;
+                        return DxvaMode.FullSoft;
                     }
 
                     return m_mediaPlayer.IOutput.GetDxvaMode();
@@ -332,7 +332,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 BroadcastResolution broadcastResolution = AppUtility.ConvertBroadcastTypesToResolution(channelInfo.BroadcastTypes);
 
-                bool result = layer.CanCreatePlayer(PlayerType.BROADCAST_PLAYER, broadcastResolution, true);
+                bool result = layer.CanCreatePlayer(PlayerType.ViewRec, broadcastResolution, true);
                 if (result == false)
                 {
                     AppTrace.Debug("StartPreview:CanCreatePlayer=false, State=" + ViewRecPlayViewModelState, "[ViewModel_] [Preview]");
@@ -383,7 +383,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Only when the configured decode mode is full-soft does a copy-protection failure
                 // trigger a retry through RetryFullSoftDecode; in any other mode the error falls
                 // straight through to the dialog below.
-                if (errorSelectDirectChannel == PixEnum.APL_ERR_NO_AVAIL_TUNER_DMS && layer.IAppSetting.DxvaMode == DecodeMode.CD_D3D_FullSoft)
+                if (errorSelectDirectChannel == PixEnum.APL_ERR_NO_AVAIL_TUNER_DMS && layer.IAppSetting.DxvaMode == DecodeMode.FullSoft)
                 {
                     errorSelectDirectChannel = RetryFullSoftDecode(hWnd, channelServiceId);
 
@@ -571,7 +571,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     errorCode = iTuner.StartPreview();
                     // エラーが出るということはハードデコードになっているか確認してフルソフトでハードデコード失敗したらリトライする
-                    if (errorCode == PixEnum.APL_ERR_NO_AVAIL_TUNER_DMS && viewRecPlayer.IOutput.GetDxvaMode() == DxvaMode.Hard)
+                    if (errorCode == PixEnum.APL_ERR_NO_AVAIL_TUNER_DMS && viewRecPlayer.IOutput.GetDxvaMode() == DxvaMode.DXVA)
                     {
                         errorCode = viewRecPlayer.IOutput.SetDxvaMode(DxvaMode.FullSoft);
                         AppTrace.Info("RestartPreview:SetDxvaMode_FullSoft:result=" + errorCode, VMTRC_Preview);

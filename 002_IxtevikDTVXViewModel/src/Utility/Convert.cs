@@ -627,15 +627,15 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (state)
             {
-                case AppExtractionState.Stop:
+                case AppExtractionState.ExtractFailed:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateStop;
-                case AppExtractionState.Waiting:
+                case AppExtractionState.NotExtracted:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateWaiting;
-                case AppExtractionState.Analyzing:
+                case AppExtractionState.Extracting:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateAnalyzing;
                 case AppExtractionState.Thumbnailing:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateThumbnailing;
-                case AppExtractionState.Completion:
+                case AppExtractionState.Extracted:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateCompletion;
                 default:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateNone;
@@ -646,15 +646,15 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (state)
             {
-                case EditorialState.NotStarted:
+                case EditorialState.NotEdited:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateNotStarted;
-                case EditorialState.Complete:
+                case EditorialState.Edited:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateComplete;
                 case EditorialState.NotComplete:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateNotComplete;
-                case EditorialState.Executing:
+                case EditorialState.Editing:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateExecuting;
-                case EditorialState.Error:
+                case EditorialState.EditFailed:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateError;
                 default:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateNone;
@@ -773,32 +773,32 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             AppRepeatType? appRepeatType = null;
             if (list == null)
             {
-                appRepeatType = AppRepeatType.Daily;
+                appRepeatType = AppRepeatType.EveryDay;
                 return appRepeatType;
             }
             var distinctList = list.Distinct().ToList();
             switch (distinctList.Count)
             {
                 case 0:
-                    appRepeatType = AppRepeatType.Daily;
+                    appRepeatType = AppRepeatType.EveryDay;
                     break;
                 case 1:
-                    appRepeatType = AppRepeatType.Weekly;
+                    appRepeatType = AppRepeatType.EveryWeek;
                     break;
                 case 5:
                     if (!(distinctList.Contains(System.DayOfWeek.Sunday) || distinctList.Contains(System.DayOfWeek.Saturday)))
                     {
-                        appRepeatType = AppRepeatType.MondayFriday;
+                        appRepeatType = AppRepeatType.Weekday;
                     }
                     break;
                 case 6:
                     if (!(distinctList.Contains(System.DayOfWeek.Sunday)))
                     {
-                        appRepeatType = AppRepeatType.MondaySaturday;
+                        appRepeatType = AppRepeatType.ExceptSunday;
                     }
                     break;
                 case 7:
-                    appRepeatType = AppRepeatType.Everyday;
+                    appRepeatType = AppRepeatType.EveryDay;
                     break;
                 default:
                     break;
@@ -1004,9 +1004,9 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                 case Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeSub:
                     return Ixtevik.DigitalTV.Type.DualMono.Sub;
                 case Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeMix:
-                    return Ixtevik.DigitalTV.Type.DualMono.Mix;
+                    return Ixtevik.DigitalTV.Type.DualMono.MainSub;
                 default:
-                    return Ixtevik.DigitalTV.Type.DualMono.None;
+                    return Ixtevik.DigitalTV.Type.DualMono.Unknown;
             }
         }
 
@@ -1097,7 +1097,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                     return Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeMain;
                 case DualMono.Sub:
                     return Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeSub;
-                case DualMono.Mix:
+                case DualMono.MainSub:
                     return Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeMix;
                 default:
                     return Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeNone;
@@ -1131,7 +1131,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (type)
             {
-                case Ixtevik.DTV_X.Types.PlayRateType.NormalSpeed:
+                case Ixtevik.DTV_X.Types.PlayRateType.Normal:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateNormalSpeed;
                 case Ixtevik.DTV_X.Types.PlayRateType.SlowPlayFiveEight:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateSlowPlay58;
@@ -1149,11 +1149,11 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateQuickPlay3;
                 case Ixtevik.DTV_X.Types.PlayRateType.FastBackThirty:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastReverse30;
-                case Ixtevik.DTV_X.Types.PlayRateType.FastBackTen:
+                case Ixtevik.DTV_X.Types.PlayRateType.Rewind_10:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastReverse10;
                 case Ixtevik.DTV_X.Types.PlayRateType.FastForwardThirty:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastForward30;
-                case Ixtevik.DTV_X.Types.PlayRateType.FastForwardTen:
+                case Ixtevik.DTV_X.Types.PlayRateType.FastForward_10:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastForward10;
                 default:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateNone;
