@@ -9,15 +9,10 @@ using Ixtevik.Tracer;
 using Ixtevik.Common;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.DigitalTV.Data;
 using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.ModelInterface;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.View;
-using Ixtevik.DTV_X.Resources;
 using Ixtevik.DTV_X.Collaboration;
-using Ixtevik.DTV_X.Collaboration.CognitiveExchangeData;
 using Ixtevik.WebSocket;
 using Ixtevik.WebSocket.Data;
 
@@ -37,7 +32,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             object[] param = new object[] { remainDisplayWritingComplete };
             AppTrace.Debug("書き出し完了表示継続有無をDBにセット: displayWritingComplete = " + remainDisplayWritingComplete.ToString(), CATEGORY);
-            int result = DBManager.GetInstance().SetValue(DBInfo.SYSTEM, 0, Record.REMAIN_WRITING_COMPLETE_DISPLAY, param);
+            int result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.RemainWritingComplete, param);
             if (PixResult.IsSuccess(result))
             {
                 AppTrace.Debug("書き出し完了表示継続有無をDBにセット成功", CATEGORY);
@@ -118,7 +113,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // The WebSocket server on port 51000, and the DtvControl wrapper that window events
             // depend on, exist only in DTV mode. The ShowWindow calls below guard on the same mode
             // before using DTVAccess.DtvControl.
-            if (m_applicationMode == ApplicationMode.DTV)
+            if (m_applicationMode == ApplicationMode.MainApplicationMode)
             {
                 // WebSocketサーバーの立ち上げ
 
@@ -186,7 +181,7 @@ namespace Ixtevik.DTV_X.ViewModel
             EventDispatcher.ServiceDisappeared += EventDispatcher_ServiceDisappeared;
             // 利用者への通知が必要なチャンネル再探索
             EventDispatcher.RequireChannelScan += EventDispatcher_RequireChannelScan;
-            if (m_applicationMode == ApplicationMode.DTV)
+            if (m_applicationMode == ApplicationMode.MainApplicationMode)
             {
                 EventDispatcher.PrepareReservation += EventDispatcher_PrepareReservation;
 
@@ -378,7 +373,7 @@ namespace Ixtevik.DTV_X.ViewModel
             CaptionMode captionMode = CaptionMode.Caption;
             LanguageTag languageTag = LanguageTag.First;
             TextSuperType textSuperType = TextSuperType.Unknown;
-            int getErr = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.CAPMON, ref getValue);
+            int getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.Subtitle, ref getValue);
             if (getErr != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -392,7 +387,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 captionMode = CaptionMode.Caption;
             }
-            getErr = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.LASTMOD2, ref getLanguageValue);
+            getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.SubtitleLanguage, ref getLanguageValue);
             if (getErr != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -402,7 +397,7 @@ namespace Ixtevik.DTV_X.ViewModel
             languageTag = (LanguageTag)getLanguageValue[0];
             // 次回起動時に言語切替情報を引き継がない
             // DBに書き戻す必要はなし
-            getErr = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.SUPP2OVER, ref getSuperValue);
+            getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.SUPP2OVER, ref getSuperValue);
             if (getErr != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -461,7 +456,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // DBから音声デコードモードを取得
             object[] getValue = new object[] { null };
             AudioDecodeModeType audioDecodeModeType = AudioDecodeModeType.Unknown;
-            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.FRC_MONO, ref getValue);
+            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.AudioDecodeMode, ref getValue);
             if (errGetValue != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -486,7 +481,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // DBからダウンミックスの情報を取得
             object[] getValue = new object[] { null };
             bool isDownMix = false;
-            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.USER, 0, Record.INTERCONNECT, ref getValue);
+            int errGetValue = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.DownMix, ref getValue);
             if (errGetValue != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
@@ -718,7 +713,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // ブラウザ対応
             // 最後に視聴した物理につなぎながら、ホーム画面をBrowserViewに表示する。
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 string param = "";
                 if (DTVAccess.DtvControl.IWindowControl.ShowWindow(WindowType.Browser, out param, true) == false)
@@ -742,7 +737,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 画面遷移に関わる処理を行う*****************************************************
             //ウィンドウ制御をする
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 // 共通ブラウザを起動する
                 string param = "";
@@ -766,7 +761,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 画面遷移に関わる処理を行う*****************************************************
             //ウィンドウ制御をする
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 // 予約一覧を起動する
                 string param = "";
@@ -791,7 +786,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 画面遷移に関わる処理を行う*****************************************************
             //ウィンドウ制御をする
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 // 番組検索を起動する
                 string param = "";
@@ -836,7 +831,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // 画面遷移に関わる処理を行う*****************************************************
             //ウィンドウ制御をする
-            if (ApplicationMode == ApplicationMode.DTV)
+            if (ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 // 番組表を起動する
                 string param = "";

@@ -148,7 +148,7 @@ namespace Ixtevik.DTV_X.ViewModel
         private bool m_isShowWifiSetupErrorMessage;
 
         /// <summary> ブロック要因の表示 </summary>
-        private MessageID m_blockReasonMessageID = MessageID.None;
+        private MessageID m_blockReasonMessageID = MessageID.NONE;
 
         /// <summary> タスクトレイまで格納された状態で、録画情報削除アプリを起動するか </summary>
         private bool m_isErrorOccurredGoToTaskTray;
@@ -255,7 +255,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public void MainWindow_StartSizeChanging()
         {
             // Only in normal application mode is the external side told that resizing has begun.
-            if (this.ApplicationMode == ApplicationMode.NormalApplicationMode)
+            if (this.ApplicationMode == ApplicationMode.MainApplicationMode)
             {
                 IWindowControl.OnStartWindowSizeChanging();
             }
@@ -950,9 +950,9 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 object[] getValue = new object[1];
                 int err = DBManager.GetInstance().GetValue(
-                        DBInfo.UserData,
+                        DBInfo.ViewModelSettingInfo,
                         0,
-                        Ixtevik.DTV_X.DB.Record.EditingContentId,
+                        Ixtevik.DTV_X.DB.Record.ContentIdForEdit,
                         ref getValue);
                 // A DB read error or a null result is treated as not editing.
                 if (err != 0)
@@ -980,9 +980,9 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // プロセス不一致のため、初期化
                     err = DBManager.GetInstance().SetValue(
-                        DBInfo.UserData, // ユーザーデータ
+                        DBInfo.ViewModelSettingInfo, // ユーザーデータ
                         0,               // 使用頻度
-                        Ixtevik.DTV_X.DB.Record.EditingContentId,         // 現在編集中のコンテンツID　(SP1LKDC-627対応)
+                        Ixtevik.DTV_X.DB.Record.ContentIdForEdit,         // 現在編集中のコンテンツID　(SP1LKDC-627対応)
                         new object[] { uint.MaxValue });
                     AppTrace.Warn("編集中 content" + " id がDBに残ったままなので初期化:" + err, CATEGORY);
                     return false;

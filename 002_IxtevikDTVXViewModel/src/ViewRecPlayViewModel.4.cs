@@ -1,14 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
-using AppConfig;
-using AppDB;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
-using Ixtevik.DTV_X.Events;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.ViewModel.Parameters;
 using Ixtevik.Tracer;
 
 namespace Ixtevik.DTV_X.ViewModel
@@ -662,7 +658,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // A content already in real-time extraction is not started again. This avoids a
                 // duplicate entry in ExtractViewModelList, whose Add uses m_contentsId as its key.
-                if (m_contentMetadata.AppExtractionState == AppExtractionState.Extracting_Priority_RealTime)
+                if (m_contentMetadata.AppExtractionState == AppExtractionState.Extracting)
                 {
                     AppTrace.Info("StartRealtimeExtract(ViewRecPlayViewModel):Extracting", "[VM:Extract]");
                     return;
@@ -705,7 +701,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {   // 音声データ等、抽出対象外
                         // A content that cannot be extracted is marked SkipRealTimeExtract, so its
                         // state is recorded and not left unset.
-                        LayerManager.GetInstance().IContent.SetAppExtractionState(m_contentsId, AppExtractionState.SkipRealTimeExtract);
+                        LayerManager.GetInstance().IContent.SetAppExtractionState(m_contentsId, AppExtractionState.CanNotExtract);
                         AppTrace.Debug("StartRealtimeExtract(ViewRecPlayViewModel):Not Extractable", "[VM:Extract]");
                     }
                 }

@@ -1,10 +1,8 @@
-using Ixtevik.Cognitive.Logic;
 using Ixtevik.CognitiveModel;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.Tracer;
 using Ixtevik.WebSocket.Data;
-using Profile.DTV_X.Logic;
 using Ixtevik.DTV_X.Model;
 using System;
 using System.Collections.Generic;
@@ -12,11 +10,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Ixtevik.Common;
 using System.Text.RegularExpressions;
-using Constraint = AppDB.ConstraintManager.Constraint;
 using System.Windows;
-using Ixtevik.DTV_X.Logic;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.ViewModel.RecordingReservation;
 using LanguageCode = Ixtevik.DigitalTV.Type.LanguageCode;
 using LanguageTag = Ixtevik.DigitalTV.Type.LanguageTag;
 using ChangedAppSettingType = Ixtevik.DTV_X.Types.ChangedAppSettingType;
@@ -339,7 +334,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// isSimple leaves out the description and the extended items to keep the message smaller.
         /// pixRecommend is passed through unchanged.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.Program ToProgram(Ixtevik.DigitalTV.ContentMetadata cm, bool isSimple = false, bool? pixRecommend = null)
+        public static Ixtevik.WebSocket.Data.Program ToProgram(ContentMetadata cm, bool isSimple = false, bool? pixRecommend = null)
         {
             var program = new Ixtevik.WebSocket.Data.Program
             {
@@ -364,7 +359,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             return program;
         }
 
-        public static Ixtevik.WebSocket.Data.RecommendInfo ToRecommendInfo(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.RecommendInfo ToRecommendInfo(ContentMetadata cm)
         {
             RecommendInfo recommendInfo = new RecommendInfo
             {
@@ -417,7 +412,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             return standbyInfo;
         }
 
-        public static Ixtevik.WebSocket.Data.StandbyInfo ToStandbyInfo(Ixtevik.WebSocket.Data.ProgramType type, Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.StandbyInfo ToStandbyInfo(Ixtevik.WebSocket.Data.ProgramType type, ContentMetadata cm)
         {
             StandbyInfo standbyInfo = new StandbyInfo
             {
@@ -486,7 +481,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// A ChannelServiceId of UInt32.MaxValue means there is no channel, so the result is null.
         /// Callers then place that null directly into serviceInfo.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.Service ToService(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.Service ToService(ContentMetadata cm)
         {
             if (cm.ChannelServiceId == UInt32.MaxValue)
             {
@@ -551,7 +546,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// detailed info is read only when IsGetDetailRecordInfo is set. If neither is present the
         /// result is 0, never UInt32.MaxValue.
         /// </summary>
-        private static uint ToReservationId(Ixtevik.DigitalTV.ContentMetadata cm)
+        private static uint ToReservationId(ContentMetadata cm)
         {
             uint reservationId = 0;
             if (cm.ReservationId != UInt32.MaxValue)
@@ -569,7 +564,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// Same fallback order as ToReservationId, using the program id. The result is 0 when
         /// neither source has one.
         /// </summary>
-        private static uint ToProgramId(Ixtevik.DigitalTV.ContentMetadata cm)
+        private static uint ToProgramId(ContentMetadata cm)
         {
             uint programId = 0;
             if (cm.ProgramId != UInt32.MaxValue)
@@ -632,15 +627,15 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (state)
             {
-                case AppExtractionState.Stop:
+                case AppExtractionState.ExtractFailed:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateStop;
-                case AppExtractionState.Waiting:
+                case AppExtractionState.NotExtracted:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateWaiting;
-                case AppExtractionState.Analyzing:
+                case AppExtractionState.Extracting:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateAnalyzing;
                 case AppExtractionState.Thumbnailing:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateThumbnailing;
-                case AppExtractionState.Completion:
+                case AppExtractionState.Extracted:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateCompletion;
                 default:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateNone;
@@ -651,15 +646,15 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (state)
             {
-                case EditorialState.NotStarted:
+                case EditorialState.NotEdited:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateNotStarted;
-                case EditorialState.Complete:
+                case EditorialState.Edited:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateComplete;
                 case EditorialState.NotComplete:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateNotComplete;
-                case EditorialState.Executing:
+                case EditorialState.Editing:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateExecuting;
-                case EditorialState.Error:
+                case EditorialState.EditFailed:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateError;
                 default:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateNone;
@@ -670,7 +665,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// Builds the wire content for a recorded item. A null cm or any exception while building
         /// it is logged and gives null, so callers must check for null.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.Content ToContent(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.Content ToContent(ContentMetadata cm)
         {
             if (cm == null)
             {
@@ -778,32 +773,32 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             AppRepeatType? appRepeatType = null;
             if (list == null)
             {
-                appRepeatType = AppRepeatType.Daily;
+                appRepeatType = AppRepeatType.EveryDay;
                 return appRepeatType;
             }
             var distinctList = list.Distinct().ToList();
             switch (distinctList.Count)
             {
                 case 0:
-                    appRepeatType = AppRepeatType.Daily;
+                    appRepeatType = AppRepeatType.EveryDay;
                     break;
                 case 1:
-                    appRepeatType = AppRepeatType.Weekly;
+                    appRepeatType = AppRepeatType.EveryWeek;
                     break;
                 case 5:
                     if (!(distinctList.Contains(System.DayOfWeek.Sunday) || distinctList.Contains(System.DayOfWeek.Saturday)))
                     {
-                        appRepeatType = AppRepeatType.MondayFriday;
+                        appRepeatType = AppRepeatType.Weekday;
                     }
                     break;
                 case 6:
                     if (!(distinctList.Contains(System.DayOfWeek.Sunday)))
                     {
-                        appRepeatType = AppRepeatType.MondaySaturday;
+                        appRepeatType = AppRepeatType.ExceptSunday;
                     }
                     break;
                 case 7:
-                    appRepeatType = AppRepeatType.Everyday;
+                    appRepeatType = AppRepeatType.EveryDay;
                     break;
                 default:
                     break;
@@ -1009,9 +1004,9 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                 case Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeSub:
                     return Ixtevik.DigitalTV.Type.DualMono.Sub;
                 case Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeMix:
-                    return Ixtevik.DigitalTV.Type.DualMono.Mix;
+                    return Ixtevik.DigitalTV.Type.DualMono.MainSub;
                 default:
-                    return Ixtevik.DigitalTV.Type.DualMono.None;
+                    return Ixtevik.DigitalTV.Type.DualMono.Unknown;
             }
         }
 
@@ -1102,7 +1097,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                     return Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeMain;
                 case DualMono.Sub:
                     return Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeSub;
-                case DualMono.Mix:
+                case DualMono.MainSub:
                     return Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeMix;
                 default:
                     return Ixtevik.WebSocket.Data.DualMonoMode.DualMonoModeNone;
@@ -1136,7 +1131,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (type)
             {
-                case Ixtevik.DTV_X.Types.PlayRateType.NormalSpeed:
+                case Ixtevik.DTV_X.Types.PlayRateType.Normal:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateNormalSpeed;
                 case Ixtevik.DTV_X.Types.PlayRateType.SlowPlayFiveEight:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateSlowPlay58;
@@ -1154,11 +1149,11 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateQuickPlay3;
                 case Ixtevik.DTV_X.Types.PlayRateType.FastBackThirty:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastReverse30;
-                case Ixtevik.DTV_X.Types.PlayRateType.FastBackTen:
+                case Ixtevik.DTV_X.Types.PlayRateType.Rewind_10:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastReverse10;
                 case Ixtevik.DTV_X.Types.PlayRateType.FastForwardThirty:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastForward30;
-                case Ixtevik.DTV_X.Types.PlayRateType.FastForwardTen:
+                case Ixtevik.DTV_X.Types.PlayRateType.FastForward_10:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastForward10;
                 default:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateNone;
@@ -1646,7 +1641,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// Builds the move-possible info for a content. A null cm yields a default WritableInfo and
         /// does not throw, so ToContent still gets a value.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.WritableInfo ToWritableInfo(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.WritableInfo ToWritableInfo(ContentMetadata cm)
         {
             if (cm == null)
             {
@@ -1750,7 +1745,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// Follows the same rules as ToWritableInfo: a null cm gives a default EditableInfo, and
         /// pairs that do not map are dropped. No reason is skipped here, though.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.EditableInfo ToEditableInfo(Ixtevik.DigitalTV.ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.EditableInfo ToEditableInfo(ContentMetadata cm)
         {
             if (cm == null)
             {
