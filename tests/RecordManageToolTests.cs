@@ -140,6 +140,24 @@ public class RecordManageToolTests : IDisposable
     }
 
     [Fact]
+    public void ARestoreOutlastsTheToolsExit()
+    {
+        LayerManager model = StartTool("<Device UniqueId='A' />");
+        SetBackupTime("backup");
+        Backup(DateTime.Now);
+        SetBackupTime("lost");
+
+        // The Restore button: the store is restored, then the form's closing disposes the model.
+        DateTime latestTime;
+        Assert.Equal(0, new RestoreTool().ExtractTarArchive(out latestTime));
+        model.Dispose();
+        Assert.Equal("backup", GetBackupTime());
+        object[] values = new object[1];
+        Assert.Equal(0, DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.IsMasterModeOperation, ref values));
+        Assert.True((bool)values[0]);
+    }
+
+    [Fact]
     public void TheStoresBackupTimeIsVerifiedAgainstTheNewestBackup()
     {
         Assert.True(new BackupTool().VerifyDBBackupTime());
@@ -245,6 +263,28 @@ public class RecordManageToolTests : IDisposable
     }
 
     [Fact]
+    public void AMoveThatMeetsAFileOfTheSameNameLeavesBothDrivesFilesInPlace()
+    {
+        string src = Path.Combine(backupFolder, "D");
+        string dst = Path.Combine(backupFolder, "E");
+        Directory.CreateDirectory(src);
+        Directory.CreateDirectory(dst);
+        StartTool("<Device UniqueId='A' /><Partition Path='D'><Content Title='rec' /></Partition><Partition Path='E' />");
+        File.WriteAllText(Path.Combine(src, "rec1.ts"), "moved");
+        File.WriteAllText(Path.Combine(dst, "rec1.ts"), "destination's own");
+
+        List<PartitionInfo> dstList, srcList;
+        Assert.Equal(0, new ContentMoveTool().GetRecordPartitionList(out dstList, out srcList));
+        PartitionInfo from = Assert.Single(srcList);
+        var tool = new ContentMoveTool();
+        RunWorkerCompletedEventArgs result = Move(tool, from, dstList.Single(p => p != from), new ConcurrentQueue<ProgressChangedEventArgs>(), false);
+        tool.Uninitialize(false);
+        Assert.IsType<IOException>(result.Error);
+        Assert.Equal("moved", File.ReadAllText(Path.Combine(src, "rec1.ts")));
+        Assert.Equal("destination's own", File.ReadAllText(Path.Combine(dst, "rec1.ts")));
+    }
+
+    [Fact]
     public void DeviceResetClearsTheDeviceWhoseBadGroupTableIsFull()
     {
         LayerManager model = StartTool("<Device UniqueId='A' BadGroupTableNumber='8' MaxGroupTableNumber='8' /><Device UniqueId='B' BadGroupTableNumber='3' MaxGroupTableNumber='8' />");
@@ -258,6 +298,7 @@ public class RecordManageToolTests : IDisposable
             var task = new ClearBadTableTaskInfo(bgtList, new AutoResetEvent(false), form);
             Call(form, "ClearBadTableThreadProc", task);
             Assert.True(task.CompleteEvent.WaitOne(0));
+            Assert.False(task.Failed);
         }
         Assert.Equal(0, model.GetBadGroupTableDeviceList(out bgtList));
         Assert.Empty(bgtList);

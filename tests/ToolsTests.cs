@@ -1,21 +1,30 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Xunit;
 
-public class CommandLineToolsTests
+public class CommandLineToolsTests : IDisposable
 {
+    readonly List<string> folders = new List<string>();
+
+    public void Dispose()
+    {
+        folders.ForEach(dir => Directory.Delete(dir, true));
+    }
+
     static int RunMain(string assemblyName, params string[] args)
     {
         var main = Assembly.Load(assemblyName).EntryPoint;
         return (int)main.Invoke(null, new object[] { args });
     }
 
-    static string NewFolder()
+    string NewFolder()
     {
         var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
+        folders.Add(dir);
         return dir;
     }
 

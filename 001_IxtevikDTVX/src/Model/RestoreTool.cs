@@ -73,6 +73,8 @@ namespace Ixtevik.DTV_X.Model
                         continue;
                     }
 
+                    // 終了処理が設定DBを書くので、展開前にモデルを終了し、復元したファイルを残す
+                    LayerManager.GetInstance().Dispose();
                     using (FileStream stream = File.OpenRead(archives[i].Key))
                     using (TarArchive archive = TarArchive.CreateInputTarArchive(stream, Encoding.UTF8))
                     {

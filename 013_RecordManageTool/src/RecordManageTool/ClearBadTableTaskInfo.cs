@@ -31,5 +31,10 @@ namespace RecordManageTool
         /// タスクを開始したフォーム
         /// </summary>
         public FormRecordManage Form { get; private set; }
+
+        /// <summary>
+        /// 初期化できなかったデバイスがあった
+        /// </summary>
+        public bool Failed { get; set; }
     }
 }

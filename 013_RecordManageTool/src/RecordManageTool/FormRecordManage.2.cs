@@ -190,12 +190,14 @@ namespace RecordManageTool
                     if (PixResult.IsSuccess(result) == false)
                     {
                         Debug.WriteLine("ClearBadGroupTable(" + deviceId + ") = " + result);
+                        taskInfo.Failed = true;
                     }
                 }
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex.ToString());
+                taskInfo.Failed = true;
             }
             finally
             {

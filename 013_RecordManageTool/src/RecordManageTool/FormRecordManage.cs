@@ -1336,7 +1336,7 @@ namespace RecordManageTool
             // バッドテーブル初期化完了
             this.progressBar1.Value = 100;
             this.labelProgress.Text = "100％";
-            MessageBox.Show(this.MSG15_03);
+            MessageBox.Show(taskInfo.Failed ? GetAppDefinedMessage(APPLICATION_DEFINED_MESSAGE.TOOL_MOVE_CANCEL_FAILED_MSG) : this.MSG15_03);
             // The bar is reset to 0 after the message box is closed. Then the launcher is started
             // no matter how the task turned out, and the tool exits.
             this.SetProgressValue(0, true);

@@ -235,12 +235,13 @@ namespace Ixtevik.DTV_X.Model.Utility
                 }
 
                 string dstFile = Path.Combine(dstPartition.Path, Path.GetFileName(files[i]));
-                bool copied = false;
+                bool created = false, copied = false;
                 try
                 {
                     using (FileStream src = new FileStream(files[i], FileMode.Open, FileAccess.Read))
                     using (FileStream dst = new FileStream(dstFile, FileMode.CreateNew, FileAccess.Write))
                     {
+                        created = true;
                         int read;
                         while ((read = src.Read(buffer, 0, buffer.Length)) > 0)
                         {
@@ -258,8 +259,8 @@ namespace Ixtevik.DTV_X.Model.Utility
                 }
                 finally
                 {
-                    // 途中まで書いたファイルは移動先から消す(移動元に残る)
-                    if ((copied == false) && File.Exists(dstFile))
+                    // この移動で途中まで書いたファイルだけ移動先から消す(移動元に残る)
+                    if (created && (copied == false))
                     {
                         File.Delete(dstFile);
                     }
