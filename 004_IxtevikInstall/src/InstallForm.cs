@@ -259,6 +259,12 @@ namespace Ixtevik.Install
                     FinishInstall();
                 }));
 
+                // 完了した手順があれば、結果を表示してから再起動を確認する
+                if (InstallManager.rebootFlag && !stopInstallFlag)
+                {
+                    SystemReboot();
+                }
+
                 // stopInstallFlag is static and never cleared here, so after one abort every later
                 // install in this process also ends as aborted.
                 if (stopInstallFlag)

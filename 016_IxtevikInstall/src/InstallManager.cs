@@ -90,6 +90,7 @@ namespace Ixtevik.Install
 				// Each call appends to taskList, so calling VerifyPlatform twice on one instance
 				// repeats every task.
 				DigtalDriverInstaller dInstaller = new DigtalDriverInstaller(validBoard.Key);
+				dInstaller.BoardStatus = validBoard.Value;
 				taskList.Add(dInstaller);
 			}
 			taskList.Add(new AppInstaller());

@@ -7,7 +7,8 @@
  * Settings (environment variables):
  *   WINHOST_VERSION  Windows version as "major.minor.build", e.g. 10.0.19045 (GetVersionExA)
  *   WINHOST_EDITION  Windows edition as a PRODUCT_* number, e.g. 48 = Professional (GetProductInfo)
- * A named mutex is a lock (flock) on /tmp/<name>.lock, with '\' and '/' in the name made '_'.
+ *   TMPDIR           folder of the mutex locks (/tmp when unset)
+ * A named mutex is a lock (flock) on $TMPDIR/<name>.lock, with '\' and '/' in the name made '_'.
  */
 #include <errno.h>
 #include <fcntl.h>
@@ -44,15 +45,18 @@ typedef struct {
 void *CreateMutex(void *lpMutexAttributes, int bInitialOwner, const char *lpName)
 {
 	char path[512];
+	const char *dir = getenv("TMPDIR");
 	size_t i, n;
 	int fd;
 
-	if (lpName == NULL || strlen(lpName) > sizeof(path) - 32) {
+	if (dir == NULL || *dir == '\0')
+		dir = "/tmp";
+	if (lpName == NULL || strlen(dir) + strlen(lpName) > sizeof(path) - 32) {
 		errno = ERROR_INVALID_PARAMETER;
 		return NULL;
 	}
-	n = (size_t)snprintf(path, sizeof(path), "/tmp/%s.lock", lpName);
-	for (i = 5; i < n; i++) {
+	n = (size_t)snprintf(path, sizeof(path), "%s/%s.lock", dir, lpName);
+	for (i = strlen(dir) + 1; i < n; i++) {
 		if (path[i] == '\\' || path[i] == '/')
 			path[i] = '_';
 	}

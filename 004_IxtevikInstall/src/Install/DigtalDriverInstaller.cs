@@ -180,7 +180,7 @@ namespace Ixtevik.Install.Install
         /// (DPInst in one directory installs only one driver package.)
         /// ref) http://msdn.microsoft.com/en-us/library/ff540627(v=winembedded.70).aspx
         /// </summary>
-        private static readonly string SETUP_COMMAND = "/sw /se /sa\"";
+        private static readonly string SETUP_COMMAND = "/sw /se /sa";
         /// <summary>
         /// 8 minutes
         /// </summary>

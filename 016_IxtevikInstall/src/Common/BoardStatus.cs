@@ -6,5 +6,9 @@ namespace Ixtevik.Install.Common
 	[System.Flags]
 	internal enum BoardStatus
 	{
+		/// <summary>
+		/// フラグなし (CheckDriverInstallStat が 0 を返した)
+		/// </summary>
+		None = 0
 	}
 }

@@ -30,7 +30,7 @@ namespace Ixtevik.Install.Settings
 		/// </summary>
 		public static readonly ProductVersion SeleneUsbDigitalDrvVersion = new ProductVersion(1, 0, 0, 0, VERSION_FORMAT);
 		/// <summary>
-		/// インストール対象のボード。
+		/// インストール対象のボード (BoardHWID がハードウェアIDを持つもの)。
 		/// </summary>
 		public static readonly BoardType[] SupportedBoards = new BoardType[]
 		{
@@ -38,12 +38,7 @@ namespace Ixtevik.Install.Settings
 			BoardType.PIX_DT260,
 			BoardType.PIX_DT460,
 			BoardType.PIX_DT295,
-			BoardType.PIX_DT295W,
-			BoardType.XIT_BRD100W,
-			BoardType.XIT_BRK100W,
-			BoardType.XIT_BRD110W,
-			BoardType.XIT_SQR200CW,
-			BoardType.PIX_SMB100
+			BoardType.PIX_DT295W
 		};
 	}
 }
