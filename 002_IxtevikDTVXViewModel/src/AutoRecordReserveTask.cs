@@ -1047,8 +1047,8 @@ namespace Ixtevik.DTV_X.ViewModel
 
             Collection<SortItem> sortItems = new Collection<SortItem>();
             SortItem sortItem = new SortItem();
-            sortItem.SearchKey = SearchKey.ProgramStartTime;
-            sortItem.OrderType = OrderType.ASC;
+            sortItem.SearchKey = SearchKey.StartTime;
+            sortItem.OrderType = OrderType.Ascending;
             sortItems.Add(sortItem);
 
             List<ContentMetadata> contents = searchProgramListViewModel.GetSearchResultContentMetadataList(commonSearchCondition, sortItems);
@@ -1115,8 +1115,8 @@ namespace Ixtevik.DTV_X.ViewModel
                     case BroadcastResolution.S_HIGH:
                         // サブの場合、HIGH の予約のみ検索します。
                         SearchItem searchItem0 = new SearchItem();
-                        searchItem0.SearchLogic = SearchLogic.OR;
-                        searchItem0.SearchKey = SearchKey.BroadcastTypes;
+                        searchItem0.SearchLogic = SearchLogic.Or;
+                        searchItem0.SearchKey = SearchKey.BroadcastType;
                         searchItem0.ConditionType = ConditionType.Equal;
                         searchItem0.Value = BroadcastTypes.ADTV_HIGH;
                         searchItems = new Collection<SearchItem>();
@@ -1125,8 +1125,8 @@ namespace Ixtevik.DTV_X.ViewModel
                     case BroadcastResolution.S_ALL:
                         // メインの場合、HIGH 以外の予約を検索します。
                         SearchItem searchItem2 = new SearchItem();
-                        searchItem2.SearchLogic = SearchLogic.OR;
-                        searchItem2.SearchKey = SearchKey.BroadcastTypes;
+                        searchItem2.SearchLogic = SearchLogic.Or;
+                        searchItem2.SearchKey = SearchKey.BroadcastType;
                         searchItem2.ConditionType = ConditionType.NotEqual;
                         searchItem2.Value = BroadcastTypes.ADTV_HIGH;
                         searchItems = new Collection<SearchItem>();
@@ -1438,8 +1438,8 @@ namespace Ixtevik.DTV_X.ViewModel
             SortItem sortItem = new SortItem();
             // Sorting by program start time gives the oldest recordings first, and every deletion
             // loop depends on that order.
-            sortItem.SearchKey = SearchKey.ProgramStartTime;
-            sortItem.OrderType = OrderType.ASC;
+            sortItem.SearchKey = SearchKey.StartTime;
+            sortItem.OrderType = OrderType.Ascending;
             sortItems.Add(sortItem);
 
             // The SDK is read under the shared model lock. When it is down, FAILURE is returned

@@ -474,7 +474,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug(string.Format("GetDEviceState : idle={0}, reserve={1}", useCount, reserveCount), "[VM:Settings]");
             }
             // ↓視聴中か録画中か
-            else if (deviceStateUseMode.ContainsValue(DeviceMode.MODE_PREVIEW))
+            else if (deviceStateUseMode.ContainsValue(DeviceMode.PreviewRecord))
             {
                 // recordCount is only written to the log. The choice below depends on previewCount
                 // and reserveCount.
@@ -516,7 +516,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug(string.Format("GetDeviceState({0}) : PreviewRecord", retDeviceState), "[VM:Settings]");
                 AppTrace.Debug(string.Format("GetDeviceState : preview={0}, record={1}, reserve={2}", previewCount, recordCount, reserveCount), "[VM:Settings]");
             }
-            else if (deviceStateUseMode.ContainsValue(DeviceMode.MODE_SCANNING))
+            else if (deviceStateUseMode.ContainsValue(DeviceMode.ChannelScan))
             {
                 retDeviceState = 33;
                 AppTrace.Debug("GetDeviceState(SCANNING) : BroadScan", "[VM:Settings]");
@@ -554,16 +554,16 @@ namespace Ixtevik.DTV_X.ViewModel
             // watched.
             switch (broadcastType)
             {
-                case BroadcastTypes.BroadcastTypeTerrestrialDigital:
+                case BroadcastTypes.TR:
                     lastChannel = iAppSetting.LastTRChannel;
                     break;
-                case BroadcastTypes.BroadcastTypeBS:
+                case BroadcastTypes.BS:
                     lastChannel = iAppSetting.LastBSChannel;
                     break;
-                case BroadcastTypes.BroadcastTypeCS:
+                case BroadcastTypes.CS:
                     lastChannel = iAppSetting.LastCSChannel;
                     break;
-                case BroadcastTypes.BroadcastTypeAdvancedDTV:
+                case BroadcastTypes.ADTV:
                     lastChannel = iAppSetting.LastADTVChannel;
                     break;
                 default:

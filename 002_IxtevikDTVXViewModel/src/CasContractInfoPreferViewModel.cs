@@ -100,7 +100,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             // Each read builds a new placeholder with contract id 0, Unavailable status and an
             // Empty card state, so callers never share one instance.
-            get { return new CasContract(null, null, 0, ContractStatus.Unavailable, null, CasState.Empty); }
+            get { return new CasContract(null, null, 0, ContractStatus.NonContract, null, CasState.NotInsert); }
         }
 
         /// <summary>
@@ -233,12 +233,12 @@ namespace Ixtevik.DTV_X.ViewModel
         private CasContract CreateCasContract(CasContractInfo info)
         {
             CasInfo casInfo = null;
-            CasState deviceState = CasState.Empty;
+            CasState deviceState = CasState.NotInsert;
 
             // With no tuner device, nothing is queried and the card is shown as not inserted.
             if (info.DeviceIds == null || info.DeviceIds.Count == 0)
             {
-                deviceState = CasState.Empty;
+                deviceState = CasState.NotInsert;
             }
             else
             {
@@ -249,12 +249,12 @@ namespace Ixtevik.DTV_X.ViewModel
             ContractStatus contractStatus = info.Status;
 
             // B-CASカードがなしの状態
-            if (contractStatus == ContractStatus.None)
+            if (contractStatus == ContractStatus.Unknown)
             {
                 AppTrace.Info("Default contract is \"なし\"", "[ViewModel] [Setting]");
                 // A None status is converted to Unavailable and saved at once, so this read also
                 // writes the setting.
-                contractStatus = ContractStatus.Unavailable;
+                contractStatus = ContractStatus.NonContract;
                 LayerManager.GetInstance().IAppSetting.SetCasContractStatus(info.CasContractInfoId, contractStatus);
             }
 
@@ -270,11 +270,11 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             var contractStatus = info.Status;
             // The simple view has no CasInfo, so the card discrimination field stays empty.
-            var deviceState = info.IsInserted ? CasState.Normal : CasState.Empty;
+            var deviceState = info.IsInserted ? CasState.Valid : CasState.NotInsert;
 
-            if (contractStatus == ContractStatus.None)
+            if (contractStatus == ContractStatus.Unknown)
             {
-                contractStatus = ContractStatus.Unavailable;
+                contractStatus = ContractStatus.NonContract;
                 LayerManager.GetInstance().IAppSetting.SetCasContractStatus(info.CasContractInfoId, contractStatus);
             }
 

@@ -349,10 +349,10 @@ namespace Ixtevik.DTV_X.ViewModel
                                 {
                                     switch (captionParameter.LanguageTag)
                                     {
-                                        case LanguageTag.TAG_0:
+                                        case LanguageTag.First:
                                             textSuper = TextSuperType.OffFirst;
                                             break;
-                                        case LanguageTag.TAG_1:
+                                        case LanguageTag.Second:
                                             textSuper = TextSuperType.OffSecond;
                                             break;
                                     }
@@ -363,10 +363,10 @@ namespace Ixtevik.DTV_X.ViewModel
                                 {
                                     switch (captionParameter.LanguageTag)
                                     {
-                                        case LanguageTag.TAG_0:
+                                        case LanguageTag.First:
                                             textSuper = TextSuperType.OnFirst;
                                             break;
-                                        case LanguageTag.TAG_1:
+                                        case LanguageTag.Second:
                                             textSuper = TextSuperType.OnSecond;
                                             break;
                                     }
@@ -399,28 +399,28 @@ namespace Ixtevik.DTV_X.ViewModel
                         case TextSuperType.OffFirst:
                             {
                                 captionParameter.EnableCaption = false;
-                                captionParameter.LanguageTag = LanguageTag.TAG_0;
+                                captionParameter.LanguageTag = LanguageTag.First;
                             }
                             break;
 
                         case TextSuperType.OffSecond:
                             {
                                 captionParameter.EnableCaption = false;
-                                captionParameter.LanguageTag = LanguageTag.TAG_1;
+                                captionParameter.LanguageTag = LanguageTag.Second;
                             }
                             break;
 
                         case TextSuperType.OnFirst:
                             {
                                 captionParameter.EnableCaption = true;
-                                captionParameter.LanguageTag = LanguageTag.TAG_0;
+                                captionParameter.LanguageTag = LanguageTag.First;
                             }
                             break;
 
                         case TextSuperType.OnSecond:
                             {
                                 captionParameter.EnableCaption = true;
-                                captionParameter.LanguageTag = LanguageTag.TAG_1;
+                                captionParameter.LanguageTag = LanguageTag.Second;
                             }
                             break;
                     }
@@ -789,7 +789,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     subtitles.Add(SubtitleType.Off);
                     foreach (var item in captionLanguages)
                     {
-                        if (item.LanguageTag == LanguageTag.TAG_0)
+                        if (item.LanguageTag == LanguageTag.First)
                         {
                             LanguageCode languageCode = item.LanguageCode;
                             SubtitleType subtitleType = this.ConvertLanguageCodeToSubtitleType(languageCode);
@@ -806,7 +806,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     foreach (var item in captionLanguages)
                     {
-                        if (item.LanguageTag == LanguageTag.TAG_1)
+                        if (item.LanguageTag == LanguageTag.Second)
                         {
                             LanguageCode languageCode = item.LanguageCode;
                             SubtitleType subtitleType = this.ConvertLanguageCodeToSubtitleType(languageCode);
@@ -857,7 +857,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         // language codes. With exactly two entries, an enabled TAG_1 caption maps
                         // to index 1.
                         List<SubtitleType> subtitles = this.Subtitles;
-                        if (captionParameter.LanguageTag == LanguageTag.TAG_0)
+                        if (captionParameter.LanguageTag == LanguageTag.First)
                         {
                             if (subtitles.Count > 1)
                             {
@@ -908,7 +908,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     int oldSubtitleIndex = subtitles.IndexOf(oldSubtitle);
 
                     CaptionParameter setting = new CaptionParameter();
-                    setting.LanguageTag = LanguageTag.TAG_0;
+                    setting.LanguageTag = LanguageTag.First;
                     setting.EnableCaption = false;
 
                     SubtitleType newSubtitle = value;
@@ -921,24 +921,24 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     else if (newSubtitleIndex == 1)
                     {
-                        setting.LanguageTag = LanguageTag.TAG_0;
+                        setting.LanguageTag = LanguageTag.First;
                         setting.EnableCaption = true;
                     }
                     else if (newSubtitleIndex == 2)
                     {
-                        setting.LanguageTag = LanguageTag.TAG_1;
+                        setting.LanguageTag = LanguageTag.Second;
                         setting.EnableCaption = true;
                     }
                     else if (newSubtitleIndex == 0)
                     {
                         if (oldSubtitleIndex == 1)
                         {
-                            setting.LanguageTag = LanguageTag.TAG_0;
+                            setting.LanguageTag = LanguageTag.First;
                             setting.EnableCaption = false;
                         }
                         else if (oldSubtitleIndex == 2)
                         {
-                            setting.LanguageTag = LanguageTag.TAG_1;
+                            setting.LanguageTag = LanguageTag.Second;
                             setting.EnableCaption = false;
                         }
                     }
@@ -1823,7 +1823,7 @@ namespace Ixtevik.DTV_X.ViewModel
         protected void ApplyActiveSubtitleFromAppSetting()
         {
             CaptionMode captionMode = CaptionMode.Disable;
-            LanguageTag subtitleLanguageTag = LanguageTag.TAG_0;
+            LanguageTag subtitleLanguageTag = LanguageTag.First;
 
             // Only the reading of the app setting is under the lock. The Subtitles and
             // ActiveSubtitle accessors below take the lock again themselves.
@@ -1847,8 +1847,8 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 switch (subtitleLanguageTag)
                 {
-                    case LanguageTag.TAG_0: index = 1; break;
-                    case LanguageTag.TAG_1: index = 2; break;
+                    case LanguageTag.First: index = 1; break;
+                    case LanguageTag.Second: index = 2; break;
                     default: AppTrace.Debug("ApplyCurrentSubtitle: Unknown LanguageTag:" + subtitleLanguageTag, "[VM:Event]"); break;
                 }
             }
@@ -1895,7 +1895,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             switch (languageCode)
             {
-                case LanguageCode.NONE:
+                case LanguageCode.None:
                     subtitleType = SubtitleType.None;
                     break;
                 case LanguageCode.JPN:
@@ -1925,7 +1925,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 case LanguageCode.SPA:
                     subtitleType = SubtitleType.Spa;
                     break;
-                case LanguageCode.ETC:
+                case LanguageCode.Etc:
                     subtitleType = SubtitleType.Etc;
                     break;
                 default:
@@ -1941,90 +1941,90 @@ namespace Ixtevik.DTV_X.ViewModel
         /// </summary>
         private KeyCode ConvertBmlKeyCode(BmlKeyCode bmlKeyCode)
         {
-            KeyCode keyCode = KeyCode.KEY_NONE;
+            KeyCode keyCode = KeyCode.None;
 
             switch (bmlKeyCode)
             {
                 case BmlKeyCode.None:
-                    keyCode = KeyCode.KEY_NONE;
+                    keyCode = KeyCode.None;
                     break;
                 case BmlKeyCode.Up:
-                    keyCode = KeyCode.KEY_UP;
+                    keyCode = KeyCode.Up;
                     break;
                 case BmlKeyCode.Down:
-                    keyCode = KeyCode.KEY_DOWN;
+                    keyCode = KeyCode.Down;
                     break;
                 case BmlKeyCode.Left:
-                    keyCode = KeyCode.KEY_LEFT;
+                    keyCode = KeyCode.Left;
                     break;
                 case BmlKeyCode.Right:
-                    keyCode = KeyCode.KEY_RIGHT;
+                    keyCode = KeyCode.Right;
                     break;
                 case BmlKeyCode.Key0:
-                    keyCode = KeyCode.KEY_0;
+                    keyCode = KeyCode.Key0;
                     break;
                 case BmlKeyCode.Key1:
-                    keyCode = KeyCode.KEY_1;
+                    keyCode = KeyCode.Key1;
                     break;
                 case BmlKeyCode.Key2:
-                    keyCode = KeyCode.KEY_2;
+                    keyCode = KeyCode.Key2;
                     break;
                 case BmlKeyCode.Key3:
-                    keyCode = KeyCode.KEY_3;
+                    keyCode = KeyCode.Key3;
                     break;
                 case BmlKeyCode.Key4:
-                    keyCode = KeyCode.KEY_4;
+                    keyCode = KeyCode.Key4;
                     break;
                 case BmlKeyCode.Key5:
-                    keyCode = KeyCode.KEY_5;
+                    keyCode = KeyCode.Key5;
                     break;
                 case BmlKeyCode.Key6:
-                    keyCode = KeyCode.KEY_6;
+                    keyCode = KeyCode.Key6;
                     break;
                 case BmlKeyCode.Key7:
-                    keyCode = KeyCode.KEY_7;
+                    keyCode = KeyCode.Key7;
                     break;
                 case BmlKeyCode.Key8:
-                    keyCode = KeyCode.KEY_8;
+                    keyCode = KeyCode.Key8;
                     break;
                 case BmlKeyCode.Key9:
-                    keyCode = KeyCode.KEY_9;
+                    keyCode = KeyCode.Key9;
                     break;
                 case BmlKeyCode.Key10:
-                    keyCode = KeyCode.KEY_10;
+                    keyCode = KeyCode.Key10;
                     break;
                 case BmlKeyCode.Key11:
-                    keyCode = KeyCode.KEY_11;
+                    keyCode = KeyCode.Key11;
                     break;
                 case BmlKeyCode.Key12:
-                    keyCode = KeyCode.KEY_12;
+                    keyCode = KeyCode.Key12;
                     break;
                 case BmlKeyCode.Enter:
-                    keyCode = KeyCode.KEY_ENTER;
+                    keyCode = KeyCode.Enter;
                     break;
                 case BmlKeyCode.Back:
-                    keyCode = KeyCode.KEY_BACK;
+                    keyCode = KeyCode.Back;
                     break;
                 case BmlKeyCode.Data:
-                    keyCode = KeyCode.KEY_DATA;
+                    keyCode = KeyCode.Data;
                     break;
                 case BmlKeyCode.Blue:
-                    keyCode = KeyCode.KEY_BLUE;
+                    keyCode = KeyCode.Blue;
                     break;
                 case BmlKeyCode.Red:
-                    keyCode = KeyCode.KEY_RED;
+                    keyCode = KeyCode.Red;
                     break;
                 case BmlKeyCode.Green:
-                    keyCode = KeyCode.KEY_GREEN;
+                    keyCode = KeyCode.Green;
                     break;
                 case BmlKeyCode.Yellow:
-                    keyCode = KeyCode.KEY_YELLOW;
+                    keyCode = KeyCode.Yellow;
                     break;
                 case BmlKeyCode.Bookmark:
-                    keyCode = KeyCode.KEY_USER_BMK;
+                    keyCode = KeyCode.Bookmark;
                     break;
                 default:
-                    keyCode = KeyCode.KEY_NONE;
+                    keyCode = KeyCode.None;
                     break;
             }
 

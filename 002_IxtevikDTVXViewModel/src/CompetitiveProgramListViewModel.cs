@@ -816,11 +816,11 @@ namespace Ixtevik.DTV_X.ViewModel
 			switch ( type )
 			{
 				case ServiceType.Digital :
-				case ServiceType.Audio :
+				case ServiceType.Radio :
 				case ServiceType.Data :
-				case ServiceType.Undetermined :
+				case ServiceType.None :
 				case ServiceType.Auxiliary :
-				case ServiceType.HighDefinitionTelevision :
+				case ServiceType.TV :
 					return true ;
 
 				default :

@@ -136,7 +136,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         // 3D and NONE have no recordable time of their own and are left out of the
                         // list.
-                        if (bt == BroadcastTypes.BROADCAST_3D || bt == BroadcastTypes.NONE)
+                        if (bt == BroadcastTypes.BROADCAST_3D || bt == BroadcastTypes.None)
                         {
                             continue;
                         }
@@ -160,7 +160,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         rti.broadcastType = Convert.ToBroadcastType(bt);
                         switch (bt)
                         {
-                            case BroadcastTypes.GROUND:
+                            case BroadcastTypes.TR:
                             case BroadcastTypes.BS:
                             case BroadcastTypes.CS:
                                 rti.recordQuality = Convert.ToRecordQuality(IAppSetting.RecordMode);

@@ -36,7 +36,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// 予約種別
         /// </summary>
-        private readonly BroadcastTypes[] BROADCAST_TYPES_LIST = { BroadcastTypes.eTerrestrial, BroadcastTypes.eBS, BroadcastTypes.eCS };
+        private readonly BroadcastTypes[] BROADCAST_TYPES_LIST = { BroadcastTypes.TR, BroadcastTypes.BS, BroadcastTypes.CS };
 
         /// <summary>
         /// サブウィンドウViewModel
@@ -94,9 +94,9 @@ namespace Ixtevik.DTV_X.ViewModel
         private Dictionary<BroadcastTypes /* 放送種別 */, List<ScanPreferViewModel.ChannelScanInfo> /* チャンネル情報 */>
             m_channelInfoDict = new Dictionary<BroadcastTypes, List<ScanPreferViewModel.ChannelScanInfo>>()
             {
-                {BroadcastTypes.eTerrestrial, new List<ScanPreferViewModel.ChannelScanInfo>()},
-                {BroadcastTypes.eBS, new List<ScanPreferViewModel.ChannelScanInfo>()},
-                {BroadcastTypes.eCS, new List<ScanPreferViewModel.ChannelScanInfo>()},
+                {BroadcastTypes.TR, new List<ScanPreferViewModel.ChannelScanInfo>()},
+                {BroadcastTypes.BS, new List<ScanPreferViewModel.ChannelScanInfo>()},
+                {BroadcastTypes.CS, new List<ScanPreferViewModel.ChannelScanInfo>()},
             };
 
         /// <summary>
@@ -594,15 +594,15 @@ namespace Ixtevik.DTV_X.ViewModel
                 // empty and their media out of BroadcastingTypeList.
                 if (this.m_subWindowViewModel.MainWindowViewModel.IsSupportBS)
                 {
-                    if (broadcastTypes == BroadcastTypes.eUnknown || broadcastTypes == BroadcastTypes.eInternet)
+                    if (broadcastTypes == BroadcastTypes.None || broadcastTypes == BroadcastTypes.eInternet)
                     {
                         continue;
                     }
                 }
                 else
                 {
-                    if (broadcastTypes == BroadcastTypes.eUnknown || broadcastTypes == BroadcastTypes.eInternet ||
-                        broadcastTypes == BroadcastTypes.eBS || broadcastTypes == BroadcastTypes.eCS)
+                    if (broadcastTypes == BroadcastTypes.None || broadcastTypes == BroadcastTypes.eInternet ||
+                        broadcastTypes == BroadcastTypes.BS || broadcastTypes == BroadcastTypes.CS)
                     {
                         continue;
                     }
@@ -611,11 +611,11 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Only service types not excluded below are listed as recordable.
                 switch (channelInfo.ServiceType)
                 {
-                    case ServiceType.eUnknown:
+                    case ServiceType.None:
                         continue;
-                    case ServiceType.eAudio:
+                    case ServiceType.Radio:
                         continue;
-                    case ServiceType.eData:
+                    case ServiceType.Data:
                         continue;
                     case ServiceType.eCannotRecord:
                         continue;
@@ -640,11 +640,11 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             switch (type)
             {
-                case BroadcastTypes.eTerrestrial:
+                case BroadcastTypes.TR:
                     return BroadcastingType.TR;
-                case BroadcastTypes.eBS:
+                case BroadcastTypes.BS:
                     return BroadcastingType.BS;
-                case BroadcastTypes.eCS:
+                case BroadcastTypes.CS:
                     return BroadcastingType.CS;
                 default:
                     return BroadcastingType.Other;
@@ -661,13 +661,13 @@ namespace Ixtevik.DTV_X.ViewModel
             switch (type)
             {
                 case BroadcastingType.TR:
-                    return BroadcastTypes.eTerrestrial;
+                    return BroadcastTypes.TR;
                 case BroadcastingType.BS:
-                    return BroadcastTypes.eBS;
+                    return BroadcastTypes.BS;
                 case BroadcastingType.CS:
-                    return BroadcastTypes.eCS;
+                    return BroadcastTypes.CS;
                 default:
-                    return BroadcastTypes.eTerrestrial;
+                    return BroadcastTypes.TR;
             }
         }
 

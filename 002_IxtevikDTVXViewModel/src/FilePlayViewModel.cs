@@ -2725,11 +2725,11 @@ namespace Ixtevik.DTV_X.ViewModel
                 DigitalTV.Type.SearchDirection searchWay = DigitalTV.Type.SearchDirection.Current;
                 if (isNext)
                 {
-                    searchWay = DigitalTV.Type.SearchDirection.ToAfter;
+                    searchWay = DigitalTV.Type.SearchDirection.Next;
                 }
                 else
                 {
-                    searchWay = DigitalTV.Type.SearchDirection.ToBack;
+                    searchWay = DigitalTV.Type.SearchDirection.Previous;
                 }
 
                 // The SDK searches relative to the current position, in the given direction.

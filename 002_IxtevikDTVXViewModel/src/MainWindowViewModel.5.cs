@@ -286,7 +286,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // tried in the order TERRESTRIAL, BS, CS, ADTV.
                 List<BroadcastTypes> targetTypeList = new List<Ixtevik.DigitalTV.Type.BroadcastTypes>()
                 {
-                    Ixtevik.DigitalTV.Type.BroadcastTypes.TERRESTRIAL,
+                    Ixtevik.DigitalTV.Type.BroadcastTypes.TR,
                     Ixtevik.DigitalTV.Type.BroadcastTypes.BS,
                     Ixtevik.DigitalTV.Type.BroadcastTypes.CS,
                     Ixtevik.DigitalTV.Type.BroadcastTypes.ADTV
@@ -306,7 +306,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         switch (item)
                         {
-                            case BroadcastTypes.TERRESTRIAL:
+                            case BroadcastTypes.TR:
                                 channel = lm.IAppSetting.LastTRChannel;
                                 break;
                             case BroadcastTypes.BS:
@@ -584,7 +584,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 BroadcastTypes bType = TabViewModel.ConvertBroadcastingTypeToBroadcastTypes(broadcastingType);
                 // Unknown and Datacast cannot be tuned at startup. The method returns before any
                 // window event is raised.
-                if (bType == BroadcastTypes.Unknown || bType == BroadcastTypes.Datacast)
+                if (bType == BroadcastTypes.None || bType == BroadcastTypes.Datacast)
                 {
                     //指定された放送波では起動できない
                     return (int)ModelError.SLC_DTVMODE_CH_INVALID;

@@ -130,7 +130,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // GetMessageId is skipped. Then isRecPartialFlag stays false for the dialog.
             foreach (TabViewModel tab in TabViewModels)
             {
-                if (tab.IsTimeShift && tab.ViewRecPlayViewModelDeviceId == deviceId && recordState == RecordState.RecordCompleted)
+                if (tab.IsTimeShift && tab.ViewRecPlayViewModelDeviceId == deviceId && recordState == RecordState.Success)
                 {
                     // 主タブだったものが、子タブになったので、[録画 完了] に変更
                     messageId = MessageID.MSG03_39;                    
@@ -393,7 +393,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // Start-of-writer and still-recording states never produce a message; only states that
             // end or cut a recording reach the lookup below.
             if (recordState == Ixtevik.DigitalTV.Type.RecordState.InitWriterProc ||
-                recordState == Ixtevik.DigitalTV.Type.RecordState.Recording)
+                recordState == Ixtevik.DigitalTV.Type.RecordState.Progress)
             {
                 return messageId;
             }
@@ -449,12 +449,12 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
 
                 //NAS容量オーバー(容量オーバーで続行不可)
-                case RecordErrorState.RecordCapacityInsufficien:
+                case RecordErrorState.DiscFull:
                 case RecordErrorState.RecordCapacityInsufficien1:
                 case RecordErrorState.RecordCapacityInsufficien2:
                     // A capacity error that is neither Completed nor Partial leaves NONE, so no
                     // dialog is shown.
-                    if (recordState == Ixtevik.DigitalTV.Type.RecordState.RecordCompleted)
+                    if (recordState == Ixtevik.DigitalTV.Type.RecordState.Success)
                     {
                         messageId = MessageID.MSG08_08;
                     }
@@ -481,7 +481,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
 
                 // 外部HDDやNASなどの機器が切断されてしまったというエラー
-                case RecordErrorState.RecordStorageDeviceError:
+                case RecordErrorState.DeviceError:
                     // A storage error gets a different message depending on whether any configured
                     // partition path still exists on disk.
                     if (IsPartitionConnected())
@@ -517,7 +517,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
 
                 // アプリケーション由来のエラー
-                case RecordErrorState.RecordApplicationError:
+                case RecordErrorState.ApplicationError:
                     messageId = MessageID.MSG08_05;
                     break;
                 case RecordErrorState.RecordOsError:
@@ -559,7 +559,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
                     
                 //エラーは無かったので通常通りスキップする
-                case RecordErrorState.RecordNoError:
+                case RecordErrorState.Success:
                     messageId = MessageID.NONE;
                     break;
 
@@ -735,7 +735,7 @@ namespace Ixtevik.DTV_X.ViewModel
                             deviceModes.Add(info.DeviceId, info.DeviceMode);
                             break;
 
-                        case DeviceMode.Preview:
+                        case DeviceMode.PreviewRecord:
                             deviceModes.Add(info.DeviceId, info.DeviceMode);
                             foreach (TabViewModel tab in TabViewModels)
                             {

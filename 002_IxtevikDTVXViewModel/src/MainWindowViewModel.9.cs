@@ -63,7 +63,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     switch (stopRecInfo.RecState)
                     {
-                        case RecordState.Record:
+                        case RecordState.Progress:
                             isRecording = true;
                             break;
                         case RecordState.PreRecord:

@@ -829,7 +829,7 @@ namespace Ixtevik.DTV_X.ViewModel
                             case ServiceType.Engineering:
                             case ServiceType.AccumulationData:
                             case ServiceType.AccumulationOnlyData:
-                            case ServiceType.BookmarkList:
+                            case ServiceType.Bookmark:
                                 continue;
                             default:
                                 break;

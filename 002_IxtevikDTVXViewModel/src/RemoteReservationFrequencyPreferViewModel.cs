@@ -272,11 +272,11 @@ namespace Ixtevik.DTV_X.ViewModel
             if (true == icparam.Enable)
             {
                 // 一定時間毎
-                if (icparam.AccessMode == ICommandAccessMode.RegularDuration)
+                if (icparam.AccessMode == ICommandAccessMode.Interval)
                 {
                     m_connectionFrequencySetting = ConnectionFreguencyState.RegularDuration;
                 }
-                else    // AccessMode == ICommandAccessMode.AssignedTime
+                else    // AccessMode == ICommandAccessMode.TimeSet
                 {
                     m_connectionFrequencySetting = ConnectionFreguencyState.AssignedTime;
                 }
@@ -284,11 +284,11 @@ namespace Ixtevik.DTV_X.ViewModel
             else
             {
                 // 一定時間毎             
-                if (icparam.AccessMode == ICommandAccessMode.RegularDuration)
+                if (icparam.AccessMode == ICommandAccessMode.Interval)
                 {
                     m_connectionFrequencySetting = ConnectionFreguencyState.NoConnection;
                 }
-                else    // AccessMode == ICommandAccessMode.AssignedTime
+                else    // AccessMode == ICommandAccessMode.TimeSet
                 {
                     m_connectionFrequencySetting = ConnectionFreguencyState.AssignedTime;
                 }
@@ -427,20 +427,20 @@ namespace Ixtevik.DTV_X.ViewModel
                     icparam.Enable = false;
                     // The mode does not matter when disabled; RegularDuration is stored so that a
                     // read maps Enable=false back to NoConnection.
-                    icparam.AccessMode = ICommandAccessMode.RegularDuration;   // どっちでもよい
+                    icparam.AccessMode = ICommandAccessMode.Interval;   // どっちでもよい
                     AppTrace.Debug("RefreshICommandParameter : Enable = " + icparam.Enable + " , AccessMode = " + icparam.AccessMode, "[Setting] [RemoteReservation]");
                     break;
                 case ConnectionFreguencyState.RegularDuration:
                     // 一定時間Ver
                     icparam.Enable = true;
-                    icparam.AccessMode = ICommandAccessMode.RegularDuration;
+                    icparam.AccessMode = ICommandAccessMode.Interval;
                     // The interval is in whole minutes; for example 180 gives a span of 3 hours.
                     icparam.IntervalSpan = new TimeSpan(0, (int)m_regularDuration, 0);
                     AppTrace.Debug("RefreshICommandParameter : Enable = " + icparam.Enable + " , AccessMode = " + icparam.AccessMode + " , IntervalSpan = " + icparam.IntervalSpan, "[Setting] [RemoteReservation]");
                     break;
                 case ConnectionFreguencyState.AssignedTime:
                     // 指定時刻Ver
-                    icparam.AccessMode = ICommandAccessMode.AssignedTime;
+                    icparam.AccessMode = ICommandAccessMode.TimeSet;
 
                     //  UserInterfaceで入力された時間をtimeSetTimeListに格納
                     Collection<TimeSpan> timeSetTimeList = icparam.TimeSetTimeList;

@@ -552,7 +552,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // Assumes the first argument is always an ICommandErrorCode. An empty list or another
             // type throws here.
             ICommandErrorCode errorCode = (ICommandErrorCode)args[0];
-            if (errorCode == ICommandErrorCode.IllegalUser)
+            if (errorCode == ICommandErrorCode.AuthenticateFailed)
             {
                 // ユーザーIDまたはパスワードに誤りがある場合はメッセージを表示する。
                 ShowOKMessage(MSG13_53);

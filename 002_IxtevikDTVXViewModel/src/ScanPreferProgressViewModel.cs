@@ -35,8 +35,8 @@ namespace Ixtevik.DTV_X.ViewModel
         /// </summary>
         private readonly Dictionary<BroadcastTypes, int> PROGRESS_RATE = new Dictionary<BroadcastTypes, int> {
             { BroadcastTypes.AnalogTerrestrial, 117 },
-            { BroadcastTypes.DigitalBroadcastingSatellite, 001 * 10 },
-            { BroadcastTypes.CommunicationBroadcastingSatellite, 001 * 10 },
+            { BroadcastTypes.BS, 001 * 10 },
+            { BroadcastTypes.CS, 001 * 10 },
             { BroadcastTypes.ADTV, 1 * 10 }
         };
 
@@ -45,8 +45,8 @@ namespace Ixtevik.DTV_X.ViewModel
         /// </summary>
         private Dictionary<BroadcastTypes, int> m_progress = new Dictionary<BroadcastTypes, int> {
             { BroadcastTypes.AnalogTerrestrial, 0 },
-            { BroadcastTypes.DigitalBroadcastingSatellite, 0 },
-            { BroadcastTypes.CommunicationBroadcastingSatellite, 0 },
+            { BroadcastTypes.BS, 0 },
+            { BroadcastTypes.CS, 0 },
             { BroadcastTypes.ADTV, 0 }
         };
 
@@ -55,8 +55,8 @@ namespace Ixtevik.DTV_X.ViewModel
         /// </summary>
         private readonly Dictionary<BroadcastTypes, int> PROGRESS_MAX = new Dictionary<BroadcastTypes, int> {
             { BroadcastTypes.AnalogTerrestrial, 117 },
-            { BroadcastTypes.DigitalBroadcastingSatellite, 1 },
-            { BroadcastTypes.CommunicationBroadcastingSatellite, 2 },
+            { BroadcastTypes.BS, 1 },
+            { BroadcastTypes.CS, 2 },
             { BroadcastTypes.ADTV, 1 }
         };
         #endregion
@@ -235,14 +235,14 @@ namespace Ixtevik.DTV_X.ViewModel
                     ScanPreferViewModel scanPreferViewModel = ScanPreferViewModel.GetInstance();
                     // NONE means a combined scan over all types, drawn as one bar made of
                     // consecutive segments.
-                    if (scanPreferViewModel.ScanBroadcastType == BroadcastTypes.NONE)
+                    if (scanPreferViewModel.ScanBroadcastType == BroadcastTypes.None)
                     {
                         if (scanPreferViewModel.GetAllScanState() == ScanPreferViewModel.AllScanState.TR)
                         {
                             // [SD_DTV_05] #13188 地デジ、BS、CS、広帯域CSの合計値をプログレス バーのMaximumに設定する。
                             ProgressMaximum = this.PROGRESS_RATE[BroadcastTypes.AnalogTerrestrial] +
-                                this.PROGRESS_RATE[BroadcastTypes.DigitalBroadcastingSatellite] +
-                                this.PROGRESS_RATE[BroadcastTypes.CommunicationBroadcastingSatellite] +
+                                this.PROGRESS_RATE[BroadcastTypes.BS] +
+                                this.PROGRESS_RATE[BroadcastTypes.CS] +
                                 this.PROGRESS_RATE[BroadcastTypes.ADTV];
                         }
 
@@ -261,26 +261,26 @@ namespace Ixtevik.DTV_X.ViewModel
                                 }
                                 break;
                             case ScanPreferViewModel.AllScanState.BS:
-                                this.m_progress[BroadcastTypes.DigitalBroadcastingSatellite] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.DigitalBroadcastingSatellite] / this.PROGRESS_MAX[BroadcastTypes.DigitalBroadcastingSatellite]);
+                                this.m_progress[BroadcastTypes.BS] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.BS] / this.PROGRESS_MAX[BroadcastTypes.BS]);
                                 // Each later type is offset by the widths of the types already
                                 // scanned, so BS starts at 117 once terrestrial is finished.
-                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.DigitalBroadcastingSatellite])
+                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS])
                                 {
-                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.DigitalBroadcastingSatellite];
+                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS];
                                 }
                                 break;
                             case ScanPreferViewModel.AllScanState.CS:
-                                this.m_progress[BroadcastTypes.CommunicationBroadcastingSatellite] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.CommunicationBroadcastingSatellite] / this.PROGRESS_MAX[BroadcastTypes.CommunicationBroadcastingSatellite]);
-                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.DigitalBroadcastingSatellite] + this.m_progress[BroadcastTypes.CommunicationBroadcastingSatellite])
+                                this.m_progress[BroadcastTypes.CS] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.CS] / this.PROGRESS_MAX[BroadcastTypes.CS]);
+                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS])
                                 {
-                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.DigitalBroadcastingSatellite] + this.m_progress[BroadcastTypes.CommunicationBroadcastingSatellite];
+                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS];
                                 }
                                 break;
                             case ScanPreferViewModel.AllScanState.ADTV:
                                 this.m_progress[BroadcastTypes.ADTV] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.ADTV] / this.PROGRESS_MAX[BroadcastTypes.ADTV]);
-                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.DigitalBroadcastingSatellite] + this.m_progress[BroadcastTypes.CommunicationBroadcastingSatellite] + this.m_progress[BroadcastTypes.ADTV])
+                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS] + this.m_progress[BroadcastTypes.ADTV])
                                 {
-                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.DigitalBroadcastingSatellite] + this.m_progress[BroadcastTypes.CommunicationBroadcastingSatellite] + this.m_progress[BroadcastTypes.ADTV];
+                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS] + this.m_progress[BroadcastTypes.ADTV];
                                 }
                                 break;
                             default:
@@ -325,7 +325,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public void InitProgress()
         {
             // Resets every segment so the next combined scan begins from zero.
-            foreach (BroadcastTypes broadcastType in new BroadcastTypes[] { BroadcastTypes.AnalogTerrestrial, BroadcastTypes.DigitalBroadcastingSatellite, BroadcastTypes.CommunicationBroadcastingSatellite, BroadcastTypes.ADTV })
+            foreach (BroadcastTypes broadcastType in new BroadcastTypes[] { BroadcastTypes.AnalogTerrestrial, BroadcastTypes.BS, BroadcastTypes.CS, BroadcastTypes.ADTV })
             {
                 this.m_progress[broadcastType] = 0;
             }

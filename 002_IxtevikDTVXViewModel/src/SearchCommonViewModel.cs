@@ -357,7 +357,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     BroadcastTypes bt = info.BroadcastTypes;
                     switch (bt)
                     {
-                        case BroadcastTypes.TerrestrialDigitalTelevisionBroadcasting:
+                        case BroadcastTypes.TR:
                             searchTrList.Add(info);
                             break;
                         // Only the BS 4K broadcast type lands in the BS list; channels of any type
@@ -365,10 +365,10 @@ namespace Ixtevik.DTV_X.ViewModel
                         case BroadcastTypes.BS4KSuperHighVisionBroadcasting:
                             searchBsList.Add(info);
                             break;
-                        case BroadcastTypes.CommunicationSatelliteBroadcasting:
+                        case BroadcastTypes.CS:
                             searchCsList.Add(info);
                             break;
-                        case BroadcastTypes.AdvancedDigitalTVBroadcasting:
+                        case BroadcastTypes.ADTV:
                             searchAdtvList.Add(info);
                             break;
                     }
@@ -1027,7 +1027,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             else
             {
-                searchItem.SearchKey = SearchKey.GenreKind;
+                searchItem.SearchKey = SearchKey.Genre;
                 searchItem.ConditionType = ConditionType.Equal;
                 searchItem.SearchLogic = SearchLogic.And;
 
@@ -1056,17 +1056,17 @@ namespace Ixtevik.DTV_X.ViewModel
                     searchItem.Value = BroadcastTypes.BS4KSuperHighVisionBroadcasting;
                     break;
                 case CommonSearchCondition.BroadcastType.CS:
-                    searchItem.Value = BroadcastTypes.CommunicationSatelliteBroadcasting;
+                    searchItem.Value = BroadcastTypes.CS;
                     break;
                 case CommonSearchCondition.BroadcastType.ADTV:
-                    searchItem.Value = BroadcastTypes.AdvancedDigitalTVBroadcasting;
+                    searchItem.Value = BroadcastTypes.ADTV;
                     break;
                 case CommonSearchCondition.BroadcastType.TR:
-                    searchItem.Value = BroadcastTypes.TerrestrialDigitalTelevisionBroadcasting;
+                    searchItem.Value = BroadcastTypes.TR;
                     break;
             }
 
-            searchItem.SearchKey = SearchKey.BroadcastTypes;
+            searchItem.SearchKey = SearchKey.BroadcastType;
             searchItem.ConditionType = ConditionType.Equal;
             searchItem.SearchLogic = SearchLogic.And;
 
@@ -1090,7 +1090,7 @@ namespace Ixtevik.DTV_X.ViewModel
             Collection<SearchItem> SearchItemCollection = new Collection<SearchItem>();
 
             SearchItem serviceIdSearchItem = new SearchItem();
-            serviceIdSearchItem.SearchKey = SearchKey.SID;
+            serviceIdSearchItem.SearchKey = SearchKey.ServiceId;
             serviceIdSearchItem.ConditionType = ConditionType.Equal;
             serviceIdSearchItem.SearchLogic = SearchLogic.And;
             serviceIdSearchItem.Value = broadCastStation.ServiceId;

@@ -251,8 +251,8 @@ namespace Ixtevik.DTV_X.ViewModel
             // コンテンツIDの指定
             SearchItem search = new SearchItem();
             search.SearchKey = SearchKey.ContentId;
-            search.SearchLogic = SearchLogic.AND;
-            search.ConditionType = ConditionType.EqualTo;
+            search.SearchLogic = SearchLogic.And;
+            search.ConditionType = ConditionType.Equal;
             search.Value = contentId;
             searchItems.Add(search);
 
@@ -433,16 +433,16 @@ namespace Ixtevik.DTV_X.ViewModel
                             case BroadcastTypes.Catv:
                                 // 今はやらない
                                 continue;
-                            case BroadcastTypes.Tr:
+                            case BroadcastTypes.TR:
                                 tr.Add(channelInfo);
                                 continue;
-                            case BroadcastTypes.Bs:
+                            case BroadcastTypes.BS:
                                 bs.Add(channelInfo);
                                 continue;
-                            case BroadcastTypes.Cs:
+                            case BroadcastTypes.CS:
                                 cs.Add(channelInfo);
                                 continue;
-                            case BroadcastTypes.Adtv:
+                            case BroadcastTypes.ADTV:
                                 adtv.Add(channelInfo);
                                 continue;
                         }
@@ -805,7 +805,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // Partial excludes recordings that are still in progress and failed ones, so
                     // an active recording matches only All.
                     if (content.RecordState != RecordState.Fail 
-                     && content.RecordState != RecordState.Recording
+                     && content.RecordState != RecordState.Progress
                      && content.RecordErrorState != RecordErrorState.Success)
                     {
                         return true;

@@ -535,7 +535,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // The last channel is remembered for each band, and GetLastChannel reads it back.
                 LayerManager.GetInstance().IAppSetting.LastBroadcastType = newChannelInfo.BroadcastTypes;
 
-                if (newChannelInfo.BroadcastTypes == BroadcastTypes.TERRESTRIAL)
+                if (newChannelInfo.BroadcastTypes == BroadcastTypes.TR)
                 {
                     LayerManager.GetInstance().IAppSetting.LastTRChannel = newChannelInfo;
                 }

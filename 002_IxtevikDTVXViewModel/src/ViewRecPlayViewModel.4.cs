@@ -512,10 +512,10 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         case ServiceType.NoneTvService:     // ラジオ/データはFALSE
                         case ServiceType.BsHdAudioService:  // ラジオ/データはFALSE
-                        case ServiceType.SoundProgram:      // ラジオ/データはFALSE
+                        case ServiceType.Radio:      // ラジオ/データはFALSE
                         case ServiceType.FmSoundWithText:   // ラジオ/データはFALSE
                         case ServiceType.EmergencyWarning:  // ラジオ/データはFALSE
-                        case ServiceType.DataService:       // ラジオ/データはFALSE
+                        case ServiceType.Data:       // ラジオ/データはFALSE
                             AppTrace.Info("IsTVService:ServiceType is Radio or Data", "[VM:ViewRecPlayVM]");
                             return false;   // ラジオ/データはサムネイル抽出しない
                         default:            // TV系

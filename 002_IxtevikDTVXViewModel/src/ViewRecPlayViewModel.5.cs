@@ -737,7 +737,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // A division that continues recording because of reservation overflow shows a
                 // five-second alert. Only when that is not the case does an end-of-next-event
                 // timer become end-of-event, because the next event has now started.
-                if (DigitalTV_X.Type.RecordState.RECORDING == state &&
+                if (DigitalTV_X.Type.RecordState.Progress == state &&
                     DigitalTV_X.Type.RecordErrorState.OVER_MAX_RESERVATION == errorState)
                 {
                     //「予約あふれ」録画中アラート(継続録画)表示

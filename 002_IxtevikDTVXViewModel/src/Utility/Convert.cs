@@ -56,13 +56,13 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (type)
             {
-                case BroadcastTypes.Tr:
+                case BroadcastTypes.TR:
                     return (int)Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeTR;
-                case BroadcastTypes.Bs:
+                case BroadcastTypes.BS:
                     return (int)Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeBS;
-                case BroadcastTypes.Cs:
+                case BroadcastTypes.CS:
                     return (int)Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeCS;
-                case BroadcastTypes.Adtv:
+                case BroadcastTypes.ADTV:
                     return (int)Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeADTV;
                 default:
                     return 0;
@@ -105,13 +105,13 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             switch (type)
             {
                 case Ixtevik.CognitiveModel.Broadcasting.TR:
-                    return BroadcastTypes.Tr;
+                    return BroadcastTypes.TR;
                 case Ixtevik.CognitiveModel.Broadcasting.BS:
-                    return BroadcastTypes.Bs;
+                    return BroadcastTypes.BS;
                 case Ixtevik.CognitiveModel.Broadcasting.CS:
-                    return BroadcastTypes.Cs;
+                    return BroadcastTypes.CS;
                 case Ixtevik.CognitiveModel.Broadcasting.ADTV:
-                    return BroadcastTypes.Adtv;
+                    return BroadcastTypes.ADTV;
                 default:
                     return BroadcastTypes.None;
             }
@@ -136,13 +136,13 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (type)
             {
-                case BroadcastTypes.Tr:
+                case BroadcastTypes.TR:
                     return Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeTR;
-                case BroadcastTypes.Bs:
+                case BroadcastTypes.BS:
                     return Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeBS;
-                case BroadcastTypes.Cs:
+                case BroadcastTypes.CS:
                     return Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeCS;
-                case BroadcastTypes.Adtv:
+                case BroadcastTypes.ADTV:
                     return Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeADTV;
                 default:
                     return Ixtevik.WebSocket.Data.BroadcastType.None;
@@ -153,13 +153,13 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             switch (type)
             {
                 case Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeTR:
-                    return BroadcastTypes.Tr;
+                    return BroadcastTypes.TR;
                 case Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeBS:
-                    return BroadcastTypes.Bs;
+                    return BroadcastTypes.BS;
                 case Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeCS:
-                    return BroadcastTypes.Cs;
+                    return BroadcastTypes.CS;
                 case Ixtevik.WebSocket.Data.BroadcastType.BroadcastingTypeADTV:
-                    return BroadcastTypes.Adtv;
+                    return BroadcastTypes.ADTV;
                 default:
                     return BroadcastTypes.None;
             }
@@ -169,13 +169,13 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             switch (type)
             {
                 case BroadcastingType.TR:
-                    return BroadcastTypes.Tr;
+                    return BroadcastTypes.TR;
                 case BroadcastingType.BS:
-                    return BroadcastTypes.Bs;
+                    return BroadcastTypes.BS;
                 case BroadcastingType.CS:
-                    return BroadcastTypes.Cs;
+                    return BroadcastTypes.CS;
                 case BroadcastingType.ADTV:
-                    return BroadcastTypes.Adtv;
+                    return BroadcastTypes.ADTV;
                 default:
                     return BroadcastTypes.None;
             }
@@ -509,13 +509,13 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (state)
             {
-                case Ixtevik.DigitalTV.Type.RecordState.Completion:
+                case Ixtevik.DigitalTV.Type.RecordState.Success:
                     return (int)Ixtevik.WebSocket.Data.RecordStateCode.RecordStateCodeCompletion;
                 case Ixtevik.DigitalTV.Type.RecordState.Stopped:
                     return (int)Ixtevik.WebSocket.Data.RecordStateCode.RecordStateCodeStopped;
-                case Ixtevik.DigitalTV.Type.RecordState.Recording:
+                case Ixtevik.DigitalTV.Type.RecordState.Progress:
                     return (int)Ixtevik.WebSocket.Data.RecordStateCode.RecordStateCodeRecording;
-                case Ixtevik.DigitalTV.Type.RecordState.Failure:
+                case Ixtevik.DigitalTV.Type.RecordState.Fail:
                     return (int)Ixtevik.WebSocket.Data.RecordStateCode.RecordStateCodeFailure;
                 default:
                     return 0;
@@ -939,23 +939,23 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (code)
             {
-                case LanguageCode.Jpn:
+                case LanguageCode.JPN:
                     return SubtitleType.Jpn;
-                case LanguageCode.Eng:
+                case LanguageCode.ENG:
                     return SubtitleType.Eng;
-                case LanguageCode.Deu:
+                case LanguageCode.DEU:
                     return SubtitleType.Deu;
-                case LanguageCode.Fra:
+                case LanguageCode.FRA:
                     return SubtitleType.Fra;
-                case LanguageCode.Ita:
+                case LanguageCode.ITA:
                     return SubtitleType.Ita;
-                case LanguageCode.Rus:
+                case LanguageCode.RUS:
                     return SubtitleType.Rus;
-                case LanguageCode.Zho:
+                case LanguageCode.ZHO:
                     return SubtitleType.Zho;
-                case LanguageCode.Kor:
+                case LanguageCode.KOR:
                     return SubtitleType.Kor;
-                case LanguageCode.Spa:
+                case LanguageCode.SPA:
                     return SubtitleType.Spa;
                 case LanguageCode.Etc:
                     return SubtitleType.Etc;
@@ -970,9 +970,9 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (tag)
             {
-                case LanguageTag.MainLanguage:
+                case LanguageTag.First:
                     return Ixtevik.WebSocket.Data.LanguageTag.LanguageTagMain;
-                case LanguageTag.SubLanguage:
+                case LanguageTag.Second:
                     return Ixtevik.WebSocket.Data.LanguageTag.LanguageTagSub;
                 default:
                     return Ixtevik.WebSocket.Data.LanguageTag.LanguageTagNone;
@@ -987,9 +987,9 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             switch (tag)
             {
                 case Ixtevik.WebSocket.Data.LanguageTag.LanguageTagMain:
-                    return LanguageTag.MainLanguage;
+                    return LanguageTag.First;
                 case Ixtevik.WebSocket.Data.LanguageTag.LanguageTagSub:
-                    return LanguageTag.SubLanguage;
+                    return LanguageTag.Second;
                 default:
                     return null;
             }
@@ -1014,23 +1014,23 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (code)
             {
-                case LanguageCode.Jpn:
+                case LanguageCode.JPN:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeJpn;
-                case LanguageCode.Eng:
+                case LanguageCode.ENG:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeEng;
-                case LanguageCode.Deu:
+                case LanguageCode.DEU:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeDeu;
-                case LanguageCode.Fra:
+                case LanguageCode.FRA:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeFra;
-                case LanguageCode.Ita:
+                case LanguageCode.ITA:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeIta;
-                case LanguageCode.Rus:
+                case LanguageCode.RUS:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeRus;
-                case LanguageCode.Zho:
+                case LanguageCode.ZHO:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeZho;
-                case LanguageCode.Kor:
+                case LanguageCode.KOR:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeKor;
-                case LanguageCode.Spa:
+                case LanguageCode.SPA:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeSpa;
                 case LanguageCode.Etc:
                     return Ixtevik.WebSocket.Data.LanguageCode.LanguageCodeEtc;
