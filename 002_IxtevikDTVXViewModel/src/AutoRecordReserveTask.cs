@@ -649,7 +649,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     AppTrace.Debug("SetReservations: SDK isn't initialized", ViewModelConst.cgAutoRecord );
-                    return PixResult.NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 recordMode = LayerManager.GetInstance().IAppSetting.RecordMode;
@@ -741,7 +741,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // NOT_INITIALIZED means the SDK was torn down, so the loop ends and the job is
                 // reported as stopped and not completed. Other errors skip only this program.
-                if (errSetProgramReservation == PixResult.NOT_INITIALIZED)
+                if (errSetProgramReservation == AppResult.STATE_NOT_ACTIVATED)
                 {
                     AppTrace.Debug("SetReservations: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                     this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskStopped;
@@ -883,7 +883,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     ReservationListViewModel reservationListViewModel = this.ReservationListViewModel;
                     int errDeleteReservationsFromSDK = reservationListViewModel.DeleteReservationsFromSDK(reservationIdList.ToArray());
-                    if (errDeleteReservationsFromSDK == PixResult.NOT_INITIALIZED)
+                    if (errDeleteReservationsFromSDK == AppResult.STATE_NOT_ACTIVATED)
                     {
                         AppTrace.Debug("DeleteReservations: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                         this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskStopped;
@@ -977,7 +977,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                 = reservationListViewModel.DeleteReservationsFromSDK(new uint[] { reservationInfo.ReservationId },
                                                                                             false,
                                                                                             false);
-                            if (errDeleteReservationsFromSDK == PixResult.NOT_INITIALIZED)
+                            if (errDeleteReservationsFromSDK == AppResult.STATE_NOT_ACTIVATED)
                             {
                                 AppTrace.Debug("UpdateReservations: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                                 this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskStopped;
@@ -1104,7 +1104,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     AppTrace.Debug("GetAllReservationList: SDK isn't initialized", ViewModelConst.cgAutoRecord );
-                    return PixResult.NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 Collection<SearchItem> searchItems = null;
@@ -1250,7 +1250,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         // list runs out.
                         countDeleted++;
                     }
-                    else if (errDeleteRecordContent == PixResult.NOT_INITIALIZED)
+                    else if (errDeleteRecordContent == AppResult.STATE_NOT_ACTIVATED)
                     {
                         AppTrace.Debug("DeleteContentsByContentsNumber: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                         // In content deletion, SDK teardown is reported as aborted, in line with
@@ -1333,7 +1333,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
                     int errDeleteRecordContent = contentsListViewModel.DeleteRecordContent(autoRecordList[i].ContentId, false);
-                    if (errDeleteRecordContent == PixResult.NOT_INITIALIZED)
+                    if (errDeleteRecordContent == AppResult.STATE_NOT_ACTIVATED)
                     {
                         AppTrace.Debug("DeleteContentsByNotPlayPeriod: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                         this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskAborted;
@@ -1400,7 +1400,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (autoRecordList[i].DeleteProtected == false)
                 {
                     int errDeleteRecordContent = contentsListViewModel.DeleteRecordContent(autoRecordList[i].ContentId, false);
-                    if (errDeleteRecordContent == PixResult.NOT_INITIALIZED)
+                    if (errDeleteRecordContent == AppResult.STATE_NOT_ACTIVATED)
                     {
                         AppTrace.Debug("DeleteContentsByDiskCapacity: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                         this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskAborted;

@@ -718,7 +718,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (iExtract == null)
                 {
                     Ixtevik.Tracer.AppTrace.Error("StartAutoChatper: iExtract が null", CATEGORY);
-                    return (int)AppResult.StvdbedError;
+                    return (int)AppConst.kProcFailed;
                 }
 
                 //特徴量抽出の状態を取得
@@ -743,13 +743,13 @@ namespace Ixtevik.DTV_X.ViewModel
                     if (Model.PixResult.IsSuccess(err) == false)
                     {
                         Ixtevik.Tracer.AppTrace.Error("StartAutoChatper: StartExtract retreive  an invalid value", CATEGORY);
-                        return (int)AppResult.StvdbedError;
+                        return (int)AppConst.kProcFailed;
                     }
                 }
             }
 
             Ixtevik.Tracer.AppTrace.Debug("Exit StartAutoChatper", CATEGORY);
-            return (int)AppResult.Success;
+            return (int)PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -766,7 +766,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (dialogViewModel == null)
                 {
                     Ixtevik.Tracer.AppTrace.Error("AbortAutoChapter: YesNoDialog is null", "[VM:Event]");
-                    return (int)AppResult.StvdbedError;
+                    return (int)AppConst.kProcFailed;
                 }
 
                 dialogViewModel.SetDefaultButton(DefaultButton.No);
@@ -779,11 +779,11 @@ namespace Ixtevik.DTV_X.ViewModel
             if (!Model.PixResult.IsSuccess(this.AbortExtract(m_contentIdForEdit)))
             {
                 Ixtevik.Tracer.AppTrace.Error("AbortAutoChapter: AbortExtract failed", CATEGORY);
-                return (int)AppResult.StvdbedError;
+                return (int)AppConst.kProcFailed;
             }
 
             Ixtevik.Tracer.AppTrace.Debug("Exit AbortAutoChapter", CATEGORY);
-            return (int)AppResult.Success;
+            return (int)PixResult.EDTV_SUCCESS;
         }
 
         public int AbortExtract(uint contentId)
@@ -793,14 +793,14 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (Model.LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     Ixtevik.Tracer.AppTrace.Error("AbortExtract:SDK isn't initialized", CATEGORY);
-                    return (int)AppResult.StvdbedError;
+                    return (int)AppConst.kProcFailed;
                 }
 
                 var iExtract = Model.LayerManager.GetInstance().IExtract;
                 if (iExtract == null)
                 {
                     Ixtevik.Tracer.AppTrace.Error("AbortExtract: iExtract is null", CATEGORY);
-                    return (int)AppResult.StvdbedError;
+                    return (int)AppConst.kProcFailed;
                 }
 
                 int err = iExtract.AbortExtract(contentId);
@@ -826,11 +826,11 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 Ixtevik.Tracer.AppTrace.Error("intervalsListModel が null", CATEGORY);
                 intervalsListViewModel = null;
-                return (int)AppResult.StvdbedError;
+                return (int)AppConst.kProcFailed;
             }
             intervalsListViewModel = new IntervalsListViewModel(intervalsListModel, this.TabViewModel.FilePlayViewModel);
             Ixtevik.Tracer.AppTrace.Debug("Exit DetectCMInterval", CATEGORY);
-            return (int)AppResult.Success;
+            return (int)PixResult.EDTV_SUCCESS;
         }
 
 
@@ -850,7 +850,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     Ixtevik.Tracer.AppTrace.Debug("DetectInterval:SDK isn't initialized", CATEGORY);
-                    return (int)AppResult.SdkIsNotInitialized;
+                    return (int)AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 // リスト情報を取得
@@ -932,12 +932,12 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
                 else
                 {
-                    return (int)AppResult.InvalidArguments;
+                    return (int)PixResult.EDTV_ERR_INVALID_ARGUMENT;
                 }
             }
 
             Ixtevik.Tracer.AppTrace.Debug("Exit DetectInterval", CATEGORY);
-            return (int)AppResult.Success;
+            return (int)PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!layerMgr.IsSdkInitialized)
                 {
                     AppTrace.Debug($"DeleteFeatureValue({contentId}):SDK isn't initialized", "[VM:Extract]");
-                    return PixResult.E_COMMON_SYSTEMERROR;
+                    return AppConst.kProcFailed;
                 }
 
                 // 抽出状態取得
@@ -70,7 +70,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!PixResult.IsSuccess(result))
                 {
                     AppTrace.Debug($"DeleteFeatureValue({contentId}):failed. IExtract.DeleteFeatureValue result ={result}", "[VM:Extract]");
-                    return PixResult.E_COMMON_SYSTEMERROR;
+                    return AppConst.kProcFailed;
                 }
 
                 // DBの特徴量抽出状態更新
@@ -78,7 +78,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!PixResult.IsSuccess(result))
                 {
                     AppTrace.Debug($"DeleteFeatureValue :failed result={result}", "[VM:Extract]");
-                    return PixResult.E_COMMON_SYSTEMERROR;
+                    return AppConst.kProcFailed;
                 }
 
                 return PixResult.EDTV_SUCCESS;

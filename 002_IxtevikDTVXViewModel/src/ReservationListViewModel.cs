@@ -440,7 +440,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     AppTrace.Debug("SetTimerReservation:SDK isn't initialized", CATEGORY);
                     // Reports E_NOT_INITIALIZED, which the exception handler below also returns.
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 // 番組情報取得
@@ -479,7 +479,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 AppTrace.Debug("[EXCEPTION] GetDetailInfoinContentMetadata : " + e.ToString(), CATEGORY);
                 // Any exception is reported as E_NOT_INITIALIZED rather than a distinct code.
-                return PixResult.E_NOT_INITIALIZED;
+                return AppResult.STATE_NOT_ACTIVATED;
             }
 
             return result;
@@ -730,7 +730,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("SetTimerReservation:SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 // The cache is loaded here because the count limit below needs it.
@@ -1039,7 +1039,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("ChangeTimerReservation:SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 ContentMetadata metadata = null;
@@ -1393,7 +1393,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     if (!LayerManager.GetInstance().IsSdkInitialized)
                     {
                         AppTrace.Debug("SetProgramReservation:SDK isn't initialized", CATEGORY);
-                        return PixResult.E_NOT_INITIALIZED;
+                        return AppResult.STATE_NOT_ACTIVATED;
                     }
 
                     if (m_allReservationMetadatas == null)
@@ -1707,7 +1707,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("ChangeProgramReservation:SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 int result = PixResult.EDTV_SUCCESS;
@@ -1879,7 +1879,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("SetIEPGReservation: SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 recordMode = LayerManager.GetInstance().IAppSetting.RecordMode;
@@ -2341,7 +2341,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("DeleteReservationFromSDK:SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 AppTrace.Debug("DeleteReservationFromSDK:reservationId=" + reservationId + ", isDeleteByUser=" + isDeleteByUser + ", isShowMessage=" + isShowMessage, CATEGORY);
@@ -2504,7 +2504,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("DeleteReservationsFromSDK:SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 // A bulk SDK delete with no state checks and no dialogs. The cache is updated by
@@ -2857,7 +2857,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("GetAllReservationList:SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 // Cleared before the fetch, so a failure leaves the cache null and the next access
@@ -2933,7 +2933,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("UpdateReservation:SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 AppTrace.Debug("UpdateReservation", CATEGORY);
@@ -3206,7 +3206,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     if (!LayerManager.GetInstance().IsSdkInitialized)
                     {
                         AppTrace.Debug("UpdateDuplicatedReservation:SDK isn't initialized", CATEGORY);
-                        return PixResult.E_NOT_INITIALIZED;
+                        return AppResult.STATE_NOT_ACTIVATED;
                     }
 
                     IReserve reserve = LayerManager.GetInstance().IReserve;
@@ -3243,7 +3243,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     if (!LayerManager.GetInstance().IsSdkInitialized)
                     {
                         AppTrace.Debug("UpdateDuplicatedReservation:SDK isn't initialized", CATEGORY);
-                        return PixResult.E_NOT_INITIALIZED;
+                        return AppResult.STATE_NOT_ACTIVATED;
                     }
 
                     IReserve reserve = LayerManager.GetInstance().IReserve;
@@ -3342,7 +3342,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("GetDuplicatedReservation : SDK isn't initialized", CATEGORY);
-                    return PixResult.E_NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 IReserve reserve = LayerManager.GetInstance().IReserve;

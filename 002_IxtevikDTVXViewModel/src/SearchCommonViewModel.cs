@@ -730,7 +730,7 @@ namespace Ixtevik.DTV_X.ViewModel
             Record recid = Record.SearchContentsConditions;
             Dictionary<string, object> SearchContentsList = new Dictionary<string, object>();
 
-            KeyValuePair<string, Ixtevik.DTV_X.Model.CommonSearchCondition> data;
+            KeyValuePair<string, CommonSearchCondition> data;
 
             // Each search screen keeps its saved conditions in its own record; an unknown type
             // falls back to the content-list record chosen above.

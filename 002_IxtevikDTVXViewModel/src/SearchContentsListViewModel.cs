@@ -314,7 +314,7 @@ namespace Ixtevik.DTV_X.ViewModel
             int res = RegistSearchCondition(key, searchCondition, m_userRegisteredSearchConditions, SearchType.ContentList);
 
             // 登録成功時、検索条件を登録している場合にnotifyを通知
-            if (PixResult.IsSuccess(res) == true && key != Ixtevik.DTV_X.Types.CommonSearchCondition.NotSelectedKey)
+            if (PixResult.IsSuccess(res) == true && key != CommonSearchCondition.NotSelectedKey)
             {
                 NotifyRegisteredSearchConditions();
             }
@@ -342,7 +342,7 @@ namespace Ixtevik.DTV_X.ViewModel
             int res = DeleteRegisteredSearchCondition(key, m_userRegisteredSearchConditions, SearchType.ContentList);
 
             // 削除成功時、検索条件を登録している場合にnotifyを通知
-            if (PixResult.IsSuccess(res) == true && key != Ixtevik.DTV_X.Types.CommonSearchCondition.NotSelectedKey)
+            if (PixResult.IsSuccess(res) == true && key != CommonSearchCondition.NotSelectedKey)
             {
                 NotifyRegisteredSearchConditions();
             }
