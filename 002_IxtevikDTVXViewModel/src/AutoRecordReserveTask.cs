@@ -1118,7 +1118,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         searchItem0.SearchLogic = SearchLogic.Or;
                         searchItem0.SearchKey = SearchKey.BroadcastType;
                         searchItem0.ConditionType = ConditionType.Equal;
-                        searchItem0.Value = BroadcastTypes.ADTV_HIGH;
+                        searchItem0.Value = BroadcastTypes.ADTV;
                         searchItems = new Collection<SearchItem>();
                         searchItems.Add(searchItem0);
                         break;
@@ -1128,7 +1128,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         searchItem2.SearchLogic = SearchLogic.Or;
                         searchItem2.SearchKey = SearchKey.BroadcastType;
                         searchItem2.ConditionType = ConditionType.NotEqual;
-                        searchItem2.Value = BroadcastTypes.ADTV_HIGH;
+                        searchItem2.Value = BroadcastTypes.ADTV;
                         searchItems = new Collection<SearchItem>();
                         searchItems.Add(searchItem2);
                         break;

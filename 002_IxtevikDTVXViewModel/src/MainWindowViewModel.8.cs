@@ -564,7 +564,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
 
                 // No message is set, so this state shows no dialog.
-                case RecordErrorState.RecordSignalLevelDownified5SAbnormity:
+                case RecordErrorState.BadSignalCondition:
                     break;
 
                 // EIT[p/f]エラー後は前番組視聴

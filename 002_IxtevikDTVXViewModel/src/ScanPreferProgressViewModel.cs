@@ -34,7 +34,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// 10 = 147, used as the bar maximum.
         /// </summary>
         private readonly Dictionary<BroadcastTypes, int> PROGRESS_RATE = new Dictionary<BroadcastTypes, int> {
-            { BroadcastTypes.AnalogTerrestrial, 117 },
+            { BroadcastTypes.TR, 117 },
             { BroadcastTypes.BS, 001 * 10 },
             { BroadcastTypes.CS, 001 * 10 },
             { BroadcastTypes.ADTV, 1 * 10 }
@@ -44,7 +44,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// 放送種別ごとの進捗具合
         /// </summary>
         private Dictionary<BroadcastTypes, int> m_progress = new Dictionary<BroadcastTypes, int> {
-            { BroadcastTypes.AnalogTerrestrial, 0 },
+            { BroadcastTypes.TR, 0 },
             { BroadcastTypes.BS, 0 },
             { BroadcastTypes.CS, 0 },
             { BroadcastTypes.ADTV, 0 }
@@ -54,7 +54,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// 放送種別ごとの総数
         /// </summary>
         private readonly Dictionary<BroadcastTypes, int> PROGRESS_MAX = new Dictionary<BroadcastTypes, int> {
-            { BroadcastTypes.AnalogTerrestrial, 117 },
+            { BroadcastTypes.TR, 117 },
             { BroadcastTypes.BS, 1 },
             { BroadcastTypes.CS, 2 },
             { BroadcastTypes.ADTV, 1 }
@@ -240,7 +240,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         if (scanPreferViewModel.GetAllScanState() == ScanPreferViewModel.AllScanState.TR)
                         {
                             // [SD_DTV_05] #13188 地デジ、BS、CS、広帯域CSの合計値をプログレス バーのMaximumに設定する。
-                            ProgressMaximum = this.PROGRESS_RATE[BroadcastTypes.AnalogTerrestrial] +
+                            ProgressMaximum = this.PROGRESS_RATE[BroadcastTypes.TR] +
                                 this.PROGRESS_RATE[BroadcastTypes.BS] +
                                 this.PROGRESS_RATE[BroadcastTypes.CS] +
                                 this.PROGRESS_RATE[BroadcastTypes.ADTV];
@@ -252,35 +252,35 @@ namespace Ixtevik.DTV_X.ViewModel
                                 break;
                             case ScanPreferViewModel.AllScanState.TR:
                                 // [SD_DTV_05] #13188 総数をプログレス バーのMaximumに設定する。
-                                this.m_progress[BroadcastTypes.AnalogTerrestrial] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.AnalogTerrestrial] / this.PROGRESS_MAX[BroadcastTypes.AnalogTerrestrial]);
+                                this.m_progress[BroadcastTypes.TR] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.TR] / this.PROGRESS_MAX[BroadcastTypes.TR]);
                                 // The bar only moves forward; a smaller value from a late or
                                 // restarted event is ignored.
-                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial])
+                                if (ScanningProgress < this.m_progress[BroadcastTypes.TR])
                                 {
-                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial];
+                                    ScanningProgress = this.m_progress[BroadcastTypes.TR];
                                 }
                                 break;
                             case ScanPreferViewModel.AllScanState.BS:
                                 this.m_progress[BroadcastTypes.BS] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.BS] / this.PROGRESS_MAX[BroadcastTypes.BS]);
                                 // Each later type is offset by the widths of the types already
                                 // scanned, so BS starts at 117 once terrestrial is finished.
-                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS])
+                                if (ScanningProgress < this.m_progress[BroadcastTypes.TR] + this.m_progress[BroadcastTypes.BS])
                                 {
-                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS];
+                                    ScanningProgress = this.m_progress[BroadcastTypes.TR] + this.m_progress[BroadcastTypes.BS];
                                 }
                                 break;
                             case ScanPreferViewModel.AllScanState.CS:
                                 this.m_progress[BroadcastTypes.CS] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.CS] / this.PROGRESS_MAX[BroadcastTypes.CS]);
-                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS])
+                                if (ScanningProgress < this.m_progress[BroadcastTypes.TR] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS])
                                 {
-                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS];
+                                    ScanningProgress = this.m_progress[BroadcastTypes.TR] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS];
                                 }
                                 break;
                             case ScanPreferViewModel.AllScanState.ADTV:
                                 this.m_progress[BroadcastTypes.ADTV] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.ADTV] / this.PROGRESS_MAX[BroadcastTypes.ADTV]);
-                                if (ScanningProgress < this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS] + this.m_progress[BroadcastTypes.ADTV])
+                                if (ScanningProgress < this.m_progress[BroadcastTypes.TR] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS] + this.m_progress[BroadcastTypes.ADTV])
                                 {
-                                    ScanningProgress = this.m_progress[BroadcastTypes.AnalogTerrestrial] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS] + this.m_progress[BroadcastTypes.ADTV];
+                                    ScanningProgress = this.m_progress[BroadcastTypes.TR] + this.m_progress[BroadcastTypes.BS] + this.m_progress[BroadcastTypes.CS] + this.m_progress[BroadcastTypes.ADTV];
                                 }
                                 break;
                             default:
@@ -325,7 +325,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public void InitProgress()
         {
             // Resets every segment so the next combined scan begins from zero.
-            foreach (BroadcastTypes broadcastType in new BroadcastTypes[] { BroadcastTypes.AnalogTerrestrial, BroadcastTypes.BS, BroadcastTypes.CS, BroadcastTypes.ADTV })
+            foreach (BroadcastTypes broadcastType in new BroadcastTypes[] { BroadcastTypes.TR, BroadcastTypes.BS, BroadcastTypes.CS, BroadcastTypes.ADTV })
             {
                 this.m_progress[broadcastType] = 0;
             }

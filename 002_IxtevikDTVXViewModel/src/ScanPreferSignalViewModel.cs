@@ -808,7 +808,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug(String.Format("GetDeviceState({0}) : PreviewRecord", state), "[VM:Settings]");
                 AppTrace.Debug(String.Format("GetDeviceState : preview={0}, record={1}, reserve={2}", totalTunerNumber, recordCount, reserveNumber), "[VM:Settings]");
             }
-            else if (deviceModes.ContainsValue(DeviceMode.BroadScanChannel))
+            else if (deviceModes.ContainsValue(DeviceMode.ChannelScan))
             {
                 // スキャン中として扱う。
                 state = 33;

@@ -423,7 +423,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     foreach (ChannelInfo channelInfo in channels)
                     {
                         // Radio services are never placed in a per-type list.
-                        if (channelInfo.ServiceType == ServiceType.TVRadio)
+                        if (channelInfo.ServiceType == ServiceType.Radio)
                         {
                             continue;
                         }
