@@ -3508,7 +3508,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
                     //コンテンツ状態更新
-                    IxtevikModel.ContentState contentState = IxtevikModel.LayerManager.GetInstance().IContent.GetContentState(contentId);
+                    DigitalTV.ContentState contentState = IxtevikModel.LayerManager.GetInstance().IContent.GetContentState(contentId);
                     if (contentState != null)
                     {
                         result.UpdateContentMetadata(contentState);
@@ -4404,7 +4404,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return;
                 }
 
-                IxtevikModel.ContentState retState = 
+                DigitalTV.ContentState retState = 
                     IxtevikModel.LayerManager.GetInstance().IContent.GetContentState(m_contentMetadata.ContentId);
                 if (retState != null)
                 {
@@ -4483,7 +4483,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         return;
                     }
 
-                    IxtevikModel.ContentState retState = 
+                    DigitalTV.ContentState retState = 
                         IxtevikModel.LayerManager.GetInstance().IContent.GetContentState(m_contentMetadata.ContentId);
                     if (retState != null)
                     {

@@ -15,6 +15,8 @@ using Ixtevik.DTV_X.Types;
 using Ixtevik.DTV_X.Collaboration;
 using Ixtevik.WebSocket;
 using Ixtevik.WebSocket.Data;
+using LanguageTag = Ixtevik.DigitalTV.Type.LanguageTag;
+using WindowType = Ixtevik.WebSocket.Data.WindowType;
 
 
 namespace Ixtevik.DTV_X.ViewModel

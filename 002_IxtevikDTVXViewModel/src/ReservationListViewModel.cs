@@ -17,6 +17,7 @@ using Ixtevik.WebSocket.Data;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.DTV_X.DB;
 using Ixtevik.DigitalTV.Type;
+using ReservationState = Ixtevik.DigitalTV.Type.ReservationState;
 
 namespace Ixtevik.DTV_X.ViewModel
 {
@@ -3757,7 +3758,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug("EventDispatcher_RecordEventRelay: deviceId=" + deviceId + ", previousContentId=" + previousContentId + ", nextContentId=" + nextContentId + ", timeEventRelayOccured=" + timeEventRelayOccured + ", targetChannelSeviceId=" + targetChannelSeviceId, "[VM:Event]");
 
-            RecordInfo recordInfo = null;
+            Model.RecordInfo recordInfo = null;
             result = LayerManager.GetInstance().IContent.GetRecordDetailInfo(nextContentId, out recordInfo);
             if (result != PixResult.EDTV_SUCCESS)
             {
@@ -4037,7 +4038,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 AppTrace.Debug("EventDispatcher_StopRecord: deviceId=" + deviceId + ", contentId=" + contentId, CATEGORY);
 
-                RecordInfo recordInfo = null;
+                Model.RecordInfo recordInfo = null;
                 result = LayerManager.GetInstance().IContent.GetRecordDetailInfo(contentId, out recordInfo);
                 if (result != PixResult.EDTV_SUCCESS)
                 {

@@ -9,6 +9,7 @@ using Ixtevik.WebSocket.Data;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.ViewModel.Utility;
+using ChangedAppSettingType = Ixtevik.DTV_X.Types.ChangedAppSettingType;
 
 namespace Ixtevik.DTV_X.ViewModel
 {
@@ -764,7 +765,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             ChangedAppSettingType eSettingType = (ChangedAppSettingType)args[0];
-            if (eSettingType != ChangedAppSettingType.COGNITIVE_CHANGE)
+            if (eSettingType != ChangedAppSettingType.CognitiveEnable)
             {
                 return;
             }

@@ -637,7 +637,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // Both caption sets are read before either is stored, so a failure in either one
                 // leaves the earlier saved values untouched and returns 1.
-                IOutput iOutput = (viewRecPlayer as MediaPlayer).IOutput;
+                IOutput iOutput = (viewRecPlayer as Model.MediaPlayer).IOutput;
                 CaptionParameter captionParameter = null;
                 retVal = iOutput.GetSubtitle(out captionParameter);
                 if (retVal != (int)PixResult.EDTV_SUCCESS)

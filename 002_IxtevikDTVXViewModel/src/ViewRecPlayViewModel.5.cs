@@ -187,7 +187,7 @@ namespace Ixtevik.DTV_X.ViewModel
             //UpdateContentMetadataで使う変数
             int result;
             ReservationInfoEx reservationInfo = null;
-            ContentState contentState;
+            DigitalTV_X.ContentState contentState;
             RecordInfo recordInfoEx;
 
             // args[1] is 0 for a direct recording. Otherwise it is the reservation id, which is
@@ -543,7 +543,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
                     // 録画中の番組状態へ更新
-                    ContentState State = LayerManager.GetInstance().IContent.GetContentState(m_contentsId);
+                    DigitalTV_X.ContentState State = LayerManager.GetInstance().IContent.GetContentState(m_contentsId);
                     if (State != null)
                     {
                         AppTrace.Debug("EventDispatcher_StopRecord:State!=null", "[VM:Event]");

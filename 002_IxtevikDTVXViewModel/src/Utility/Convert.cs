@@ -1108,19 +1108,19 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (mode)
             {
-                case Ixtevik.DTV_X.Types.TrickPlayMode.Idle:
+                case TrickPlayMode.Idle:
                     return Ixtevik.WebSocket.Data.PlayState.PlayStateIdle;
-                case Ixtevik.DTV_X.Types.TrickPlayMode.Play:
+                case TrickPlayMode.Play:
                     return Ixtevik.WebSocket.Data.PlayState.PlayStatePlay;
-                case Ixtevik.DTV_X.Types.TrickPlayMode.Pause:
+                case TrickPlayMode.Pause:
                     return Ixtevik.WebSocket.Data.PlayState.PlayStatePause;
-                case Ixtevik.DTV_X.Types.TrickPlayMode.SlowPlay:
+                case TrickPlayMode.SlowPlay:
                     return Ixtevik.WebSocket.Data.PlayState.PlayStateSlowPlay;
-                case Ixtevik.DTV_X.Types.TrickPlayMode.QuickPlay:
+                case TrickPlayMode.QuickPlay:
                     return Ixtevik.WebSocket.Data.PlayState.PlayStateQuickPlay;
-                case Ixtevik.DTV_X.Types.TrickPlayMode.FastForward:
+                case TrickPlayMode.FastForward:
                     return Ixtevik.WebSocket.Data.PlayState.PlayStateFastForward;
-                case Ixtevik.DTV_X.Types.TrickPlayMode.FastReverse:
+                case TrickPlayMode.FastReverse:
                     return Ixtevik.WebSocket.Data.PlayState.PlayStateFastReverse;
                 default:
                     return Ixtevik.WebSocket.Data.PlayState.PlayStateNone;
