@@ -241,7 +241,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (this.IsTaskRuning() == true)
             {
                 AppTrace.Debug( "StartTask: タスク実行中", ViewModelConst.cgAutoRecord );
-                return PixResult.AUTORECORD_ALREADY_TASK_RUNNING;
+                return AppResult.ALREADY_PROCESSING;
             }
 
             Action<object> act = this.GetTaskAction(this.ReserveTaskType, this.TaskExecutionMode);

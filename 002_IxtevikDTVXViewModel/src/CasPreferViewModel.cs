@@ -185,13 +185,13 @@ namespace Ixtevik.DTV_X.ViewModel
                     // BCAS表示
                     switch (m_casState)
                     {
-                        case CasState.CardErrorFormat:   //フォーマットエラー
+                        case CasState.Invalid:   //フォーマットエラー
                             return "使用できないカードです。";
-                        case CasState.CardErrorValid:    //カードが認識不可エラー
+                        case CasState.Error:    //カードが認識不可エラー
                             return "無効なカードです。";
-                        case CasState.NoCard:              //カード無し
+                        case CasState.NotInsert:              //カード無し
                             return "カードが挿入されていません。";
-                        case CasState.Success:             //正常
+                        case CasState.Valid:             //正常
                             return "正常です。";
                         default:
                             AppTrace.Error("ありえない状態", CATEGORY);
@@ -203,9 +203,9 @@ namespace Ixtevik.DTV_X.ViewModel
                     // ACAS表示
                     switch (m_casState)
                     {
-                        case CasState.Success:             //正常
+                        case CasState.Valid:             //正常
                             return "正常です。";
-                        case CasState.NoCard:              //カード無し
+                        case CasState.NotInsert:              //カード無し
                         // For A-CAS, every state other than success shows the same message.
                         default:
                             return "ID を取得できません。";

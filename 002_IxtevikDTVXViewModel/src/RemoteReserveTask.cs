@@ -45,7 +45,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// 遠隔予約タスク種別.
         /// </summary>
-        private RemoteReserveTaskType m_remoteReserveTaskType = RemoteReserveTaskType.None;
+        private RemoteReserveTaskType m_remoteReserveTaskType = RemoteReserveTaskType.Unknown;
 
         /// <summary>
         /// 遠隔予約情報リスト.
