@@ -296,7 +296,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     RemoteReservationFrequencyPreferViewModel.GetInstance().ConnectionFrequencySetting;
                     // 接続の有無を設定
                     isEnabledConnectRequestbasedSetting =
-                        (state == RemoteReservationFrequencyPreferViewModel.ConnectionFreguencyState.NotConnected) ? false : true;
+                        (state == RemoteReservationFrequencyPreferViewModel.ConnectionFreguencyState.NoConnection) ? false : true;
                     // UInt32.MaxValue marks an unset time slot. Timed connection with all three
                     // slots unset counts as not connecting.
                     if ((state == RemoteReservationFrequencyPreferViewModel.ConnectionFreguencyState.AssignedTime)
