@@ -326,7 +326,7 @@ namespace Ixtevik.DTV_X.ViewModel
             m_isSelfOkClosing = true;
             Ixtevik.Tracer.AppTrace.Debug("初回設定画面終了", "[V:Setting]");
             MainWindowViewModel.SetIsFinishFirstSetting(true);
-            MainWindowViewModel.StartApplication(isFromFirstSetting: true);
+            MainWindowViewModel.StartApplication(isFirst: true);
             // Only for this destination is automatic programme-information collection on resume
             // turned off after first setup.
             if (AppConfig.AppDestination == AppDestination.SbAppDest_DTV)
