@@ -241,7 +241,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (this.IsTaskRuning() == true)
             {
                 AppTrace.Debug( "StartTask: タスク実行中", ViewModelConst.cgAutoRecord );
-                return PixResult.AUTORECORD_ALREADY_TASK_RUNNING;
+                return AppResult.ALREADY_PROCESSING;
             }
 
             Action<object> act = this.GetTaskAction(this.ReserveTaskType, this.TaskExecutionMode);
@@ -649,7 +649,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     AppTrace.Debug("SetReservations: SDK isn't initialized", ViewModelConst.cgAutoRecord );
-                    return PixResult.NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 recordMode = LayerManager.GetInstance().IAppSetting.RecordMode;
@@ -741,7 +741,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // NOT_INITIALIZED means the SDK was torn down, so the loop ends and the job is
                 // reported as stopped and not completed. Other errors skip only this program.
-                if (errSetProgramReservation == PixResult.NOT_INITIALIZED)
+                if (errSetProgramReservation == AppResult.STATE_NOT_ACTIVATED)
                 {
                     AppTrace.Debug("SetReservations: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                     this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskStopped;
@@ -883,7 +883,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     ReservationListViewModel reservationListViewModel = this.ReservationListViewModel;
                     int errDeleteReservationsFromSDK = reservationListViewModel.DeleteReservationsFromSDK(reservationIdList.ToArray());
-                    if (errDeleteReservationsFromSDK == PixResult.NOT_INITIALIZED)
+                    if (errDeleteReservationsFromSDK == AppResult.STATE_NOT_ACTIVATED)
                     {
                         AppTrace.Debug("DeleteReservations: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                         this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskStopped;
@@ -977,7 +977,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                 = reservationListViewModel.DeleteReservationsFromSDK(new uint[] { reservationInfo.ReservationId },
                                                                                             false,
                                                                                             false);
-                            if (errDeleteReservationsFromSDK == PixResult.NOT_INITIALIZED)
+                            if (errDeleteReservationsFromSDK == AppResult.STATE_NOT_ACTIVATED)
                             {
                                 AppTrace.Debug("UpdateReservations: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                                 this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskStopped;
@@ -1047,8 +1047,8 @@ namespace Ixtevik.DTV_X.ViewModel
 
             Collection<SortItem> sortItems = new Collection<SortItem>();
             SortItem sortItem = new SortItem();
-            sortItem.SearchKey = SearchKey.ProgramStartTime;
-            sortItem.OrderType = OrderType.ASC;
+            sortItem.SearchKey = SearchKey.StartTime;
+            sortItem.OrderType = OrderType.Ascending;
             sortItems.Add(sortItem);
 
             List<ContentMetadata> contents = searchProgramListViewModel.GetSearchResultContentMetadataList(commonSearchCondition, sortItems);
@@ -1104,7 +1104,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     AppTrace.Debug("GetAllReservationList: SDK isn't initialized", ViewModelConst.cgAutoRecord );
-                    return PixResult.NOT_INITIALIZED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 Collection<SearchItem> searchItems = null;
@@ -1115,20 +1115,20 @@ namespace Ixtevik.DTV_X.ViewModel
                     case BroadcastResolution.S_HIGH:
                         // サブの場合、HIGH の予約のみ検索します。
                         SearchItem searchItem0 = new SearchItem();
-                        searchItem0.SearchLogic = SearchLogic.OR;
-                        searchItem0.SearchKey = SearchKey.BroadcastTypes;
+                        searchItem0.SearchLogic = SearchLogic.Or;
+                        searchItem0.SearchKey = SearchKey.BroadcastType;
                         searchItem0.ConditionType = ConditionType.Equal;
-                        searchItem0.Value = BroadcastTypes.ADTV_HIGH;
+                        searchItem0.Value = BroadcastTypes.ADTV;
                         searchItems = new Collection<SearchItem>();
                         searchItems.Add(searchItem0);
                         break;
                     case BroadcastResolution.S_ALL:
                         // メインの場合、HIGH 以外の予約を検索します。
                         SearchItem searchItem2 = new SearchItem();
-                        searchItem2.SearchLogic = SearchLogic.OR;
-                        searchItem2.SearchKey = SearchKey.BroadcastTypes;
+                        searchItem2.SearchLogic = SearchLogic.Or;
+                        searchItem2.SearchKey = SearchKey.BroadcastType;
                         searchItem2.ConditionType = ConditionType.NotEqual;
-                        searchItem2.Value = BroadcastTypes.ADTV_HIGH;
+                        searchItem2.Value = BroadcastTypes.ADTV;
                         searchItems = new Collection<SearchItem>();
                         searchItems.Add(searchItem2);
                         break;
@@ -1250,7 +1250,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         // list runs out.
                         countDeleted++;
                     }
-                    else if (errDeleteRecordContent == PixResult.NOT_INITIALIZED)
+                    else if (errDeleteRecordContent == AppResult.STATE_NOT_ACTIVATED)
                     {
                         AppTrace.Debug("DeleteContentsByContentsNumber: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                         // In content deletion, SDK teardown is reported as aborted, in line with
@@ -1333,7 +1333,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
                     int errDeleteRecordContent = contentsListViewModel.DeleteRecordContent(autoRecordList[i].ContentId, false);
-                    if (errDeleteRecordContent == PixResult.NOT_INITIALIZED)
+                    if (errDeleteRecordContent == AppResult.STATE_NOT_ACTIVATED)
                     {
                         AppTrace.Debug("DeleteContentsByNotPlayPeriod: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                         this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskAborted;
@@ -1400,7 +1400,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (autoRecordList[i].DeleteProtected == false)
                 {
                     int errDeleteRecordContent = contentsListViewModel.DeleteRecordContent(autoRecordList[i].ContentId, false);
-                    if (errDeleteRecordContent == PixResult.NOT_INITIALIZED)
+                    if (errDeleteRecordContent == AppResult.STATE_NOT_ACTIVATED)
                     {
                         AppTrace.Debug("DeleteContentsByDiskCapacity: SDKが破棄されたので、スレッドを終了する。", ViewModelConst.cgAutoRecord );
                         this.m_TaskCompleteErrorCode = TaskCompleteErrorCode.TaskAborted;
@@ -1432,14 +1432,14 @@ namespace Ixtevik.DTV_X.ViewModel
             autoRecordList = new List<ContentMetadata>();
 
             // SDKからRecordInfoのリストを取得
-            List<RecordInfo> recordInfoList = new List<RecordInfo>();
+            List<Model.RecordInfo> recordInfoList = new List<Model.RecordInfo>();
             // 日時の昇順にソート
             Collection<SortItem> sortItems = new Collection<SortItem>();
             SortItem sortItem = new SortItem();
             // Sorting by program start time gives the oldest recordings first, and every deletion
             // loop depends on that order.
-            sortItem.SearchKey = SearchKey.ProgramStartTime;
-            sortItem.OrderType = OrderType.ASC;
+            sortItem.SearchKey = SearchKey.StartTime;
+            sortItem.OrderType = OrderType.Ascending;
             sortItems.Add(sortItem);
 
             // The SDK is read under the shared model lock. When it is down, FAILURE is returned

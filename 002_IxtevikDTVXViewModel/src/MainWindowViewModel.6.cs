@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Automation.Peers;
-using System.Windows.Forms;
 using System.Threading.Tasks;
 
 using Ixtevik.Tracer;
@@ -667,7 +666,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
                     // 編集状態取得
-                    RecordInfo recordInfo = null;
+                    Model.RecordInfo recordInfo = null;
                     int errGetRecordDetailInfo = LayerManager.GetInstance().IContent.GetRecordDetailInfo(m_contentIdForEdit, out recordInfo);
                     if (!PixResult.IsSuccess(errGetRecordDetailInfo) || recordInfo == null)
                     {
@@ -836,7 +835,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // SDKが上がっていないことを示すフラグがONならリブートを実行
-            if(this.CanRebootSTVX() && this.RebootSTVX(false) )
+            if(this.CanRebootSTVX() && RebootSTVX(false) )
             {
                 if ( LayerManager.GetInstance().IsBoardPowerStatusError == false )
                 {

@@ -376,7 +376,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 BroadcastTypes BroadcastTypes = TabViewModel.ConvertBroadcastingTypeToBroadcastTypes(broadcastingType);
                 // Bands that have no last-channel setting (unknown, data) are rejected with 22
                 // before the setting store is read.
-                if (BroadcastTypes == BroadcastTypes.UNKNOWN_TYPE || BroadcastTypes == BroadcastTypes.DATA)
+                if (BroadcastTypes == BroadcastTypes.None || BroadcastTypes == BroadcastTypes.DATA)
                 {
                     return 22;
                 }
@@ -535,7 +535,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // The last channel is remembered for each band, and GetLastChannel reads it back.
                 LayerManager.GetInstance().IAppSetting.LastBroadcastType = newChannelInfo.BroadcastTypes;
 
-                if (newChannelInfo.BroadcastTypes == BroadcastTypes.TERRESTRIAL)
+                if (newChannelInfo.BroadcastTypes == BroadcastTypes.TR)
                 {
                     LayerManager.GetInstance().IAppSetting.LastTRChannel = newChannelInfo;
                 }
@@ -637,7 +637,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // Both caption sets are read before either is stored, so a failure in either one
                 // leaves the earlier saved values untouched and returns 1.
-                IOutput iOutput = (viewRecPlayer as MediaPlayer).IOutput;
+                IOutput iOutput = (viewRecPlayer as Model.MediaPlayer).IOutput;
                 CaptionParameter captionParameter = null;
                 retVal = iOutput.GetSubtitle(out captionParameter);
                 if (retVal != (int)PixResult.EDTV_SUCCESS)
