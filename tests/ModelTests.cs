@@ -19,7 +19,7 @@ using Xunit;
 public sealed class ModelSession : IDisposable
 {
     const string Data = @"<Receiver>
-  <Device UniqueId='M1' Tuners='{0}' SupportBroadcast='{2}' {1} />
+  <Device UniqueId='M1' Tuners='{0}' SupportBroadcast='{2}' {1} />{3}
   <Channel BroadcastType='TR' Area='Tokyo' PhysicalChannel='27' ServiceId='1024' ServiceType='TV' DigitalNumber='11' RemoteControlNumber='1' Signal='3100' Name='Tokyo One' />
   <Channel BroadcastType='TR' Area='Tokyo' PhysicalChannel='26' ServiceId='1032' ServiceType='TV' DigitalNumber='21' RemoteControlNumber='2' Signal='2900' Name='Tokyo Two' />
   <Channel BroadcastType='CS' PhysicalChannel='2' ServiceId='55' ServiceType='TV' DigitalNumber='55' RemoteControlNumber='5' Signal='1200' Name='CS All Day' />
@@ -34,9 +34,10 @@ public sealed class ModelSession : IDisposable
     public readonly LayerManager Model;
     public readonly int InitializeResult;
 
-    public ModelSession(int tuners = 2, bool detached = false, bool isSlave = false, string support = "TR BS CS")
+    /// <param name="extra">more elements of the data file (partitions with recordings)</param>
+    public ModelSession(int tuners = 2, bool detached = false, bool isSlave = false, string support = "TR BS CS", string extra = "")
     {
-        File.WriteAllText(file, string.Format(Data, tuners, detached ? "Detached='true'" : "", support));
+        File.WriteAllText(file, string.Format(Data, tuners, detached ? "Detached='true'" : "", support, extra));
         Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", file);
         Model = NewProcess();
         Model.NotifyAppEvent += (sender, e) => Events.Add(e);

@@ -212,7 +212,7 @@ namespace Ixtevik.DTV_X.ViewModel
             m_programListViewModel.ShowSearchResultList(metadataList);
 
             // Always reports success, even when the search itself failed and returned nothing.
-            return (int)ResultCode.Success;
+            return (int)ResultCode.SUCCESS;
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 metadataList = new List<ContentMetadata>();
             }
 
-            return (int)ResultCode.Success;
+            return (int)ResultCode.SUCCESS;
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             count = this.GetSearchResultCount(searchCondition);
 
-            return (int)ResultCode.Success;
+            return (int)ResultCode.SUCCESS;
         }
 
         /// <summary>
@@ -799,7 +799,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 return (int)ResultCode.Fail;
             }
 
-            return (int)ResultCode.Success;
+            return (int)ResultCode.SUCCESS;
         }
 
         #region プライベートメソッド
