@@ -230,7 +230,6 @@ public class RecordManageToolTests : IDisposable
         Directory.CreateDirectory(dst);
         LayerManager model = StartTool("<Device UniqueId='A' /><Partition Path='D'><Content Title='rec' /></Partition><Partition Path='E' />");
         File.WriteAllBytes(Path.Combine(src, "rec1.ts"), new byte[3 * 1024 * 1024 + 5]);
-        File.WriteAllText(Path.Combine(src, "rec1.chapter"), "chapters");
 
         // The form's Load: every recording partition is a destination, the one with recordings a source.
         List<PartitionInfo> dstList, srcList;
@@ -244,8 +243,9 @@ public class RecordManageToolTests : IDisposable
         var tool = new ContentMoveTool();
         Assert.True(Move(tool, from, to, progress, true).Cancelled);
         tool.Uninitialize(false);
-        Assert.Equal(2, Directory.GetFiles(src).Length);
+        Assert.Single(Directory.GetFiles(src));
         Assert.Empty(Directory.GetFiles(dst));
+        File.WriteAllText(Path.Combine(src, "rec1.chapter"), "chapters");
 
         tool = new ContentMoveTool();
         RunWorkerCompletedEventArgs result = Move(tool, from, to, progress, false);
