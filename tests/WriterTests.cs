@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using Ixtevik.DigitalTV;
 using Ixtevik.DTV_X.Model;
+using Ixtevik.DTV_X.Types;
 using Xunit;
 
 /// <summary>
@@ -40,6 +41,8 @@ public class WriterTests : IDisposable
         typeof(LayerManager).GetField("m_layerManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DbFolder.NewInstance();
         LayerManager model = LayerManager.GetInstance();
+        var terminated = new ManualResetEvent(false);
+        model.NotifyAppEvent += (sender, e) => { if (e.AppEvent == AppEvent.WriterProcessTerminated) terminated.Set(); };
         Assert.Equal(PixResult.EDTV_SUCCESS, model.Initialize(false, new InitParameter(), true));
         Assert.True(SpinWait.SpinUntil(() => model.IsSdkInitialized, 10000));
 
@@ -47,7 +50,8 @@ public class WriterTests : IDisposable
         Assert.Equal(0, model.IContent.GetRecordInfoList(null, null, out records));
         Assert.Equal(PixResult.EDTV_SUCCESS, model.IWriter.StartWriter(new[] { Assert.Single(records).ContentId }));
         Assert.True(model.IWriter.IsWriterActive() && model.IWriter.IsWriting);
-        Assert.True(SpinWait.SpinUntil(() => !model.IWriter.IsWriterActive() && !model.IWriter.IsWriting, 30000));
+        Assert.True(terminated.WaitOne(30000));
+        Assert.False(model.IWriter.IsWriterActive() || model.IWriter.IsWriting);
         Assert.Equal("recording", File.ReadAllText(Path.Combine(folder, "medium", "rec1.ts")));
     }
 }
