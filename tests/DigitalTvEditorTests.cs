@@ -1,9 +1,73 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Xunit;
+
+/// <summary>
+/// Starts the simulated receiver over a data file of the test's own (named by the
+/// IXTEVIK_DTV_DATA setting) and collects the events it raises.
+/// </summary>
+public sealed class SimulatedReceiver : IDisposable
+{
+    const string Data = @"<Receiver>
+  <Device UniqueId='B1' Tuners='2' SupportBroadcast='TR BS' />
+  <Channel BroadcastType='TR' Area='Tokyo' PhysicalChannel='27' ServiceId='1024' ServiceType='TV' DigitalNumber='11' Signal='3100' Name='Tokyo One' />
+</Receiver>";
+
+    readonly string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+    public readonly BlockingCollection<DtvEventArgs> Events = new BlockingCollection<DtvEventArgs>();
+    public readonly SdkRoot Root;
+
+    public SimulatedReceiver()
+    {
+        File.WriteAllText(file, Data);
+        Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", file);
+        try
+        {
+            Root = SdkRoot.Initialize((sender, e) => Events.Add(e), false, new InitParameter());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", null);
+        }
+    }
+
+    /// <summary>
+    /// Skips events until the one asked for; fails after five seconds
+    /// </summary>
+    public DtvEventArgs WaitFor(DtvEvent dtvEvent)
+    {
+        DtvEventArgs e;
+        while (Events.TryTake(out e, 5000))
+        {
+            if (e.DtvEvent == dtvEvent)
+            {
+                return e;
+            }
+        }
+        throw new TimeoutException(dtvEvent.ToString());
+    }
+
+    public ReadOnlyCollection<ChannelInfo> Scan(BroadcastTypes types, AreaCode area)
+    {
+        IChannelScanControl scan;
+        Root.GetIDeviceControl().CreateChannelScanDevice(1, out scan);
+        scan.StartChannelScan(types, area, true);
+        WaitFor(DtvEvent.CHANNEL_SCAN_COMPLETE);
+        Root.GetIDeviceControl().DeleteDevice(1);
+        return Root.GetIProgramControl().GetServiceList(types);
+    }
+
+    public void Dispose()
+    {
+        Root.Dispose();
+        File.Delete(file);
+    }
+}
 
 public class DigitalTvIntervalListTests
 {

@@ -10,6 +10,9 @@ using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
 using Xunit;
+using DBInfo = Ixtevik.DTV_X.DB.DBInfo;
+using DBManager = Ixtevik.DTV_X.DB.DBManager;
+using Record = Ixtevik.DTV_X.DB.Record;
 
 /// <summary>
 /// Starts LayerManager over the simulated receiver as the program does (Initialize, then wait for the
@@ -95,6 +98,11 @@ public class ModelTests
     /// </summary>
     const int DeviceDetached = 81;
 
+    /// <summary>
+    /// DeviceManager's code for "Not supported by slave mode." when it makes a player
+    /// </summary>
+    const int SlaveNotSupported = 5;
+
     public ModelTests(DbFolder folder)
     {
         folder.Clear();
@@ -128,6 +136,15 @@ public class ModelTests
     {
         model.IAppSetting.PartitionList = model.IAppSetting.SearchPartition().Take(1).ToList();
         Assert.NotEmpty(model.IAppSetting.PartitionList);
+    }
+
+    /// <summary>
+    /// A flag of the content in the settings store (IsRecording, IsPlaying, ...)
+    /// </summary>
+    static bool Flag(uint contentId, Record flag)
+    {
+        object[] value = new object[1];
+        return DBManager.GetInstance().GetValue(DBInfo.RecordInfo, contentId, flag, ref value) == 0 && value[0] is bool && (bool)value[0];
     }
 
     static ProgramInfo Tomorrow(LayerManager model, uint channelServiceId, int hour, int minute)
@@ -231,19 +248,25 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, player.IOutput.GetProgramInfo(out current, out next));
             Assert.Equal("Music", current.EventName);
 
+            lm.IAppSetting.RecordMode = RecordMode.AVC_L;
             Assert.Equal(PixResult.EDTV_SUCCESS, player.IRecord.StartRecord(tuned.ChannelServiceId, ServiceType.TV, false));
             uint contentId;
             Assert.Equal(PixResult.EDTV_SUCCESS, player.IRecord.GetContentId(out contentId));
             Assert.True(lm.IContent.GetContentState(contentId).IsRecording);
+            Assert.True(Flag(contentId, Record.IsRecording));
             Assert.False(lm.CanInactivate(false));
             Assert.Equal(PixResult.EDTV_SUCCESS, player.IRecord.StopRecord());
             Assert.False(lm.IContent.GetContentState(contentId).IsRecording);
+            Assert.False(Flag(contentId, Record.IsRecording));
+            RecordInfo recorded;
+            Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.GetRecordDetailInfo(contentId, out recorded));
+            Assert.Equal(RecordMode.AVC_L, recorded.RecordMode);
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.DeleteViewRecPlayer(player.DeviceID, true));
         }
     }
 
     [Fact]
-    public void RecordedContentIsListedTrickPlayedAndDeleted()
+    public void RecordedContentIsListedTrickPlayedAndGoneAfterTheDevicesAreInitialized()
     {
         using (var session = Start())
         {
@@ -270,10 +293,13 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.GetRecordDetailInfo(contentId, out detail));
             Assert.Equal(AppExtractionState.Extracted, detail.AppExtractionState);
 
+            Assert.True(lm.CanInactivate(false));
             FilePlayer player;
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.CreateFilePlayer(Window, out player, false));
             ITricPlay trick = player.ITricPlay;
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Play(contentId, false, null));
+            Assert.True(Flag(contentId, Record.IsPlaying));
+            Assert.False(lm.CanInactivate(false));
             uint playing, position, duration;
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.GetPlaytimeInfo(out playing, out position, out duration));
             Assert.Equal(contentId, playing);
@@ -286,6 +312,7 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Play());
             Assert.Equal(PlayRateType.Normal, trick.PlayRate);
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Stop());
+            Assert.False(Flag(contentId, Record.IsPlaying));
 
             // chapters: a second chapter in the middle of the recording
             int made;
@@ -304,11 +331,12 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Stop());
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.DeleteFilePlayer(player.DeviceID, true));
 
-            lm.SdkRoot.GetIContentControl().DeleteContent(contentId);
+            Assert.True(lm.CanInactivate(false));
+
+            // RecordManageTool's "delete all": initializing the devices empties their recordings
+            Assert.Equal(0, lm.InitializeAllDevice());
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.GetRecordInfoList(null, null, out list));
             Assert.Empty(list);
-            Assert.Equal(PixResult.EDTV_SUCCESS, lm.IContent.GetRecordDetailInfo(contentId, out detail));
-            Assert.Equal(DeleteState.Deleted, detail.Metadata.DeleteState);
         }
     }
 
@@ -319,6 +347,29 @@ public class ModelTests
     {
         var control = (IContentPlayControl)typeof(FilePlayer).GetField("m_playControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
         return control.PlayRate;
+    }
+
+    [Fact]
+    public void RepeatingTimerReservationWaitsForItsNextDayOnceRecorded()
+    {
+        using (var session = Start())
+        {
+            var channels = Scan(session, BroadcastTypes.CS, AreaCode.None);
+            RegisterPartition(session.Model);
+            IReserve reserve = session.Model.IReserve;
+            DateTime start = DateTime.Now.AddSeconds(1);
+            uint id;
+            Assert.Equal(PixResult.EDTV_SUCCESS, reserve.SetTimerReservation(AppReservationType.TimerRecord, channels[0].ChannelServiceId,
+                start, TimeSpan.FromSeconds(1), AppRepeatType.EveryDay, RecordMode.DR, false, "daily", false, 0, out id));
+            ReservationInfoEx info;
+            do
+            {
+                Thread.Sleep(200);
+                Assert.Equal(PixResult.EDTV_SUCCESS, reserve.GetReservationInfo(id, out info));
+            } while (info.StartTime == start && DateTime.Now < start.AddSeconds(10));
+            Assert.Equal(start.AddDays(1), info.StartTime);
+            Assert.Equal(ReservationState.Waiting, info.ReservationState);
+        }
     }
 
     [Fact]
@@ -379,7 +430,7 @@ public class ModelTests
             List<ReceiverMessage> messages;
             Assert.Equal(AppConst.kProcSlaveNotSupport, lm.IArib.GetMessageList(out messages));
             ViewRecPlayer player;
-            Assert.NotEqual(PixResult.EDTV_SUCCESS, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false));
+            Assert.Equal(SlaveNotSupported, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false));
             Assert.Null(player);
         }
     }

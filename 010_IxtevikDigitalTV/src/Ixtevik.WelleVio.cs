@@ -722,6 +722,11 @@ namespace Ixtevik.DigitalTV.Type
         Check5KeysForeground = 20,
         PaidBroadcastScan = 21,
         Backup = 22,
+        /// <summary>
+        /// Transcoding of a recorded file (not of a recording in progress, which is Transcode)
+        /// </summary>
+        FileTranscode = 23,
+        FileTranscodeMF = 24,
     }
 
     /// <summary>
@@ -1357,7 +1362,16 @@ namespace Ixtevik.DigitalTV.Type
     public enum RepeatType
     {
         DateTime = 0,
+        /// <summary>
+        /// Every week
+        /// </summary>
         Series = 1,
+        EveryDay = 2,
+        /// <summary>
+        /// Monday to Friday
+        /// </summary>
+        Weekday = 3,
+        ExceptSunday = 4,
     }
 
     /// <summary>

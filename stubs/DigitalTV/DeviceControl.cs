@@ -41,7 +41,8 @@ namespace Ixtevik.DigitalTV.Stub
         }
 
         /// <summary>
-        /// Ends what the tuner does (a recording ends as partial) and leaves it idle
+        /// Ends what the tuner does (a recording ends as partial), leaves it idle and empties the
+        /// receiver's recording database (the recordings still in progress on other tuners stay)
         /// </summary>
         public void InitializeDevice(uint deviceId)
         {
@@ -54,6 +55,11 @@ namespace Ixtevik.DigitalTV.Stub
                     throw new InvalidOperationException(Receiver.DeviceDetached);
                 }
                 Release(deviceId);
+                foreach (uint contentId in receiver.Contents.Keys.Where(id => !receiver.ContentStates[id].IsRecording).ToList())
+                {
+                    receiver.Contents.Remove(contentId);
+                    receiver.ContentStates.Remove(contentId);
+                }
             }
         }
 

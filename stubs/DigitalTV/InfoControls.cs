@@ -199,11 +199,11 @@ namespace Ixtevik.DigitalTV.Stub
             lock (receiver.Sync)
             {
                 ReservationInfo reservation = Get(reservationId);
-                if (reservation.RepeatType != RepeatType.Series || reservation.ReservationState != ReservationState.Waiting)
+                if (reservation.RepeatType == RepeatType.DateTime || reservation.ReservationState != ReservationState.Waiting)
                 {
                     throw new InvalidOperationException("Reservation cannot be skipped.");
                 }
-                reservation.StartTime = reservation.StartTime.AddDays(7);
+                reservation.StartTime = Receiver.NextStart(reservation);
                 receiver.Raise(DtvEvent.RESERVATION_UPDATED, reservationId);
             }
         }

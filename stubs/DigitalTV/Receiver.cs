@@ -432,7 +432,7 @@ namespace Ixtevik.DigitalTV.Stub
         }
 
         /// <summary>
-        /// A series reservation waits for the same time next week; any other one is done
+        /// A repeating reservation waits for its next time (NextStart); any other one is done
         /// </summary>
         internal void EndReservation(ReservationInfo reservation, RecordErrorState errorState)
         {
@@ -442,9 +442,9 @@ namespace Ixtevik.DigitalTV.Stub
                 ReservationRecorders.Remove(reservation.ReservationId);
                 recorder.Stop(errorState);
             }
-            if (reservation.RepeatType == RepeatType.Series)
+            if (reservation.RepeatType != RepeatType.DateTime)
             {
-                reservation.StartTime = reservation.StartTime.AddDays(7);
+                reservation.StartTime = NextStart(reservation);
                 reservation.ReservationState = ReservationState.Waiting;
             }
             else
@@ -452,6 +452,21 @@ namespace Ixtevik.DigitalTV.Stub
                 reservation.ReservationState = ReservationState.CompleteExecute;
             }
             Raise(DtvEvent.RESERVATION_UPDATED, reservation.ReservationId);
+        }
+
+        /// <summary>
+        /// The next start of a repeating reservation: a week later (Series), or the next day that
+        /// its repeat takes (EveryDay, Weekday: Monday to Friday, ExceptSunday)
+        /// </summary>
+        public static DateTime NextStart(ReservationInfo reservation)
+        {
+            DateTime next = reservation.StartTime.AddDays(reservation.RepeatType == RepeatType.Series ? 7 : 1);
+            while ((reservation.RepeatType == RepeatType.Weekday && (next.DayOfWeek == DayOfWeek.Saturday || next.DayOfWeek == DayOfWeek.Sunday))
+                || (reservation.RepeatType == RepeatType.ExceptSunday && next.DayOfWeek == DayOfWeek.Sunday))
+            {
+                next = next.AddDays(1);
+            }
+            return next;
         }
 
         public uint ChannelOfReservation(ReservationInfo reservation)

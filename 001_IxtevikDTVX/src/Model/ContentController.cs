@@ -49,7 +49,7 @@ namespace Ixtevik.DTV_X.Model
 			return defaultValue;
 		}
 
-		private static int SetDBValue(uint contentId, Record record, object value)
+		internal static int SetDBValue(uint contentId, Record record, object value)
 		{
 			return DBManager.GetInstance().SetValue(DBInfo.RecordInfo, contentId, record, new object[] { value });
 		}

@@ -44,8 +44,20 @@ namespace Ixtevik.DTV_X.Model
 		public override void Dispose()
 		{
 			StopTimer();
+			SetPlaying(false);
 			m_playControl = null;
 			base.Dispose();
+		}
+
+		/// <summary>
+		/// 再生中のコンテンツの再生中フラグ (スレーブでは IsPlayingSlave) を DB に書く
+		/// </summary>
+		private void SetPlaying(bool isPlaying)
+		{
+			if (m_contentId != 0)
+			{
+				ContentController.SetDBValue(m_contentId, LayerManager.GetInstance().IsSlave ? Record.IsPlayingSlave : Record.IsPlaying, isPlaying);
+			}
 		}
 
 		private int Play(string name, Action<IContentPlayControl> action)
@@ -91,7 +103,9 @@ namespace Ixtevik.DTV_X.Model
 			{
 				return result;
 			}
+			SetPlaying(false);
 			m_contentId = contentID;
+			SetPlaying(true);
 			m_channelServiceId = (metadata == null) ? 0 : metadata.ChannelServiceId;
 			m_intervalsListModel = intervalsListModel;
 			m_playRate = PlayRateType.Normal;
@@ -122,7 +136,12 @@ namespace Ixtevik.DTV_X.Model
 		{
 			SaveResumePosition();
 			StopTimer();
-			return Play("Stop", p => p.Stop());
+			int result = Play("Stop", p => p.Stop());
+			if (PixResult.IsSuccess(result))
+			{
+				SetPlaying(false);
+			}
+			return result;
 		}
 
 		public int Pause()

@@ -743,9 +743,7 @@ namespace Ixtevik.DTV_X.Model
                 DeviceMode.Record,
                 DeviceMode.ChannelScan,
                 DeviceMode.Transcode,
-                DeviceMode.PreviewRecord,
-                DeviceMode.PreviewRecord,
-                DeviceMode.PreviewRecord};
+                DeviceMode.FilePlay};
 			}
 			else
 			{
@@ -756,12 +754,10 @@ namespace Ixtevik.DTV_X.Model
                 DeviceMode.Backup,
                 DeviceMode.Record,
                 DeviceMode.ChannelScan,
+                DeviceMode.FileTranscode,
+                DeviceMode.FileTranscodeMF,
                 DeviceMode.Transcode,
-                DeviceMode.Transcode,
-                DeviceMode.Transcode,
-                DeviceMode.PreviewRecord,
-                DeviceMode.PreviewRecord,
-                DeviceMode.PreviewRecord};
+                DeviceMode.FilePlay};
 			}
 
 			AppTrace.Debug("デバイス状態チェック 開始: isexceptBackTask = " + isexceptBackTask, "[M:boot]");

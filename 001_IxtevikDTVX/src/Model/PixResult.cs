@@ -20,6 +20,8 @@ namespace Ixtevik.DTV_X.Model
 		public const int E_PIXERROR_INVALID_ENDTIME = 22;
 		/// <summary>同じ番組の予約がすでにある</summary>
 		public const int E_RESERVATION_ALREADY_EXISTS = 23;
+		/// <summary>重なる予約を調べる予約が存在しない</summary>
+		public const int E_NO_DUPLICATED_RESERVATION_EXISTS = 42;
 
 		/// <summary>
 		/// 結果コードが成功かどうか

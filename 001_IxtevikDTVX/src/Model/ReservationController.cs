@@ -112,6 +112,14 @@ namespace Ixtevik.DTV_X.Model
 			return result;
 		}
 
+		/// <summary>
+		/// SDK の繰り返し種別 (単発、毎週、毎日、月～金、日曜以外の順で同じ値)
+		/// </summary>
+		private static RepeatType ToRepeatType(AppRepeatType repeatType)
+		{
+			return (RepeatType)(int)repeatType;
+		}
+
 		private static int CheckTime(DateTime startTime, TimeSpan duration)
 		{
 			if (duration <= TimeSpan.Zero)
@@ -146,7 +154,7 @@ namespace Ixtevik.DTV_X.Model
 			}
 			ReservationInfo info = new ReservationInfo();
 			info.ReservationType = ReservationType.Record;
-			info.RepeatType = RepeatType.DateTime;
+			info.RepeatType = ToRepeatType(repeatType);
 			info.StartTime = startTime;
 			info.Duration = duration;
 			info.Title = title;
@@ -198,6 +206,7 @@ namespace Ixtevik.DTV_X.Model
 			{
 				return result;
 			}
+			info.RepeatType = ToRepeatType(repeatType);
 			info.StartTime = startTime;
 			info.Duration = duration;
 			info.Title = title;
@@ -207,7 +216,8 @@ namespace Ixtevik.DTV_X.Model
 			}
 			info.RecordParameter.RecordType = RecordType.DateTime;
 			info.RecordParameter.TargetId = channelServiceId;
-			info.RecordParameter.TrackingEvent = trackEvent;
+			// 番組切り替わり予想 (自動切替) は番組追従として渡す
+			info.RecordParameter.TrackingEvent = trackEvent || enableAutoChange;
 			result = Call("UpdateReservation", c => c.UpdateReservation(info));
 			if (PixResult.IsSuccess(result))
 			{
@@ -266,7 +276,7 @@ namespace Ixtevik.DTV_X.Model
 			}
 			ReservationInfo info = new ReservationInfo();
 			info.ReservationType = ReservationType.Record;
-			info.RepeatType = (repeatType == AppRepeatType.Once) ? RepeatType.DateTime : RepeatType.Series;
+			info.RepeatType = ToRepeatType(repeatType);
 			info.StartTime = programInfo.StartTime;
 			info.Duration = programInfo.Duration;
 			info.Title = programInfo.EventName;
@@ -309,7 +319,7 @@ namespace Ixtevik.DTV_X.Model
 			{
 				info.RecordParameter.TrackingEvent = isFollowRelayProgram.Value;
 			}
-			info.RepeatType = (repeatType == AppRepeatType.Once) ? RepeatType.DateTime : RepeatType.Series;
+			info.RepeatType = ToRepeatType(repeatType);
 			result = Call("UpdateReservation", c => c.UpdateReservation(info));
 			if (PixResult.IsSuccess(result))
 			{
@@ -412,7 +422,7 @@ namespace Ixtevik.DTV_X.Model
 			ReservationInfoEx target = list.FirstOrDefault(r => r.ReservationId == reservationId);
 			if (target == null)
 			{
-				return PixResult.IsSuccess(result) ? PixResult.EDTV_ERR_INVALID_ARGUMENT : result;
+				return PixResult.IsSuccess(result) ? PixResult.E_NO_DUPLICATED_RESERVATION_EXISTS : result;
 			}
 			duplicatedReservation = list.Where(r => r.ReservationId != reservationId && r.Overlaps(target.StartTime, target.Duration))
 				.Select(r => r.ReservationId).ToList();

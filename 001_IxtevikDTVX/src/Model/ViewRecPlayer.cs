@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
+using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.Tracer;
 
@@ -316,6 +317,8 @@ namespace Ixtevik.DTV_X.Model
 				m_recordingContentId = contentId;
 				m_recordingChannelServiceId = channelsServiceID;
 				m_recordMode = mode;
+				ContentController.SetDBValue(contentId, Record.RecordMode, (int)mode);
+				ContentController.SetDBValue(contentId, Record.IsRecording, true);
 			}
 			AppTrace.Debug("StartRecord: channel = " + channelsServiceID + ", dms = " + dmsRecord + ", result = " + result, "[M:Player]");
 			return result;
@@ -333,6 +336,7 @@ namespace Ixtevik.DTV_X.Model
 			if (PixResult.IsSuccess(result))
 			{
 				m_recordingChannelServiceId = 0;
+				ContentController.SetDBValue(m_recordingContentId, Record.IsRecording, false);
 			}
 			return result;
 		}

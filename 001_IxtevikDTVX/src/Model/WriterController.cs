@@ -12,6 +12,7 @@ namespace Ixtevik.DTV_X.Model
 	{
 		private readonly WriterProcess m_process;
 		private bool m_isWriting;
+		private uint[] m_writingContentIds = new uint[0];
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
@@ -35,6 +36,7 @@ namespace Ixtevik.DTV_X.Model
 				return;
 			}
 			m_isWriting = isWriting;
+			SetWriting(isWriting);
 			PropertyChangedEventHandler handler = this.PropertyChanged;
 			if (handler != null)
 			{
@@ -56,7 +58,26 @@ namespace Ixtevik.DTV_X.Model
 			{
 				return PixResult.EDTV_ERR_ARGUMENT;
 			}
-			return m_process.Start(string.Join(" ", contentIds.Select(id => id.ToString())));
+			// 起動の通知 (UpdateIsWriting) で書込中フラグを付けるコンテンツ
+			uint[] previous = m_writingContentIds;
+			m_writingContentIds = contentIds;
+			int result = m_process.Start(string.Join(" ", contentIds.Select(id => id.ToString())));
+			if (!PixResult.IsSuccess(result))
+			{
+				m_writingContentIds = previous;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// 書込中のコンテンツの書込中フラグを DB に書く
+		/// </summary>
+		private void SetWriting(bool isWriting)
+		{
+			foreach (uint contentId in m_writingContentIds)
+			{
+				ContentController.SetDBValue(contentId, DB.Record.IsWriting, isWriting);
+			}
 		}
 
 		public void CloseWriter(bool force)
