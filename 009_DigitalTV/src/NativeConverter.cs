@@ -116,24 +116,11 @@ internal static partial class NativeConverter {
 	}
 
 	/// <summary>
-	/// Only two native codes are matched by name; every native code becomes UndefinedError, the one
-	/// failure the managed code has.
+	/// Every native code is an error and becomes UndefinedError, the one failure the managed code
+	/// has.
 	/// </summary>
 	public unsafe static BatchExtractErrorCode ToBatchExtractErrorCode( Ixtevik_DigitalTV_Type__BatchExtractErrorCode ErrorCode ) {
-	    BatchExtractErrorCode err = BatchExtractErrorCode.UndefinedError;
-	    switch( ErrorCode ) {
-	    case Ixtevik_DigitalTV_Type__BatchExtractErrorCode.Ixtevik_DigitalTV_Type__BatchExtractErrorCode__XBE_ERROR :
-		err = BatchExtractErrorCode.UndefinedError;
-		break;
-	    case Ixtevik_DigitalTV_Type__BatchExtractErrorCode.Ixtevik_DigitalTV_Type__BatchExtractErrorCode__XBE_ERROR_INTERNAL_1 :
-		err = BatchExtractErrorCode.UndefinedError;
-		break;
-	    default :
-		err = BatchExtractErrorCode.UndefinedError;
-		break;
-	    }
-
-	    return err;
+	    return BatchExtractErrorCode.UndefinedError;
 	}
 
 	/// <summary>

@@ -71,7 +71,8 @@ namespace Ixtevik.DigitalTV.Stub
                             if (aborted)
                             {
                                 receiver.GetDevice(deviceId).DeviceMode = DeviceMode.Idle;
-                                receiver.Raise(abort, deviceId, ProgramScanAbortCode.User);
+                                // Only a programme scan's abort tells why (the user here)
+                                receiver.Raise(abort, abort == DtvEvent.PROGRAM_SCAN_ABORT ? new object[] { deviceId, ProgramScanAbortCode.User } : new object[] { deviceId });
                                 return;
                             }
                             steps[i]();

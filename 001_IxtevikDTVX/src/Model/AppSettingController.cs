@@ -1098,7 +1098,7 @@ namespace Ixtevik.DTV_X.Model
                 int captionMode;
                 if (DB.Get(Record.Subtitle, out captionMode))
                 {
-                    // Popup is not a valid stored mode, so it is read back as Normal. A missing
+                    // Popup is not a valid stored mode, so it is read back as Enable. A missing
                     // record gives Disable.
                     if ((CaptionMode)captionMode == CaptionMode.Popup)
                     {
@@ -1149,7 +1149,7 @@ namespace Ixtevik.DTV_X.Model
                 int captionMode;
                 if (DB.Get(Record.TextSuper, out captionMode))
                 {
-                    // Same rule as SubtitleMode: a stored Popup reads as Normal.
+                    // Same rule as SubtitleMode: a stored Popup reads as Enable.
                     if ((CaptionMode)captionMode == CaptionMode.Popup)
                     {
                         //　保存にポップアップを指定されたらエラーなので通常に変更して再取得
@@ -3947,22 +3947,25 @@ namespace Ixtevik.DTV_X.Model
 
             // The per-device table is created on first use for this UniqueId, with every wave
             // marked as supported.
-            lock (IsSupportedLnaCollection) if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedLnaCollection)
             {
-                IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
-                                             new Dictionary<BroadcastTypes, bool>
-                                             {
-                                                {BroadcastTypes.TR, true},
-                                                {BroadcastTypes.BS, true},
-                                                {BroadcastTypes.CS, true},
-                                                {BroadcastTypes.UHF, true},
-                                                {BroadcastTypes.None, true},
-                                             });
-            }
-            if (!IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes])
-            {
-                AppTrace.Info("GetLNA: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
-                return AppConst.kProcNotSupported;
+                if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+                {
+                    IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
+                                                 new Dictionary<BroadcastTypes, bool>
+                                                 {
+                                                    {BroadcastTypes.TR, true},
+                                                    {BroadcastTypes.BS, true},
+                                                    {BroadcastTypes.CS, true},
+                                                    {BroadcastTypes.UHF, true},
+                                                    {BroadcastTypes.None, true},
+                                                 });
+                }
+                if (!IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes])
+                {
+                    AppTrace.Info("GetLNA: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
+                    return AppConst.kProcNotSupported;
+                }
             }
 
             lock (LayerManager.s_syncSdk)
@@ -3977,7 +3980,10 @@ namespace Ixtevik.DTV_X.Model
                     {
                         // Only the exact message "Not supported" marks this wave unsupported for
                         // the device. Later calls skip the SDK.
-                        IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        lock (IsSupportedLnaCollection)
+                        {
+                            IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        }
                         AppTrace.Error("GetLna: " + ex.ToString(), "[Model] [Setting]");
                         return AppConst.kProcNotSupported;
                     }
@@ -4018,22 +4024,25 @@ namespace Ixtevik.DTV_X.Model
         {
             enable = true;
 
-            lock (IsSupportedLnaCollection) if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedLnaCollection)
             {
-                IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
-                                             new Dictionary<BroadcastTypes, bool>
-                                             {
-                                                {BroadcastTypes.TR, true},
-                                                {BroadcastTypes.BS, true},
-                                                {BroadcastTypes.CS, true},
-                                                {BroadcastTypes.UHF, true},
-                                                {BroadcastTypes.None, true},
-                                             });
-            }
-            if (!IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes])
-            {
-                AppTrace.Info("GetLNA: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
-                return AppConst.kProcNotSupported;
+                if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+                {
+                    IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
+                                                 new Dictionary<BroadcastTypes, bool>
+                                                 {
+                                                    {BroadcastTypes.TR, true},
+                                                    {BroadcastTypes.BS, true},
+                                                    {BroadcastTypes.CS, true},
+                                                    {BroadcastTypes.UHF, true},
+                                                    {BroadcastTypes.None, true},
+                                                 });
+                }
+                if (!IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes])
+                {
+                    AppTrace.Info("GetLNA: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
+                    return AppConst.kProcNotSupported;
+                }
             }
 
             lock (LayerManager.s_syncSdk)
@@ -4048,7 +4057,10 @@ namespace Ixtevik.DTV_X.Model
                 {
                     if (ex.Message.Equals("Not supported"))
                     {
-                        IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        lock (IsSupportedLnaCollection)
+                        {
+                            IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        }
                         AppTrace.Error("GetExternalLna : " + ex.ToString(), "[Model] [Setting]");
                         return AppConst.kProcNotSupported;
                     }
@@ -4127,22 +4139,25 @@ namespace Ixtevik.DTV_X.Model
         /// <returns>戻り値：操作結果</returns>
         public int SetLna(DeviceInfo deviceInfo, BroadcastTypes broadcastTypes, bool enable)
         {
-            lock (IsSupportedLnaCollection) if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedLnaCollection)
             {
-                IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
-                                             new Dictionary<BroadcastTypes, bool>
-                                             {
-                                                {BroadcastTypes.TR, true},
-                                                {BroadcastTypes.BS, true},
-                                                {BroadcastTypes.CS, true},
-                                                {BroadcastTypes.UHF, true},
-                                                {BroadcastTypes.None, true},
-                                             });
-            }
-            if (!IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes])
-            {
-                AppTrace.Info("SetLNA: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
-                return AppConst.kProcNotSupported;
+                if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+                {
+                    IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
+                                                 new Dictionary<BroadcastTypes, bool>
+                                                 {
+                                                    {BroadcastTypes.TR, true},
+                                                    {BroadcastTypes.BS, true},
+                                                    {BroadcastTypes.CS, true},
+                                                    {BroadcastTypes.UHF, true},
+                                                    {BroadcastTypes.None, true},
+                                                 });
+                }
+                if (!IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes])
+                {
+                    AppTrace.Info("SetLNA: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
+                    return AppConst.kProcNotSupported;
+                }
             }
 
             lock (LayerManager.s_syncSdk)
@@ -4155,7 +4170,10 @@ namespace Ixtevik.DTV_X.Model
                 {
                     if (ex.Message.Equals("Not supported"))
                     {
-                        IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        lock (IsSupportedLnaCollection)
+                        {
+                            IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        }
                         AppTrace.Error("SetLna: " + ex.ToString(), "[Model] [Setting]");
                         return AppConst.kProcNotSupported;
                     }
@@ -4194,22 +4212,25 @@ namespace Ixtevik.DTV_X.Model
         /// <returns>戻り値：操作結果</returns>
         public int SetExternalLna(DeviceInfo deviceInfo, BroadcastTypes broadcastTypes, bool enable)
         {
-            lock (IsSupportedLnaCollection) if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedLnaCollection)
             {
-                IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
-                                             new Dictionary<BroadcastTypes, bool>
-                                             {
-                                                {BroadcastTypes.TR, true},
-                                                {BroadcastTypes.BS, true},
-                                                {BroadcastTypes.CS, true},
-                                                {BroadcastTypes.UHF, true},
-                                                {BroadcastTypes.None, true},
-                                             });
-            }
-            if (!IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes])
-            {
-                AppTrace.Info("SetExternalLna: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
-                return AppConst.kProcNotSupported;
+                if (!IsSupportedLnaCollection.ContainsKey(deviceInfo.UniqueId))
+                {
+                    IsSupportedLnaCollection.Add(deviceInfo.UniqueId,
+                                                 new Dictionary<BroadcastTypes, bool>
+                                                 {
+                                                    {BroadcastTypes.TR, true},
+                                                    {BroadcastTypes.BS, true},
+                                                    {BroadcastTypes.CS, true},
+                                                    {BroadcastTypes.UHF, true},
+                                                    {BroadcastTypes.None, true},
+                                                 });
+                }
+                if (!IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes])
+                {
+                    AppTrace.Info("SetExternalLna: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
+                    return AppConst.kProcNotSupported;
+                }
             }
 
             lock (LayerManager.s_syncSdk)
@@ -4232,7 +4253,10 @@ namespace Ixtevik.DTV_X.Model
                     // kProcSucceeded.
                     if (ex.Message.Equals("Not Supported"))
                     {
-                        IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        lock (IsSupportedLnaCollection)
+                        {
+                            IsSupportedLnaCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        }
                         AppTrace.Error("SetExternalLna : " + ex.Message + " , broadcastTypes = " + broadcastTypes, "[Model] [Setting]");
                     }
                     else
@@ -4518,22 +4542,25 @@ namespace Ixtevik.DTV_X.Model
         {
             enable = true;
 
-            lock (IsSupportedAttenuatorCollection) if (!IsSupportedAttenuatorCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedAttenuatorCollection)
             {
-                IsSupportedAttenuatorCollection.Add(deviceInfo.UniqueId,
-                                                    new Dictionary<BroadcastTypes, bool>
-                                                    {
-                                                        {BroadcastTypes.TR, true},
-                                                        {BroadcastTypes.BS, true},
-                                                        {BroadcastTypes.CS, true},
-                                                        {BroadcastTypes.UHF, true},
-                                                        {BroadcastTypes.None, true},
-                                                    });
-            }
-            if (!IsSupportedAttenuatorCollection[deviceInfo.UniqueId][broadcastTypes])
-            {
-                AppTrace.Info("GetAttenuator: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
-                return AppConst.kProcNotSupported;
+                if (!IsSupportedAttenuatorCollection.ContainsKey(deviceInfo.UniqueId))
+                {
+                    IsSupportedAttenuatorCollection.Add(deviceInfo.UniqueId,
+                                                        new Dictionary<BroadcastTypes, bool>
+                                                        {
+                                                            {BroadcastTypes.TR, true},
+                                                            {BroadcastTypes.BS, true},
+                                                            {BroadcastTypes.CS, true},
+                                                            {BroadcastTypes.UHF, true},
+                                                            {BroadcastTypes.None, true},
+                                                        });
+                }
+                if (!IsSupportedAttenuatorCollection[deviceInfo.UniqueId][broadcastTypes])
+                {
+                    AppTrace.Info("GetAttenuator: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
+                    return AppConst.kProcNotSupported;
+                }
             }
             // This device overload also calls the SDK without taking the lock.
             try
@@ -4544,7 +4571,10 @@ namespace Ixtevik.DTV_X.Model
             {
                 if (ex.Message.Equals("Not supported"))
                 {
-                    IsSupportedAttenuatorCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                    lock (IsSupportedAttenuatorCollection)
+                    {
+                        IsSupportedAttenuatorCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                    }
                     AppTrace.Error("GetAttenuator: Not Supported:" + broadcastTypes, "[Model] [Setting]");
                     return AppConst.kProcNotSupported;
                 }
@@ -4581,22 +4611,25 @@ namespace Ixtevik.DTV_X.Model
         /// <returns>戻り値：操作結果</returns>
         public int SetAttenuator(DeviceInfo deviceInfo, BroadcastTypes broadcastTypes, bool enable)
         {
-            lock (IsSupportedAttenuatorCollection) if (!IsSupportedAttenuatorCollection.ContainsKey(deviceInfo.UniqueId))
+            lock (IsSupportedAttenuatorCollection)
             {
-                IsSupportedAttenuatorCollection.Add(deviceInfo.UniqueId,
-                                                    new Dictionary<BroadcastTypes, bool>
-                                                    {
-                                                        {BroadcastTypes.TR, true},
-                                                        {BroadcastTypes.BS, true},
-                                                        {BroadcastTypes.CS, true},
-                                                        {BroadcastTypes.UHF, true},
-                                                        {BroadcastTypes.None, true},
-                                                    });
-            }
-            if (!IsSupportedAttenuatorCollection[deviceInfo.UniqueId][broadcastTypes])
-            {
-                AppTrace.Info("SetAttenuator: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
-                return AppConst.kProcNotSupported;
+                if (!IsSupportedAttenuatorCollection.ContainsKey(deviceInfo.UniqueId))
+                {
+                    IsSupportedAttenuatorCollection.Add(deviceInfo.UniqueId,
+                                                        new Dictionary<BroadcastTypes, bool>
+                                                        {
+                                                            {BroadcastTypes.TR, true},
+                                                            {BroadcastTypes.BS, true},
+                                                            {BroadcastTypes.CS, true},
+                                                            {BroadcastTypes.UHF, true},
+                                                            {BroadcastTypes.None, true},
+                                                        });
+                }
+                if (!IsSupportedAttenuatorCollection[deviceInfo.UniqueId][broadcastTypes])
+                {
+                    AppTrace.Info("SetAttenuator: Not Supported(cached):" + broadcastTypes, "[Model] [Setting]");
+                    return AppConst.kProcNotSupported;
+                }
             }
 
             // スレッド保護する
@@ -4610,7 +4643,10 @@ namespace Ixtevik.DTV_X.Model
                 {
                     if (ex.Message.Equals("Not supported"))
                     {
-                        IsSupportedAttenuatorCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        lock (IsSupportedAttenuatorCollection)
+                        {
+                            IsSupportedAttenuatorCollection[deviceInfo.UniqueId][broadcastTypes] = false;
+                        }
                         AppTrace.Error("SetAttenuator: Not Supported" + broadcastTypes, "[Model] [Setting]");
                         return AppConst.kProcNotSupported;
                     }

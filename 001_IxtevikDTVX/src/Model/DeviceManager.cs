@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 
+using Ixtevik;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.Tracer;
@@ -1311,8 +1312,8 @@ namespace Ixtevik.DTV_X.Model
                     result = DxvaMode.Downscale;
                     break;
                 case DecodeMode.Auto:
-                    // Auto maps to DX_FIXED for file playback but to DX_AUTO for live viewing.
-                    // DXVA and any unknown value both give DX_FIXED.
+                    // Auto maps to DXVA for file playback but to Auto for live viewing.
+                    // DXVA and any unknown value both give DXVA.
                     if (isFilePlay)
                     {
                         result = DxvaMode.DXVA;
@@ -1360,7 +1361,7 @@ namespace Ixtevik.DTV_X.Model
             
             DeviceMode[] targetDeviceMode = new DeviceMode[] { DeviceMode.Unknown, DeviceMode.ChannelScan, DeviceMode.ProgramScan, DeviceMode.SignalLevel, DeviceMode.BoardScan };
 
-            // If any detected device is already in a scan, signal-level or UNDEFINED mode, a
+            // If any detected device is already in a scan, signal-level or Unknown mode, a
             // channel scan is refused with 1. A device list that cannot be read counts as "none in
             // use".
             if (this.CheckDeviceMode(targetDeviceMode))

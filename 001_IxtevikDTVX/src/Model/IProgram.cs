@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using Ixtevik.DigitalTV;
+using Ixtevik.PxDTVSDK;
 using SortType = Ixtevik.DTV_X.Types.SortType;
 using BroadcastTypes = Ixtevik.DigitalTV.Type.BroadcastTypes;
 using Logotype = Ixtevik.DigitalTV.Type.Logotype;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Text;
+using System.Web.Script.Serialization;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model.Utility;
@@ -228,31 +228,23 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
-		/// iEPG ファイル (station, year, month, date, start の各行) の番組を番組表から探す
+		/// iEPG の JSON ファイル (station または station-name, year, month, date, start) の番組を番組表から探す
 		/// </summary>
 		public int GetProgramListFromIEPG(string path, out List<ProgramInfo> programList)
 		{
 			programList = new List<ProgramInfo>();
-			Dictionary<string, string> fields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 			try
 			{
-				foreach (string line in File.ReadAllLines(path, Encoding.GetEncoding(932)))
-				{
-					int colon = line.IndexOf(':');
-					if (colon > 0 && !fields.ContainsKey(line.Substring(0, colon).Trim()))
-					{
-						fields[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
-					}
-				}
-				DateTime start = new DateTime(int.Parse(fields["year"]), int.Parse(fields["month"]), int.Parse(fields["date"]))
-					+ TimeSpan.Parse(fields["start"]);
+				Dictionary<string, object> fields = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(File.ReadAllText(path));
+				DateTime start = new DateTime(Convert.ToInt32(fields["year"]), Convert.ToInt32(fields["month"]), Convert.ToInt32(fields["date"]))
+					+ TimeSpan.Parse(Convert.ToString(fields["start"]));
 				List<ChannelInfo> channels;
 				int result = GetServiceList(out channels);
 				if (!PixResult.IsSuccess(result))
 				{
 					return result;
 				}
-				string station = fields.ContainsKey("station-name") ? fields["station-name"] : fields["station"];
+				string station = Convert.ToString(fields.ContainsKey("station-name") ? fields["station-name"] : fields["station"]);
 				foreach (ChannelInfo channel in channels.Where(c => c.ServiceName == station))
 				{
 					ProgramInfo info;

@@ -65,7 +65,7 @@ namespace Ixtevik.DigitalTV.Type{
     using global::System;
 
     /// <summary>
-    /// Success through WithoutVideo take 0 to 3 by position; only the last three values are pinned
+    /// Success through WithoutVideo take 0 to 3 by position; only the last four values are pinned
     /// explicitly.
     /// </summary>
     [global::System.SerializableAttribute()]
