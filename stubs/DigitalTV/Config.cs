@@ -26,7 +26,8 @@ namespace Ixtevik.DigitalTV.Stub
         private readonly Dictionary<string, bool> attenuator = new Dictionary<string, bool>();
         private readonly Dictionary<bool, LnbPower> lnbPower = new Dictionary<bool, LnbPower>();
         private readonly Dictionary<uint, XmlDocument> transcodeParameters = new Dictionary<uint, XmlDocument>();
-        private readonly Dictionary<uint, CasContractInfo> casContracts = new Dictionary<uint, CasContractInfo>();
+        /// <summary>The contracts of the data file's cards, by contract ID</summary>
+        internal readonly Dictionary<uint, CasContractInfo> CasContracts = new Dictionary<uint, CasContractInfo>();
         private ProxyParameter proxy = new ProxyParameter { ProxyName = string.Empty };
         private ICommandParameter iCommandParameter = new ICommandParameter();
         private ICommandRecordingQualityParameter iCommandRecordingQuality = new ICommandRecordingQualityParameter();
@@ -466,14 +467,11 @@ namespace Ixtevik.DigitalTV.Stub
             }
         }
 
-        /// <summary>
-        /// The simulated tuners hold no card, so there are no contracts
-        /// </summary>
         public Dictionary<uint, CasContractInfo> GetCasContractInfoList()
         {
             lock (receiver.Sync)
             {
-                return new Dictionary<uint, CasContractInfo>(casContracts);
+                return new Dictionary<uint, CasContractInfo>(CasContracts);
             }
         }
 
@@ -483,7 +481,7 @@ namespace Ixtevik.DigitalTV.Stub
             {
                 receiver.RefuseInSlaveMode();
                 CasContractInfo contract;
-                if (!casContracts.TryGetValue(casContractInfoId, out contract))
+                if (!CasContracts.TryGetValue(casContractInfoId, out contract))
                 {
                     throw new ArgumentOutOfRangeException("casContractInfoId");
                 }

@@ -248,7 +248,8 @@ namespace Ixtevik.DigitalTV.Stub
 
         private ICasControl AddCasControl(uint deviceId)
         {
-            CasControl casControl = new CasControl();
+            string uniqueId = receiver.GetDevice(deviceId).UniqueId;
+            CasControl casControl = new CasControl(receiver.Data.Boards.FirstOrDefault(b => b.UniqueId == uniqueId && b.Card != null && b.CardInserted));
             casControls[deviceId] = casControl;
             return casControl;
         }
@@ -278,18 +279,35 @@ namespace Ixtevik.DigitalTV.Stub
     }
 
     /// <summary>
-    /// The simulated tuners hold no card
+    /// The card inserted in the device's board (the data file's Card): its number is the body
+    /// (fifteen digits) and the check code (five)
     /// </summary>
     internal sealed class CasControl : ICasControl
     {
+        private readonly CatalogueBoard board;
+
+        /// <param name="board">the board with its card inserted (null: no card)</param>
+        public CasControl(CatalogueBoard board)
+        {
+            this.board = board;
+        }
+
         public CasInfo GetCasInfo()
         {
-            throw new InvalidOperationException("Card is not inserted.");
+            if (board == null)
+            {
+                throw new InvalidOperationException("Card is not inserted.");
+            }
+            return new CasInfo
+            {
+                CasId = new CasId { Body = ulong.Parse(board.Card.Substring(0, 15)), CheckCode = ushort.Parse(board.Card.Substring(15)) },
+                GroupIds = Array.AsReadOnly(new CasId[0]),
+            };
         }
 
         public CasState GetCasState()
         {
-            return CasState.NotInsert;
+            return board == null ? CasState.NotInsert : CasState.Valid;
         }
     }
 

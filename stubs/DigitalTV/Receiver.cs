@@ -91,6 +91,19 @@ namespace Ixtevik.DigitalTV.Stub
                         DriverVersion = board.DriverVersion,
                     });
                 }
+                if (board.Card != null)
+                {
+                    // A card not inserted keeps its contract, with no device
+                    uint contractId = (uint)Config.CasContracts.Count + 1;
+                    Config.CasContracts.Add(contractId, new CasContractInfo
+                    {
+                        CasContractInfoId = contractId,
+                        CasId = board.Card,
+                        IsInserted = board.CardInserted,
+                        Status = board.Contract,
+                        DeviceIds = Devices.Values.Where(d => board.CardInserted && d.UniqueId == board.UniqueId).Select(d => d.DeviceId).ToList().AsReadOnly(),
+                    });
+                }
             }
             foreach (CataloguePartition partition in data.Partitions)
             {

@@ -1,5 +1,5 @@
-// Stand-in for the receiver hardware's broadcast: reads the channels, programmes, devices,
-// recording partitions with their recordings, bulletin boards and mails of the simulated receiver
+// Stand-in for the receiver hardware's broadcast: reads the channels, programmes, devices (with
+// their cards), recording partitions with their recordings, bulletin boards and mails of the simulated receiver
 // from its data file (receiver.xml beside
 // Ixtevik.DigitalTV.dll, or the file the DigitalTvDataFile appSettings key or the
 // IXTEVIK_DTV_DATA environment variable names).
@@ -50,6 +50,10 @@ namespace Ixtevik.DigitalTV.Stub
         public string DriverVersion;
         public uint BadGroupTableNumber;
         public uint MaxGroupTableNumber;
+        /// <summary>The twenty-digit number of the board's card (null: no card)</summary>
+        public string Card;
+        public bool CardInserted;
+        public ContractStatus Contract;
     }
 
     /// <summary>
@@ -119,6 +123,9 @@ namespace Ixtevik.DigitalTV.Stub
                     DriverVersion = (string)e.Attribute("DriverVersion") ?? string.Empty,
                     BadGroupTableNumber = (uint?)e.Attribute("BadGroupTableNumber") ?? 0,
                     MaxGroupTableNumber = (uint?)e.Attribute("MaxGroupTableNumber") ?? 0,
+                    Card = ((string)e.Attribute("Card"))?.Replace(" ", string.Empty),
+                    CardInserted = (bool?)e.Attribute("CardInserted") ?? true,
+                    Contract = (ContractStatus)Enum.Parse(typeof(ContractStatus), (string)e.Attribute("Contract") ?? "Unknown"),
                 });
             }
             foreach (XElement e in root.Elements("Channel"))
