@@ -181,9 +181,9 @@ public class DigitalTvEditorBridgeTests
             config.RegisterPartition(config.SearchPartition()[0].Path[0]);
             IOutputControl output; IChannelControl tuner; IRecordControl record; ICasControl cas;
             receiver.Root.GetIDeviceControl().CreatePreviewRecordDevice(2, new OutputParameter(new IntPtr(1)), out output, out tuner, out record, out cas);
-            uint contentId = record.StartRecord(channel.ChannelServiceId);
+            uint contentId = record.StartRecord(channel.ChannelServiceId, ServiceType.TV, false);
             record.StopRecord();
-            uint longId = record.StartRecord(channel.ChannelServiceId);
+            uint longId = record.StartRecord(channel.ChannelServiceId, ServiceType.TV, false);
             System.Threading.Thread.Sleep(4100);
             record.StopRecord();
             var extract = editor.GetIExtractControl();

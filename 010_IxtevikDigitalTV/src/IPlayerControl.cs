@@ -34,8 +34,10 @@ namespace Ixtevik.DigitalTV
         /// <summary>
         /// Record the channel to the primary partition
         /// </summary>
+        /// <param name="serviceType">type of the service recorded</param>
+        /// <param name="dmsRecord">a recording for the media server</param>
         /// <returns>content ID</returns>
-        uint StartRecord(uint channelServiceId);
+        uint StartRecord(uint channelServiceId, ServiceType serviceType, bool dmsRecord);
 
         void StopRecord();
 

@@ -27,7 +27,8 @@ namespace Ixtevik.DigitalTV
         /// <summary>
         /// Search the stored programmes
         /// </summary>
-        ReadOnlyCollection<ProgramInfo> GetProgramList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems);
+        /// <param name="isSimple">leave out the description and the extended items</param>
+        ReadOnlyCollection<ProgramInfo> GetProgramList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems, bool isSimple);
 
         /// <exception cref="ArgumentOutOfRangeException">unknown programme</exception>
         ProgramInfo GetProgramInfo(uint programId);

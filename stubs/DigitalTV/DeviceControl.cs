@@ -526,11 +526,14 @@ namespace Ixtevik.DigitalTV.Stub
             get { return content != null; }
         }
 
-        public uint StartRecord(uint channelServiceId)
+        public uint StartRecord(uint channelServiceId, ServiceType serviceType, bool dmsRecord)
         {
             lock (receiver.Sync)
             {
-                return Start(channelServiceId, UInt32.MaxValue, null).ContentId;
+                ContentInfo started = Start(channelServiceId, UInt32.MaxValue, null);
+                started.ServiceType = serviceType;
+                started.IsDmsRecord = dmsRecord;
+                return started.ContentId;
             }
         }
 

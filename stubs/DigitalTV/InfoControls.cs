@@ -57,11 +57,11 @@ namespace Ixtevik.DigitalTV.Stub
             }
         }
 
-        public ReadOnlyCollection<ProgramInfo> GetProgramList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems)
+        public ReadOnlyCollection<ProgramInfo> GetProgramList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems, bool isSimple)
         {
             lock (receiver.Sync)
             {
-                return Search.Apply(receiver.Programs.Values, searchItems, sortItems, Field).AsReadOnly();
+                return Search.Apply(receiver.Programs.Values, searchItems, sortItems, Field).Select(p => isSimple ? p.ToSimple() : p).ToList().AsReadOnly();
             }
         }
 

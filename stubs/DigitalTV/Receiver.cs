@@ -336,6 +336,7 @@ namespace Ixtevik.DigitalTV.Stub
                 BroadcastTypes = channel.BroadcastTypes,
                 ServiceId = channel.ServiceId,
                 ServiceName = channel.ServiceName,
+                ServiceType = channel.ServiceType,
                 StartTime = now,
                 Duration = TimeSpan.Zero,
                 ProgramInfo = program,

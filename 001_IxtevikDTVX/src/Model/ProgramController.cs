@@ -156,7 +156,7 @@ namespace Ixtevik.DTV_X.Model
 		public int GetProgramList(Collection<SearchItem> searchItems, Collection<SortItem> sortItems, out List<ProgramInfo> programList, bool isSimple)
 		{
 			ReadOnlyCollection<ProgramInfo> list;
-			int result = Call("GetProgramList", c => c.GetProgramList(searchItems, sortItems), out list);
+			int result = Call("GetProgramList", c => c.GetProgramList(searchItems, sortItems, isSimple), out list);
 			programList = (list == null) ? new List<ProgramInfo>() : list.ToList();
 			return result;
 		}
@@ -189,7 +189,7 @@ namespace Ixtevik.DTV_X.Model
 			items.Add(Item(SearchKey.EndTime, ConditionType.MoreThan, dateTime));
 			Collection<SortItem> sort = new Collection<SortItem>();
 			sort.Add(new SortItem { SearchKey = SearchKey.StartTime, OrderType = OrderType.Ascending });
-			return GetProgramList(items, sort, out programList, true);
+			return GetProgramList(items, sort, out programList, false);
 		}
 
 		public int GetCompetingProgramList(bool cache, out List<ProgramInfo> programList)
@@ -294,7 +294,7 @@ namespace Ixtevik.DTV_X.Model
 			items.Add(Item(SearchKey.ServiceId, ConditionType.Equal, serviceId));
 			items.Add(Item(SearchKey.EventId, ConditionType.Equal, eventId));
 			List<ProgramInfo> list;
-			int result = GetProgramList(items, null, out list, true);
+			int result = GetProgramList(items, null, out list, false);
 			programInfo = list.FirstOrDefault();
 			return (PixResult.IsSuccess(result) && programInfo == null) ? AppConst.kProcNoData : result;
 		}

@@ -308,10 +308,11 @@ namespace Ixtevik.DTV_X.Model
 			{
 				return AppConst.kProcFailed;
 			}
+			// メディアサーバー向けの録画は DR で録る
 			IAppSetting setting = LayerManager.GetInstance().IAppSetting;
-			RecordMode mode = (setting == null) ? RecordMode.DR : setting.RecordMode;
+			RecordMode mode = (setting == null || dmsRecord) ? RecordMode.DR : setting.RecordMode;
 			uint contentId;
-			int result = SdkInvoker.Invoke("StartRecord", () => record.StartRecord(channelsServiceID), out contentId);
+			int result = SdkInvoker.Invoke("StartRecord", () => record.StartRecord(channelsServiceID, serviceType, dmsRecord), out contentId);
 			if (PixResult.IsSuccess(result))
 			{
 				m_recordingContentId = contentId;

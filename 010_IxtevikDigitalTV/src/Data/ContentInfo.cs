@@ -20,6 +20,13 @@ namespace Ixtevik.DigitalTV
 
         public string ServiceName { get; internal set; }
 
+        public ServiceType ServiceType { get; internal set; }
+
+        /// <summary>
+        /// Recorded for the media server
+        /// </summary>
+        public bool IsDmsRecord { get; internal set; }
+
         public DateTime StartTime { get; internal set; }
 
         public TimeSpan Duration { get; internal set; }

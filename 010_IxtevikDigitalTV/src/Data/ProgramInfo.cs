@@ -56,6 +56,17 @@ namespace Ixtevik.DigitalTV
         /// Time the receiver stored this programme
         /// </summary>
         public DateTime RegisterTime { get; internal set; }
+
+        /// <summary>
+        /// A copy without the description and the extended items
+        /// </summary>
+        internal ProgramInfo ToSimple()
+        {
+            ProgramInfo simple = (ProgramInfo)MemberwiseClone();
+            simple.EventDescription = null;
+            simple.ExtendItems = new ReadOnlyCollection<ExtendItemInfo>(new ExtendItemInfo[0]);
+            return simple;
+        }
     }
 
     /// <summary>
