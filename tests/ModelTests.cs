@@ -350,7 +350,7 @@ public class ModelTests
     }
 
     [Fact]
-    public void RepeatingTimerReservationWaitsForItsNextDayOnceRecorded()
+    public void RepeatingTimerReservationRecordsAtItsQualityAndWaitsForItsNextDay()
     {
         using (var session = Start())
         {
@@ -360,7 +360,7 @@ public class ModelTests
             DateTime start = DateTime.Now.AddSeconds(1);
             uint id;
             Assert.Equal(PixResult.EDTV_SUCCESS, reserve.SetTimerReservation(AppReservationType.TimerRecord, channels[0].ChannelServiceId,
-                start, TimeSpan.FromSeconds(1), AppRepeatType.EveryDay, RecordMode.DR, false, "daily", false, 0, out id));
+                start, TimeSpan.FromSeconds(1), AppRepeatType.EveryDay, RecordMode.AVC_L, false, "daily", false, 0, out id));
             ReservationInfoEx info;
             do
             {
@@ -369,6 +369,12 @@ public class ModelTests
             } while (info.StartTime == start && DateTime.Now < start.AddSeconds(10));
             Assert.Equal(start.AddDays(1), info.StartTime);
             Assert.Equal(ReservationState.Waiting, info.ReservationState);
+
+            // the recording keeps the reservation's quality
+            session.WaitFor(AppEvent.StopRecord);
+            List<RecordInfo> recorded;
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IContent.GetRecordInfoList(null, null, out recorded));
+            Assert.Equal(RecordMode.AVC_L, Assert.Single(recorded).RecordMode);
         }
     }
 

@@ -666,6 +666,21 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
+		/// 予約で録画を始めたコンテンツに予約の画質と録画中を記録する (視聴中の録画は ViewRecPlayer が記録する)
+		/// </summary>
+		private void StoreReservationRecording(uint contentId)
+		{
+			RecordInfo record;
+			ReservationInfoEx reservation;
+			if (m_content != null && m_reservation != null && PixResult.IsSuccess(m_content.GetRecordDetailInfo(contentId, out record))
+				&& PixResult.IsSuccess(m_reservation.GetReservationInfo(record.Metadata.ReservationId, out reservation)))
+			{
+				ContentController.SetDBValue(contentId, Record.RecordMode, (int)reservation.RecordMode);
+				ContentController.SetDBValue(contentId, Record.IsRecording, true);
+			}
+		}
+
+		/// <summary>
 		/// アプリの終了が可能かどうか
 		/// </summary>
 		/// <param name="isexceptBackTask"></param>
@@ -1327,10 +1342,12 @@ namespace Ixtevik.DTV_X.Model
 
 				case AppEvent.StartRecord:
 					AppTrace.Debug("LayerManager StartRecordイベント", "[M:event]");
+					StoreReservationRecording((uint)e.Args[1]);
 					break;
 
 				case AppEvent.StopRecord:
 					AppTrace.Debug("LayerManager StopRecordイベント", "[M:event]");
+					ContentController.SetDBValue((uint)e.Args[1], Record.IsRecording, false);
 					break;
 
 				case AppEvent.PrepareReservation:
