@@ -103,6 +103,11 @@ public class ModelTests
     /// </summary>
     const int SlaveNotSupported = 5;
 
+    /// <summary>
+    /// DeviceManager's code for a player without a video window ("parameter.LowerWindowHandle")
+    /// </summary>
+    const int NoVideoWindow = 9;
+
     public ModelTests(DbFolder folder)
     {
         folder.Clear();
@@ -238,6 +243,7 @@ public class ModelTests
             RegisterPartition(lm);
 
             ViewRecPlayer player;
+            Assert.Equal(NoVideoWindow, lm.CreateViewRecPlayer(IntPtr.Zero, out player, false, false, false, false, false));
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.CreateViewRecPlayer(Window, out player, false, false, false, false, false));
             Assert.Equal(PixResult.EDTV_SUCCESS, player.ITuner.SelectDirectChannel(channels[0].ChannelServiceId));
             ChannelInfo tuned;
