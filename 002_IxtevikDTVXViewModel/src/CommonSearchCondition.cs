@@ -130,10 +130,6 @@ namespace Ixtevik.DTV_X.ViewModel
             public string ServiceName { get; set; }
         }
 
-        // Genre (SDK) は直列化できないので、コードで持つ
-        private byte m_genreCode = 255;
-        private byte m_subGenreCode = 255;
-
         /// <summary>
         /// 新しい名前で登録するときの名前
         /// </summary>
@@ -151,15 +147,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// ジャンル (GenreCode 255: 指定なし、SubGenreCode 255: ジャンル全体)
         /// </summary>
-        public Genre Genre
-        {
-            get { return new Genre(m_genreCode, m_subGenreCode); }
-            set
-            {
-                m_genreCode = value == null ? (byte)255 : value.GenreCode;
-                m_subGenreCode = value == null ? (byte)255 : value.SubGenreCode;
-            }
-        }
+        public Genre Genre { get; set; } = new Genre(255, 255);
 
         public TimeZone Timezone { get; set; }
 

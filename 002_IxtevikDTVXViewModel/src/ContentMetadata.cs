@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model;
@@ -12,8 +14,18 @@ namespace Ixtevik.DTV_X.ViewModel
     /// 番組・予約・録画コンテンツを画面に出すための情報
     /// 番組情報 (ProgramInfo)、予約情報 (ReservationInfoEx)、チャンネル情報、録画情報から埋める
     /// </summary>
-    public class ContentMetadata
+    public class ContentMetadata : INotifyPropertyChanged
     {
+        /// <summary>
+        /// 画面に出す状態 (見終わった印、消去禁止、サムネイル) が変わったとき
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         public ContentMetadata()
         {
         }
@@ -157,6 +169,26 @@ namespace Ixtevik.DTV_X.ViewModel
         public bool IsWriting { get; set; }
         public bool IsPlaying { get; set; }
 
+        private bool m_deleteProtected;
+        /// <summary>
+        /// 消去禁止
+        /// </summary>
+        public bool DeleteProtected
+        {
+            get { return m_deleteProtected; }
+            set { m_deleteProtected = value; OnPropertyChanged(nameof(DeleteProtected)); }
+        }
+
+        private Dictionary<uint, Stream> m_thumbnail;
+        /// <summary>
+        /// サムネイル (位置ごとの画像、未取得は null)
+        /// </summary>
+        public Dictionary<uint, Stream> Thumbnail
+        {
+            get { return m_thumbnail; }
+            set { m_thumbnail = value; OnPropertyChanged(nameof(Thumbnail)); }
+        }
+
         /// <summary>
         /// 見終わった印を付け、コンテンツの DB にも保存する
         /// </summary>
@@ -170,6 +202,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     RecordInfo.IsWatched = isWatched;
                 }
+                OnPropertyChanged(nameof(IsFileWatched));
             }
             return result;
         }

@@ -155,6 +155,7 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
 
             m_filteredCollection = new ObservableCollection<ContentsListItemViewModel>();
             m_selectedContents = new List<ContentsListItemViewModel>();
+            RootViewModel.ContentsListManager.PropertyChanged += ContentListManagerPropertyChanged;
 
             m_searchItemCollection = new ObservableCollection<SearchItemViewModel>();
             InitializeSearchItems();
@@ -282,9 +283,6 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
         {
             if (e.PropertyName.Equals("FilteredContents"))
             {
-                // The handler subscribes itself each time FilteredContents changes, adding another
-                // subscription on every call.
-                RootViewModel.ContentsListManager.PropertyChanged += ContentListManagerPropertyChanged;
                 UpdateFilteredContents();
             }
         }

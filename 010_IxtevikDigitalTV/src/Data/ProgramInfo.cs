@@ -113,19 +113,24 @@ namespace Ixtevik.DigitalTV
     }
 
     /// <summary>
-    /// Genre code pair
+    /// Genre code pair (the view models set the codes of a search condition's genre and store it)
     /// </summary>
+    [Serializable]
     public class Genre
     {
+        public Genre()
+        {
+        }
+
         public Genre(byte genreCode, byte subGenreCode)
         {
             this.GenreCode = genreCode;
             this.SubGenreCode = subGenreCode;
         }
 
-        public byte GenreCode { get; private set; }
+        public byte GenreCode { get; set; }
 
-        public byte SubGenreCode { get; private set; }
+        public byte SubGenreCode { get; set; }
 
         public string GenreName { get; set; }
     }

@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Ixtevik.DTV_X.DB;
+using Ixtevik.DTV_X.Model;
+using Ixtevik.DTV_X.Model.Utility;
+using Ixtevik.DTV_X.ViewModel;
+using Ixtevik.STVXContentsManageApp.ViewModel;
+using Xunit;
+using Record = Ixtevik.DTV_X.DB.Record;
+
+/// <summary>
+/// The contents manager's managers and writing list over the recordings of the simulated receiver's
+/// data file, with the SDK started as its App does (ContentMoveTool.Initialize). Its list and search
+/// window view models hold WPF drag types and are checked by reading.
+/// </summary>
+[Collection(DbFolder.Collection)]
+public class ContentsManagerTests : IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+
+    public ContentsManagerTests(DbFolder db)
+    {
+        db.Clear();
+        Directory.CreateDirectory(Path.Combine(folder, "P"));
+        File.WriteAllText(Path.Combine(folder, "receiver.xml"), "<Receiver><Device UniqueId='A' /><Partition Path='P'>"
+            + "<Content Title='Evening News' /><Content Title='Night News' /><Content Title='Drama' /></Partition></Receiver>");
+        Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", Path.Combine(folder, "receiver.xml"));
+        typeof(LayerManager).GetField("m_layerManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        DbFolder.NewInstance();
+        LayerManager.GetInstance().DoBadGroupTableNumCheck = false;
+        Assert.Equal(0, new ContentMoveTool().Initialize());
+    }
+
+    public void Dispose()
+    {
+        LayerManager.GetInstance().Dispose();
+        Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", null);
+        Directory.Delete(folder, true);
+    }
+
+    static string[] Titles(ContentsListManager list)
+    {
+        return list.FilteredContents.Select(c => c.RecordTitle).OrderBy(t => t).ToArray();
+    }
+
+    static uint IdOf(ContentsListManager list, string title)
+    {
+        return list.FilteredContents.Single(c => c.RecordTitle == title).ContentId;
+    }
+
+    [Fact]
+    public void RecordingsAreListedAndFoundByAPresetAndADetailedSearch()
+    {
+        var search = new ContentsSearchManager();
+        var list = new ContentsListManager(search);
+        string changed = null;
+        list.PropertyChanged += (sender, e) => changed = e.PropertyName;
+
+        // "すべての録画番組": an empty condition
+        list.UpdateSearchCondition(new CommonSearchCondition(), string.Empty);
+        Assert.Equal("FilteredContents", changed);
+        Assert.Equal(new[] { "Drama", "Evening News", "Night News" }, Titles(list));
+        Assert.Equal(0, DBManager.GetInstance().SetValue(DBInfo.RecordInfo, IdOf(list, "Night News"), Record.IsWatched, new object[] { true }));
+
+        // a registered preset
+        Assert.Equal(0, search.RegistSearchCondition("ニュース", new CommonSearchCondition { KeyWords = { "news" } }));
+        list.UpdateSearchCondition(search.RegistedSearchConditions.Single(p => p.Key == "ニュース").Value, string.Empty);
+        Assert.Equal(new[] { "Evening News", "Night News" }, Titles(list));
+
+        // a detailed search: keyword, exclusion and watched state
+        list.UpdateSearchCondition(new CommonSearchCondition { KeyWords = { "News" }, IsWatchingtype = CommonSearchCondition.IsWatchingType.BeforeWatch }, string.Empty);
+        Assert.Equal(new[] { "Evening News" }, Titles(list));
+        list.UpdateSearchCondition(new CommonSearchCondition { KeyWords = { "-News" }, IsWatchingtype = CommonSearchCondition.IsWatchingType.BeforeWatch }, string.Empty);
+        Assert.Equal(new[] { "Drama" }, Titles(list));
+        list.UpdateSearchCondition(new CommonSearchCondition { IsWatchingtype = CommonSearchCondition.IsWatchingType.AfterWatch }, string.Empty);
+        Assert.Equal(new[] { "Night News" }, Titles(list));
+        list.UpdateSearchCondition(new CommonSearchCondition { RecordResulttype = CommonSearchCondition.RecordResultType.Fail }, string.Empty);
+        Assert.Empty(Titles(list));
+    }
+
+    [Fact]
+    public void EmptyKeywordsAreSkippedAndTheTypedKeywordNarrowsTheSelectedCondition()
+    {
+        var list = new ContentsListManager(new ContentsSearchManager());
+        var news = new CommonSearchCondition { KeyWords = { "News" } };
+
+        list.UpdateSearchCondition(new CommonSearchCondition(), null);
+        Assert.Equal(3, list.FilteredContents.Count);
+        // consecutive and trailing spaces (ASCII and full-width) give empty keywords, which are not searched for
+        list.UpdateSearchCondition(new CommonSearchCondition { KeyWords = { "", "News" } }, "Evening　 ");
+        Assert.Equal(new[] { "Evening News" }, Titles(list));
+        list.UpdateSearchCondition(news, "Drama");
+        Assert.Empty(Titles(list));
+        // the preset's own condition is left as it was
+        Assert.Equal(new[] { "News" }, news.KeyWords);
+    }
+
+    [Fact]
+    public void SearchConditionsAreSavedReadBackOverwrittenAndDeleted()
+    {
+        var search = new ContentsSearchManager();
+        var condition = new CommonSearchCondition
+        {
+            KeyWords = { "News", "-Night" },
+            Broadcasttype = CommonSearchCondition.BroadcastType.BS,
+            IsWatchingtype = CommonSearchCondition.IsWatchingType.BeforeWatch,
+        };
+        condition.Genre.GenreCode = 3;
+        condition.BroadcastStaionEx.ServiceId = 101;
+        condition.BroadcastStaionEx.ServiceName = "BS 1";
+        Assert.Equal(0, search.RegistSearchCondition("mine", condition));
+        Assert.Equal(0, search.RegistSearchCondition("other", new CommonSearchCondition()));
+
+        DbFolder.NewInstance();
+        CommonSearchCondition read = new ContentsSearchManager().RegistedSearchConditions.Single(p => p.Key == "mine").Value;
+        Assert.Equal(new[] { "News", "-Night" }, read.KeyWords);
+        Assert.Equal(CommonSearchCondition.BroadcastType.BS, read.Broadcasttype);
+        Assert.Equal(CommonSearchCondition.IsWatchingType.BeforeWatch, read.IsWatchingtype);
+        Assert.Equal(3, read.Genre.GenreCode);
+        Assert.Equal(255, read.Genre.SubGenreCode);
+        Assert.Equal(101, read.BroadcastStaionEx.ServiceId);
+        Assert.Equal("BS 1", read.BroadcastStaionEx.ServiceName);
+
+        // the same name overwrites in place; up to 20 are kept
+        Assert.Equal(0, search.RegistSearchCondition("mine", new CommonSearchCondition { KeyWords = { "Drama" } }));
+        for (int i = 2; i < 20; i++)
+        {
+            Assert.Equal(0, search.RegistSearchCondition("c" + i, new CommonSearchCondition()));
+        }
+        Assert.NotEqual(0, search.RegistSearchCondition("one too many", new CommonSearchCondition()));
+        Assert.Equal(0, search.DeleteRegistedSearchCondition("other"));
+        Assert.NotEqual(0, search.DeleteRegistedSearchCondition("other"));
+
+        DbFolder.NewInstance();
+        var names = new ContentsSearchManager().RegistedSearchConditions;
+        Assert.Equal(19, names.Count);
+        Assert.Equal("mine", names[0].Key);
+        Assert.Equal(new[] { "Drama" }, names[0].Value.KeyWords);
+        Assert.DoesNotContain(names, p => p.Key == "other");
+    }
+
+    [Fact]
+    public void ItemsPutOnTheWritingListAreHandedToTheWriter()
+    {
+        var list = new ContentsListManager(new ContentsSearchManager());
+        list.UpdateSearchCondition(new CommonSearchCondition(), string.Empty);
+        var writer = new WriterViewModel(null);
+
+        writer.AddContents(list.FilteredContents);
+        writer.AddContents(list.FilteredContents.Take(1));
+        Assert.Equal(3, writer.WriteItems.Count);
+        writer.SelectedWriteItems = writer.WriteItems.Where(item => item.Title == "Drama").ToList();
+        writer.RemoveContentsCommand.Execute(null);
+        Assert.Equal(new[] { "Evening News", "Night News" }, writer.WriteItems.Select(item => item.Title).OrderBy(t => t));
+
+        Assert.True(writer.WriteCommand.CanExecute(null));
+        writer.WriteCommand.Execute(null);
+        if (File.Exists(Path.Combine(ConfigManager.AppModuleFolder, WriterProcess.WRITER_PROGRAM_NAME + ".exe")))
+        {
+            Assert.Empty(writer.WriteItems);
+        }
+        else
+        {
+            // no writing program beside the model: IWriter.StartWriter refuses and the list stays
+            Assert.Contains(AppConst.kProcNotSupported.ToString(), writer.DialogViewModel.Message);
+            Assert.Equal(2, writer.WriteItems.Count);
+        }
+    }
+}
