@@ -316,6 +316,7 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
                 SearchItemViewModel.SearchComboboxItemType.SearchItem,
                 "すべての録画番組",
                 SearchItemViewModel.ContentSearchType.Preset, emptySearchCondition));
+            SearchItemCollection.Add(new SearchItemViewModel(SearchItemViewModel.SearchComboboxItemType.Separator));
 
             // 登録済み検索条件
             foreach (var preset in RootViewModel.ContentsSearchManager.RegistedSearchConditions)
@@ -330,6 +331,12 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
                         preset.Value));
                 }
             }
+            // 登録済み検索条件の後ろに区切り、最後に詳細検索 (RegisterUserDefinedSearchItem と SearchContentsCustum が使う)
+            SearchItemCollection.Add(new SearchItemViewModel(SearchItemViewModel.SearchComboboxItemType.Separator));
+            SearchItemCollection.Add(new SearchItemViewModel(
+                SearchItemViewModel.SearchComboboxItemType.SearchItem,
+                "詳細検索",
+                SearchItemViewModel.ContentSearchType.Detail, new CommonSearchCondition()));
             // Selecting the default item triggers an initial search with the empty condition,
             // which matches all recordings.
             SelectedSearchItemViewModel = SearchItemCollection[0];
