@@ -2,13 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Model.Utility;
 using Ixtevik.DTV_X.ViewModel;
 using Ixtevik.STVXContentsManageApp.ViewModel;
 using Xunit;
-using Record = Ixtevik.DTV_X.DB.Record;
 
 /// <summary>
 /// The contents manager's managers and writing list over the recordings of the simulated receiver's
@@ -45,11 +43,6 @@ public class ContentsManagerTests : IDisposable
         return list.FilteredContents.Select(c => c.RecordTitle).OrderBy(t => t).ToArray();
     }
 
-    static uint IdOf(ContentsListManager list, string title)
-    {
-        return list.FilteredContents.Single(c => c.RecordTitle == title).ContentId;
-    }
-
     [Fact]
     public void RecordingsAreListedAndFoundByAPresetAndADetailedSearch()
     {
@@ -62,7 +55,11 @@ public class ContentsManagerTests : IDisposable
         list.UpdateSearchCondition(new CommonSearchCondition(), string.Empty);
         Assert.Equal("FilteredContents", changed);
         Assert.Equal(new[] { "Drama", "Evening News", "Night News" }, Titles(list));
-        Assert.Equal(0, DBManager.GetInstance().SetValue(DBInfo.RecordInfo, IdOf(list, "Night News"), Record.IsWatched, new object[] { true }));
+        // a row follows its recording's watched mark, which the recordings' store keeps
+        var row = new ContentsListItemViewModel(list.FilteredContents.Single(c => c.RecordTitle == "Night News"));
+        Assert.True(row.IsNew);
+        Assert.Equal(0, row.Content.SetFileWatchedFlag(true));
+        Assert.False(row.IsNew);
 
         // a registered preset
         Assert.Equal(0, search.RegistSearchCondition("ニュース", new CommonSearchCondition { KeyWords = { "news" } }));
