@@ -154,15 +154,6 @@ public class ContentsManagerTests : IDisposable
 
         Assert.True(writer.WriteCommand.CanExecute(null));
         writer.WriteCommand.Execute(null);
-        if (File.Exists(Path.Combine(ConfigManager.AppModuleFolder, WriterProcess.WRITER_PROGRAM_NAME + ".exe")))
-        {
-            Assert.Empty(writer.WriteItems);
-        }
-        else
-        {
-            // no writing program beside the model: IWriter.StartWriter refuses and the list stays
-            Assert.Contains(AppConst.kProcNotSupported.ToString(), writer.DialogViewModel.Message);
-            Assert.Equal(2, writer.WriteItems.Count);
-        }
+        Assert.Empty(writer.WriteItems);
     }
 }
