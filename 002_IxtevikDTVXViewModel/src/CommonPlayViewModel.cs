@@ -2566,7 +2566,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             if (ShowDialog)
             {
-                bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_05, DialogType.YesNo, false);
+                bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_05, DialogType.YesNo, null, false);
                 if (bmlDialog != null)
                 {
                     bmlDialog.SetDefaultButton(DefaultButton.Yes);

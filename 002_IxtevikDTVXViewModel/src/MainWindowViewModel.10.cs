@@ -81,65 +81,6 @@ namespace Ixtevik.DTV_X.ViewModel
         #endregion enum
 
         /// <summary>
-        /// アプリケーション終了可能チェック処理
-        /// </summary>
-        /// <param name="shutdownFlg">シャットダウン指定</param>
-        /// <returns>アプリケーション終了可能</returns>
-        public async Task<bool> CanFinishApplication(bool shutdownFlg)
-        {
-            AppTrace.Debug("Enter CanFinishApplication: shutdownFlg=" + shutdownFlg, MainWindowViewModel.CATEGORY);
-
-            TabViewModel blockTabViewModel;
-            FinishBlockReasonTypes blockType = CanFinishTabViewModels(out blockTabViewModel);
-            // The first IsBlockFinishAppIfNeed overload runs under s_syncModel and may change
-            // blockType through ref, so the type checked below is the one left after this call.
-            lock (MainWindowViewModel.s_syncModel)
-            {
-                //追加 本アプリケーション終了確認中は、終了処理を停止する
-                if (IsBlockFinishAppIfNeed(shutdownFlg, ref blockType))
-                {
-                    return false;
-                }
-            }
-
-            if (blockType != FinishBlockReasonTypes.NONE)
-            {
-                // When the user is asked and declines, the method returns false before the DTV
-                // engine, writer or editor is touched, so nothing is shut down.
-                if (IsBlockFinishAppIfNeed(shutdownFlg, blockType, blockTabViewModel))
-                {
-                    return false;
-                }
-
-                //DTVスレッドが終わるのを待つ
-                await Task.Run(() =>
-                {
-                    // SDKShutdownDTV runs on a worker thread and is awaited, so the DTV thread has
-                    // ended before the writer and editor are closed.
-                    SDKShutdownDTV();
-                });
-
-                ////用語集のWriter終了処理
-                LayerManager.GetInstance().IWriter.CloseWriter(false);
-
-                //用語集のEditorThread終了動作を行いたい時
-                await LayerManager.GetInstance().IChapterEditor.CloseEditor().ConfigureAwait(false);
-            }
-
-            // This runs on every path that reaches here, including when no tab blocked and the
-            // shutdown steps above were skipped.
-            ForceCloseWriterIfNeed();
-
-            // The block reason is cleared only when closing is allowed; on a false return the
-            // earlier value stays.
-            BlockReasonMessageID = MessageID.NONE;
-
-            AppTrace.Debug("Exit CanFinishApplication: returnValue=true", MainWindowViewModel.CATEGORY);
-
-            return true;
-        }
-
-        /// <summary>
         /// 録画中,DLNA放送中,DLNAからの視聴中チェック
         /// </summary>
         /// <returns>可能であればTRUE</returns>

@@ -34,59 +34,6 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
-        /// Asks every recording tab to stop, then polls every 200 ms until no tab is in a recording
-        /// state. There is no time limit, so a tab that never leaves a recording state keeps this
-        /// loop running. Being async void, callers cannot await it and exceptions are not passed
-        /// back to them.
-        /// </summary>
-        public async void StopAllRecord()
-        {
-            Ixtevik.Tracer.AppTrace.Debug(String.Format("Enter StopAllRecord()"), CATEGORY);
-
-            foreach (TabViewModel tab in this.TabViewModels)
-            {
-                if (tab.TabViewModelState == TabViewModel.State.LiveRecordState ||
-                    tab.TabViewModelState == TabViewModel.State.LiveReserveRecordState ||
-                    tab.TabViewModelState == TabViewModel.State.BackgroundRecordState
-                    || tab.TabViewModelState == TabViewModel.State.TimeShiftRecordState)
-                {
-                    if (tab.IsDMSRecording)
-                    {
-                        tab.StopDMSRecord();
-                    }
-                    else
-                    {
-                        tab.StopRecord(this);
-                    }
-                }
-            }
-            while (true)
-            {
-                int recordCount = 0;
-                foreach (TabViewModel tab in this.TabViewModels)
-                {
-                    if (tab.TabViewModelState == TabViewModel.State.LiveRecordState ||
-                        tab.TabViewModelState == TabViewModel.State.LiveReserveRecordState ||
-                        tab.TabViewModelState == TabViewModel.State.BackgroundRecordState
-                        || tab.TabViewModelState == TabViewModel.State.TimeShiftRecordState)
-                    {
-                        recordCount++;
-                        // One recording tab is enough to keep waiting, so the count never goes
-                        // past 1.
-                        break;
-                    }
-                }
-                if (recordCount == 0)
-                {
-                    break;
-                }
-                await Task.Delay(200);
-            }
-
-            Ixtevik.Tracer.AppTrace.Debug("Leave StopAllRecord()", CATEGORY);
-        }
-
-        /// <summary>
         /// TabViewModelの終了可否確認　※DMS公開録画は、別処理
         /// </summary>
         private FinishBlockReasonTypes CanFinishTabViewModels(out TabViewModel dmsRecordingTab)
