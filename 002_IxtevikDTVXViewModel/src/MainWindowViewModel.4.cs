@@ -238,14 +238,6 @@ namespace Ixtevik.DTV_X.ViewModel
         #region CreateDialog
 
         /// <summary>
-        /// Dialog Undisplay Can Close Create Method, without user information.
-        /// </summary>
-        public DialogViewModel CreateDialog(MessageID id, DialogType dialogType)
-        {
-            return CreateDialog(id, dialogType, null, true);
-        }
-
-        /// <summary>
         /// Dialog Undisplay Can Close Create Method.
         /// </summary>
         /// <param name="id">MessageID</param>
