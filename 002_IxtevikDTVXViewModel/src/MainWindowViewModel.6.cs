@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Automation.Peers;
-using System.Windows.Forms;
 using System.Threading.Tasks;
 
 using Ixtevik.Tracer;
