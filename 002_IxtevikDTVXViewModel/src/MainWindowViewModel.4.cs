@@ -243,7 +243,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <param name="id">MessageID</param>
         /// <param name="dialogType">DialogType(OKCancel(OK/Cancel),OK(OK),CancelOnly(Cancel only))</param>
         /// <param name="userInfo">lastUpdate(string)</param>
-        public DialogViewModel CreateDialog(MessageID id, DialogType dialogType, object[] userInfo)
+        public DialogViewModel CreateDialog(MessageID id, DialogType dialogType, object[] userInfo = null)
         {
             // The short form always checks for duplicates, so a second dialog with the same
             // MessageID is not created.
