@@ -12,6 +12,15 @@ namespace Ixtevik.DTV_X.ViewModel
     /// </summary>
     public class DisplayTimer : WorkspaceViewModel
     {
+        /// <summary>
+        /// 録画の開始・停止のとき再生側に残すポーズ状態 (値は ViewModel.PauseState.Pause 以外)
+        /// </summary>
+        public enum PauseState
+        {
+            PAUSE_STATE_STOP = 0,
+            PAUSE_STATE_REC_NOT_SET = 2,
+        }
+
         private TabViewModel m_tabViewModel;
         private uint m_currentViewPosition = 0xFFFFFFFF;
         private uint m_programLength = 0xFFFFFFFF;

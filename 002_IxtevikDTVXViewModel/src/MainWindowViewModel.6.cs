@@ -12,18 +12,9 @@ using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X;
 using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.Locale;
-using Ixtevik.DTV_X.Locale.LocaleStrings;
-using Ixtevik.DTV_X.View;
-using Ixtevik.DTV_X.View.Dialog;
-using Ixtevik.DTV_X.Http;
 using Ixtevik.DTV_X.Types;
-using Ixtevik.DTV_X.Util;
-using Configuration = Ixtevik.DTV_X.Config.Configuration;
 using Ixtevik.WebSocket;
-using Ixtevik.EEWMonitor;
 using data = Ixtevik.WebSocket.Data;
-using Ixtevik.DTV_X.DBMaintenance;
 using Ixtevik.DTV_X.Config;
 
 namespace Ixtevik.DTV_X.ViewModel
@@ -104,7 +95,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // Subwindows are closed only in live-watch mode and only when the WebSocket control
             // object exists. A failed close is logged and does not stop the shutdown.
-            if( (m_applicationMode == ApplicationMode.LiveWatch) && (Ixtevik.WebSocket.DTVAccess.DtvControl != null) )
+            if( (m_applicationMode == ApplicationMode.MainApplicationMode) && (Ixtevik.WebSocket.DTVAccess.DtvControl != null) )
             {
                 string pResult;
                 bool isClosed = Ixtevik.WebSocket.DTVAccess.DtvControl.IWindowControl.CloseWindow(data.WindowType.Subwindow_All, out pResult);
@@ -260,7 +251,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 isVerifyByScan:false,
                 isTunerlessErrorDisable: false
                 );
-            if (errSDKActivate != PixResult.SUCCEED)
+            if (errSDKActivate != PixResult.EDTV_SUCCESS)
             {
                 Tracer.AppTrace.Debug("StartUpForReservation:errSDKActivate=" + errSDKActivate, "[VM:Boot]");
 
@@ -344,7 +335,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             // サブウインドウの表示ステータス
             // サブウインドウは一つだけなので、一つでも Open しているウインドウがあれば表示中
-            if(m_applicationMode == ApplicationMode.LiveWatch)
+            if(m_applicationMode == ApplicationMode.MainApplicationMode)
             {
                 // This is read only in live-watch mode, where the WebSocket control object is
                 // expected; in other modes the flag keeps its previous value.
@@ -392,12 +383,12 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             switch (e.record)
             {
-                case Record.IPG_LIST_SEARCH_DEVICE_ID:
-                case Record.ADDITIONAL_INSTALL_LIST_DEVICE_ID:
+                case Record.Subtitle:
+                case Record.SubtitleLanguage:
                     // 番組選択(字幕/解析結果)を再描画する
                     SetTextSuper();
                     break;
-                case Record.LAN_STATUS_FOR_WEBBROWSER:
+                case Record.IsPermitBrowserConnect:
                     // Webブラウザ呼び出し権限を設定し直す
                     SetPermitBrowserConnect();
                     break;
@@ -482,7 +473,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     dvm = CreateDialog((IsOfflineMode) ? MessageID.MSG01_46:MessageID.MSG01_14, DialogType.Yes);
                     break;
                 case "MSG01_19":
-                    if (AppConfig.AppDestination == AppDestination.RETAIL)
+                    if (AppConfig.AppDestination == AppDestination.Retail)
                     {
                         dvm = CreateDialog(MessageID.MSG01_19_RETAIL, DialogType.Yes);
                     }
@@ -592,7 +583,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 m_isShowDialogOfflineModeInitializingSDK = false;
             }
 
-            if (m_applicationMode == ApplicationMode.LiveWatch)
+            if (m_applicationMode == ApplicationMode.MainApplicationMode)
             {
                 //子機起動でないときのみ
                 if (!LayerManager.GetInstance().IsSlave)
@@ -640,8 +631,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 object[] fEditingContentId = new object[]{m_contentIdForEdit};
                 // The editing content ID is stored under key 0 of the local store before the
                 // editor event is raised; if the store fails, the method still continues.
-                int ret1 = DBManager.GetInstance().SetValue(DBInfo.LOCAL_STORE_INFO, 0,  Record.EDITING_CONTENT_ID, fEditingContentId);
-                if (ret1 != PixResult.SUCCEED)
+                int ret1 = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0,  Record.ContentIdForEdit, fEditingContentId);
+                if (ret1 != PixResult.EDTV_SUCCESS)
                 {
                     Tracer.AppTrace.Debug("EventDispatcher_InitializeComplete : errSetValue="+ret1
                                                                         + ", contentId="+m_contentIdForEdit, "[VM:Event]");
@@ -683,7 +674,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                                                     + ", contentId="+m_contentIdForEdit, "[VM:Event]");
                         // The previous editorial state is set to Invalid when the details cannot
                         // be read, so later code can tell that no earlier state was captured.
-                        m_editingContentPreviousEditorialState = EditorialState.Invalid;
+                        m_editingContentPreviousEditorialState = EditorialState.Unknown;
                     }
                     else
                     {

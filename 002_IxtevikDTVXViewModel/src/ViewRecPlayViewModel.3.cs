@@ -39,9 +39,9 @@ namespace Ixtevik.DTV_X.ViewModel
                     return PixConst.SDK_NOT_INITIALIZE;
                 }
 
-                // A recording can only start from STOPPED_State. Any existing player must be gone
+                // A recording can only start from ViewRecPlayerNotCreatedState. Any existing player must be gone
                 // first.
-                if (ViewRecPlayViewModelState != State.STOPPED_State)
+                if (ViewRecPlayViewModelState != State.ViewRecPlayerNotCreatedState)
                 {
                     AppTrace.Debug(DebugInfo("StartRecord: Invalid state"), TraceID.FOR_VM_VIEWRECPLAY);
                     return PixConst.ERR_INVALID_STATE;
@@ -293,7 +293,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 bool needSoftDecode = false;
 
                 // ビュウプレイ削除(何かしらのビュープレイヤがnullでないとき(リアル再生or予約リアル録画))
-                if (ViewRecPlayViewModelState != State.STOPPED_State)
+                if (ViewRecPlayViewModelState != State.ViewRecPlayerNotCreatedState)
                 {
                     AppTrace.Debug("CreateViewRecPlayer:DeleteViewRecPlayer will be called, deviceID=" + m_mediaPlayer.DeviceID + ", State=" + ViewRecPlayViewModelState, TraceID.FOR_VM_RESERVATION);
 
@@ -369,7 +369,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Stopped, created or background states move to background reservation
                 // preparation. If the window is visible and the active tab shows no preview, this
                 // tab's preview is restarted.
-                if (ViewRecPlayViewModelState == State.STOPPED_State
+                if (ViewRecPlayViewModelState == State.ViewRecPlayerNotCreatedState
                          || ViewRecPlayViewModelState == State.ViewRecPlayerCreatedState
                          || ViewRecPlayViewModelState == State.BackgroundRecordState
                          || ViewRecPlayViewModelState == State.BackgroundReserveRecordState)
@@ -764,10 +764,10 @@ namespace Ixtevik.DTV_X.ViewModel
             double currentPosition = double.MaxValue;
             DateTime now = DateTime.MinValue;
 
-            // The loop polls every TIMERSHOW_INTERVAL until the state becomes STOPPED_State.
+            // The loop polls every TIMERSHOW_INTERVAL until the state becomes ViewRecPlayerNotCreatedState.
             // WaitOne returns true only when waitHandle is signalled, so signalling it ends the
             // loop at once instead of waiting for the state check.
-            while (m_state != State.STOPPED_State)
+            while (m_state != State.ViewRecPlayerNotCreatedState)
             {
                 if (waitHandle.WaitOne(TIMERSHOW_INTERVAL, false))
                 {

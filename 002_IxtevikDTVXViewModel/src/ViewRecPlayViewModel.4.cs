@@ -739,7 +739,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return;
                 }
 
-                if (ViewRecPlayViewModelState == State.NoneState)
+                if (ViewRecPlayViewModelState == State.ViewRecPlayerNotCreatedState)
                 {
                     return;
                 }

@@ -38,7 +38,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // Content updates matter only while recording, so preview, created-player and
                 // invalid states are ignored.
-                if ((m_state == State.PreviewState) || (m_state == State.ViewRecPlayerCreatedState) || (m_state == State.Invalid))
+                if ((m_state == State.PreviewState) || (m_state == State.ViewRecPlayerCreatedState) || (m_state == State.ViewRecPlayerNotCreatedState))
                 {
                     AppTrace.Debug("EventDispatcher_ContentUpdate(ViewRec): not recording state, state=" + this.ViewRecPlayViewModelState, "[VM:Event]");
                     return;
@@ -119,7 +119,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug("Enter EventDispatcher_LowerLayerSwitched", "[VM:Event]");
             lock (MainWindowViewModel.s_syncModel)
             {
-                if (State.Invalid == this.ViewRecPlayViewModelState)
+                if (State.ViewRecPlayerNotCreatedState == this.ViewRecPlayViewModelState)
                 {
                     return;
                 }
@@ -151,7 +151,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug("Enter EventDispatcher_CasRestrictionCleared", "[VM:Event]");
             lock (MainWindowViewModel.s_syncModel)
             {
-                if (State.Invalid == this.ViewRecPlayViewModelState)
+                if (State.ViewRecPlayerNotCreatedState == this.ViewRecPlayViewModelState)
                 {
                     return;
                 }
@@ -196,7 +196,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             lock (MainWindowViewModel.s_syncModel)
             {
-                if (State.Invalid == this.ViewRecPlayViewModelState)
+                if (State.ViewRecPlayerNotCreatedState == this.ViewRecPlayViewModelState)
                 {
                     AppTrace.Debug("EventDispatcher_StartRecord:Invalid state, state=" + this.ViewRecPlayViewModelState, "[VM:Event]");
                     return;
@@ -473,7 +473,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             lock (MainWindowViewModel.s_syncModel)
             {
-                if (State.Invalid == this.ViewRecPlayViewModelState)
+                if (State.ViewRecPlayerNotCreatedState == this.ViewRecPlayViewModelState)
                 {
                     // ViewRecPlayViewModelが存在しないので、録画停止を禁止する。 
                     AppTrace.Debug("EventDispatcher_StopRecord:Invalid state, state=" + this.ViewRecPlayViewModelState, "[VM:Event]");
@@ -716,7 +716,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             lock (MainWindowViewModel.s_syncModel)
             {
-                if (State.Invalid == this.ViewRecPlayViewModelState)
+                if (State.ViewRecPlayerNotCreatedState == this.ViewRecPlayViewModelState)
                 {
                     // ViewRecPlayViewModelが存在しないので、録画停止を禁止する。 
                     return;
