@@ -221,6 +221,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // モデルの初期化
                 LayerManager layerManager = LayerManager.GetInstance();
+                m_initParameter = initParameter;
 
                 // The model's app events go to EventDispatcher. This handler is added each time
                 // Initialize runs, and OnDispose shown here does not remove it.

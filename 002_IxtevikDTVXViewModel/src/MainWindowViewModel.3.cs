@@ -93,7 +93,7 @@ namespace Ixtevik.DTV_X.ViewModel
                             if (3 * 60 < timeSpan.TotalMinutes)
                             {
                                 Ixtevik.Tracer.AppTrace.Debug("CanFinishApplication: 番組中止の予約あり, 録画停止前, 時間差(分)=" + timeSpan.TotalMinutes, CATEGORY);
-                                tabViewModel.StopRecord(this);
+                                tabViewModel.StopRecord(true);
                                 Ixtevik.Tracer.AppTrace.Debug("CanFinishApplication: 番組中止の予約あり, 録画停止後", CATEGORY);
                             }
                             else
@@ -852,7 +852,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     else
                     {
                         // ダイジェスト再生検出
-                        err = Model.LayerManager.GetInstance().IDetect.DetectDigestInterval(contentId, (byte)DigestConstraint.DiscardCmScene, digestTime, out intervalsListModel);
+                        err = Model.LayerManager.GetInstance().IDetect.DetectDigestInterval(contentId, (byte)DigestConstraint.DiscardCmScene, (uint)digestTime.TotalSeconds, out intervalsListModel);
                         // The same dialog and ExtractFailed result are used when digest detection
                         // reports ExtractFailed.
                         if (err == (int)AppResult.ExtractFailed)

@@ -496,7 +496,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug("TabViewModelState : " + tabViewModel.TabViewModelState , CATEGORY);
                 // Tabs in the NotSet state are skipped and do not count as failures. The first
                 // real failure stops the loop.
-                if(tabViewModel.TabViewModelState!=TabViewModelState.NotSet)
+                if(tabViewModel.TabViewModelState!=TabViewModel.State.IdleState)
                 {
                     int errDownMix = tabViewModel.SetDownMix(isDownMix);
                     if (errDownMix != (int)ModelError.ALL_SUCCEEDED)

@@ -245,11 +245,11 @@ namespace Ixtevik.DTV_X.ViewModel
             Tracer.AppTrace.Debug("Enter StartUpForReservation", "[VM:Boot]");
 
             int errSDKActivate = SDKActivate(
-                isStartUpForReservation:false,
-                isAppliedCOMSettings:null,
-                isSearchCommonAntenna:false,
-                isVerifyByScan:false,
-                isTunerlessErrorDisable: false
+                isOfflineStart:false,
+                wifiRouterSetting:null,
+                isShowMessageSdkInitializing:false,
+                isShowMessageWifiSetupFail:false,
+                isReactivateAtTunerlessMode: false
                 );
             if (errSDKActivate != PixResult.EDTV_SUCCESS)
             {
@@ -847,9 +847,9 @@ namespace Ixtevik.DTV_X.ViewModel
                 // disposal is treated as a return from reservation access mode.
                 LayerManager.GetInstance().IsBoardPowerStatusError = false;
 
-                if (this.uy != null)
+                if (this.AppRebooted != null)
                 {
-                    this.uy(this, EventArgs.Empty);
+                    this.AppRebooted(this, EventArgs.Empty);
                 }
             }
 

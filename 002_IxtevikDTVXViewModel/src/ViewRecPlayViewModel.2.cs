@@ -6,7 +6,6 @@ using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.Tracer;
 using System;
-using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace Ixtevik.DTV_X.ViewModel

@@ -38,5 +38,25 @@ namespace Ixtevik.DTV_X.Model
 
 		[DllImport("winmm.dll")]
 		public static extern int waveOutGetVolume(IntPtr hwo, out uint dwVolume);
+
+		public const uint WAIT_OBJECT_0 = 0x00000000;
+		public const uint WAIT_TIMEOUT = 0x00000102;
+
+		[DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+		public static extern IntPtr CreateEvent(IntPtr lpEventAttributes, bool bManualReset, bool bInitialState, string lpName);
+
+		[DllImport("kernel32.dll", SetLastError = true)]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		public static extern bool ResetEvent(IntPtr hEvent);
+
+		[DllImport("kernel32.dll", SetLastError = true)]
+		public static extern uint WaitForMultipleObjects(uint nCount, IntPtr[] lpHandles, bool bWaitAll, uint dwMilliseconds);
+
+		/// <summary>EnumChildWindows が子ウィンドウごとに呼ぶ (false で列挙を止める)</summary>
+		public delegate bool EnumWindowsProc(IntPtr hWnd, int lParam);
+
+		[DllImport("user32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		public static extern bool EnumChildWindows(IntPtr hWndParent, EnumWindowsProc lpEnumFunc, int lParam);
 	}
 }
