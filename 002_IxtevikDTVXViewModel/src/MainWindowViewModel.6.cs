@@ -755,9 +755,9 @@ namespace Ixtevik.DTV_X.ViewModel
             Task.Run(() =>
             {
                 this.StartApplicationPreferMode(
-                    isTunerlessMode: false,
-                    isVerifyByScan: false,
-                    preferWorkspace: PreferWorkspace.CasContractInfo
+                    isShowMessageSdkInitializing: false,
+                    isShowMessageWifiSetupFail: false,
+                    space: PreferWorkspace.CasContractInfo
                     );
             });
 
@@ -835,7 +835,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // SDKが上がっていないことを示すフラグがONならリブートを実行
-            if(this.CanRebootSTVX() && this.RebootSTVX(false) )
+            if(this.CanRebootSTVX() && RebootSTVX(false) )
             {
                 if ( LayerManager.GetInstance().IsBoardPowerStatusError == false )
                 {

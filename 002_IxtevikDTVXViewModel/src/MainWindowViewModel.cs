@@ -210,10 +210,10 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <param name="e"></param>
         private void OnShowWindowChanged(ShowWindowChangedEventArgs e)
         {
-            // Any show-type change clears the go-to-tray error flag. Hide and FinishApp keep it,
+            // Any show-type change clears the go-to-tray error flag. TaskTray and FinishApp keep it,
             // so the tray state survives those.
             if (e != null &&
-                e.WindowMode != ShowWindowChangedEventArgs.ShowWindowMode.Hide &&
+                e.WindowMode != ShowWindowChangedEventArgs.ShowWindowMode.TaskTray &&
                 e.WindowMode != ShowWindowChangedEventArgs.ShowWindowMode.FinishApp)
             {
                 m_isErrorOccurredGoToTaskTray = false;

@@ -328,6 +328,76 @@ namespace Ixtevik.DTV_X.ViewModel
             get { return m_viewRecPlayViewModel != null && m_viewRecPlayViewModel.ViewRecPlayViewModelState == ViewRecPlayViewModel.State.PreviewState; }
         }
 
+        public bool IsLiveRecording
+        {
+            get { return m_state == State.LiveRecordState || m_state == State.LiveReserveRecordState; }
+        }
+
+        #endregion
+
+        #region 今のプレーヤの出力 (View が結び付ける)
+
+        public int Volume
+        {
+            get { return CurrentPlayViewModel.Volume; }
+            set { CurrentPlayViewModel.Volume = value; OnPropertyChanged("Volume"); }
+        }
+
+        public bool IsMute
+        {
+            get { return CurrentPlayViewModel.IsMute; }
+            set { CurrentPlayViewModel.IsMute = value; OnPropertyChanged("IsMute"); }
+        }
+
+        public VideoWideModeType VideoWideModeType
+        {
+            get { return CurrentPlayViewModel.VideoWideModeType; }
+            set { CurrentPlayViewModel.VideoWideModeType = value; OnPropertyChanged("VideoWideModeType"); }
+        }
+
+        public List<SubtitleType> Subtitles
+        {
+            get { return CurrentPlayViewModel.Subtitles; }
+        }
+
+        public SubtitleType ActiveSubtitle
+        {
+            get { return CurrentPlayViewModel.ActiveSubtitle; }
+            set { CurrentPlayViewModel.ActiveSubtitle = value; }
+        }
+
+        public List<AudioTypeInfo> AudioTypeInfos
+        {
+            get { return CurrentPlayViewModel.AudioTypeInfos; }
+        }
+
+        public AudioTypeInfo ActiveAudioTypeInfo
+        {
+            get { return CurrentPlayViewModel.ActiveAudioTypeInfo; }
+            set { CurrentPlayViewModel.ActiveAudioTypeInfo = value; }
+        }
+
+        public List<byte> VideoComponentTags
+        {
+            get { return CurrentPlayViewModel.VideoComponentTags; }
+        }
+
+        public byte ActiveVideoComponentTag
+        {
+            get { return CurrentPlayViewModel.ActiveVideoComponentTag; }
+            set { CurrentPlayViewModel.ActiveVideoComponentTag = value; }
+        }
+
+        /// <summary>データ放送のキーを今のプレーヤに送る</summary>
+        public int SetBmlKey(BmlKeyCode bmlKeyCode, bool isKeyDown)
+        {
+            if (IsPlaying || m_viewRecPlayViewModel == null)
+            {
+                return m_filePlayViewModel.SetBmlKey(bmlKeyCode, isKeyDown);
+            }
+            return m_viewRecPlayViewModel.SetBmlKey(bmlKeyCode, isKeyDown);
+        }
+
         #endregion
 
         #region コマンド
