@@ -582,7 +582,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowPreviewMode(broadcastingType, serviceId, isFullscreen);
                 ShowConfirmPxDMSConfigDialog();
@@ -614,7 +614,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationPreferMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowChangedEventArgs args = new ShowWindowChangedEventArgs();
                 args.WindowMode = ShowWindowChangedEventArgs.ShowWindowMode.Prefer;
@@ -650,7 +650,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationFilePlayMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowFilePlayMode(contentId, resumePlay, type);
                 ShowConfirmPxDMSConfigDialog();
@@ -678,7 +678,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationHomeOfflineMode - SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowHomeAndMain();
                 ShowConfirmPxDMSConfigDialog();
@@ -710,7 +710,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationContentsListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowContentsList();
                 ShowConfirmPxDMSConfigDialog();
@@ -735,7 +735,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationiEPGReservation_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowIEPGReservation(path);
                 ShowConfirmPxDMSConfigDialog();
@@ -763,7 +763,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug("StartApplicationProgramListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowProgramList();
                 ShowConfirmPxDMSConfigDialog();
@@ -787,7 +787,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationReserveListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowReservationList();
                 ShowConfirmPxDMSConfigDialog();
@@ -812,7 +812,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationReserveListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowSearchList();
                 ShowConfirmPxDMSConfigDialog();
@@ -832,7 +832,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug($"StartApplicationToStartDMSRecord_SDKActive_result: {result}", CATEGORY);
 
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowToStartDMSRecord(broadcastingType, serviceId);
                 // The DMS config dialog is only offered when the record window opened without
@@ -864,7 +864,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug($"StartApplicationToStartLiveRecord_SDKActive_result: {result}", CATEGORY);
 
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowToStartLiveRecord(broadcastingType, serviceId, eventId);
             }

@@ -28,7 +28,8 @@ namespace Ixtevik.DTV_X.ViewModel
         #region SDK の起動・停止
 
         /// <summary>
-        /// SDK を起動する (起動済みなら何もしない。チューナーレスで起動していれば、指定により起動し直す)
+        /// SDK を起動する。起動済みなら EDTV_ALREADY_INITIALIZED (チューナーレスで起動していれば、指定により起動し直す)、
+        /// 起動を始めたら EDTV_SUCCESS (画面は初期化完了の後)
         /// </summary>
         /// <param name="isOfflineStart">本体に接続できないまま (オフラインで) 起動する</param>
         /// <param name="wifiRouterSetting">接続するルーターの設定 (null: 前回のまま)</param>
@@ -65,9 +66,10 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 if (layerManager.IsSdkInitialized)
                 {
+                    // 起動済み: 呼び出し元はすぐ画面を出す
                     if (!(isReactivateAtTunerlessMode && IsTunerlessMode))
                     {
-                        return PixResult.EDTV_SUCCESS;
+                        return PixResult.EDTV_ALREADY_INITIALIZED;
                     }
                     int errInactivate = layerManager.Inactivate();
                     if (!PixResult.IsSuccess(errInactivate))
@@ -77,11 +79,8 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                 }
 
+                // 起動を始めた (EDTV_SUCCESS): 画面は初期化完了 (InitializeComplete) の後に出す
                 int result = layerManager.Activate(initParameter);
-                if (result == PixResult.EDTV_ALREADY_INITIALIZED)
-                {
-                    result = PixResult.EDTV_SUCCESS;
-                }
                 if (PixResult.IsSuccess(result) && isShowMessageSdkInitializing)
                 {
                     // チューナーの起動に時間がかかる場合があるのでその旨を表示する
@@ -356,6 +355,31 @@ namespace Ixtevik.DTV_X.ViewModel
                 return (int)ModelError.SLC_OTHER_ERR;
             }
             return tab.StartPreview(channelServiceId, howToSkipChannelAtServiceSuspend);
+        }
+
+        /// <summary>
+        /// 今のタブで視聴する。サービスの指定がなく放送波だけが変わるときは、その放送波で最後に見たチャンネル
+        /// </summary>
+        public int StartPreview(uint channelServiceId, HowToSkipChannelAtServiceSuspend howToSkipChannelAtServiceSuspend,
+            bool isAssignedServiceId, BroadcastingType changeBroadcastingType)
+        {
+            TabViewModel tab = TabViewModel;
+            if (tab == null)
+            {
+                return (int)ModelError.SLC_OTHER_ERR;
+            }
+            if (!isAssignedServiceId && changeBroadcastingType != BroadcastingType.Other && tab.ViewRecPlayViewModel != null)
+            {
+                ChannelInfo lastChannel;
+                int result = tab.ViewRecPlayViewModel.GetLastChannel(changeBroadcastingType, out lastChannel);
+                if (!PixResult.IsSuccess(result) || lastChannel == null)
+                {
+                    AppTrace.Debug("StartPreview: GetLastChannel=" + result + ", broadcastingType=" + changeBroadcastingType, CATEGORY);
+                    return PixResult.IsSuccess(result) ? (int)ModelError.SLC_LASTVIEW_CH_INVALID : result;
+                }
+                channelServiceId = lastChannel.ChannelServiceId;
+            }
+            return StartPreview(channelServiceId, howToSkipChannelAtServiceSuspend);
         }
 
         /// <summary>
