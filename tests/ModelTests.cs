@@ -34,8 +34,9 @@ public sealed class ModelSession : IDisposable
     public readonly LayerManager Model;
     public readonly int InitializeResult;
 
-    public ModelSession(int tuners = 2, bool detached = false, bool isSlave = false, string support = "TR BS CS")
+    public ModelSession(int tuners = 2, bool detached = false, bool isSlave = false, string support = "TR BS CS", string dataFile = null)
     {
+        file = dataFile ?? file;
         File.WriteAllText(file, string.Format(Data, tuners, detached ? "Detached='true'" : "", support));
         Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", file);
         Model = NewProcess();
@@ -69,7 +70,19 @@ public sealed class ModelSession : IDisposable
         throw new TimeoutException(appEvent.ToString());
     }
 
+    public string DataFile { get { return file; } }
+
     public void Dispose()
+    {
+        Stop();
+        File.Delete(file);
+        File.Delete(Path.ChangeExtension(file, ".reservations.xml"));
+    }
+
+    /// <summary>
+    /// Stops the model as the process's end does; the data file and the receiver's reservation file stay
+    /// </summary>
+    public void Stop()
     {
         // AppSettingController sets up the antenna on a pool thread when it is made (and writes the
         // settings store there); give it time to finish before the store goes to the next test.
@@ -78,7 +91,6 @@ public sealed class ModelSession : IDisposable
         // A session stopped before its SDK came up still releases it, so the next session can start.
         Model.SdkDispose();
         Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", null);
-        File.Delete(file);
     }
 }
 
@@ -478,6 +490,34 @@ public class ModelTests
             uint pastId;
             Assert.Equal(PixResult.E_PIXERROR_INVALID_ENDTIME, reserve.SetTimerReservation(AppReservationType.TimerRecord, channels[0].ChannelServiceId,
                 DateTime.Now.AddHours(-2), TimeSpan.FromHours(1), AppRepeatType.Once, RecordMode.DR, false, "past", false, 0, out pastId));
+        }
+    }
+
+    [Fact]
+    public void AReservationSetInOneStartIsThereAfterANewStart()
+    {
+        DateTime start = DateTime.Today.AddDays(1).AddHours(22);
+        uint id;
+        var first = Start();
+        try
+        {
+            var channels = Scan(first, BroadcastTypes.TR, AreaCode.Tokyo);
+            Assert.Equal(PixResult.EDTV_SUCCESS, first.Model.IReserve.SetTimerReservation(AppReservationType.TimerRecord, channels[0].ChannelServiceId,
+                start, TimeSpan.FromMinutes(30), AppRepeatType.Once, RecordMode.DR, false, "kept", false, 0, out id));
+            first.WaitFor(AppEvent.ReservationAdd);
+        }
+        finally
+        {
+            first.Stop();
+        }
+
+        using (var second = new ModelSession(dataFile: first.DataFile))
+        {
+            second.WaitFor(AppEvent.InitializeComplete);
+            ReservationInfoEx info;
+            Assert.Equal(PixResult.EDTV_SUCCESS, second.Model.IReserve.GetReservationInfo(id, out info));
+            Assert.Equal(start, info.StartTime);
+            Assert.Equal("kept", info.Title);
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the receiver hardware and the native DTV SDK under the Ixtevik.DigitalTV
 // interfaces: one simulated receiver per SdkRoot. It keeps devices, channels, programmes,
-// reservations, contents, partitions and settings in memory, takes what it receives and holds
+// reservations (also in a file: ReservationFile.cs), contents, partitions and settings in memory, takes what it receives and holds
 // (devices, partitions and their recordings) from its data file (ReceiverData) and raises the SDK events, in order, on its own event thread.
 using System;
 using System.Collections.Concurrent;
@@ -116,6 +116,8 @@ namespace Ixtevik.DigitalTV.Stub
                 mailId++;
             }
 
+            LoadReservations(ReceiverData.FilePath);
+
             this.eventThread = new Thread(RaiseEvents);
             this.eventThread.IsBackground = true;
             this.eventThread.Name = "DtvEvent";
@@ -150,6 +152,11 @@ namespace Ixtevik.DigitalTV.Stub
         /// </summary>
         public void Raise(DtvEvent dtvEvent, params object[] args)
         {
+            if (dtvEvent == DtvEvent.RESERVATION_ADDED || dtvEvent == DtvEvent.RESERVATION_UPDATED || dtvEvent == DtvEvent.RESERVATION_DELETED)
+            {
+                // Each change of a reservation raises one of these: the reservation file follows it
+                SaveReservations();
+            }
             if (!events.IsAddingCompleted)
             {
                 events.Add(new DtvEventArgs(dtvEvent, Array.AsReadOnly(args)));
