@@ -1432,7 +1432,7 @@ namespace Ixtevik.DTV_X.ViewModel
             autoRecordList = new List<ContentMetadata>();
 
             // SDKからRecordInfoのリストを取得
-            List<RecordInfo> recordInfoList = new List<RecordInfo>();
+            List<Model.RecordInfo> recordInfoList = new List<Model.RecordInfo>();
             // 日時の昇順にソート
             Collection<SortItem> sortItems = new Collection<SortItem>();
             SortItem sortItem = new SortItem();

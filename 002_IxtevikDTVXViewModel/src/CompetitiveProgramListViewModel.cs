@@ -399,7 +399,7 @@ namespace Ixtevik.DTV_X.ViewModel
 					return new List<ChannelInfo>() ;
 				}
 
-				if ( !PixResult.IsSuccess( iLayer.IProgram.GetServiceList( out List<ChannelInfo> chanInfos , false ) ) )
+				if ( !PixResult.IsSuccess( iLayer.IProgram.GetServiceList( out List<ChannelInfo> chanInfos ) ) )
 				{
 					return new List<ChannelInfo>() ;
 				}

@@ -667,7 +667,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
                     // 編集状態取得
-                    RecordInfo recordInfo = null;
+                    Model.RecordInfo recordInfo = null;
                     int errGetRecordDetailInfo = LayerManager.GetInstance().IContent.GetRecordDetailInfo(m_contentIdForEdit, out recordInfo);
                     if (!PixResult.IsSuccess(errGetRecordDetailInfo) || recordInfo == null)
                     {

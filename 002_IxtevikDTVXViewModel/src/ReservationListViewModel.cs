@@ -583,7 +583,7 @@ namespace Ixtevik.DTV_X.ViewModel
             List<ChannelInfo> channelServiceList;
             // One service-list fetch serves every entry in the loop. This avoids one channel query
             // per reservation.
-            int result = LayerManager.GetInstance().IProgram.GetServiceList(out channelServiceList, false);
+            int result = LayerManager.GetInstance().IProgram.GetServiceList(out channelServiceList);
             if (!PixResult.IsSuccess(result))
             {
                 AppTrace.Debug("GetDetailInfoinContentMetadataList : GetServiceList returned " + result.ToString(), CATEGORY);
@@ -875,7 +875,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 IReserve reserve = LayerManager.GetInstance().IReserve;
                 // The SDK call runs under the model lock. The error dialogs below are shown after
                 // the lock has been released.
-                result = reserve.SetTimerReservation(appReservationType, channelServiceId, startTime, duration, repeatType, recordMode, isDetachable, title, trackEvent, out reservationId);
+                result = reserve.SetTimerReservation(appReservationType, channelServiceId, startTime, duration, repeatType, recordMode, isDetachable, title, trackEvent, 0, out reservationId);
             }
 
             // Each SDK error maps to its own dialog. Every code that is not listed falls into the
@@ -3757,7 +3757,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug("EventDispatcher_RecordEventRelay: deviceId=" + deviceId + ", previousContentId=" + previousContentId + ", nextContentId=" + nextContentId + ", timeEventRelayOccured=" + timeEventRelayOccured + ", targetChannelSeviceId=" + targetChannelSeviceId, "[VM:Event]");
 
-            RecordInfo recordInfo = null;
+            Model.RecordInfo recordInfo = null;
             result = LayerManager.GetInstance().IContent.GetRecordDetailInfo(nextContentId, out recordInfo);
             if (result != PixResult.EDTV_SUCCESS)
             {
@@ -4037,7 +4037,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 AppTrace.Debug("EventDispatcher_StopRecord: deviceId=" + deviceId + ", contentId=" + contentId, CATEGORY);
 
-                RecordInfo recordInfo = null;
+                Model.RecordInfo recordInfo = null;
                 result = LayerManager.GetInstance().IContent.GetRecordDetailInfo(contentId, out recordInfo);
                 if (result != PixResult.EDTV_SUCCESS)
                 {

@@ -344,7 +344,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 List<ChannelInfo> channelInfoList;
                 // The return code is not checked; the service list is assumed non-null for the
                 // copy below.
-                LayerManager.GetInstance().IProgram.GetServiceList(out channelInfoList, false);
+                LayerManager.GetInstance().IProgram.GetServiceList(out channelInfoList);
 
                 List<ChannelInfo> allServiceList = new List<ChannelInfo>(channelInfoList);
                 List<ChannelInfo> searchTrList = new List<ChannelInfo>();

@@ -1308,7 +1308,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             try
             {
                 List<Ixtevik.DigitalTV.ChannelInfo> channelInfoList;
-                int result = LayerManager.GetInstance().IProgram.GetServiceList(out channelInfoList, false);
+                int result = LayerManager.GetInstance().IProgram.GetServiceList(out channelInfoList);
                 if (result == 0 && channelInfoList != null)
                 {
                     Ixtevik.DigitalTV.ChannelInfo targetChannelInfo = channelInfoList.Find(c => c.ServiceName != null && c.ServiceName.Equals(station.ServiceName) && c.ServiceId == station.ServiceId);
