@@ -1,9 +1,73 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Xunit;
+
+/// <summary>
+/// Starts the simulated receiver over a data file of the test's own (named by the
+/// IXTEVIK_DTV_DATA setting) and collects the events it raises.
+/// </summary>
+public sealed class SimulatedReceiver : IDisposable
+{
+    const string Data = @"<Receiver>
+  <Device UniqueId='B1' Tuners='2' SupportBroadcast='TR BS' />
+  <Channel BroadcastType='TR' Area='Tokyo' PhysicalChannel='27' ServiceId='1024' ServiceType='TV' DigitalNumber='11' Signal='3100' Name='Tokyo One' />
+</Receiver>";
+
+    readonly string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+    public readonly BlockingCollection<DtvEventArgs> Events = new BlockingCollection<DtvEventArgs>();
+    public readonly SdkRoot Root;
+
+    public SimulatedReceiver()
+    {
+        File.WriteAllText(file, Data);
+        Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", file);
+        try
+        {
+            Root = SdkRoot.Initialize((sender, e) => Events.Add(e), false, new InitParameter());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("IXTEVIK_DTV_DATA", null);
+        }
+    }
+
+    /// <summary>
+    /// Skips events until the one asked for; fails after five seconds
+    /// </summary>
+    public DtvEventArgs WaitFor(DtvEvent dtvEvent)
+    {
+        DtvEventArgs e;
+        while (Events.TryTake(out e, 5000))
+        {
+            if (e.DtvEvent == dtvEvent)
+            {
+                return e;
+            }
+        }
+        throw new TimeoutException(dtvEvent.ToString());
+    }
+
+    public ReadOnlyCollection<ChannelInfo> Scan(BroadcastTypes types, AreaCode area)
+    {
+        IChannelScanControl scan;
+        Root.GetIDeviceControl().CreateChannelScanDevice(1, out scan);
+        scan.StartChannelScan(types, area, true);
+        WaitFor(DtvEvent.CHANNEL_SCAN_COMPLETE);
+        Root.GetIDeviceControl().DeleteDevice(1);
+        return Root.GetIProgramControl().GetServiceList(types);
+    }
+
+    public void Dispose()
+    {
+        Root.Dispose();
+        File.Delete(file);
+    }
+}
 
 public class DigitalTvIntervalListTests
 {
@@ -117,9 +181,9 @@ public class DigitalTvEditorBridgeTests
             config.RegisterPartition(config.SearchPartition()[0].Path[0]);
             IOutputControl output; IChannelControl tuner; IRecordControl record; ICasControl cas;
             receiver.Root.GetIDeviceControl().CreatePreviewRecordDevice(2, new OutputParameter(new IntPtr(1)), out output, out tuner, out record, out cas);
-            uint contentId = record.StartRecord(channel.ChannelServiceId);
+            uint contentId = record.StartRecord(channel.ChannelServiceId, ServiceType.TV, false);
             record.StopRecord();
-            uint longId = record.StartRecord(channel.ChannelServiceId);
+            uint longId = record.StartRecord(channel.ChannelServiceId, ServiceType.TV, false);
             System.Threading.Thread.Sleep(4100);
             record.StopRecord();
             var extract = editor.GetIExtractControl();

@@ -2725,11 +2725,11 @@ namespace Ixtevik.DTV_X.ViewModel
                 DigitalTV.Type.SearchDirection searchWay = DigitalTV.Type.SearchDirection.Current;
                 if (isNext)
                 {
-                    searchWay = DigitalTV.Type.SearchDirection.ToAfter;
+                    searchWay = DigitalTV.Type.SearchDirection.Next;
                 }
                 else
                 {
-                    searchWay = DigitalTV.Type.SearchDirection.ToBack;
+                    searchWay = DigitalTV.Type.SearchDirection.Previous;
                 }
 
                 // The SDK searches relative to the current position, in the given direction.
@@ -3508,7 +3508,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
                     //コンテンツ状態更新
-                    IxtevikModel.ContentState contentState = IxtevikModel.LayerManager.GetInstance().IContent.GetContentState(contentId);
+                    DigitalTV.ContentState contentState = IxtevikModel.LayerManager.GetInstance().IContent.GetContentState(contentId);
                     if (contentState != null)
                     {
                         result.UpdateContentMetadata(contentState);
@@ -4404,7 +4404,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     return;
                 }
 
-                IxtevikModel.ContentState retState = 
+                DigitalTV.ContentState retState = 
                     IxtevikModel.LayerManager.GetInstance().IContent.GetContentState(m_contentMetadata.ContentId);
                 if (retState != null)
                 {
@@ -4483,7 +4483,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         return;
                     }
 
-                    IxtevikModel.ContentState retState = 
+                    DigitalTV.ContentState retState = 
                         IxtevikModel.LayerManager.GetInstance().IContent.GetContentState(m_contentMetadata.ContentId);
                     if (retState != null)
                     {

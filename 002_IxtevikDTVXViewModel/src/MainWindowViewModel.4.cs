@@ -45,7 +45,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!layerMgr.IsSdkInitialized)
                 {
                     AppTrace.Debug($"DeleteFeatureValue({contentId}):SDK isn't initialized", "[VM:Extract]");
-                    return PixResult.E_COMMON_SYSTEMERROR;
+                    return AppConst.kProcFailed;
                 }
 
                 // 抽出状態取得
@@ -70,7 +70,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!PixResult.IsSuccess(result))
                 {
                     AppTrace.Debug($"DeleteFeatureValue({contentId}):failed. IExtract.DeleteFeatureValue result ={result}", "[VM:Extract]");
-                    return PixResult.E_COMMON_SYSTEMERROR;
+                    return AppConst.kProcFailed;
                 }
 
                 // DBの特徴量抽出状態更新
@@ -78,7 +78,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!PixResult.IsSuccess(result))
                 {
                     AppTrace.Debug($"DeleteFeatureValue :failed result={result}", "[VM:Extract]");
-                    return PixResult.E_COMMON_SYSTEMERROR;
+                    return AppConst.kProcFailed;
                 }
 
                 return PixResult.EDTV_SUCCESS;
@@ -243,7 +243,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <param name="id">MessageID</param>
         /// <param name="dialogType">DialogType(OKCancel(OK/Cancel),OK(OK),CancelOnly(Cancel only))</param>
         /// <param name="userInfo">lastUpdate(string)</param>
-        public DialogViewModel CreateDialog(MessageID id, DialogType dialogType, object[] userInfo)
+        public DialogViewModel CreateDialog(MessageID id, DialogType dialogType, object[] userInfo = null)
         {
             // The short form always checks for duplicates, so a second dialog with the same
             // MessageID is not created.

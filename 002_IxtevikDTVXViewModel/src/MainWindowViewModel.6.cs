@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Automation.Peers;
-using System.Windows.Forms;
 using System.Threading.Tasks;
 
 using Ixtevik.Tracer;
@@ -836,7 +835,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // SDKが上がっていないことを示すフラグがONならリブートを実行
-            if(this.CanRebootSTVX() && this.RebootSTVX(false) )
+            if(this.CanRebootSTVX() && RebootSTVX(false) )
             {
                 if ( LayerManager.GetInstance().IsBoardPowerStatusError == false )
                 {

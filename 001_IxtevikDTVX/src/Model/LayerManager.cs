@@ -666,6 +666,21 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
+		/// 予約で録画を始めたコンテンツに予約の画質と録画中を記録する (視聴中の録画は ViewRecPlayer が記録する)
+		/// </summary>
+		private void StoreReservationRecording(uint contentId)
+		{
+			RecordInfo record;
+			ReservationInfoEx reservation;
+			if (m_content != null && m_reservation != null && PixResult.IsSuccess(m_content.GetRecordDetailInfo(contentId, out record))
+				&& PixResult.IsSuccess(m_reservation.GetReservationInfo(record.Metadata.ReservationId, out reservation)))
+			{
+				ContentController.SetDBValue(contentId, Record.RecordMode, (int)reservation.RecordMode);
+				ContentController.SetDBValue(contentId, Record.IsRecording, true);
+			}
+		}
+
+		/// <summary>
 		/// アプリの終了が可能かどうか
 		/// </summary>
 		/// <param name="isexceptBackTask"></param>
@@ -743,9 +758,7 @@ namespace Ixtevik.DTV_X.Model
                 DeviceMode.Record,
                 DeviceMode.ChannelScan,
                 DeviceMode.Transcode,
-                DeviceMode.PreviewRecord,
-                DeviceMode.PreviewRecord,
-                DeviceMode.PreviewRecord};
+                DeviceMode.FilePlay};
 			}
 			else
 			{
@@ -756,12 +769,10 @@ namespace Ixtevik.DTV_X.Model
                 DeviceMode.Backup,
                 DeviceMode.Record,
                 DeviceMode.ChannelScan,
+                DeviceMode.FileTranscode,
+                DeviceMode.FileTranscodeMF,
                 DeviceMode.Transcode,
-                DeviceMode.Transcode,
-                DeviceMode.Transcode,
-                DeviceMode.PreviewRecord,
-                DeviceMode.PreviewRecord,
-                DeviceMode.PreviewRecord};
+                DeviceMode.FilePlay};
 			}
 
 			AppTrace.Debug("デバイス状態チェック 開始: isexceptBackTask = " + isexceptBackTask, "[M:boot]");
@@ -1331,10 +1342,12 @@ namespace Ixtevik.DTV_X.Model
 
 				case AppEvent.StartRecord:
 					AppTrace.Debug("LayerManager StartRecordイベント", "[M:event]");
+					StoreReservationRecording((uint)e.Args[1]);
 					break;
 
 				case AppEvent.StopRecord:
 					AppTrace.Debug("LayerManager StopRecordイベント", "[M:event]");
+					ContentController.SetDBValue((uint)e.Args[1], Record.IsRecording, false);
 					break;
 
 				case AppEvent.PrepareReservation:
