@@ -78,6 +78,7 @@ namespace Ixtevik.DTV_X.Model
 		void NotifyAudioVolumeChanged(int val, bool isMute);
 		int GetICommandParameter(out ICommandParameter parameter);
 		int SetICommandParameter(ICommandParameter parameter);
+		int SetICommandRecordingQualityParameter(RecordMode recordMode);
 		bool IsFocusProgramPopup { get; set; }
 		bool IsProgramThumbnailEnable { get; set; }
 	}
