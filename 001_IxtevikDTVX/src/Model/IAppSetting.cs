@@ -26,6 +26,7 @@ namespace Ixtevik.DTV_X.Model
 		IldbControl IldbControl { get; set; }
 		bool UseSbr { get; set; }
 		bool IsDateTimeAutoAdjust { get; set; }
+		AreaCode AreaCode { get; set; }
 		bool HavePassword();
 		bool IsCorrectPassword(uint password);
 		int SetNewPassword(uint oldPassword, uint newPassword);
