@@ -223,6 +223,11 @@ namespace Ixtevik.DTV_X.ViewModel
         private void CasContractInfoPreferViewModel_NotifyAppEvent(object sender, AppEventArgs e)
         {
             var appEvent = e.AppEvent;
+            if (appEvent == Types.AppEvent.CasStateChanged || appEvent == Types.AppEvent.CasError || appEvent == Types.AppEvent.CasContractUnknown)
+            {
+                // カードの状態が変わったので表示中の契約情報を読み直す (通知はモデルのスレッドから来る)
+                this.ReadSettings();
+            }
         }
 
         /// <summary>

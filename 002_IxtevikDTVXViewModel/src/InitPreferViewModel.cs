@@ -162,12 +162,11 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 AppTrace.Debug("利用中の録画番組あり", CATEGORY);
-                // A busy program blocks the reset only when its first partition matches one
-                // returned by SearchPartition. A busy program with no record parameter never
-                // blocks it.
+                // A busy program blocks the reset only when its partition matches one returned
+                // by SearchPartition.
                 foreach (PartitionInfo partitionInfo in LayerManager.GetInstance().IAppSetting.SearchPartition())
                 {
-                    if (recordingInfo.RecordParameter != null && partitionInfo.PartitionId == recordingInfo.RecordParameter.PartitionId1)
+                    if (partitionInfo.PartitionId == recordingInfo.Metadata.PartitionId)
                     {
                         CloseMessage();
                         AppTrace.Debug("利用中のパーティション: " + partitionInfo.Path, CATEGORY);

@@ -35,9 +35,6 @@ namespace Ixtevik.DTV_X.ViewModel {
         private PreferViewModel ()
             : base() {
             this.DisplayName = _displayName;
-            // スキャン中は進捗ページを表示する (スキャンはスキャンページのコマンドで始まる)
-            ScanPreferViewModel.GetInstance().StartScan += this.OnStartChannelScan;
-            ScanPreferViewModel.GetInstance().StopScan += this.OnStopChannelScan;
         }
 
         public static PreferViewModel GetInstance() {
@@ -58,8 +55,7 @@ namespace Ixtevik.DTV_X.ViewModel {
 
             // Cleanup placed here runs only on the first call; repeated calls skip it.
             if (!this.isDisposed) {
-                ScanPreferViewModel.GetInstance().StartScan -= this.OnStartChannelScan;
-                ScanPreferViewModel.GetInstance().StopScan -= this.OnStopChannelScan;
+                this.SubscribeChannelScan(false);
             }
 
             this.isDisposed = true;
@@ -126,6 +122,7 @@ namespace Ixtevik.DTV_X.ViewModel {
         /// </summary>
         public void show() {
             AppTrace.Debug("設定画面を開く", CATEGORY);
+            this.SubscribeChannelScan(true);
             foreach (PreferWorkspaceViewModel workspace in this.Workspaces) {
                 workspace.MainWindowViewModel = this.MainWindowViewModel;
                 workspace.IsSimplePrefer = false;
@@ -237,6 +234,7 @@ namespace Ixtevik.DTV_X.ViewModel {
         /// </summary>
         public void HandleClosed() {
             this.ShowWorkspace(null);
+            this.SubscribeChannelScan(false);
             this.IsVisible = false;
             this.CloseCommand.Execute(null);
         }
@@ -258,6 +256,19 @@ namespace Ixtevik.DTV_X.ViewModel {
             base.OnStopChannelScan(sender, e);
             if (this.SubWorkspace is ScanPreferProgressViewModel) {
                 this.InvokeOnDispatcher(() => this.ShowWorkspace(ScanPreferViewModel.GetInstance()));
+            }
+        }
+
+        /// <summary>
+        /// 設定画面を開いている間、スキャンページのスキャン開始・終了を受ける (スキャン中は進捗ページを表示する)
+        /// </summary>
+        private void SubscribeChannelScan(bool isSubscribe) {
+            ScanPreferViewModel scan = ScanPreferViewModel.GetInstance();
+            scan.StartScan -= this.OnStartChannelScan;
+            scan.StopScan -= this.OnStopChannelScan;
+            if (isSubscribe) {
+                scan.StartScan += this.OnStartChannelScan;
+                scan.StopScan += this.OnStopChannelScan;
             }
         }
 

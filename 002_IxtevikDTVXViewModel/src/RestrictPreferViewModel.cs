@@ -29,6 +29,9 @@ namespace Ixtevik.DTV_X.ViewModel
 			"視聴を制限する年齢を設定します。\n" +
 			"暗証番号を入力して[確定]ボタンをクリックしてください。";
 
+		// 変更を保存せずに別のページへ移るときの確認
+		private const string MSG13_20 = "視聴制限の設定が変更されています。変更を保存しますか？";
+
 		private static RestrictPreferViewModel _restrictPreferViewModel;
 
 		private uint _parentalLevel;

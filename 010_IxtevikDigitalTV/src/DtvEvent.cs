@@ -27,7 +27,7 @@ namespace Ixtevik.DigitalTV
         CHANNEL_SELECT_FAILED,
         /// <summary>Channel scan started (deviceId)</summary>
         CHANNEL_SCAN_START,
-        /// <summary>Channel scan progress (deviceId, percent)</summary>
+        /// <summary>Channel scan progress (deviceId, number of steps, steps done)</summary>
         CHANNEL_SCAN_PROGRESS,
         /// <summary>Channel scan ended (deviceId, number of channels found)</summary>
         CHANNEL_SCAN_COMPLETE,
@@ -35,7 +35,7 @@ namespace Ixtevik.DigitalTV
         CHANNEL_SCAN_ABORT,
         /// <summary>Programme scan started (deviceId)</summary>
         PROGRAM_SCAN_START,
-        /// <summary>Programme scan progress (deviceId, percent)</summary>
+        /// <summary>Programme scan progress (deviceId, number of steps, steps done)</summary>
         PROGRAM_SCAN_PROGRESS,
         /// <summary>Programme scan ended (deviceId, number of programmes stored)</summary>
         PROGRAM_SCAN_COMPLETE,

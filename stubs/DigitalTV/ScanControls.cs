@@ -77,7 +77,7 @@ namespace Ixtevik.DigitalTV.Stub
                             steps[i]();
                             if (progress.HasValue)
                             {
-                                receiver.Raise(progress.Value, deviceId, (uint)((i + 1) * 100 / steps.Count));
+                                receiver.Raise(progress.Value, deviceId, (uint)steps.Count, (uint)(i + 1));
                             }
                         }
                     }

@@ -94,5 +94,11 @@ namespace Ixtevik.DTV_X.Model
 			IMailControl control = m_mailControl;
 			return (control == null) ? AppConst.kProcSlaveNotSupport : SdkInvoker.Invoke("DeleteMail", () => control.DeleteMail(messageId));
 		}
+
+		public int ReadMessage(uint messageId)
+		{
+			IMailControl control = m_mailControl;
+			return (control == null) ? AppConst.kProcSlaveNotSupport : SdkInvoker.Invoke("ReadMail", () => control.ReadMail(messageId));
+		}
 	}
 }

@@ -14,5 +14,6 @@ namespace Ixtevik.DTV_X.Model
 		int GetBoardList(out List<BoardInfo> boardList);
 		int GetMessageList(out List<ReceiverMessage> messageList);
 		int DeleteMessage(uint messageId);
+		int ReadMessage(uint messageId);
 	}
 }
