@@ -191,7 +191,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     StartPreview();
                     break;
                     // デバイス使用状態変更。デバイスの使用状態を再度確認する。掲示板収集中だったら中断する。
-                case AppEvent.NotifyInUseChanged_Light:
+                case AppEvent.PrepareReservation:
                     {
                         // Only Idle (0) and Previewing (48) let collection continue. Every other
                         // device state aborts the scan and shows Reserving.
@@ -215,7 +215,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     break;
                 // チューナレスモード中
-                case AppEvent.NotifyStartTunerlessMode:
+                case AppEvent.DeviceRemoved:
                     // Viewing is not resumed here. Only the status shown changes.
                     m_boardStatus = BoardState.InTunerless;
                     OnPropertyChanged("BoardStatus");
@@ -441,20 +441,14 @@ namespace Ixtevik.DTV_X.ViewModel
             retDeviceState = 1;
 
             // ↓掲示板収集中か録画予約中か
-            if (deviceStateUseMode.ContainsValue(DeviceMode.MODE_RECSERVECHECK_WAIT) ||
-               deviceStateUseMode.ContainsValue(DeviceMode.MODE_PREPARE_RECORDING) ||
-               deviceStateUseMode.ContainsValue(DeviceMode.MODE_WAKEUP_RECORDING) ||
-               deviceStateUseMode.ContainsValue(DeviceMode.MODE_WAITING) ||
-               deviceStateUseMode.ContainsValue(DeviceMode.MODE_FUNCTIONTEST_TUNERLESS))
+            if (deviceStateUseMode.ContainsValue(DeviceMode.Record) ||
+               deviceStateUseMode.ContainsValue(DeviceMode.BackgroundRecord))
             {
                 useCount = 0;
                 foreach (var mode in deviceStateUseMode.Values)
                 {
-                    if (mode == DeviceMode.MODE_RECSERVECHECK_WAIT ||
-                       mode == DeviceMode.MODE_PREPARE_RECORDING ||
-                       mode == DeviceMode.MODE_WAKEUP_RECORDING ||
-                       mode == DeviceMode.MODE_WAITING ||
-                       mode == DeviceMode.MODE_FUNCTIONTEST_TUNERLESS)
+                    if (mode == DeviceMode.Record ||
+                       mode == DeviceMode.BackgroundRecord)
                     {
                         useCount++;
                     }

@@ -19,9 +19,9 @@ namespace Ixtevik.DTV_X.ViewModel
         /// </summary>
         private const string _prefaceADTV = "\n※BS/CS 4K 番組のダイジェスト再生には対応していません。";
         /// <summary>
-        /// 180 seconds is the starting value until the stored setting is read.
+        /// Short (the model's default) is the starting value until the stored setting is read.
         /// </summary>
-        private DigestPlaySetting m_digestSetting = DigestPlaySetting.Digest180Sec;
+        private DigestPlaySetting m_digestSetting = DigestPlaySetting.Short;
 
         /// <summary>
         /// コンストラクタ

@@ -224,11 +224,9 @@ namespace Ixtevik.DTV_X.ViewModel
             // 番組表に表示しない放送タイプのリストを作る
             List<ServiceType> unEpgServiceList = new List<ServiceType>
             {
-                ServiceType.Idle,   // ラジオチャンネル
-                ServiceType.IdleB10,    // ラジオチャンネル
-                ServiceType.IdleB21,    // ラジオチャンネル
-                ServiceType.IdleB22,    // ラジオチャンネル
-                ServiceType.IdleB23,    // ラジオチャンネル
+                ServiceType.Radio,   // ラジオチャンネル
+                ServiceType.TempRadio,    // ラジオチャンネル
+                ServiceType.PromotionRadio,    // ラジオチャンネル
             };
 
             // サービス一覧を得る

@@ -329,7 +329,7 @@ namespace Ixtevik.DTV_X.ViewModel
             MainWindowViewModel.StartApplication(isFirst: true);
             // Only for this destination is automatic programme-information collection on resume
             // turned off after first setup.
-            if (AppConfig.AppDestination == AppDestination.SbAppDest_DTV)
+            if (AppConfig.AppDestination == AppDestination.DigitalTvRestricted)
             {
                 // 初回設定完了時 番組情報自動収集 を False に変更
                 Ixtevik.Tracer.AppTrace.Debug("初回設定完了時 番組情報自動収集デフォルトをFalseに変更", "[V:Setting]");

@@ -52,7 +52,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// リモコンの再生スキップ方法
         /// </summary>
-        private SkipType m_skipType = SkipType.NextProgram;
+        private SkipType m_skipType = SkipType.Chapter;
 
         #endregion
 
@@ -208,7 +208,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // End-user builds never offer the remote skip choice, even when remote-control
                 // mode is enabled.
-                if (AppConfig.AppDestination.Equals(AppDestination.EndUser) == true)
+                if (AppConfig.AppDestination.Equals(AppDestination.Retail) == true)
                 {
                     return false;
                 }

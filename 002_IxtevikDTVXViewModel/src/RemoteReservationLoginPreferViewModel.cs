@@ -322,7 +322,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         // For stored settings, timed access with a null or empty time list is
                         // treated the same as the connection being off.
-                        if (iCommandParameter.AccessMode == ICommandAccessMode.UseTimeSetAccess)
+                        if (iCommandParameter.AccessMode == ICommandAccessMode.TimeSet)
                         {
                             // 指定時刻に接続する場合
                             timeSetTimeListbasedSetting = iCommandParameter.TimeSetTimeList;

@@ -732,20 +732,14 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // Find record mode.
-            if (deviceModes.ContainsValue(DeviceMode.Busy)
-                || deviceModes.ContainsValue(DeviceMode.Record)
-                || deviceModes.ContainsValue(DeviceMode.ConfirmRecord)
-                || deviceModes.ContainsValue(DeviceMode.ReserveRecord)
-                || deviceModes.ContainsValue(DeviceMode.AndRecord))
+            if (deviceModes.ContainsValue(DeviceMode.Record)
+                || deviceModes.ContainsValue(DeviceMode.BackgroundRecord))
             {
                 // 録画モードが含まれていたら録画中の数を数える
                 foreach (DeviceMode mode in deviceModes.Values)
                 {
-                    if (mode == DeviceMode.Busy
-                        || mode == DeviceMode.Record
-                        || mode == DeviceMode.ConfirmRecord
-                        || mode == DeviceMode.ReserveRecord
-                        || mode == DeviceMode.AndRecord)
+                    if (mode == DeviceMode.Record
+                        || mode == DeviceMode.BackgroundRecord)
                     {
                         deviceCount++;
                     }

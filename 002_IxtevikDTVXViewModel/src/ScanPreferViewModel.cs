@@ -56,6 +56,10 @@ namespace Ixtevik.DTV_X.ViewModel
         private const string MSG_SCAN_FAILED = "チャンネルスキャンに失敗しました。";
         private const string MSG_NO_CARD = "B-CASカードが確認できません。有料放送を視聴するには、B-CASカードの挿入状態を確認してください。";
 
+        /// <summary>次の放送波のスキャンを始め直す回数と間隔 (合わせて 1 秒)</summary>
+        private const int SCAN_RETRY_COUNT = 50;
+        private const int SCAN_RETRY_INTERVAL_MS = 20;
+
         private static ScanPreferViewModel s_scanPreferViewModel;
 
         private readonly object m_sync = new object();
@@ -341,6 +345,12 @@ namespace Ixtevik.DTV_X.ViewModel
             AreaCode areaCode = LayerManager.GetInstance().IAppSetting.AreaCode;
             AppTrace.Debug("チャンネルスキャン開始: " + type + ", " + areaCode, CATEGORY);
             int result = LayerManager.GetInstance().IScan.StartChannelScan(type, areaCode, true);
+            // 前の放送波のスキャンが終わり切る (完了通知の直後) まで少し待って始め直す
+            for (int retry = 0; result == AppResult.ALREADY_PROCESSING && retry < SCAN_RETRY_COUNT; retry++)
+            {
+                Thread.Sleep(SCAN_RETRY_INTERVAL_MS);
+                result = LayerManager.GetInstance().IScan.StartChannelScan(type, areaCode, true);
+            }
             if (!PixResult.IsSuccess(result))
             {
                 AppTrace.Error("StartChannelScan(" + type + "): " + result, CATEGORY);

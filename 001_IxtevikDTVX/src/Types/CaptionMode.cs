@@ -14,5 +14,8 @@ namespace Ixtevik.DTV_X.Types
 
 		/// <summary>ポップアップ表示 (保存値としては使わない)</summary>
 		Popup,
+
+		/// <summary>常に表示 (字幕・文字スーパーの設定画面では選べず、画面を開くと Enable に戻す)</summary>
+		ForcedOn,
 	}
 }
