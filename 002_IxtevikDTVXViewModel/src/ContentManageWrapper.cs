@@ -18,7 +18,6 @@ using Ixtevik.DTV_X.ViewModel.Utility;
 using Ixtevik.Tracer;
 using Ixtevik.WebSocket;
 using Ixtevik.WebSocket.Data;
-using Ixtevik.WebSocket.DTVAccess;
 using Convert = Ixtevik.DTV_X.ViewModel.Utility.Convert;
 
 namespace Ixtevik.DTV_X.ViewModel
@@ -1062,7 +1061,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // change. The state event is sent either way.
             if (ContentsListVM.UpdateContentState(contentId))
             {
-                DtvControl.OnContentUpdate(contentId, UpdateType.Change);
+                DTVAccess.DtvControl.OnContentUpdate(contentId, UpdateType.Change);
             }
             OnChapterEditorStateChanged(contentId, ProcessState.Terminated);
         }

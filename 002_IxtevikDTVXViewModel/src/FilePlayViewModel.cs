@@ -18,7 +18,6 @@ using DecodeMode = Ixtevik.DTV_X.Types.DecodeMode;
 using AppConfig = Ixtevik.DTV_X.Config.AppConfig;
 
 using Ixtevik.Tracer;
-using Ixtevik.WebSocket.DTVAccess;
 using Ixtevik.DigitalTV.Type;
 
 // ファイル再生ViewModelクラスを実装したファイルです。
@@ -889,7 +888,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (ApplicationMode.MainApplicationMode == this.m_tabViewModel.MainWindowViewModel.ApplicationMode)
             {
                 metadata.SetFileWatchedFlag(true);
-                DtvControl.OnContentUpdate(metadata.ContentId, Ixtevik.WebSocket.Data.UpdateType.FileWatched);
+                Ixtevik.WebSocket.DTVAccess.DtvControl.OnContentUpdate(metadata.ContentId, Ixtevik.WebSocket.Data.UpdateType.FileWatched);
             }
         }
 
@@ -3045,7 +3044,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                 }
 
-                DtvControl.OnFilePlayInfoUpdate(contentId, currentPosition, duration);
+                Ixtevik.WebSocket.DTVAccess.DtvControl.OnFilePlayInfoUpdate(contentId, currentPosition, duration);
             }
             catch (Exception e)
             {

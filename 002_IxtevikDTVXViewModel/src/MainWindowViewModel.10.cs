@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Ixtevik.Tracer;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.WebSocket.DTVAccess.DtvControl;
 
 namespace Ixtevik.DTV_X.ViewModel
 {
@@ -164,7 +163,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         string apError;
                         //録画停止・視聴停止のコマンド
-                        result = IContentManageControl.AbortMoveContents(out apError);
+                        result = Ixtevik.WebSocket.DTVAccess.DtvControl.IContentManageControl.AbortMoveContents(out apError);
                     }
                     else
                     {

@@ -12,7 +12,6 @@ using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.Tracer;
 using System.Threading;
-using Ixtevik.WebSocket.DTVAccess;
 
 #pragma warning restore 0414
 
@@ -671,9 +670,9 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (tabVM != null)
                 {
                     // programstandby 通知
-                    DtvControl.OnProgramStandby(tabVM.ContentMetadata.ContentId);
+                    Ixtevik.WebSocket.DTVAccess.DtvControl.OnProgramStandby(tabVM.ContentMetadata.ContentId);
 
-                    DtvControl.OnCurrentEventUpdate();
+                    Ixtevik.WebSocket.DTVAccess.DtvControl.OnCurrentEventUpdate();
                 }
             }
         }

@@ -12,7 +12,6 @@ using Ixtevik.DigitalTV.Type;
 using AppConfig = Ixtevik.DTV_X.Config.AppConfig;
 using Ixtevik.WebSocket;
 using Ixtevik.WebSocket.Data;
-using Ixtevik.WebSocket.DTVAccess.DtvControl;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.DB;
 
@@ -257,7 +256,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // Only in normal application mode is the external side told that resizing has begun.
             if (this.ApplicationMode == ApplicationMode.MainApplicationMode)
             {
-                IWindowControl.OnStartWindowSizeChanging();
+                DTVAccess.DtvControl.IWindowControl.OnStartWindowSizeChanging();
             }
         }
 
@@ -306,7 +305,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // A device is present again. The recording list is offered for reload only if
                     // its window is open.
-                    if (IWindowControl.IsOpenWindow(Ixtevik.WebSocket.Data.WindowType.RecList))
+                    if (DTVAccess.DtvControl.IWindowControl.IsOpenWindow(Ixtevik.WebSocket.Data.WindowType.RecList))
                     {
                         DialogViewModel dialogRecover = this.CreateDialog(MessageID.MSG09_40, DialogType.Yes_Modal);
                         if (dialogRecover != null)
@@ -911,7 +910,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     m_isContentMoving = value;
 
                     // The recording list window may not close while content is being moved.
-                    IWindowControl.SetCanClose(Ixtevik.WebSocket.Data.WindowType.RecList, !m_isContentMoving);
+                    DTVAccess.DtvControl.IWindowControl.SetCanClose(Ixtevik.WebSocket.Data.WindowType.RecList, !m_isContentMoving);
                     
                     // When moving ends, the DMS rewind dialog MSG14_11 is closed if it was
                     // created.

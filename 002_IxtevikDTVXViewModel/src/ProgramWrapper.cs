@@ -18,7 +18,6 @@ using Ixtevik.DTV_X.ViewModel.Utility;
 using Ixtevik.Tracer;
 using Ixtevik.WebSocket;
 using Ixtevik.WebSocket.Data;
-using Ixtevik.WebSocket.DTVAccess.DtvControl;
 using Convert = Ixtevik.DTV_X.ViewModel.Utility.Convert;
 
 namespace Ixtevik.DTV_X.ViewModel
@@ -28,7 +27,7 @@ namespace Ixtevik.DTV_X.ViewModel
     /// owns the recommendation cache, the list of programmes whose details could not be fetched,
     /// and two long-running worker tasks that stop only through OnDispose.
     /// </summary>
-    public class ProgramWrapper : WrapperBase, IProgramControl
+    public class ProgramWrapper : WrapperBase, Ixtevik.WebSocket.IProgramControl
     {
         #region Properties
 
@@ -222,7 +221,7 @@ namespace Ixtevik.DTV_X.ViewModel
             List<Program> result = new List<Program>();
             try
             {
-                if (type == BroadcastType.ADTV && !MainWindowVM.IsSupportADTV)
+                if (type == BroadcastType.BroadcastingTypeADTV && !MainWindowVM.IsSupportADTV)
                 {
                     AppTrace.Error("[ERROR] ADTV is not support.", Category);
                     return result;
@@ -737,7 +736,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         {
                             ProgramListVM.AutoRecordReserveViewModel.UpdateAutoRecordReserveCondition(condition.key, condition.newKey);
                             OnSearchConditionUpdate(SearchConditionType.Reservation, UpdateType.Change, condition.newKey);
-                            IReservationControl.OnAutoRecordConditionUpdate(UpdateType.Change, new AutoRecordCondition((uint)autoReserveCondition.Id, condition.newKey));
+                            DTVAccess.DtvControl.IReservationControl.OnAutoRecordConditionUpdate(UpdateType.Change, new AutoRecordCondition((uint)autoReserveCondition.Id, condition.newKey));
                         }
                     }
                 }
@@ -1772,19 +1771,19 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 List<Service> outServiceList = null;
 
-                if (this.GetServiceList(BroadcastType.Terrestrial, false, out outServiceList, out errorInfo))
+                if (this.GetServiceList(BroadcastType.BroadcastingTypeTR, false, out outServiceList, out errorInfo))
                 {
                     serviceList.AddRange(outServiceList);
                 }
-                if (this.GetServiceList(BroadcastType.Satellite, false, out outServiceList, out errorInfo))
+                if (this.GetServiceList(BroadcastType.BroadcastingTypeBS, false, out outServiceList, out errorInfo))
                 {
                     serviceList.AddRange(outServiceList);
                 }
-                if (this.GetServiceList(BroadcastType.Catv, false, out outServiceList, out errorInfo))
+                if (this.GetServiceList(BroadcastType.BroadcastingTypeCS, false, out outServiceList, out errorInfo))
                 {
                     serviceList.AddRange(outServiceList);
                 }
-                if (this.GetServiceList(BroadcastType.ADTV, false, out outServiceList, out errorInfo))
+                if (this.GetServiceList(BroadcastType.BroadcastingTypeADTV, false, out outServiceList, out errorInfo))
                 {
                     serviceList.AddRange(outServiceList);
                 }

@@ -12,7 +12,6 @@ using Ixtevik.DTV_X.Types;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DigitalTV;
 using Ixtevik.Tracer;
-using Ixtevik.WebSocket.DTVAccess.DtvControl;
 using Ixtevik.WebSocket.Data;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.DTV_X.DB;
@@ -3514,7 +3513,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // Raises an update for this single reservation. The handlers of that event may run
             // right away on this thread.
-            IReservationControl.OnReservationUpdate(
+            Ixtevik.WebSocket.DTVAccess.DtvControl.IReservationControl.OnReservationUpdate(
                 UpdateType.Reservation_Duplicate, reservationIds);
         }
 

@@ -210,7 +210,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 int pixResult = 0;
                 // A record type that is neither programme nor timer leaves pixResult at 0, which
                 // ConvertPixResult treats as success without registering anything.
-                if (reservation.recordType == RecordType.RT_PROGRAM)
+                if (reservation.recordType == RecordType.RecordTypeEvent)
                 {
                     // 番組指定
                     pixResult = ReservationListVM.SetProgramReservation(
@@ -221,7 +221,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         reservation.followRelayProgram,
                         out reservationId);
                 }
-                else if (reservation.recordType == RecordType.RT_TIMER)
+                else if (reservation.recordType == RecordType.RecordTypeTime)
                 {
                     //時間指定
                     pixResult = ReservationListVM.SetTimerReservation(
@@ -286,12 +286,12 @@ namespace Ixtevik.DTV_X.ViewModel
                 // carry the target, start time and duration that were converted above.
                 switch (reservation.recordType)
                 {
-                    case RecordType.RT_PROGRAM:
+                    case RecordType.RecordTypeEvent:
                         pixResult = ReservationListVM.ChangeProgramReservation(
                             reservation.objectId, repType, eMode, reservation.detachable, 
                             reservation.followRelayProgram, isSwitchAutoRecordToProgram);
                         break;
-                    case RecordType.RT_TIMER:
+                    case RecordType.RecordTypeTime:
                         pixResult = ReservationListVM.ChangeTimerReservation(
                             reservation.objectId, reservation.recordTargetId, startTime, duration, 
                             repType, eMode, reservation.detachable);
@@ -459,8 +459,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // 成功したら、アップデートイベント送信
                     autoRecordConditionId = (uint)id;
-                    this.OnSearchConditionUpdate(SearchConditionType.SCT_AUTO_RECORD, UpdateType.UT_UPDATEED, searchKey, null);
-                    this.OnAutoRecordConditionUpdate(UpdateType.UT_REGISTERED, 
+                    this.OnSearchConditionUpdate(SearchConditionType.SCT_AUTO_RECORD, UpdateType.Change, searchKey, null);
+                    this.OnAutoRecordConditionUpdate(UpdateType.Add, 
                         new AutoRecordCondition(autoRecordConditionId, searchKey));
                 }
             }
@@ -532,8 +532,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (bResult)
                 {
                     // 成功したら、アップデートイベント送信
-                    this.OnSearchConditionUpdate(SearchConditionType.SCT_AUTO_RECORD, UpdateType.UT_UPDATEED, autoRecord.SearchConditionName, null);
-                    this.OnAutoRecordConditionUpdate(UpdateType.UT_DELETEED,
+                    this.OnSearchConditionUpdate(SearchConditionType.SCT_AUTO_RECORD, UpdateType.Change, autoRecord.SearchConditionName, null);
+                    this.OnAutoRecordConditionUpdate(UpdateType.Remove,
                         new AutoRecordCondition((uint)autoRecord.Id, autoRecord.SearchConditionName));
                 }
             }
@@ -667,7 +667,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // Only timer reservations need a time; duration is in seconds, e.g. 1800 gives 30
                 // minutes. A missing value throws, which the catch turns into a failure.
-                if (reservation.recordType == RecordType.RT_TIMER)
+                if (reservation.recordType == RecordType.RecordTypeTime)
                 {
                     //開始時刻
                     duration = new TimeSpan(0, 0, (int)reservation.duration.Value);           //時間
@@ -699,7 +699,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             // Add, update and delete dispatcher events all become the same ReservationUpdate event
             // with a different update type.
-            this.OnReservationUpdate(UpdateType.UT_REGISTERED, ids);
+            this.OnReservationUpdate(UpdateType.Add, ids);
         }
 
         /// <summary>
@@ -715,7 +715,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Error("[ERROR] EventDispatcher_ReservationUpdate, Invalid argument.", Category);
                 return;
             }
-            this.OnReservationUpdate(UpdateType.UT_UPDATEED, ids);
+            this.OnReservationUpdate(UpdateType.Change, ids);
         }
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Error("[ERROR] EventDispatcher_ReservationDeleted, Invalid argument.", Category);
                 return;
             }
-            this.OnReservationUpdate(UpdateType.UT_DELETEED, ids);
+            this.OnReservationUpdate(UpdateType.Remove, ids);
         }
 
         /// <summary>
@@ -747,7 +747,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Error("[ERROR] EventDispatcher_ReservationsDeleted, Invalid argument.", Category);
                 return;
             }
-            this.OnReservationUpdate(UpdateType.UT_DELETEED, ids);
+            this.OnReservationUpdate(UpdateType.Remove, ids);
         }
 
         /// <summary>
