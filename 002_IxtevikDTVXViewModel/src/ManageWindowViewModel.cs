@@ -2,19 +2,6 @@ using System.Windows;
 
 namespace Ixtevik.DTV_X.ViewModel
 {
-    /// <summary>ウィンドウモード /// </summary>
-    internal enum ManageWindowMode
-    {
-        /// <summary>録画番組一覧 /// </summary>
-        RecordContentList,
-
-        /// <summary>予約一覧 /// </summary>
-        ReservationList,
-
-        /// <summary>検索結果一覧 /// </summary>
-        SearchResultList
-    }
-
     /// <summary>
     /// ManageWindowのViewModelです。
     /// </summary>

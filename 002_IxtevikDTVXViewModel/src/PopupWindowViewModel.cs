@@ -3,27 +3,6 @@ using Ixtevik.Tracer;
 namespace Ixtevik.DTV_X.ViewModel
 {
     /// <summary>
-    /// ポップアップウインドウタイプ
-    /// </summary>
-    public enum PopupWindowType
-    {
-        /// <summary>コンテンツ検索条件画面</summary>
-        ContentSearchCondition,
-
-        /// <summary>番組表検索条件画面</summary>
-        ProgramSearchCondition,
-
-        /// <summary>番組予約画面</summary>
-        ProgramReservation,
-
-        /// <summary>タイマー予約画面</summary>
-        TimerReservation,
-
-        /// <summary>おまかせ予約画面</summary>
-        AutoRecordReservaion
-    }
-
-    /// <summary>
     /// PopupWindowのViewModel。
     /// </summary>
     public class PopupWindowViewModel : BrowserWindowViewModelBase
@@ -34,8 +13,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public PopupWindowViewModel(int port) : base(port)
         {
             WindowTitle = string.Empty;
-            // The default type is already ContentSearchCondition, so the setter returns early and
-            // LoadUrl stays unset until the type or argument changes.
+            // The type starts unset, so this loads the content search condition page.
             PopupType = PopupWindowType.ContentSearchCondition;
         }
 
