@@ -133,9 +133,9 @@ namespace Ixtevik.DTV_X.ViewModel
 
                     foreach (BroadcastTypes bt in Enum.GetValues(typeof(BroadcastTypes)))
                     {
-                        // 3D and NONE have no recordable time of their own and are left out of the
-                        // list.
-                        if (bt == BroadcastTypes.BROADCAST_3D || bt == BroadcastTypes.None)
+                        // The one-segment and UHF flags and NONE have no recordable time of their own
+                        // and are left out of the list.
+                        if (bt == BroadcastTypes.OneSegment || bt == BroadcastTypes.UHF || bt == BroadcastTypes.None)
                         {
                             continue;
                         }
@@ -500,7 +500,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 // Content that is being deleted is refused, so a thumbnail is never served for it.
-                if (cmdata.RecordState == RecordState.DeleteProgress)
+                if (cmdata.DeleteState == DeleteState.Deleting)
                 {
                     errorInfo = "RecordStateFail";
                     return false;

@@ -148,6 +148,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public TimeSpan RecordDuration { get; set; }
         public RecordState RecordState { get; set; }
         public RecordErrorState RecordErrorState { get; set; }
+        public DeleteState DeleteState { get; set; }
         public RecordMode RecordMode { get; set; }
         public AppExtractionState AppExtractionState { get; set; }
         public EditorialState EditorialState { get; private set; }
@@ -279,6 +280,7 @@ namespace Ixtevik.DTV_X.ViewModel
             RecordDuration = recordInfo.Duration;
             RecordState = recordInfo.RecordState;
             RecordErrorState = recordInfo.Metadata.RecordErrorState;
+            DeleteState = recordInfo.Metadata.DeleteState;
             RecordMode = recordInfo.RecordMode;
             AppReservationType = recordInfo.AppReservationType;
             AppExtractionState = recordInfo.AppExtractionState;

@@ -826,8 +826,8 @@ namespace Ixtevik.DTV_X.ViewModel
                         {
                             case ServiceType.None:
                             case ServiceType.Engineering:
-                            case ServiceType.AccumulationData:
-                            case ServiceType.AccumulationOnlyData:
+                            case ServiceType.PreStoredData:
+                            case ServiceType.StoredOnly:
                             case ServiceType.Bookmark:
                                 continue;
                             default:
@@ -932,7 +932,7 @@ namespace Ixtevik.DTV_X.ViewModel
             service = null;
             frequency = 0;
             uint index = 0xffffffff;
-            var bType = BroadcastTypes.NONBROADCAST;
+            var bType = BroadcastTypes.None;
             ushort serviceId = 0xffff;
             try
             {

@@ -15,5 +15,7 @@ namespace Ixtevik.DTV_X.Types
         AVC_LL,
         /// <summary>DRフォールバック録画</summary>
         DR_FALLBACK,
+        /// <summary>録画モードの数 (録画モードではない: 変換できない画質を表す)</summary>
+        RECMODE_NUM,
     }
 }

@@ -188,19 +188,19 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             switch(type)
             {
                 case Ixtevik.WebSocket.Data.LogoType.LogoTypeLarge:
-                    return Logotype.Large;
+                    return Logotype.HDLarge;
                 case Ixtevik.WebSocket.Data.LogoType.LogoTypeEventLogo:
-                    return Logotype.EventLogo;
+                    return Logotype.HDLarge;
                 case Ixtevik.WebSocket.Data.LogoType.LogoTypeSmall:
-                    return Logotype.Small;
+                    return Logotype.HDSmall;
                 case Ixtevik.WebSocket.Data.LogoType.LogoTypeDefaultBroadcastLogo:
-                    return Logotype.DefaultBroadcastLogo;
+                    return Logotype.HDLarge;
                 case Ixtevik.WebSocket.Data.LogoType.LogoTypeOneShow:
-                    return Logotype.OneShow;
+                    return Logotype.HDLarge;
                 case Ixtevik.WebSocket.Data.LogoType.LogoTypeUHD:
-                    return Logotype.UHD;
+                    return Logotype.HDLarge;
             }
-            return Logotype.Large;
+            return Logotype.HDLarge;
         }
         public static ProgramListType ToProgramListType(Ixtevik.WebSocket.Data.BroadcastType type)
         {
@@ -424,18 +424,6 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             return standbyInfo;
         }
 
-        public static Ixtevik.WebSocket.Data.RemoconSkipType ToRemoconSkipType(Ixtevik.DTV_X.Types.SkipType type)
-        {
-            switch(type)
-            {
-                case Types.SkipType.Forword:
-                    return RemoconSkipType.RemoconSkipTypeForword;
-                case Types.SkipType.Back:
-                    return RemoconSkipType.RemoconSkipTypeBack;
-            }
-            return RemoconSkipType.RemoconSkipTypeNone;
-        }
-
         /// <summary>
         /// Both a null collection and an empty one give null, not an empty list.
         /// </summary>
@@ -511,7 +499,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             {
                 case Ixtevik.DigitalTV.Type.RecordState.Success:
                     return (int)Ixtevik.WebSocket.Data.RecordStateCode.RecordStateCodeCompletion;
-                case Ixtevik.DigitalTV.Type.RecordState.Stopped:
+                case Ixtevik.DigitalTV.Type.RecordState.Partial:
                     return (int)Ixtevik.WebSocket.Data.RecordStateCode.RecordStateCodeStopped;
                 case Ixtevik.DigitalTV.Type.RecordState.Progress:
                     return (int)Ixtevik.WebSocket.Data.RecordStateCode.RecordStateCodeRecording;
@@ -583,43 +571,43 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch (mode)
             {
-                case Ixtevik.DTV_X.Types.RecordMode.Standard:
+                case Ixtevik.DTV_X.Types.RecordMode.DR:
                     return Ixtevik.WebSocket.Data.RecordQuality.RecordQualityStandard;
-                case Ixtevik.DTV_X.Types.RecordMode.EcoMode1:
+                case Ixtevik.DTV_X.Types.RecordMode.AVC_H:
                     return Ixtevik.WebSocket.Data.RecordQuality.RecordQualityEco1;
-                case Ixtevik.DTV_X.Types.RecordMode.EcoMode2:
+                case Ixtevik.DTV_X.Types.RecordMode.AVC_M:
                     return Ixtevik.WebSocket.Data.RecordQuality.RecordQualityEco2;
-                case Ixtevik.DTV_X.Types.RecordMode.Advanced:
+                case Ixtevik.DTV_X.Types.RecordMode.AVC_L:
                     return Ixtevik.WebSocket.Data.RecordQuality.RecordQualityAdvanced;
-                case Ixtevik.DTV_X.Types.RecordMode.AdvancedEco1:
+                case Ixtevik.DTV_X.Types.RecordMode.AVC_LL:
                     return Ixtevik.WebSocket.Data.RecordQuality.RecordQualityAdvancedEco1;
-                case Ixtevik.DTV_X.Types.RecordMode.AdvancedEco2:
-                    return Ixtevik.WebSocket.Data.RecordQuality.RecordQualityAdvancedEco2;
+                case Ixtevik.DTV_X.Types.RecordMode.DR_FALLBACK:
+                    return Ixtevik.WebSocket.Data.RecordQuality.RecordQualityStandard;
                 default:
                     return Ixtevik.WebSocket.Data.RecordQuality.RecordQualityNone;
             }
         }
 
         /// <summary>
-        /// Not an exact inverse of ToRecordQuality. Any quality not listed, including
-        /// RecordQualityNone, falls through to AdvancedEco2.
+        /// The inverse of ToRecordQuality. Any quality not listed, including RecordQualityNone,
+        /// gives RECMODE_NUM, which is no mode: callers reject it.
         /// </summary>
-        public static Ixtevik.DTV_X.Types.RecordMode ToRecordMode(Ixtevik.WebSocket.Data.RecordQuality quality)
+        public static Ixtevik.DTV_X.Types.RecordMode ToRecordMode(this Ixtevik.WebSocket.Data.RecordQuality quality)
         {
             switch (quality)
             {
                 case Ixtevik.WebSocket.Data.RecordQuality.RecordQualityStandard:
-                    return Ixtevik.DTV_X.Types.RecordMode.Standard;
+                    return Ixtevik.DTV_X.Types.RecordMode.DR;
                 case Ixtevik.WebSocket.Data.RecordQuality.RecordQualityEco1:
-                    return Ixtevik.DTV_X.Types.RecordMode.EcoMode1;
+                    return Ixtevik.DTV_X.Types.RecordMode.AVC_H;
                 case Ixtevik.WebSocket.Data.RecordQuality.RecordQualityEco2:
-                    return Ixtevik.DTV_X.Types.RecordMode.EcoMode2;
+                    return Ixtevik.DTV_X.Types.RecordMode.AVC_M;
                 case Ixtevik.WebSocket.Data.RecordQuality.RecordQualityAdvanced:
-                    return Ixtevik.DTV_X.Types.RecordMode.Advanced;
+                    return Ixtevik.DTV_X.Types.RecordMode.AVC_L;
                 case Ixtevik.WebSocket.Data.RecordQuality.RecordQualityAdvancedEco1:
-                    return Ixtevik.DTV_X.Types.RecordMode.AdvancedEco1;
+                    return Ixtevik.DTV_X.Types.RecordMode.AVC_LL;
                 default:
-                    return Ixtevik.DTV_X.Types.RecordMode.AdvancedEco2;
+                    return Ixtevik.DTV_X.Types.RecordMode.RECMODE_NUM;
             }
         }
 
@@ -633,8 +621,6 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateWaiting;
                 case AppExtractionState.Extracting:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateAnalyzing;
-                case AppExtractionState.Thumbnailing:
-                    return Ixtevik.WebSocket.Data.ExtractState.ExtractStateThumbnailing;
                 case AppExtractionState.Extracted:
                     return Ixtevik.WebSocket.Data.ExtractState.ExtractStateCompletion;
                 default:
@@ -650,8 +636,6 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateNotStarted;
                 case EditorialState.Edited:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateComplete;
-                case EditorialState.NotComplete:
-                    return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateNotComplete;
                 case EditorialState.Editing:
                     return Ixtevik.WebSocket.Data.ChapterEditState.ChapterEditStateExecuting;
                 case EditorialState.EditFailed:
@@ -717,18 +701,8 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch(state)
             {
-                case Ixtevik.DigitalTV.Type.ReservationState.ReservationCompleted:
+                case Ixtevik.DigitalTV.Type.ReservationState.Waiting:
                     return Ixtevik.WebSocket.Data.ReservationState.ReservationStateReserved;
-                case Ixtevik.DigitalTV.Type.ReservationState.DoNotReservation:
-                    return Ixtevik.WebSocket.Data.ReservationState.ReservationStateNotReserved;
-                case Ixtevik.DigitalTV.Type.ReservationState.ResourceShortage:
-                    return Ixtevik.WebSocket.Data.ReservationState.ReservationStateLackOfResources;
-                case Ixtevik.DigitalTV.Type.ReservationState.DisallowTuneReserve:
-                    return Ixtevik.WebSocket.Data.ReservationState.ReservationStateDisallowTuneReserve;
-                case Ixtevik.DigitalTV.Type.ReservationState.PartialRepeatReservationComplete:
-                    return Ixtevik.WebSocket.Data.ReservationState.ReservationStatePartialRepeatComplete;
-                case Ixtevik.DigitalTV.Type.ReservationState.Received:
-                    return Ixtevik.WebSocket.Data.ReservationState.ReservationStateReceived;
                 default:
                     return Ixtevik.WebSocket.Data.ReservationState.ReservationStateNone;
             }
@@ -738,12 +712,10 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch(type)
             {
-                case Ixtevik.DigitalTV.Type.RecordType.EventOnce:
+                case Ixtevik.DigitalTV.Type.RecordType.Event:
                     return Ixtevik.WebSocket.Data.RecordType.RecordTypeEvent;
-                case Ixtevik.DigitalTV.Type.RecordType.Time:
+                case Ixtevik.DigitalTV.Type.RecordType.DateTime:
                     return Ixtevik.WebSocket.Data.RecordType.RecordTypeTime;
-                case Ixtevik.DigitalTV.Type.RecordType.Repeat:
-                    return Ixtevik.WebSocket.Data.RecordType.RecordTypeRepeat;
                 default:
                     return Ixtevik.WebSocket.Data.RecordType.RecordTypeNone;
             }
@@ -753,9 +725,9 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         {
             switch(type)
             {
-                case Ixtevik.DigitalTV.Type.RepeatType.Time:
+                case Ixtevik.DigitalTV.Type.RepeatType.DateTime:
                     return Ixtevik.WebSocket.Data.RepeatType.RepeatTypeTime;
-                case Ixtevik.DigitalTV.Type.RepeatType.Keyword:
+                case Ixtevik.DigitalTV.Type.RepeatType.Series:
                     return Ixtevik.WebSocket.Data.RepeatType.RepeatTypeKeyword;
                 default:
                     return Ixtevik.WebSocket.Data.RepeatType.RepeatTypeNone;
@@ -768,7 +740,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// make MondaySaturday only when Sunday is absent. Counts of 2 to 4, or a 5 or 6 that does
         /// not fit, give null.
         /// </summary>
-        public static AppRepeatType? ToAppRepeatType(List<System.DayOfWeek> list)
+        public static AppRepeatType? ToAppRepeatType(this List<System.DayOfWeek> list)
         {
             AppRepeatType? appRepeatType = null;
             if (list == null)
@@ -807,39 +779,6 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             return appRepeatType;
         }
 
-        public static Ixtevik.WebSocket.Data.AribErrorType ToAribErrorType(Ixtevik.DigitalTV.Type.AribErrorCode code)
-        {
-            switch ( code )
-            {
-                case AribErrorCode.NoContractApi:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeNoContractApi;
-                case AribErrorCode.NotFoundContent:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeNotFoundContent;
-                case AribErrorCode.InvalidParameter:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeInvalidParameter;
-                case AribErrorCode.ManagedServer:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeManagedServer_3Times;
-				case AribErrorCode.NotFoundServiceInformation:
-					return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeNotFoundServiceInformation;
-				case AribErrorCode.ServerSideErrorAccordinganceDate:
-					return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeServerSideErrorAccordinganceDate;
-				case AribErrorCode.DeleteNotFoundContent:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeDeleteNotFoundContent;
-                case AribErrorCode.CanNotAccessFile:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeCanNotAccessFile;
-                case AribErrorCode.ChangeServiceApp:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeChangeServiceApp;
-                case AribErrorCode.InvalidatedServiceArrowArd:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeInvalidatedServiceArrowArd;
-                case AribErrorCode.NotApi:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeNotApi;
-                case AribErrorCode.SystemError:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeSystemError;
-                default:
-                    return Ixtevik.WebSocket.Data.AribErrorType.AribErrorTypeNone;
-            }
-        }
-
         public static Ixtevik.WebSocket.Data.RepeatParameter ToRepeatParameter(ReservationInfoEx info)
         {
             if (info == null || info.RepeatParameter == null)
@@ -867,7 +806,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// recordTargetId is taken only when both ReservationInfo and its RecordParameter exist;
         /// otherwise it is 0.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.Reservation ToReservation(ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.Reservation ToReservation(this ContentMetadata cm)
         {
             uint recordTargetId = 0;
             if (cm.ReservationInfo != null && cm.ReservationInfo.RecordParameter != null)
@@ -889,7 +828,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
                 startDate = cm.ReserveStartTime.ToUnixTime(), // 予約開始時間
                 duration = (long)cm.ReserveDuration.TotalSeconds, // 録画時間
                 duplication = cm.IsGetDetailReserveInfo ? cm.IsDuplicatedReservation : null as bool?, // 予約重複の有無
-                detachable = cm.ReserveRecordParameter != null && cm.ReserveRecordParameter.IsDetachable, // デタッチャブル録画指定があるかどうか
+                detachable = cm.ReserveIsDetachable, // デタッチャブル録画指定があるかどうか
                 followRelayProgram = cm.ReserveRecordParameter != null && cm.ReserveRecordParameter.TrackingEvent, // イベント追従ON/OFF
             };
 
@@ -1133,26 +1072,8 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             {
                 case Ixtevik.DTV_X.Types.PlayRateType.Normal:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateNormalSpeed;
-                case Ixtevik.DTV_X.Types.PlayRateType.SlowPlayFiveEight:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateSlowPlay58;
-                case Ixtevik.DTV_X.Types.PlayRateType.SlowPlayFourFive:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateSlowPlay45;
-                case Ixtevik.DTV_X.Types.PlayRateType.SlowPlaySixEight:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateSlowPlay68;
-                case Ixtevik.DTV_X.Types.PlayRateType.SlowPlayThreeFive:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateSlowPlay35;
-                case Ixtevik.DTV_X.Types.PlayRateType.QuickPlayFive:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateQuickPlay5;
-                case Ixtevik.DTV_X.Types.PlayRateType.QuickPlayFour:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateQuickPlay4;
-                case Ixtevik.DTV_X.Types.PlayRateType.QuickPlayThree:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateQuickPlay3;
-                case Ixtevik.DTV_X.Types.PlayRateType.FastBackThirty:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastReverse30;
                 case Ixtevik.DTV_X.Types.PlayRateType.Rewind_10:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastReverse10;
-                case Ixtevik.DTV_X.Types.PlayRateType.FastForwardThirty:
-                    return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastForward30;
                 case Ixtevik.DTV_X.Types.PlayRateType.FastForward_10:
                     return Ixtevik.WebSocket.Data.PlayRate.PlayRateFastForward10;
                 default:
@@ -1509,37 +1430,6 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
             }
         }
 
-        public static Ixtevik.WebSocket.Data.ChangedAppSettingType ToChangedAppSettingType(ChangedAppSettingType type)
-        {
-            switch (type)
-            {
-                case ChangedAppSettingType.BmlDualMode:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.BmlDualMode;
-                case ChangedAppSettingType.Certification:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.Certification;
-                case ChangedAppSettingType.Display:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.Display;
-                case ChangedAppSettingType.Language:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.Language;
-                case ChangedAppSettingType.RecordingSetting:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.RecordingSetting;
-                case ChangedAppSettingType.Others:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.Others;
-                case ChangedAppSettingType.HomeNetworkDeviceModelName:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.HomeNetworkDeviceName;
-                case ChangedAppSettingType.EpgAutoUpdateInformation:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.EpgAutoUpdateInformation;
-                case ChangedAppSettingType.ClosedCaptionSetting:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.ClosedCaptionSetting;
-                case ChangedAppSettingType.AutoPowerOnSetting:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.AutoPowerOnSetting;
-                case ChangedAppSettingType.AutoPowerOffRecordingSetting:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.AutoPowerOffRecordingSetting;
-                default:
-                    return Ixtevik.WebSocket.Data.ChangedAppSettingType.None;
-            }
-        }
-
         /// <summary>
         /// newKey is carried across, but key and autoRecordConditionId from the message are not.
         /// condition.keywords and condition.genre must not be null.
@@ -1837,19 +1727,19 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
 			{
 				switch (item)
 				{
-					case RecordMode.Standard:
+					case RecordMode.DR:
 						list.Add( Ixtevik.WebSocket.Data.RecordQuality.RecordQualityStandard);
 						break;
-					case RecordMode.EcoMode1:
+					case RecordMode.AVC_H:
 						list.Add( Ixtevik.WebSocket.Data.RecordQuality.RecordQualityEco1);
 						break;
-					case RecordMode.EcoMode2:
+					case RecordMode.AVC_M:
 						list.Add( Ixtevik.WebSocket.Data.RecordQuality.RecordQualityEco2);
 						break;
-					case RecordMode.Advanced:
+					case RecordMode.AVC_L:
 						list.Add( Ixtevik.WebSocket.Data.RecordQuality.RecordQualityAdvanced);
 						break;
-					case RecordMode.AdvancedEco1:
+					case RecordMode.AVC_LL:
 						list.Add( Ixtevik.WebSocket.Data.RecordQuality.RecordQualityAdvancedEco1);
 						break;
 				}
