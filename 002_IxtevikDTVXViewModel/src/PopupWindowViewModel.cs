@@ -13,8 +13,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public PopupWindowViewModel(int port) : base(port)
         {
             WindowTitle = string.Empty;
-            // The default type is already ContentSearchCondition, so the setter returns early and
-            // LoadUrl stays unset until the type or argument changes.
+            // The type starts unset, so this loads the content search condition page.
             PopupType = PopupWindowType.ContentSearchCondition;
         }
 
