@@ -1024,6 +1024,18 @@ namespace Ixtevik.DTV_X.DB
 								m_mSettingInfo.IsDetachableContents = (bool)obj[0];
 								break;
 
+							case Record.AppSolidMode :
+								AppTrace.Debug("SetValue: MSettingInfo: AppSolidMode: " + obj[0],
+										"[DB] [Setting]");
+								m_mSettingInfo.AppSolidMode = (int)obj[0];
+								break;
+
+							case Record.SolidModeReversalFlag :
+								AppTrace.Debug("SetValue: MSettingInfo: SolidModeReversalFlag: " + obj[0],
+										"[DB] [Setting]");
+								m_mSettingInfo.SolidModeReversalFlag = (bool)obj[0];
+								break;
+
 							case Record.EPGViewSize :
 								AppTrace.Debug("SetValue: MSettingInfo: IsDetachableContents: " + obj[0],
 										"[DB] [Setting]");
@@ -2005,6 +2017,16 @@ namespace Ixtevik.DTV_X.DB
 							case Record.IsDetachableContents:
 								obj[0] = m_mSettingInfo.IsDetachableContents;
 								AppTrace.Debug("GetValue: MSettingInfo: IsDetachableContents: " + obj[0],
+									"[DB] [Setting]");
+								break;
+							case Record.AppSolidMode:
+								obj[0] = m_mSettingInfo.AppSolidMode;
+								AppTrace.Debug("GetValue: MSettingInfo: AppSolidMode: " + obj[0],
+									"[DB] [Setting]");
+								break;
+							case Record.SolidModeReversalFlag:
+								obj[0] = m_mSettingInfo.SolidModeReversalFlag;
+								AppTrace.Debug("GetValue: MSettingInfo: SolidModeReversalFlag: " + obj[0],
 									"[DB] [Setting]");
 								break;
 							case Record.EPGViewSize:

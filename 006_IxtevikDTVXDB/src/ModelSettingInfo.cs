@@ -72,6 +72,8 @@ namespace Ixtevik.DTV_X.DB
         public int DigestPlaySetting;
         public bool RealtimeExtractEnabled;
         public bool IsDetachableContents;
+        public int AppSolidMode;
+        public bool SolidModeReversalFlag;
         public int EPGViewSize;
         public int ProgramHourHeight;
         public bool IsPermitBrowserConnect;
@@ -159,6 +161,8 @@ namespace Ixtevik.DTV_X.DB
             DigestPlaySetting = int.MaxValue;
             RealtimeExtractEnabled = !AppConfig.AppDestination.Equals(AppDestination.DigitalTvRestricted) && AppConfig.GetDefaultRealtimeExtractEnabled;
             IsDetachableContents = false;
+            AppSolidMode = int.MaxValue;
+            SolidModeReversalFlag = false;
             EPGViewSize = int.MaxValue;
             ProgramHourHeight = int.MaxValue;
             IsPermitBrowserConnect = true;

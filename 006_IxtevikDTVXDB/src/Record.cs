@@ -116,6 +116,8 @@ namespace Ixtevik.DTV_X.DB
         DigestPlaySetting,
         RealtimeExtractEnabled,
         IsDetachableContents,
+        AppSolidMode,
+        SolidModeReversalFlag,
         EPGViewSize,
         ProgramHourHeight,
         IsPermitBrowserConnect,

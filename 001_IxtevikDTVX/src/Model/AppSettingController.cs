@@ -2416,6 +2416,43 @@ namespace Ixtevik.DTV_X.Model
         }
 
         /// <summary>
+        /// 立体視 (3D) 映像の表示方法を取得・設定する
+        /// </summary>
+        public AppSolidMode AppSolidMode
+        {
+            get
+            {
+                int value;
+                if (DB.Get(Record.AppSolidMode, out value))
+                {
+                    return (AppSolidMode)value;
+                }
+                // DB取得できない場合は、defaultの値を返す。
+                return AppSolidMode.Auto;
+            }
+            set
+            {
+                DB.Set(Record.AppSolidMode, (int)value);
+            }
+        }
+
+        /// <summary>
+        /// 立体視 (3D) 映像の左右を入れ替えて表示するかを取得・設定する
+        /// </summary>
+        public bool SolidModeReversalFlag
+        {
+            get
+            {
+                bool value;
+                return DB.Get(Record.SolidModeReversalFlag, out value) && value;
+            }
+            set
+            {
+                DB.Set(Record.SolidModeReversalFlag, value);
+            }
+        }
+
+        /// <summary>
         /// 番組表のサイズ種別取得・設定
         /// </summary>
         public EPGViewSize EPGViewSize

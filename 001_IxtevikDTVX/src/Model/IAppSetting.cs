@@ -52,6 +52,8 @@ namespace Ixtevik.DTV_X.Model
 		DigestPlaySetting DigestPlaySetting { get; set; }
 		bool RealtimeExtractEnabled { get; set; }
 		bool IsDetachableContents { get; set; }
+		AppSolidMode AppSolidMode { get; set; }
+		bool SolidModeReversalFlag { get; set; }
 		uint LimitCountForAutoRsvContents { get; set; }
 		uint LimitDurationForAutoRsvContents { get; set; }
 		bool IsCognitiveEnable { get; set; }

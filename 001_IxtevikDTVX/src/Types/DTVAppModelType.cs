@@ -18,7 +18,17 @@ namespace Ixtevik.DTV_X.Types
         /// <summary>
         /// 自動（SolidPolicyDataにより変更)
         /// </summary>
-        Auto = 2
+        Auto = 2,
+
+        /// <summary>
+        /// 2D (立体視の映像をそのまま平面で表示)
+        /// </summary>
+        FlatMode = 3,
+
+        /// <summary>
+        /// 2D (立体視の映像の片側だけを表示)
+        /// </summary>
+        HalfMode = 4
     };
 
     /// <summary>
