@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
+using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.Tracer;
 
@@ -307,15 +308,18 @@ namespace Ixtevik.DTV_X.Model
 			{
 				return AppConst.kProcFailed;
 			}
+			// メディアサーバー向けの録画は DR で録る
 			IAppSetting setting = LayerManager.GetInstance().IAppSetting;
-			RecordMode mode = (setting == null) ? RecordMode.DR : setting.RecordMode;
+			RecordMode mode = (setting == null || dmsRecord) ? RecordMode.DR : setting.RecordMode;
 			uint contentId;
-			int result = SdkInvoker.Invoke("StartRecord", () => record.StartRecord(channelsServiceID), out contentId);
+			int result = SdkInvoker.Invoke("StartRecord", () => record.StartRecord(channelsServiceID, serviceType, dmsRecord), out contentId);
 			if (PixResult.IsSuccess(result))
 			{
 				m_recordingContentId = contentId;
 				m_recordingChannelServiceId = channelsServiceID;
 				m_recordMode = mode;
+				ContentController.SetDBValue(contentId, Record.RecordMode, (int)mode);
+				ContentController.SetDBValue(contentId, Record.IsRecording, true);
 			}
 			AppTrace.Debug("StartRecord: channel = " + channelsServiceID + ", dms = " + dmsRecord + ", result = " + result, "[M:Player]");
 			return result;
@@ -333,6 +337,7 @@ namespace Ixtevik.DTV_X.Model
 			if (PixResult.IsSuccess(result))
 			{
 				m_recordingChannelServiceId = 0;
+				ContentController.SetDBValue(m_recordingContentId, Record.IsRecording, false);
 			}
 			return result;
 		}
