@@ -71,8 +71,10 @@ public class ViewModelTests
         }
     }
 
-    [Fact]
-    public void WatchedAndEditedMarksOfARecordingAreKeptForIt()
+    /// <summary>
+    /// Runs the check over one recording ("rec") on a partition of its own
+    /// </summary>
+    static void WithRecording(Action<ModelSession, ContentMetadata> check)
     {
         string drive = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(drive);
@@ -84,23 +86,64 @@ public class ViewModelTests
                 Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IContent.GetRecordInfoList(null, null, out records));
                 var content = new ContentMetadata();
                 content.UpdateContentMetadata(Assert.Single(records));
-                Assert.False(content.IsFileWatched);
-                Assert.Equal(EditorialState.NotEdited, content.EditorialState);
-
-                Assert.Equal(PixResult.EDTV_SUCCESS, content.SetFileWatchedFlag(true));
-                Assert.Equal(PixResult.EDTV_SUCCESS, content.SetEditorialState(EditorialState.Edited));
-
-                Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IContent.GetRecordInfoList(null, null, out records));
-                var reread = new ContentMetadata();
-                reread.UpdateContentMetadata(Assert.Single(records));
-                Assert.True(reread.IsFileWatched);
-                Assert.Equal(EditorialState.Edited, reread.EditorialState);
-                Assert.Equal("rec", reread.RecordTitle);
+                check(session, content);
             }
         }
         finally
         {
             Directory.Delete(drive, true);
         }
+    }
+
+    [Fact]
+    public void WatchedAndEditedMarksOfARecordingAreKeptForIt()
+    {
+        WithRecording((session, content) =>
+        {
+            Assert.False(content.IsFileWatched);
+            Assert.Equal(EditorialState.NotEdited, content.EditorialState);
+
+            Assert.Equal(PixResult.EDTV_SUCCESS, content.SetFileWatchedFlag(true));
+            Assert.Equal(PixResult.EDTV_SUCCESS, content.SetEditorialState(EditorialState.Edited));
+            content.ResumePosition = 90000;
+            content.IsPlayedAfterUpdate = true;
+
+            List<RecordInfo> records;
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IContent.GetRecordInfoList(null, null, out records));
+            var reread = new ContentMetadata();
+            reread.UpdateContentMetadata(Assert.Single(records));
+            Assert.True(reread.IsFileWatched);
+            Assert.Equal(EditorialState.Edited, reread.EditorialState);
+            Assert.Equal("rec", reread.RecordTitle);
+            Assert.Equal(90000u, reread.ResumePosition);
+            Assert.True(reread.IsPlayedAfterUpdate);
+        });
+    }
+
+    [Fact]
+    public void ARecordingIsWritableAndEditableUnlessItsStateSaysWhyNot()
+    {
+        WithRecording((session, content) =>
+        {
+            List<NotWritableInfo> notWritable;
+            List<NotEditableInfo> notEditable;
+            Assert.True(content.IsPartitionConnected);
+            Assert.True(content.IsWritable(out notWritable, true, false));
+            Assert.Empty(notWritable);
+            Assert.True(content.IsEditable(out notEditable, true));
+
+            content.IsPlaying = true;
+            content.IsWriting = true;
+            Assert.False(content.IsWritable(out notWritable, true, false));
+            Assert.Equal(new[] { NotWritableReason.Playing, NotWritableReason.Writing }, notWritable.ConvertAll(i => i.reason).ToArray());
+            Assert.All(notWritable, i => Assert.Equal(NotWritableStatus.Temporary, i.status));
+            Assert.False(content.IsWritable(out notWritable, false, true));
+            Assert.Equal(NotWritableReason.Writing, Assert.Single(notWritable).reason);
+            Assert.False(content.IsEditable(out notEditable, false));
+            Assert.Equal(NotEditableReason.Playing, Assert.Single(notEditable).reason);
+
+            Assert.False(new ContentMetadata().IsWritable(out notWritable, true, false));
+            Assert.Equal(NotWritableStatus.Permanent, Assert.Single(notWritable, i => i.reason == NotWritableReason.NotStoredInDB).status);
+        });
     }
 }

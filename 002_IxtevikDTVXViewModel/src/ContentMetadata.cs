@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model;
@@ -102,6 +104,14 @@ namespace Ixtevik.DTV_X.ViewModel
         public uint DigitalNumber { get; set; }
         public uint BranchNumber { get; set; }
         public bool IsServiceTypeTV { get { return ChannelInfo != null && ChannelInfo.ServiceType == ServiceType.TV; } }
+        /// <summary>
+        /// 有料放送でカードの契約がない
+        /// </summary>
+        public bool IsNotContracted { get; set; }
+        /// <summary>
+        /// タイムシフトを始められるか (番組があり、契約のある TV サービス)
+        /// </summary>
+        public bool CanStartTimeShift { get { return ProgramInfo != null && IsServiceTypeTV && !IsNotContracted; } }
 
         #endregion
 
@@ -113,6 +123,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public TimeSpan ReserveDuration { get; set; }
         public DateTime ReserveEndTime { get { return ReserveStartTime + ReserveDuration; } }
         public string ReserveTitle { get; set; }
+        public DateTime ReserveRegisterTime { get; set; }
         public RecordParameter ReserveRecordParameter { get; set; }
         public AppRepeatType ReserveRepeatType { get; set; }
         public RecordMode ReserveRecordMode { get; set; }
@@ -191,6 +202,135 @@ namespace Ixtevik.DTV_X.ViewModel
             return result;
         }
 
+        public DateTime RecordEndTime { get { return RecordStartTime + RecordDuration; } }
+        /// <summary>
+        /// 録画時の録画パラメータ (PartitionId1 は今あるパーティション)
+        /// </summary>
+        public RecordParameter RecordParameter { get; set; }
+        public bool IsDetachable { get { return RecordParameter != null ? RecordParameter.IsDetachable : ReserveIsDetachable; } }
+        public bool IsPartitionConnected { get; set; }
+        public bool DeleteProtected { get; set; }
+        /// <summary>
+        /// コピー可能残数 (-1: 無制限、int.MaxValue: 未取得)
+        /// </summary>
+        public int CopyRemainCount { get; set; } = int.MaxValue;
+        /// <summary>
+        /// 配信 (DMS) 用の録画か
+        /// </summary>
+        public bool IsDelivery { get; set; }
+        public string ContentFileName { get; set; } = string.Empty;
+        public string ThumbnailFileName { get; set; } = string.Empty;
+        /// <summary>
+        /// コンテンツ本体、コンテンツ検査情報、サムネイルのバイト数
+        /// </summary>
+        public long ContentSize { get; set; }
+        public long CheckoutSize { get; set; }
+        public long ThumbnailSize { get; set; }
+        /// <summary>
+        /// サムネイル (ユーザマーク番号ごとの画像、未取得は null)
+        /// </summary>
+        public Dictionary<uint, Stream> Thumbnail { get; set; }
+        public TimeSpan LowerLayerSwitchTime { get; set; }
+        /// <summary>
+        /// データ放送 (DSM-CC) も録画されているか
+        /// </summary>
+        public bool IsExistDsmcc { get; set; }
+
+        private uint m_resumePosition;
+        /// <summary>
+        /// 続きから再生する位置 (ms)、コンテンツの DB にも保存する
+        /// </summary>
+        public uint ResumePosition
+        {
+            get { return m_resumePosition; }
+            set
+            {
+                m_resumePosition = StoreRecordValue(DB.Record.ResumePosition, value);
+                if (RecordInfo != null) RecordInfo.ResumePosition = value;
+            }
+        }
+
+        private bool m_isPlayedAfterUpdate;
+        /// <summary>
+        /// アップデート後に再生したか、コンテンツの DB にも保存する
+        /// </summary>
+        public bool IsPlayedAfterUpdate
+        {
+            get { return m_isPlayedAfterUpdate; }
+            set
+            {
+                m_isPlayedAfterUpdate = StoreRecordValue(DB.Record.IsPlayedAfterUpdate, value);
+                if (RecordInfo != null) RecordInfo.IsPlayedAfterUpdate = value;
+            }
+        }
+
+        private T StoreRecordValue<T>(DB.Record record, T value)
+        {
+            DB.DBManager.GetInstance().SetValue(DB.DBInfo.RecordInfo, ContentId, record, new object[] { value });
+            return value;
+        }
+
+        /// <summary>
+        /// 書き出し (ムーブ・ダビング) できるか
+        /// </summary>
+        /// <param name="infoList">できない理由と、それが一時的か</param>
+        /// <param name="isCheckAll">すべての理由を集める (false なら最初の理由で止める)</param>
+        /// <param name="isIgnorePlaying">再生中を理由にしない</param>
+        public bool IsWritable(out List<NotWritableInfo> infoList, bool isCheckAll, bool isIgnorePlaying)
+        {
+            infoList = new List<NotWritableInfo>();
+            if (RecordInfo == null)
+            {
+                infoList.Add(new NotWritableInfo(NotWritableReason.NotStoredInDB, NotWritableStatus.Permanent));
+                return false;
+            }
+            var checks = new List<Tuple<bool, NotWritableReason, NotWritableStatus>>
+            {
+                Tuple.Create(BroadcastingType == BroadcastingType.ADTV, NotWritableReason.ADTVContent, NotWritableStatus.Permanent),
+                Tuple.Create(RecordState == RecordState.Fail, NotWritableReason.RecordNotCompleted, NotWritableStatus.Permanent),
+                Tuple.Create(ChannelInfo != null && !IsServiceTypeTV, NotWritableReason.ServiceTypeIsNotTV, NotWritableStatus.Permanent),
+                Tuple.Create(CopyRemainCount == 0, IsDetachable ? NotWritableReason.NoCopyRemainDetachableContent : NotWritableReason.NoCopyRemainAndAlreadyMoved, NotWritableStatus.Permanent),
+                Tuple.Create(IsDelivery, NotWritableReason.ForDelivery, NotWritableStatus.Permanent),
+                Tuple.Create(RecordState == RecordState.Progress || IsRecording, NotWritableReason.RecordStateProgress, NotWritableStatus.Temporary),
+                Tuple.Create(!IsPartitionConnected, NotWritableReason.PartitionNotConnected, NotWritableStatus.Temporary),
+                Tuple.Create(IsPlaying && !isIgnorePlaying, NotWritableReason.Playing, NotWritableStatus.Temporary),
+                Tuple.Create(IsWriting || IsTranscoding, NotWritableReason.Writing, NotWritableStatus.Temporary),
+            };
+            foreach (var check in checks.Where(c => c.Item1).Take(isCheckAll ? int.MaxValue : 1))
+            {
+                infoList.Add(new NotWritableInfo(check.Item2, check.Item3));
+            }
+            return infoList.Count == 0;
+        }
+
+        /// <summary>
+        /// チャプター編集できるか
+        /// </summary>
+        /// <param name="infoList">できない理由と、それが一時的か</param>
+        /// <param name="isCheckAll">すべての理由を集める (false なら最初の理由で止める)</param>
+        public bool IsEditable(out List<NotEditableInfo> infoList, bool isCheckAll)
+        {
+            infoList = new List<NotEditableInfo>();
+            if (RecordInfo == null)
+            {
+                infoList.Add(new NotEditableInfo(NotEditableReason.NotFoundContentMetaData, NotEditableStatus.Permanent));
+                return false;
+            }
+            var checks = new List<Tuple<bool, NotEditableReason, NotEditableStatus>>
+            {
+                Tuple.Create(BroadcastingType == BroadcastingType.ADTV, NotEditableReason.ADTVContent, NotEditableStatus.Permanent),
+                Tuple.Create(RecordState == RecordState.Fail, NotEditableReason.RecordStateFail, NotEditableStatus.Permanent),
+                Tuple.Create(RecordState == RecordState.Progress || IsRecording, NotEditableReason.RecordStateProgress, NotEditableStatus.Temporary),
+                Tuple.Create(IsPlaying, NotEditableReason.Playing, NotEditableStatus.Temporary),
+                Tuple.Create(IsWriting || IsTranscoding, NotEditableReason.Writing, NotEditableStatus.Temporary),
+            };
+            foreach (var check in checks.Where(c => c.Item1).Take(isCheckAll ? int.MaxValue : 1))
+            {
+                infoList.Add(new NotEditableInfo(check.Item2, check.Item3));
+            }
+            return infoList.Count == 0;
+        }
+
         #endregion
 
         #region 更新
@@ -236,6 +376,7 @@ namespace Ixtevik.DTV_X.ViewModel
             ServiceName = channelInfo.ServiceName;
             DigitalNumber = channelInfo.DigitalNumber;
             BranchNumber = channelInfo.BranchNumber;
+            IsNotContracted = FreeCAMode && !channelInfo.IsContract;
         }
 
         /// <summary>
@@ -252,6 +393,7 @@ namespace Ixtevik.DTV_X.ViewModel
             ReserveStartTime = reservationInfo.StartTime;
             ReserveDuration = reservationInfo.Duration;
             ReserveTitle = reservationInfo.Title;
+            ReserveRegisterTime = reservationInfo.RegisterTime;
             ReserveRecordParameter = reservationInfo.RecordParameter;
             ReserveRepeatType = reservationInfo.RepeatType;
             ReserveRecordMode = reservationInfo.RecordMode;
@@ -289,6 +431,22 @@ namespace Ixtevik.DTV_X.ViewModel
             BroadcastingType = ToBroadcastingType(info.BroadcastTypes);
             ServiceId = info.ServiceId;
             ServiceName = info.ServiceName;
+            RecordParameter = info.RecordParameter;
+            DeleteProtected = info.DeleteProtected;
+            CopyRemainCount = info.CopyRemainCount;
+            ContentFileName = info.ContentFileName ?? string.Empty;
+            ThumbnailFileName = info.ThumbnailFileName ?? string.Empty;
+            ContentSize = info.ContentSize;
+            CheckoutSize = info.CheckoutSize;
+            ThumbnailSize = info.ThumbnailSize;
+            IsExistDsmcc = info.IsExistDsmcc;
+            m_resumePosition = recordInfo.ResumePosition;
+            m_isPlayedAfterUpdate = recordInfo.IsPlayedAfterUpdate;
+            LowerLayerSwitchTime = recordInfo.LowerLayerSwitchTime;
+            IsDelivery = recordInfo.IsDelivery;
+            IAppSetting appSetting = LayerManager.GetInstance().IAppSetting;
+            List<PartitionInfo> partitions = appSetting == null ? null : appSetting.PartitionList;
+            IsPartitionConnected = partitions != null && partitions.Any(p => p.PartitionId == info.PartitionId);
             UpdateContentMetadata(recordInfo.ProgramInfo);
         }
 
@@ -304,6 +462,65 @@ namespace Ixtevik.DTV_X.ViewModel
             IsRecording = contentState.IsRecording;
             IsTranscoding = contentState.IsTranscoding;
             IsWriting = contentState.IsWriting;
+        }
+
+        /// <summary>
+        /// 予約の欄を消す (予約がなくなったとき)
+        /// </summary>
+        public void ClearReservationInfoMetadata()
+        {
+            ReservationInfo = null;
+            ReservationId = 0;
+            ReserveStartTime = default(DateTime);
+            ReserveDuration = TimeSpan.Zero;
+            ReserveTitle = null;
+            ReserveRegisterTime = default(DateTime);
+            ReserveRecordParameter = null;
+            ReserveRepeatType = default(AppRepeatType);
+            ReserveRecordMode = default(RecordMode);
+            ReserveIsDetachable = false;
+            ReservationState = default(ReservationState);
+            AppReservationType = AppReservationType.Unknown;
+            AutoRecordReserveConditionId = 0;
+            IsDuplicatedReservation = false;
+            IsGetDetailReserveInfo = false;
+        }
+
+        /// <summary>
+        /// 録画の欄を消す (録画が終わって別のコンテンツになったとき)
+        /// </summary>
+        public void ClearRecordInfoMetadata()
+        {
+            RecordInfo = null;
+            IsGetDetailRecordInfo = false;
+            ContentId = 0;
+            RecordTitle = null;
+            RecordStartTime = default(DateTime);
+            RecordDuration = TimeSpan.Zero;
+            RecordState = default(RecordState);
+            RecordErrorState = default(RecordErrorState);
+            RecordMode = default(RecordMode);
+            AppExtractionState = default(AppExtractionState);
+            EditorialState = default(EditorialState);
+            IsFileWatched = false;
+            IsRecording = false;
+            IsTranscoding = false;
+            IsWriting = false;
+            RecordParameter = null;
+            IsPartitionConnected = false;
+            DeleteProtected = false;
+            CopyRemainCount = int.MaxValue;
+            IsDelivery = false;
+            ContentFileName = string.Empty;
+            ThumbnailFileName = string.Empty;
+            ContentSize = 0;
+            CheckoutSize = 0;
+            ThumbnailSize = 0;
+            IsExistDsmcc = false;
+            Thumbnail = null;
+            LowerLayerSwitchTime = TimeSpan.Zero;
+            m_resumePosition = 0;
+            m_isPlayedAfterUpdate = false;
         }
 
         #endregion

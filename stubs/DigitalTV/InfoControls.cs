@@ -153,6 +153,7 @@ namespace Ixtevik.DigitalTV.Stub
             lock (receiver.Sync)
             {
                 ReservationInfo stored = Check(reservation);
+                stored.RegisterTime = DateTime.Now;
                 uint reservationId = receiver.AddReservation(stored);
                 receiver.Raise(DtvEvent.RESERVATION_ADDED, reservationId);
                 return reservationId;
@@ -171,6 +172,7 @@ namespace Ixtevik.DigitalTV.Stub
                 ReservationInfo stored = Check(reservation);
                 stored.ReservationId = old.ReservationId;
                 stored.ReservationState = ReservationState.Waiting;
+                stored.RegisterTime = old.RegisterTime;
                 receiver.Reservations[old.ReservationId] = stored;
                 receiver.Raise(DtvEvent.RESERVATION_UPDATED, old.ReservationId);
             }
@@ -328,7 +330,11 @@ namespace Ixtevik.DigitalTV.Stub
                     TrackingEvent = r.RecordParameter.TrackingEvent,
                     ICommandReservationId = r.RecordParameter.ICommandReservationId,
                     ICommandRecordingQualityIndex = r.RecordParameter.ICommandRecordingQualityIndex,
+                    PartitionId1 = r.RecordParameter.PartitionId1,
+                    IsDetachable = r.RecordParameter.IsDetachable,
+                    DivideRecordFile = r.RecordParameter.DivideRecordFile,
                 },
+                RegisterTime = r.RegisterTime,
             };
         }
     }
@@ -392,6 +398,7 @@ namespace Ixtevik.DigitalTV.Stub
                     throw new InvalidOperationException("Content is recording.");
                 }
                 content.PartitionId = partitionId;
+                content.RecordParameter.PartitionId1 = partitionId;
                 receiver.Raise(DtvEvent.CONTENT_UPDATE, contentId);
             }
         }

@@ -105,6 +105,10 @@ namespace Ixtevik.DigitalTV.Stub
                         RecordState = RecordState.Success,
                         RecordErrorState = RecordErrorState.Success,
                         DeleteState = DeleteState.Existing,
+                        RecordParameter = new RecordParameter { RecordType = RecordType.DateTime, PartitionId1 = partitionId },
+                        CopyRemainCount = -1,
+                        ContentFileName = string.Empty,
+                        ThumbnailFileName = string.Empty,
                     });
                     ContentStates.Add(nextContentId++, new ContentState());
                 }
@@ -315,6 +319,10 @@ namespace Ixtevik.DigitalTV.Stub
             }
             DateTime now = DateTime.Now;
             ProgramInfo program = ProgramAt(channelServiceId, now);
+            // A reservation's recording keeps what the reservation asked for; a direct one records the channel.
+            ReservationInfo reservation;
+            RecordParameter asked = Reservations.TryGetValue(reservationId, out reservation) && reservation.RecordParameter != null
+                ? reservation.RecordParameter : new RecordParameter { RecordType = RecordType.DateTime, TargetId = channelServiceId };
             ContentInfo content = new ContentInfo
             {
                 ContentId = nextContentId++,
@@ -331,6 +339,17 @@ namespace Ixtevik.DigitalTV.Stub
                 RecordState = RecordState.Progress,
                 RecordErrorState = RecordErrorState.Success,
                 DeleteState = DeleteState.Existing,
+                RecordParameter = new RecordParameter
+                {
+                    RecordType = asked.RecordType,
+                    TargetId = asked.TargetId,
+                    TrackingEvent = asked.TrackingEvent,
+                    IsDetachable = asked.IsDetachable,
+                    PartitionId1 = primary,
+                },
+                CopyRemainCount = -1,
+                ContentFileName = string.Empty,
+                ThumbnailFileName = string.Empty,
             };
             Contents.Add(content.ContentId, content);
             ContentStates.Add(content.ContentId, new ContentState { IsRecording = true });

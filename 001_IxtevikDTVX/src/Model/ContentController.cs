@@ -68,6 +68,10 @@ namespace Ixtevik.DTV_X.Model
 				record.EditorialState = GetDBValue(info.ContentId, Record.EditorialState, EditorialState.NotEdited);
 				record.RecordMode = GetDBValue(info.ContentId, Record.RecordMode, RecordMode.DR);
 				record.IsWatched = GetDBValue(info.ContentId, Record.IsWatched, false);
+				record.ResumePosition = GetDBValue(info.ContentId, Record.ResumePosition, 0u);
+				record.IsPlayedAfterUpdate = GetDBValue(info.ContentId, Record.IsPlayedAfterUpdate, false);
+				record.LowerLayerSwitchTime = GetDBValue(info.ContentId, Record.LowerLayerSwitchTime, TimeSpan.Zero);
+				record.IsDelivery = GetDBValue(info.ContentId, Record.HideReservationInfoForDMS, false);
 			}
 			return record;
 		}

@@ -24,6 +24,7 @@ namespace Ixtevik.DTV_X.Model
 		public ProgramInfo ProgramInfo { get { return Metadata.ProgramInfo; } }
 		public RecordState RecordState { get { return Metadata.RecordState; } }
 		public uint ReservationId { get { return Metadata.ReservationId; } }
+		public RecordParameter RecordParameter { get { return Metadata.RecordParameter; } }
 
 		public AppReservationType AppReservationType { get; set; }
 		public AppRecordState AppRecordState { get; set; }
@@ -31,5 +32,13 @@ namespace Ixtevik.DTV_X.Model
 		public EditorialState EditorialState { get; set; }
 		public RecordMode RecordMode { get; set; }
 		public bool IsWatched { get; set; }
+		/// <summary>続きから再生する位置 (ms)</summary>
+		public uint ResumePosition { get; set; }
+		/// <summary>アップデート後に再生したか</summary>
+		public bool IsPlayedAfterUpdate { get; set; }
+		/// <summary>下位階層 (降雨対応) に切り替わった再生位置</summary>
+		public TimeSpan LowerLayerSwitchTime { get; set; }
+		/// <summary>配信 (DMS) 用の録画か</summary>
+		public bool IsDelivery { get; set; }
 	}
 }

@@ -28,6 +28,7 @@ namespace Ixtevik.DTV_X.Model
 		public DateTime StartTime { get { return Info == null ? DateTime.MinValue : Info.StartTime; } }
 		public TimeSpan Duration { get { return Info == null ? TimeSpan.Zero : Info.Duration; } }
 		public DateTime EndTime { get { return StartTime + Duration; } }
+		public DateTime RegisterTime { get { return Info == null ? DateTime.MinValue : Info.RegisterTime; } }
 		public string Title { get { return Info == null ? string.Empty : Info.Title; } }
 		public ReservationState ReservationState { get { return Info == null ? ReservationState.Waiting : Info.ReservationState; } }
 

@@ -867,7 +867,7 @@ namespace Ixtevik.DTV_X.ViewModel.Utility
         /// recordTargetId is taken only when both ReservationInfo and its RecordParameter exist;
         /// otherwise it is 0.
         /// </summary>
-        public static Ixtevik.WebSocket.Data.Reservation ToReservation(ContentMetadata cm)
+        public static Ixtevik.WebSocket.Data.Reservation ToReservation(this ContentMetadata cm)
         {
             uint recordTargetId = 0;
             if (cm.ReservationInfo != null && cm.ReservationInfo.RecordParameter != null)

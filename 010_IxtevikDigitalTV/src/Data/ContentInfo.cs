@@ -41,6 +41,39 @@ namespace Ixtevik.DigitalTV
         public RecordErrorState RecordErrorState { get; internal set; }
 
         public DeleteState DeleteState { get; internal set; }
+
+        /// <summary>
+        /// What it was recorded with (PartitionId1: the partition it is on)
+        /// </summary>
+        public RecordParameter RecordParameter { get; internal set; }
+
+        public bool DeleteProtected { get; internal set; }
+
+        /// <summary>
+        /// Copies left (-1: no limit)
+        /// </summary>
+        public int CopyRemainCount { get; internal set; }
+
+        /// <summary>
+        /// File names in its partition's folder (empty: none)
+        /// </summary>
+        public string ContentFileName { get; internal set; }
+
+        public string ThumbnailFileName { get; internal set; }
+
+        /// <summary>
+        /// Bytes of the content file, its checkout information and its thumbnail
+        /// </summary>
+        public long ContentSize { get; internal set; }
+
+        public long CheckoutSize { get; internal set; }
+
+        public long ThumbnailSize { get; internal set; }
+
+        /// <summary>
+        /// Data broadcast (DSM-CC) recorded with it
+        /// </summary>
+        public bool IsExistDsmcc { get; internal set; }
     }
 
     /// <summary>

@@ -26,6 +26,11 @@ namespace Ixtevik.DigitalTV
         public RecordParameter RecordParameter { get; set; }
 
         public ReservationState ReservationState { get; set; }
+
+        /// <summary>
+        /// When the receiver registered it
+        /// </summary>
+        public DateTime RegisterTime { get; set; }
     }
 
     /// <summary>
@@ -54,5 +59,20 @@ namespace Ixtevik.DigitalTV
         /// Recording quality chosen on the remote reservation server (-1: none)
         /// </summary>
         public int ICommandRecordingQualityIndex { get; set; }
+
+        /// <summary>
+        /// Partition recorded to (a recorded content's: where it is now)
+        /// </summary>
+        public uint PartitionId1 { get; set; }
+
+        /// <summary>
+        /// Recorded so that it stays playable with the capture device detached
+        /// </summary>
+        public bool IsDetachable { get; set; }
+
+        /// <summary>
+        /// Recorded into several files
+        /// </summary>
+        public bool DivideRecordFile { get; set; }
     }
 }
