@@ -303,6 +303,11 @@ public class ModelTests
             trick.GetPlaytimeInfo(out playing, out position, out duration);
             Assert.Equal(0u, position);
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Stop());
+            // the edited chapters are what the content opens with next time
+            Assert.Equal(PixResult.EDTV_SUCCESS, chapters.Save());
+            var reopened = new IntervalsListModel(contentId, false, out made);
+            Assert.Equal(PixResult.EDTV_SUCCESS, made);
+            Assert.True(reopened.IntervalList[1].Chapter);
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.DeleteFilePlayer(player.DeviceID, true));
 
             lm.SdkRoot.GetIContentControl().DeleteContent(contentId);

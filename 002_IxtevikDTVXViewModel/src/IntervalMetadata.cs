@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using Ixtevik.DTV_X.Helper;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.Resource;
 using Ixtevik.Tracer;
 
 namespace Ixtevik.DTV_X.ViewModel

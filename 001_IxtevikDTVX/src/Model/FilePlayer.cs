@@ -240,28 +240,13 @@ namespace Ixtevik.DTV_X.Model
 			{
 				return result;
 			}
-			uint? target = null;
-			foreach (Interval interval in model.IntervalList)
+			uint target;
+			result = model.GetNextChapterPosition(position, forward, out target);
+			if (!PixResult.IsSuccess(result))
 			{
-				bool isChapter = interval.Chapter || interval.StartPosition == 0;
-				if (!isChapter)
-				{
-					continue;
-				}
-				if (forward && interval.StartPosition > position && target == null)
-				{
-					target = interval.StartPosition;
-				}
-				if (!forward && interval.StartPosition < position)
-				{
-					target = interval.StartPosition;
-				}
+				return result;
 			}
-			if (target == null)
-			{
-				return AppConst.kProcNoData;
-			}
-			return SetCurrentPosition(target.Value);
+			return SetCurrentPosition(target);
 		}
 	}
 }

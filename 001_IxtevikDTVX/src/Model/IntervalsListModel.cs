@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Ixtevik.DigitalTV;
 using Ixtevik.DTV_X.DB;
 
@@ -50,6 +52,27 @@ namespace Ixtevik.DTV_X.Model
 			this.IntervalList = intervalList;
 		}
 
+		/// <summary>
+		/// 区間一覧を複製する (複製を変えても元は変わらない)
+		/// </summary>
+		public IntervalsListModel(IntervalsListModel source, out int result)
+		{
+			result = AppConst.kProcNoData;
+			if (source == null || source.IntervalList == null)
+			{
+				return;
+			}
+			this.ContentId = source.ContentId;
+			using (MemoryStream stream = new MemoryStream())
+			{
+				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Serialize(stream, source.IntervalList);
+				stream.Position = 0;
+				this.IntervalList = (IntervalList)formatter.Deserialize(stream);
+			}
+			result = PixResult.EDTV_SUCCESS;
+		}
+
 		public uint ContentId { get; private set; }
 
 		private IntervalList m_intervalList;
@@ -60,20 +83,76 @@ namespace Ixtevik.DTV_X.Model
 			private set { m_intervalList = value; }
 		}
 
-		public void EnableAllIntervals()
+		public int EnableAllIntervals(bool enable)
 		{
-			for (int i = 0; this.IntervalList != null && i < this.IntervalList.Count; i++)
-			{
-				this.IntervalList.EnableInterval(i, true);
-			}
+			return ForEachInterval("EnableInterval", i => this.IntervalList.EnableInterval(i, enable));
 		}
 
-		public void EnableAllChapters()
+		public int EnableAllChapters(bool enable)
 		{
-			for (int i = 0; this.IntervalList != null && i < this.IntervalList.Count; i++)
+			return ForEachInterval("EnableChapter", i => this.IntervalList.EnableChapter(i, enable));
+		}
+
+		private int ForEachInterval(string name, Action<int> action)
+		{
+			if (this.IntervalList == null)
 			{
-				this.IntervalList.EnableChapter(i, true);
+				return AppConst.kProcNoData;
 			}
+			return SdkInvoker.Invoke(name, () =>
+			{
+				for (int i = 0; i < this.IntervalList.Count; i++)
+				{
+					action(i);
+				}
+			});
+		}
+
+		/// <summary>
+		/// 位置の次 (前) のチャプター先頭 (先頭の区間もチャプターとする)。無ければ kProcNoData。
+		/// </summary>
+		public int GetNextChapterPosition(uint position, bool forward, out uint chapterPosition)
+		{
+			chapterPosition = uint.MaxValue;
+			if (this.IntervalList == null)
+			{
+				return AppConst.kProcNoData;
+			}
+			uint? target = null;
+			foreach (Interval interval in this.IntervalList)
+			{
+				bool isChapter = interval.Chapter || interval.StartPosition == 0;
+				if (!isChapter)
+				{
+					continue;
+				}
+				if (forward && interval.StartPosition > position && target == null)
+				{
+					target = interval.StartPosition;
+				}
+				if (!forward && interval.StartPosition < position)
+				{
+					target = interval.StartPosition;
+				}
+			}
+			if (target == null)
+			{
+				return AppConst.kProcNoData;
+			}
+			chapterPosition = target.Value;
+			return PixResult.EDTV_SUCCESS;
+		}
+
+		/// <summary>
+		/// 区間一覧をコンテンツの DB に保存する (次に開くときに読まれる)
+		/// </summary>
+		public int Save()
+		{
+			if (this.IntervalList == null)
+			{
+				return AppConst.kProcNoData;
+			}
+			return DBManager.GetInstance().SetValue(DBInfo.RecordInfo, this.ContentId, Record.IntervalList, new object[] { this.IntervalList });
 		}
 	}
 }
