@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using Ixtevik.DigitalTV;
@@ -14,8 +15,18 @@ namespace Ixtevik.DTV_X.ViewModel
     /// 番組・予約・録画コンテンツを画面に出すための情報
     /// 番組情報 (ProgramInfo)、予約情報 (ReservationInfoEx)、チャンネル情報、録画情報から埋める
     /// </summary>
-    public class ContentMetadata
+    public class ContentMetadata : INotifyPropertyChanged
     {
+        /// <summary>
+        /// 画面に出す状態 (見終わった印、消去禁止、サムネイル) が変わったとき
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         public ContentMetadata()
         {
         }
@@ -168,6 +179,26 @@ namespace Ixtevik.DTV_X.ViewModel
         public bool IsWriting { get; set; }
         public bool IsPlaying { get; set; }
 
+        private bool m_deleteProtected;
+        /// <summary>
+        /// 消去禁止
+        /// </summary>
+        public bool DeleteProtected
+        {
+            get { return m_deleteProtected; }
+            set { m_deleteProtected = value; OnPropertyChanged(nameof(DeleteProtected)); }
+        }
+
+        private Dictionary<uint, Stream> m_thumbnail;
+        /// <summary>
+        /// サムネイル (位置ごとの画像、未取得は null)
+        /// </summary>
+        public Dictionary<uint, Stream> Thumbnail
+        {
+            get { return m_thumbnail; }
+            set { m_thumbnail = value; OnPropertyChanged(nameof(Thumbnail)); }
+        }
+
         /// <summary>
         /// 見終わった印を付け、コンテンツの DB にも保存する
         /// </summary>
@@ -181,6 +212,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     RecordInfo.IsWatched = isWatched;
                 }
+                OnPropertyChanged(nameof(IsFileWatched));
             }
             return result;
         }
@@ -209,7 +241,6 @@ namespace Ixtevik.DTV_X.ViewModel
         public RecordParameter RecordParameter { get; set; }
         public bool IsDetachable { get { return RecordParameter != null ? RecordParameter.IsDetachable : ReserveIsDetachable; } }
         public bool IsPartitionConnected { get; set; }
-        public bool DeleteProtected { get; set; }
         /// <summary>
         /// コピー可能残数 (-1: 無制限、int.MaxValue: 未取得)
         /// </summary>
@@ -226,10 +257,6 @@ namespace Ixtevik.DTV_X.ViewModel
         public long ContentSize { get; set; }
         public long CheckoutSize { get; set; }
         public long ThumbnailSize { get; set; }
-        /// <summary>
-        /// サムネイル (ユーザマーク番号ごとの画像、未取得は null)
-        /// </summary>
-        public Dictionary<uint, Stream> Thumbnail { get; set; }
         public TimeSpan LowerLayerSwitchTime { get; set; }
         /// <summary>
         /// データ放送 (DSM-CC) も録画されているか

@@ -56,6 +56,17 @@ namespace Ixtevik.DigitalTV
         /// Time the receiver stored this programme
         /// </summary>
         public DateTime RegisterTime { get; internal set; }
+
+        /// <summary>
+        /// A copy without the description and the extended items
+        /// </summary>
+        internal ProgramInfo ToSimple()
+        {
+            ProgramInfo simple = (ProgramInfo)MemberwiseClone();
+            simple.EventDescription = null;
+            simple.ExtendItems = new ReadOnlyCollection<ExtendItemInfo>(new ExtendItemInfo[0]);
+            return simple;
+        }
     }
 
     /// <summary>
@@ -113,19 +124,24 @@ namespace Ixtevik.DigitalTV
     }
 
     /// <summary>
-    /// Genre code pair
+    /// Genre code pair (the view models set the codes of a search condition's genre and store it)
     /// </summary>
+    [Serializable]
     public class Genre
     {
+        public Genre()
+        {
+        }
+
         public Genre(byte genreCode, byte subGenreCode)
         {
             this.GenreCode = genreCode;
             this.SubGenreCode = subGenreCode;
         }
 
-        public byte GenreCode { get; private set; }
+        public byte GenreCode { get; set; }
 
-        public byte SubGenreCode { get; private set; }
+        public byte SubGenreCode { get; set; }
 
         public string GenreName { get; set; }
     }
