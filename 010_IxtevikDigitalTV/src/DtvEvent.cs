@@ -47,9 +47,9 @@ namespace Ixtevik.DigitalTV
         BOARD_SCAN_COMPLETE,
         /// <summary>Board scan aborted (deviceId)</summary>
         BOARD_SCAN_ABORT,
-        /// <summary>Recording started (deviceId, contentId)</summary>
+        /// <summary>Recording started (deviceId, reservationId (0: a direct recording), contentId)</summary>
         START_RECORD,
-        /// <summary>Recording stopped (deviceId, contentId, RecordErrorState)</summary>
+        /// <summary>Recording stopped (deviceId, contentId, RecordState, RecordErrorState)</summary>
         STOP_RECORD,
         /// <summary>A content was added (contentId)</summary>
         CONTENT_ADD,

@@ -564,7 +564,7 @@ namespace Ixtevik.DigitalTV.Stub
             device.RemainRecordNumber = 0;
             modeBeforeRecord = device.DeviceMode;
             device.DeviceMode = DeviceMode.Record;
-            receiver.Raise(DtvEvent.START_RECORD, DeviceId, content.ContentId);
+            receiver.Raise(DtvEvent.START_RECORD, DeviceId, reservationId == UInt32.MaxValue ? 0u : reservationId, content.ContentId);
             receiver.Raise(DtvEvent.CONTENT_ADD, content.ContentId);
             return content;
         }
@@ -580,7 +580,7 @@ namespace Ixtevik.DigitalTV.Stub
             receiver.EndContent(ended, errorState);
             receiver.GetDevice(DeviceId).RemainRecordNumber = 1;
             receiver.GetDevice(DeviceId).DeviceMode = modeBeforeRecord;
-            receiver.Raise(DtvEvent.STOP_RECORD, DeviceId, ended.ContentId, errorState);
+            receiver.Raise(DtvEvent.STOP_RECORD, DeviceId, ended.ContentId, ended.RecordState, errorState);
             receiver.Raise(DtvEvent.CONTENT_UPDATE, ended.ContentId);
         }
 

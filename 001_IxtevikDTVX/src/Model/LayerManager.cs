@@ -1342,7 +1342,7 @@ namespace Ixtevik.DTV_X.Model
 
 				case AppEvent.StartRecord:
 					AppTrace.Debug("LayerManager StartRecordイベント", "[M:event]");
-					StoreReservationRecording((uint)e.Args[1]);
+					StoreReservationRecording((uint)e.Args[2]);
 					break;
 
 				case AppEvent.StopRecord:
