@@ -337,10 +337,10 @@ namespace Ixtevik.DTV_X.ViewModel
                 return;
             }
 
+            // View は IsShowDialog の変化でウィンドウを閉じる (一覧の変更通知は、最後のダイアログを出し直させるので送らない)
             m_isClosed = true;
             IsShowDialog = false;
             m_mainWindowViewModel.DeleteDialog(this);
-            m_mainWindowViewModel.NotifyDialogViewModelListChanged();
 
             lock (m_closedEvent)
             {
