@@ -306,6 +306,77 @@ namespace Ixtevik.DTV_X.ViewModel
             IsWriting = contentState.IsWriting;
         }
 
+        /// <summary>
+        /// すべての欄を空にする (作ったときと同じ)
+        /// </summary>
+        public void Clear()
+        {
+            ProgramInfo = null;
+            ProgramId = 0;
+            EventId = 0;
+            EventName = null;
+            EventDescription = null;
+            ExtendItems = null;
+            EventContent = null;
+            ProgramStartTime = default(DateTime);
+            ProgramDuration = TimeSpan.Zero;
+            FreeCAMode = false;
+            ParentalRate = 0xFF;
+            ChannelInfo = null;
+            ChannelServiceId = UInt32.MaxValue;
+            BroadcastingType = BroadcastingType.Other;
+            ServiceId = 0;
+            ServiceName = null;
+            DigitalNumber = 0;
+            BranchNumber = 0;
+            ClearReservationInfoMetadata();
+            ClearRecordInfoMetadata();
+        }
+
+        /// <summary>
+        /// 予約の欄を空にする
+        /// </summary>
+        public void ClearReservationInfoMetadata()
+        {
+            ReservationInfo = null;
+            ReservationId = 0;
+            ReserveStartTime = default(DateTime);
+            ReserveDuration = TimeSpan.Zero;
+            ReserveTitle = null;
+            ReserveRecordParameter = null;
+            ReserveRepeatType = default(AppRepeatType);
+            ReserveRecordMode = default(RecordMode);
+            ReserveIsDetachable = false;
+            ReservationState = default(ReservationState);
+            AppReservationType = AppReservationType.Unknown;
+            AutoRecordReserveConditionId = 0;
+            IsDuplicatedReservation = false;
+            IsGetDetailReserveInfo = false;
+        }
+
+        /// <summary>
+        /// 録画の欄を空にする
+        /// </summary>
+        public void ClearRecordInfoMetadata()
+        {
+            RecordInfo = null;
+            IsGetDetailRecordInfo = false;
+            ContentId = 0;
+            RecordTitle = null;
+            RecordStartTime = default(DateTime);
+            RecordDuration = TimeSpan.Zero;
+            RecordState = default(RecordState);
+            RecordErrorState = default(RecordErrorState);
+            RecordMode = default(RecordMode);
+            AppExtractionState = default(AppExtractionState);
+            EditorialState = default(EditorialState);
+            IsFileWatched = false;
+            IsRecording = false;
+            IsTranscoding = false;
+            IsWriting = false;
+            IsPlaying = false;
+        }
+
         #endregion
 
         private static BroadcastingType ToBroadcastingType(BroadcastTypes types)
