@@ -494,6 +494,33 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
+        /// すべての欄を空にする (作ったときと同じ)
+        /// </summary>
+        public void Clear()
+        {
+            ProgramInfo = null;
+            ProgramId = 0;
+            EventId = 0;
+            EventName = null;
+            EventDescription = null;
+            ExtendItems = null;
+            EventContent = null;
+            ProgramStartTime = default(DateTime);
+            ProgramDuration = TimeSpan.Zero;
+            FreeCAMode = false;
+            ParentalRate = 0xFF;
+            ChannelInfo = null;
+            ChannelServiceId = UInt32.MaxValue;
+            BroadcastingType = BroadcastingType.Other;
+            ServiceId = 0;
+            ServiceName = null;
+            DigitalNumber = 0;
+            BranchNumber = 0;
+            ClearReservationInfoMetadata();
+            ClearRecordInfoMetadata();
+        }
+
+        /// <summary>
         /// 予約の欄を消す (予約がなくなったとき)
         /// </summary>
         public void ClearReservationInfoMetadata()
@@ -550,6 +577,7 @@ namespace Ixtevik.DTV_X.ViewModel
             LowerLayerSwitchTime = TimeSpan.Zero;
             m_resumePosition = 0;
             m_isPlayedAfterUpdate = false;
+            IsPlaying = false;
         }
 
         #endregion
