@@ -156,6 +156,10 @@ namespace Ixtevik.DTV_X.ViewModel
         public bool IsTranscoding { get; set; }
         public bool IsWriting { get; set; }
         public bool IsPlaying { get; set; }
+        /// <summary>
+        /// 削除から保護されているか
+        /// </summary>
+        public bool DeleteProtected { get; set; }
 
         /// <summary>
         /// 見終わった印を付け、コンテンツの DB にも保存する
@@ -284,6 +288,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppExtractionState = recordInfo.AppExtractionState;
             EditorialState = recordInfo.EditorialState;
             IsFileWatched = recordInfo.IsWatched;
+            DeleteProtected = recordInfo.DeleteProtected;
             ContentInfo info = recordInfo.Metadata;
             ChannelServiceId = info.ChannelServiceId;
             BroadcastingType = ToBroadcastingType(info.BroadcastTypes);

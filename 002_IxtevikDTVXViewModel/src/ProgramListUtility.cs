@@ -35,19 +35,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// </summary>
         public static BroadcastTypes ConvertBroadcastingTypeToBroadcastTypes(BroadcastingType type)
         {
-            switch (type)
-            {
-                case BroadcastingType.TR:
-                    return BroadcastTypes.TR;
-                case BroadcastingType.BS:
-                    return BroadcastTypes.BS;
-                case BroadcastingType.CS:
-                    return BroadcastTypes.CS;
-                case BroadcastingType.ADTV:
-                    return BroadcastTypes.ADTV;
-                default:
-                    return BroadcastTypes.None;
-            }
+            return Utility.Convert.ToBroadcastTypesFromBroadcastingType(type);
         }
 
         /// <summary>

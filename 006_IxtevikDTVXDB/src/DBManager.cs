@@ -1416,6 +1416,11 @@ namespace Ixtevik.DTV_X.DB
 									"[DB][Setting]");
                                 m_recordInfo[id].IsPlayedAfterUpdate = (bool)obj[0];
                                 break;
+							case Record.DeleteProtected :
+								AppTrace.Debug("SetValue: RecordInfo: DeleteProtected: " + id + ": " + obj[0],
+									"[DB][Setting]");
+								m_recordInfo[id].DeleteProtected = (bool)obj[0];
+								break;
 							default :
 								break;
 						}
@@ -2265,6 +2270,9 @@ namespace Ixtevik.DTV_X.DB
 								break;
 							case Record.IsPlayedAfterUpdate:
 								obj[0] = m_recordInfo[id].IsPlayedAfterUpdate;
+								break;
+							case Record.DeleteProtected:
+								obj[0] = m_recordInfo[id].DeleteProtected;
 								break;
 							default:
 								break;

@@ -171,5 +171,6 @@ namespace Ixtevik.DTV_X.DB
         StopForDoubleBooking,
         ResumePosition,
         IsPlayedAfterUpdate,
+        DeleteProtected,
     }
 }

@@ -36,6 +36,10 @@ namespace Ixtevik.DTV_X.DB
         public bool StopForDoubleBooking;
         public uint ResumePosition;
         public bool IsPlayedAfterUpdate;
+        /// <summary>
+        /// Protected from deletion by the user
+        /// </summary>
+        public bool DeleteProtected;
 
         /// <summary>
         /// Sets every field to its default.
@@ -69,6 +73,7 @@ namespace Ixtevik.DTV_X.DB
             StopForDoubleBooking = false;
             ResumePosition = 0;
             IsPlayedAfterUpdate = false;
+            DeleteProtected = false;
         }
     }
 }

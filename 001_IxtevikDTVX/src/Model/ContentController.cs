@@ -68,6 +68,7 @@ namespace Ixtevik.DTV_X.Model
 				record.EditorialState = GetDBValue(info.ContentId, Record.EditorialState, EditorialState.NotEdited);
 				record.RecordMode = GetDBValue(info.ContentId, Record.RecordMode, RecordMode.DR);
 				record.IsWatched = GetDBValue(info.ContentId, Record.IsWatched, false);
+				record.DeleteProtected = GetDBValue(info.ContentId, Record.DeleteProtected, false);
 			}
 			return record;
 		}

@@ -23,6 +23,14 @@ namespace Ixtevik.DTV_X.Model
 			return m_process.Close(false);
 		}
 
+		/// <summary>
+		/// 編集プログラムを起動する (引数は編集する録画のID)
+		/// </summary>
+		public int StartEditor(uint contentId)
+		{
+			return m_process.Start(contentId.ToString());
+		}
+
 		public void Dispose()
 		{
 			m_process.Dispose();

@@ -8,5 +8,7 @@ namespace Ixtevik.DTV_X.Model
 	public interface IChapterEditor
 	{
 		Task CloseEditor();
+		/// <summary>編集プログラムを録画 contentId の編集で起動する</summary>
+		int StartEditor(uint contentId);
 	}
 }

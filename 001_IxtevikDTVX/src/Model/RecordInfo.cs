@@ -31,5 +31,6 @@ namespace Ixtevik.DTV_X.Model
 		public EditorialState EditorialState { get; set; }
 		public RecordMode RecordMode { get; set; }
 		public bool IsWatched { get; set; }
+		public bool DeleteProtected { get; set; }
 	}
 }
