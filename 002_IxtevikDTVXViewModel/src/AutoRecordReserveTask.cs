@@ -704,7 +704,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 // すでに同じ番組が予約登録されているかチェック
-                if (reservationList.Any(reservationInfo => reservationInfo.RecordParameter.RecordType == RecordType.Program &&
+                if (reservationList.Any(reservationInfo => reservationInfo.RecordParameter.RecordType == RecordType.Event &&
                                                              reservationInfo.RecordParameter.TargetId == programMetadata.ProgramId) == true)
                 {
                     AppTrace.Debug("SetReservations: 同じ番組がすでに予約登録されているので、おまかせ予約を登録しない。" +
@@ -1151,7 +1151,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // Completed recordings are left out, so they never block a new booking or get
                 // deleted as stale.
-                if (reservationInfo.ReservationState != ReservationState.RecordingCompleted)
+                if (reservationInfo.ReservationState != ReservationState.CompleteExecute)
                 {
                     reservationList.Add(reservationInfo);
                 }

@@ -1163,7 +1163,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("ChangeTimerReservation:FINISH_RESERVATION, reservationState=" + reservationState, CATEGORY);
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -1177,7 +1177,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("ChangeTimerReservation:DURING_RESERVATION, reservationState=" + reservationState, CATEGORY);
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {
@@ -1763,7 +1763,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -1776,7 +1776,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {
@@ -2384,7 +2384,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -2397,7 +2397,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {

@@ -19,6 +19,8 @@ namespace Ixtevik.DTV_X.Types
 
         /// <summary>予約中の地上波切替え時刻予約</summary>
         PreChangeTimerRecord,
+        /// <summary>カスタム予約 (番組をもとに開始時刻と長さを決めた時刻予約)</summary>
+        CustomReservation,
 
         /// <summary>不明</summary>
         Unknown = int.MaxValue

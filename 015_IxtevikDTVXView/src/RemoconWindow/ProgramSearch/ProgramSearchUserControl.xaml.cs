@@ -887,7 +887,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                             if (viewModel.IsEnableAutoRsvUI)
                             {
                                 //おまかせ予約条件が登録済である場合
-                                if (viewModel.CheckIsAutoReservationRegisted(autoRsvtName))
+                                if (viewModel.CheckIsAutoReservationRegistered(autoRsvtName))
                                 {
                                     //おまかせ予約表示用テキストを「おまかせ予約削除」に更新する。
                                     txt_btnAutoReserve.Text = this.m_strAutoRsvDelete;
