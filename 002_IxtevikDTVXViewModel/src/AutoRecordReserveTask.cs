@@ -545,6 +545,7 @@ namespace Ixtevik.DTV_X.ViewModel
         private void SetReservations()
         {
             AppTrace.Debug("Enter SetReservations()", ViewModelConst.cgAutoRecord );
+            bool isNotifiedByInner = false;
             try
             {
                 List<ContentMetadata> programMetadatas = this.GetSearchResultProgramMetadataList();
@@ -555,6 +556,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 int errSetReservations = this.SetReservations(programMetadatas, true);
+                isNotifiedByInner = true;
                 if (PixResult.IsSuccess(errSetReservations) == false)
                 {
                     AppTrace.Debug("SetReservations(): errSetReservations = " + errSetReservations, ViewModelConst.cgAutoRecord );
@@ -567,10 +569,10 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             finally
             {
-                // Only External mode notifies here. In Internal mode the inner
-                // SetReservations(list, true) has already notified, or the job returned early.
+                // In Internal mode the inner SetReservations(list, true) has already notified;
+                // a job that ended before it (no condition or search) notifies here.
                 if ((this.m_taskCompleteDelegate != null) &&
-                    (this.TaskExecutionMode == TaskExecutionMode.External))
+                    (this.TaskExecutionMode == TaskExecutionMode.External || !isNotifiedByInner))
                 {
                     this.m_taskCompleteDelegate(this, this.m_TaskCompleteErrorCode);
                 }
