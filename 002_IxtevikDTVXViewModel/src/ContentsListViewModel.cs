@@ -83,11 +83,11 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
-        /// 録画の操作 (再生・削除・編集) をメニューに出せるか: チューナーレスでも録画は扱える。SDKが動いていること。
+        /// 編集のメニュー (ボタン) を使えるか: SDKが動いていて、チャプター編集プログラムが動いていない
         /// </summary>
         public bool IsEnableMenuItem
         {
-            get { return LayerManager.GetInstance().IsSdkInitialized; }
+            get { return LayerManager.GetInstance().IsSdkInitialized && !m_subWindowViewModel.MainWindowViewModel.IsSTVXEditorExists(); }
         }
 
         public bool IsMultipleSelectMode

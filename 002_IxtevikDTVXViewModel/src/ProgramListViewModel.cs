@@ -67,7 +67,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// 表示中の検索結果 (ShowSearchResultList で置き換わる)
         /// </summary>
-        public ObservableCollection<ContentMetadata> SearchResultMetadatas
+        public ObservableCollection<ContentMetadata> ProgramMetadatas
         {
             get
             {
@@ -95,7 +95,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 m_searchResultMetadatas = programMetadatas ?? new List<ContentMetadata>();
             }
-            OnPropertyChanged("SearchResultMetadatas");
+            OnPropertyChanged("ProgramMetadatas");
             return PixResult.EDTV_SUCCESS;
         }
 
