@@ -290,11 +290,9 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("SetRemoteReservations: シグナルを受信したので、スレッドを終了する。", "[VM:RemoteReserve]");
                     break;
                 }
-                int dummyQualityVariation = 0;
-                bool dummyIsWaitFree = false;
                 // 画質設定
-                RecordMode recordMode = RecordMode.Profile1;
-                // A negative quality index falls back to Profile1. A value of 0 or more is cast to
+                RecordMode recordMode = RecordMode.DR;
+                // A negative quality index falls back to the first quality (DR). A value of 0 or more is cast to
                 // RecordMode directly.
                 if (reservationInfo.RecordParameter.ICommandRecordingQualityIndex >= 0)
                 {
@@ -312,7 +310,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // 番組表予約追加
                     int errSetProgramReservation = reservationListViewModel.SetProgramReservation(AppReservationType.ProgramRecord, reservationInfo.RecordParameter.TargetId, AppRepeatType.Once, recordMode,
-                        isDetachableContents, dummyQualityVariation, reservationInfo.RecordParameter.ICommandReservationId, dummyIsWaitFree);
+                        isDetachableContents, 0, false);
                     // Code 49 is treated as the end of the session. The loop stops and TaskAborted
                     // is recorded, so the delegate reports an abort rather than completion. Any
                     // other failure is only logged, and the next item is still tried.
@@ -335,7 +333,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // タイマー予約追加
                     uint reservationId = UInt32.MaxValue;
                     int errSetTimerReservation = reservationListViewModel.SetTimerReservation(AppReservationType.TimerRecord, reservationInfo.RecordParameter.TargetId, reservationInfo.StartTime, reservationInfo.Duration, AppRepeatType.Once, recordMode,
-                        isDetachableContents, reservationInfo.Title, reservationInfo.RecordParameter.TrackingEvent, reservationInfo.RecordParameter.ICommandReservationId, dummyIsWaitFree, out reservationId);
+                        isDetachableContents, reservationInfo.Title, reservationInfo.RecordParameter.TrackingEvent, false, out reservationId);
                     // Same handling as the program path: 49 ends the loop with TaskAborted, and
                     // other failures are logged and skipped.
                     if (errSetTimerReservation == 49)
