@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Ixtevik.DigitalTV;
 using Ixtevik.DTV_X.DB;
 using Ixtevik.DTV_X.Model;
@@ -173,20 +174,25 @@ namespace Ixtevik.DTV_X.ViewModel
         /// </summary>
         public int StartAutoRecordReserveTask(ReserveTaskType taskType, int conditionId)
         {
-            return StartTask(new AutoRecordReserveTaskCore(taskType, conditionId, TaskExecutionMode.Internal));
+            return StartTask(new AutoRecordReserveTaskCore(taskType, conditionId, TaskExecutionMode.Internal), null);
         }
 
         #region おまかせ録画の自動削除
 
         /// <summary>
-        /// 設定の件数・未再生期間を超えたおまかせ録画と、空き容量を空けるためのおまかせ録画を削除する
+        /// 設定の件数・未再生期間を超えたおまかせ録画と、空き容量を空けるためのおまかせ録画を、この順に1つずつ削除する
         /// </summary>
         public void DeleteAutomaticallyAutoRecord()
         {
             IAppSetting setting = LayerManager.GetInstance().IAppSetting;
-            DeleteAutomaticallyAutoRecordByContentsNumber((int)setting.LimitCountForAutoRsvContents);
-            DeleteAutomaticallyAutoRecordByNotPlayPeriod((int)setting.LimitDurationForAutoRsvContents);
-            DeleteAutomaticallyAutoRecordByDiskCapacity();
+            int limitCount = (int)setting.LimitCountForAutoRsvContents;
+            int limitDays = (int)setting.LimitDurationForAutoRsvContents;
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                RunDeleteContentsTask(TargetType.ContentsNumber, limitCount);
+                RunDeleteContentsTask(TargetType.NotPlayPeriod, limitDays);
+                RunDeleteContentsTask(TargetType.DiskCapacity, 0);
+            });
         }
 
         /// <summary>
@@ -242,12 +248,35 @@ namespace Ixtevik.DTV_X.ViewModel
 
         private void StartDeleteContentsTask(TargetType targetType, int targetValue)
         {
-            StartTask(new AutoRecordReserveTaskCore(ReserveTaskType.DeleteContents, new AutoRecordReserveTaskTargetParameter(targetType, targetValue)));
+            StartTask(new AutoRecordReserveTaskCore(ReserveTaskType.DeleteContents, new AutoRecordReserveTaskTargetParameter(targetType, targetValue)), null);
         }
 
-        private int StartTask(AutoRecordReserveTaskCore core)
+        /// <summary>
+        /// 削除のタスクを始め、終わるまで待つ
+        /// </summary>
+        private void RunDeleteContentsTask(TargetType targetType, int targetValue)
         {
-            AutoRecordReserveTask task = new AutoRecordReserveTask(this, core, TaskCompleted);
+            using (ManualResetEvent ended = new ManualResetEvent(false))
+            {
+                if (PixResult.IsSuccess(StartTask(new AutoRecordReserveTaskCore(ReserveTaskType.DeleteContents,
+                    new AutoRecordReserveTaskTargetParameter(targetType, targetValue)), () => ended.Set())))
+                {
+                    ended.WaitOne();
+                }
+            }
+        }
+
+        /// <param name="onEnd">タスクが終わったとき (始まらなかったときも) 呼ぶ</param>
+        private int StartTask(AutoRecordReserveTaskCore core, Action onEnd)
+        {
+            AutoRecordReserveTask task = new AutoRecordReserveTask(this, core, (t, errorCode) =>
+            {
+                TaskCompleted(t, errorCode);
+                if (onEnd != null)
+                {
+                    onEnd();
+                }
+            });
             lock (m_tasks)
             {
                 m_tasks.Add(task);
@@ -257,6 +286,10 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 AppTrace.Debug("StartTask: " + core.ReserveTaskType + " returned " + result, ViewModelConst.cgAutoRecord);
                 TaskCompleted(task, TaskCompleteErrorCode.TaskAborted);
+                if (onEnd != null)
+                {
+                    onEnd();
+                }
             }
             return result;
         }
