@@ -1162,7 +1162,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("ChangeTimerReservation:FINISH_RESERVATION, reservationState=" + reservationState, CATEGORY);
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -1176,7 +1176,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("ChangeTimerReservation:DURING_RESERVATION, reservationState=" + reservationState, CATEGORY);
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {
@@ -1762,7 +1762,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -1775,7 +1775,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {
@@ -2383,7 +2383,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -2396,7 +2396,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {

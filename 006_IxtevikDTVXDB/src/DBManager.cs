@@ -1428,6 +1428,11 @@ namespace Ixtevik.DTV_X.DB
 									"[DB][Setting]");
                                 m_recordInfo[id].IsPlayedAfterUpdate = (bool)obj[0];
                                 break;
+							case Record.DeleteProtected :
+								AppTrace.Debug("SetValue: RecordInfo: DeleteProtected: " + id + ": " + obj[0],
+									"[DB][Setting]");
+								m_recordInfo[id].DeleteProtected = (bool)obj[0];
+								break;
 							default :
 								break;
 						}
@@ -2287,6 +2292,9 @@ namespace Ixtevik.DTV_X.DB
 								break;
 							case Record.IsPlayedAfterUpdate:
 								obj[0] = m_recordInfo[id].IsPlayedAfterUpdate;
+								break;
+							case Record.DeleteProtected:
+								obj[0] = m_recordInfo[id].DeleteProtected;
 								break;
 							default:
 								break;

@@ -173,5 +173,6 @@ namespace Ixtevik.DTV_X.DB
         StopForDoubleBooking,
         ResumePosition,
         IsPlayedAfterUpdate,
+        DeleteProtected,
     }
 }

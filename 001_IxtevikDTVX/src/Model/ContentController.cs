@@ -72,6 +72,7 @@ namespace Ixtevik.DTV_X.Model
 				record.IsPlayedAfterUpdate = GetDBValue(info.ContentId, Record.IsPlayedAfterUpdate, false);
 				record.LowerLayerSwitchTime = GetDBValue(info.ContentId, Record.LowerLayerSwitchTime, TimeSpan.Zero);
 				record.IsDelivery = GetDBValue(info.ContentId, Record.HideReservationInfoForDMS, false);
+				record.DeleteProtected = GetDBValue(info.ContentId, Record.DeleteProtected, false);
 			}
 			return record;
 		}

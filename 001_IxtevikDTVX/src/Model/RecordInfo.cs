@@ -40,5 +40,6 @@ namespace Ixtevik.DTV_X.Model
 		public TimeSpan LowerLayerSwitchTime { get; set; }
 		/// <summary>配信 (DMS) 用の録画か</summary>
 		public bool IsDelivery { get; set; }
+		public bool DeleteProtected { get; set; }
 	}
 }
