@@ -639,7 +639,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 return errGetAllReservationList;
             }
 
-            RecordMode recordMode = RecordMode.NoReDo;
+            RecordMode recordMode = RecordMode.DR;
             bool isDetachableContents = false;
 
             // Settings are read under the shared model lock, and not at all when the SDK is down.
@@ -695,8 +695,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 switch (programMetadata.ChannelInfo.ServiceType)
                 {
                     case ServiceType.TV:
-                    case ServiceType.TV_4K:
-                    case ServiceType.TV_8K:
+                    case ServiceType.TempTV:
+                    case ServiceType.PromotionTV:
                         break;
 
                     default:
@@ -704,7 +704,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 // すでに同じ番組が予約登録されているかチェック
-                if (reservationList.Any(reservationInfo => reservationInfo.RecordParameter.RecordType == RecordType.Program &&
+                if (reservationList.Any(reservationInfo => reservationInfo.RecordParameter.RecordType == RecordType.Event &&
                                                              reservationInfo.RecordParameter.TargetId == programMetadata.ProgramId) == true)
                 {
                     AppTrace.Debug("SetReservations: 同じ番組がすでに予約登録されているので、おまかせ予約を登録しない。" +
@@ -1151,7 +1151,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // Completed recordings are left out, so they never block a new booking or get
                 // deleted as stale.
-                if (reservationInfo.ReservationState != ReservationState.RecordingCompleted)
+                if (reservationInfo.ReservationState != ReservationState.CompleteExecute)
                 {
                     reservationList.Add(reservationInfo);
                 }

@@ -1525,7 +1525,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (args.Count >= 2 && args[1] is VideoProtectionErrorClass)
                 {
                     VideoProtectionErrorClass errorClass = (VideoProtectionErrorClass)args[1];
-                    if (errorClass != VideoProtectionErrorClass.VIDEO_PROTECTION_INSTRUCTIONS_ERROR)
+                    if (errorClass != VideoProtectionErrorClass.HdcpControlFail)
                         messageId = MessageID.NONE;
                 }
             }
@@ -2165,19 +2165,19 @@ namespace Ixtevik.DTV_X.ViewModel
                 // NONE and is only logged.
                 switch (reason)
                 {
-                    case BmlAbortReason.ABORTED:
+                    case BmlAbortReason.Aborted:
                         {
                             messageId = MessageID.MSG03_07;
                         }
                         break;
 
-                    case BmlAbortReason.DOWNLOAD_FAILURE:
+                    case BmlAbortReason.DownloadFailure:
                         {
                             messageId = MessageID.MSG03_22;
                         }
                         break;
-                    case BmlAbortReason.TIMEOUT:
-                    case BmlAbortReason.TIMEOUT_CASUAL:
+                    case BmlAbortReason.Timeout:
+                    case BmlAbortReason.TimeoutCasual:
                         {
                             messageId = MessageID.MSG03_19;
                         }
@@ -2613,61 +2613,61 @@ namespace Ixtevik.DTV_X.ViewModel
 
             switch (browserErrorCode)
             {
-                case BrowserErrorCode.SYS:
+                case BrowserErrorCode.Other:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_06, DialogType.Close);
                     }
                     break;
 
-                case BrowserErrorCode.RESOURCE_ACQUIRE_FIRST:
+                case BrowserErrorCode.ResourceAcquireFirst:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_07, DialogType.Close);
                     }
                     break;
 
-                case BrowserErrorCode.RESOURCE_ACQUIRE:
+                case BrowserErrorCode.ResourceAcquire:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_08, DialogType.Close);
                     }
                     break;
 
-                case BrowserErrorCode.RESOURCE_FILE_NOT_FOUND:
+                case BrowserErrorCode.ResourceFileNotFound:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_09, DialogType.Close);
                     }
                     break;
 
-                case BrowserErrorCode.PLAY_ERROR:
+                case BrowserErrorCode.PlayError:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_10, DialogType.Close);
                     }
                     break;
 
-                case BrowserErrorCode.REC_NOT_ENOUGH_FUNDS:
+                case BrowserErrorCode.RecNotEnoughFunds:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_11, DialogType.Close);
                     }
                     break;
 
-                case BrowserErrorCode.CHANNEL_CHANGE_ERROR:
+                case BrowserErrorCode.ChannelChangeError:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_12, DialogType.Close);
                     }
                     break;
 
-                case BrowserErrorCode.CHANNEL_CHANGE_RESERVATION:
+                case BrowserErrorCode.ChannelChangeReservation:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_13, DialogType.Close);
                     }
                     break;
 
                 // NOT_CONFIRM and unknown codes return with no dialog and without the exit trace.
-                case BrowserErrorCode.NOT_CONFIRM:
+                case BrowserErrorCode.NotConfirm:
                     {
                         return;
                     }
 
-                case BrowserErrorCode.BROWSER_RESTART:
+                case BrowserErrorCode.BrowserRestart:
                     {
                         bmlDialog = this.m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG06_16, DialogType.Close);
                     }

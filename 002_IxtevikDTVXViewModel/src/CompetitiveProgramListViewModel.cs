@@ -815,11 +815,11 @@ namespace Ixtevik.DTV_X.ViewModel
 		{
 			switch ( type )
 			{
-				case ServiceType.Digital :
+				case ServiceType.TempTV :
 				case ServiceType.Radio :
 				case ServiceType.Data :
 				case ServiceType.None :
-				case ServiceType.Auxiliary :
+				case ServiceType.Engineering :
 				case ServiceType.TV :
 					return true ;
 
@@ -1181,11 +1181,11 @@ namespace Ixtevik.DTV_X.ViewModel
 			AribErrorCode aribErrCode = ( AribErrorCode ) e[1] ;
 			switch ( aribErrCode )
 			{
-				case AribErrorCode.PAT :
-				case AribErrorCode.PMT :
-				case AribErrorCode.EIT :
-				case AribErrorCode.CAT :
-				case AribErrorCode.OTHERS :
+				case AribErrorCode.NonBroadcastChannel :
+				case AribErrorCode.ServiceSuspend :
+				case AribErrorCode.InvalidChannel :
+				case AribErrorCode.NonsupportChannel :
+				case AribErrorCode.CommunicationFail :
 					AppEventHandlingMethod( sender , e ) ;
 					break ;
 			}

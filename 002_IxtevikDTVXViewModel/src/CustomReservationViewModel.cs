@@ -479,7 +479,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 //--- 設定（SDK管理要素）
                 m_reservationId = metaData.ReservationId;
                 //--- 切替決定
-                m_enableAutoChange = metaData.ReservationInfo.AppReservationType == AppReservationType.eAutoChange;
+                m_enableAutoChange = metaData.ReservationInfo.AppReservationType == AppReservationType.PreChangeTimerRecord;
                 m_isDetachable = metaData.ReserveIsDetachable;
             }
             else
@@ -498,10 +498,10 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             // Auto change and tracking are both sent as a single tracking flag, so auto-change
             // reservations always track the event.
-            AppReservationType appReservationType = AppReservationType.eNormal;
+            AppReservationType appReservationType = AppReservationType.TimerRecord;
             if (m_enableAutoChange)
             {
-                appReservationType = AppReservationType.eAutoChange;
+                appReservationType = AppReservationType.PreChangeTimerRecord;
             }
 
             if(AppConfig.IsEnableOfflineRecord == false)
@@ -563,7 +563,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // The service list is fetched inside the lock, but the filtering below runs
                     // outside it on the local copy.
-                    DTV_X.Model.LayerManager.GetInstance().IProgram.GetServiceList(SortType.eOriginal, out channelInfoList);
+                    DTV_X.Model.LayerManager.GetInstance().IProgram.GetServiceList(SortType.DigitalNumberAscending, out channelInfoList);
                 }
                 else
                 {
@@ -594,14 +594,14 @@ namespace Ixtevik.DTV_X.ViewModel
                 // empty and their media out of BroadcastingTypeList.
                 if (this.m_subWindowViewModel.MainWindowViewModel.IsSupportBS)
                 {
-                    if (broadcastTypes == BroadcastTypes.None || broadcastTypes == BroadcastTypes.eInternet)
+                    if (broadcastTypes == BroadcastTypes.None || broadcastTypes == BroadcastTypes.OneSegment)
                     {
                         continue;
                     }
                 }
                 else
                 {
-                    if (broadcastTypes == BroadcastTypes.None || broadcastTypes == BroadcastTypes.eInternet ||
+                    if (broadcastTypes == BroadcastTypes.None || broadcastTypes == BroadcastTypes.OneSegment ||
                         broadcastTypes == BroadcastTypes.BS || broadcastTypes == BroadcastTypes.CS)
                     {
                         continue;
@@ -617,9 +617,9 @@ namespace Ixtevik.DTV_X.ViewModel
                         continue;
                     case ServiceType.Data:
                         continue;
-                    case ServiceType.eCannotRecord:
+                    case ServiceType.Engineering:
                         continue;
-                    case ServiceType.eWebCrucial:
+                    case ServiceType.Bookmark:
                         continue;
                     default:
                         m_channelInfoDict[broadcastTypes].Add(new ScanPreferViewModel.ChannelScanInfo(channelInfo));

@@ -246,8 +246,8 @@ namespace Ixtevik.DTV_X.ViewModel
 				state = AppExtractionState.ExtractFailed;
 				break;
 
-			case ExtractErrorCode.SaveError:
-			case ExtractErrorCode.FileError:
+			case ExtractErrorCode.StorageFull:
+			case ExtractErrorCode.MainStreamDeleted:
 				state = AppExtractionState.ExtractFailed;
 				break;
 
@@ -255,7 +255,7 @@ namespace Ixtevik.DTV_X.ViewModel
 				state = AppExtractionState.Extracted;
 				break;
 
-			case ExtractErrorCode.Unrecoverable:
+			case ExtractErrorCode.BlockedContent:
 				state = AppExtractionState.CanNotExtract;
 				break;
 
@@ -321,7 +321,7 @@ namespace Ixtevik.DTV_X.ViewModel
 			}
 
 			// NULL解析でエラーなしの場合はインターバルは作成されているので取得する
-			if ((m_extractMode == ExtractMode.Null) &&
+			if ((m_extractMode == ExtractMode.EM_ONLY_DEMUX) &&
 			    (result == ExtractErrorCode.Success))
 			{
 				// A Null-mode run that ended without error has produced the intervals, so the list
@@ -331,7 +331,7 @@ namespace Ixtevik.DTV_X.ViewModel
 				m_mainWindowViewModel.TabViewModel.IntervalsListViewModel = intervalsListViewModel;
 			}
 
-			if (result == ExtractErrorCode.Unrecoverable)
+			if (result == ExtractErrorCode.BlockedContent)
 			{
 				// 記録が途中で終了されているためNULL解析以外ができない場合の処理。
 				// ダイアログを表示する。
@@ -345,7 +345,7 @@ namespace Ixtevik.DTV_X.ViewModel
 			}
 
 			// m_extractMode stays at its default if StartExtract returned before GetExtractMode.
-			if (m_extractMode == ExtractMode.None &&
+			if (m_extractMode == ExtractMode.EM_ALL &&
 			    result == ExtractErrorCode.Success)
 			{
 				// 解析終了後に更新をかける

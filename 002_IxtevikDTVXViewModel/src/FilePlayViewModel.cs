@@ -67,7 +67,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// 前回のDxvaMode
         /// </summary>
-        private DxvaMode m_previousDxvaMode = DxvaMode.IPToMpegDisabled;
+        private DxvaMode m_previousDxvaMode = DxvaMode.Auto;
 
         /// <summary>
         /// EventUpdate後にデフォルト音声設定 / デフォルト映像設定 / デフォルト字幕設定のメソッドを呼び出すかいなかを判定するフラグ
@@ -563,11 +563,11 @@ namespace Ixtevik.DTV_X.ViewModel
                 // layer manager chooses the decoder.
                 bool canChangeSoftDecode = false;
                 //「自動」から「ソフトウェアデコードのみ」に変更した場合のみフラグを立てる
-                if (layerManager.IAppSetting.DxvaMode == DecodeMode.IPToMpegSwitchable)
+                if (layerManager.IAppSetting.DxvaMode == DecodeMode.Auto)
                 {
                     //変更前のDxvaModeによってフラグを立てる
-                    if (m_previousDxvaMode == DxvaMode.IPToMpegCapable
-                     || m_previousDxvaMode == DxvaMode.IPToMpegSelectable)
+                    if (m_previousDxvaMode == DxvaMode.DXVA
+                     || m_previousDxvaMode == DxvaMode.Downscale)
                     {
                         canChangeSoftDecode = true;
                     }
@@ -667,7 +667,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // SET_VIDEO_WINDOW with the Switchable decode mode triggers a second attempt on a
                 // new player with full software decoding.
                 if ((result == (int)VMErrorCode.SET_VIDEO_WINDOW) &&
-                    (layerManager.IAppSetting.DxvaMode == DecodeMode.IPToMpegSwitchable))
+                    (layerManager.IAppSetting.DxvaMode == DecodeMode.Auto))
                 {
                     result = this.RetryPlayFullSoftDecode(videoWndHandle, contentId, resumePlay, playType,
                                     intervalsListViewModel);
@@ -1711,24 +1711,24 @@ namespace Ixtevik.DTV_X.ViewModel
                     switch (changingRate)
                     {
                         // RePlay系を打っている最中
-                        case PlayRateType.PlayRe0p5x:
+                        case PlayRateType.Rewind_0_5:
                             {
-                                reversePlayRate = PlayRateType.PlayRe0p8x;
+                                reversePlayRate = PlayRateType.Rewind_0_8;
                                 break;
                             }
-                        case PlayRateType.PlayRe0p8x:
+                        case PlayRateType.Rewind_0_8:
                             {
-                                reversePlayRate = PlayRateType.PlayRe1p5x;
+                                reversePlayRate = PlayRateType.Rewind_1_5;
                                 break;
                             }
-                        case PlayRateType.PlayRe1p5x:
+                        case PlayRateType.Rewind_1_5:
                             {
-                                reversePlayRate = PlayRateType.PlayRe2p0x;
+                                reversePlayRate = PlayRateType.Rewind_2;
                                 break;
                             }
-                        case PlayRateType.PlayRe2p0x:
+                        case PlayRateType.Rewind_2:
                             {
-                                reversePlayRate = PlayRateType.PlayRe0p5x;
+                                reversePlayRate = PlayRateType.Rewind_0_5;
                                 break;
                             }
                         // An unexpected SDK rate while in FastReverse mode leaves everything
@@ -1744,24 +1744,24 @@ namespace Ixtevik.DTV_X.ViewModel
                     // RePlay系を打ち、ポーズしている
                     switch (m_playRate)
                     {
-                        case PlayRateType.PlayRe0p5x:
-                        case PlayRateType.PlayRe0p8x:
-                        case PlayRateType.PlayRe1p5x:
-                        case PlayRateType.PlayRe2p0x:
+                        case PlayRateType.Rewind_0_5:
+                        case PlayRateType.Rewind_0_8:
+                        case PlayRateType.Rewind_1_5:
+                        case PlayRateType.Rewind_2:
                             {
                                 reversePlayRate = m_playRate;
                                 break;
                             }
                         default:
                             {
-                                reversePlayRate = PlayRateType.PlayRe0p5x;
+                                reversePlayRate = PlayRateType.Rewind_0_5;
                                 break;
                             }
                     }
                 }
                 else
                 {
-                    reversePlayRate = PlayRateType.PlayRe0p5x;
+                    reversePlayRate = PlayRateType.Rewind_0_5;
                 }
 
                 filePlayer.ITricPlay.PlayRate = reversePlayRate;
@@ -3258,25 +3258,25 @@ namespace Ixtevik.DTV_X.ViewModel
                             m_trickPlayMode = TrickPlayMode.Play;
                             break;
                         }
-                    case PlayRateType.Play2x:
-                    case PlayRateType.Play3x:
-                    case PlayRateType.Play4x:
+                    case PlayRateType.Rapid_20:
+                    case PlayRateType.Rapid_30:
+                    case PlayRateType.Rapid_40:
                         {
                             m_trickPlayMode = TrickPlayMode.QuickPlay;
                             break;
                         }
-                    case PlayRateType.Play8x:
-                    case PlayRateType.Play12x:
-                    case PlayRateType.Play13p3x:
-                    case PlayRateType.Play16x:
+                    case PlayRateType.FastForward_8:
+                    case PlayRateType.FastForward_12:
+                    case PlayRateType.FastForward_13_3:
+                    case PlayRateType.FastForward_16:
                         {
                             m_trickPlayMode = TrickPlayMode.FastForward;
                             break;
                         }
-                    case PlayRateType.PlayRe0p5x:       // 0.5倍の逆再生
-                    case PlayRateType.PlayRe0p8x:       // 0.8倍の逆再生
-                    case PlayRateType.PlayRe1p5x:       // 1.5倍の逆再生
-                    case PlayRateType.PlayRe2p0x:       // 2倍の逆再生
+                    case PlayRateType.Rewind_0_5:       // 0.5倍の逆再生
+                    case PlayRateType.Rewind_0_8:       // 0.8倍の逆再生
+                    case PlayRateType.Rewind_1_5:       // 1.5倍の逆再生
+                    case PlayRateType.Rewind_2:       // 2倍の逆再生
                         {
                             m_trickPlayMode = TrickPlayMode.FastReverse;
                             break;
@@ -3400,7 +3400,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // ストリームが記録されていない録画コンテンツは再生不可
                 if (content.RecordState == RecordState.Success &&
-                    content.RecordErrorState == RecordErrorState.TunerlessBCcasNoStreamError)
+                    content.RecordErrorState == RecordErrorState.AbsentCas)
                 {
                     dialog = mainWindowViewModel.CreateDialog(MessageID.MSG03_50,
                     DialogType.Close, null);
@@ -3743,35 +3743,35 @@ namespace Ixtevik.DTV_X.ViewModel
                 switch (changingRate)
                 {
                     // QuickPlay系を打っている最中
-                    case PlayRateType.Play2x:
+                    case PlayRateType.Rapid_20:
                         {
-                            playRate = PlayRateType.Play3x;
+                            playRate = PlayRateType.Rapid_30;
                             break;
                         }
-                    case PlayRateType.Play3x:
+                    case PlayRateType.Rapid_30:
                         {
-                            playRate = PlayRateType.Play4x;
+                            playRate = PlayRateType.Rapid_40;
                             break;
                         }
-                    case PlayRateType.Play4x:
+                    case PlayRateType.Rapid_40:
                         {
-                            playRate = PlayRateType.Play12x;
+                            playRate = PlayRateType.FastForward_12;
                             break;
                         }
                     // FastForward系を打っている最中
-                    case PlayRateType.Play12x:
+                    case PlayRateType.FastForward_12:
                         {
-                            playRate = PlayRateType.Play13p3x;
+                            playRate = PlayRateType.FastForward_13_3;
                             break;
                         }
-                    case PlayRateType.Play13p3x:
+                    case PlayRateType.FastForward_13_3:
                         {
-                            playRate = PlayRateType.Play16x;
+                            playRate = PlayRateType.FastForward_16;
                             break;
                         }
-                    case PlayRateType.Play16x:
+                    case PlayRateType.FastForward_16:
                         {
-                            playRate = PlayRateType.Play2x;
+                            playRate = PlayRateType.Rapid_20;
                             break;
                         }
                 }
@@ -3782,17 +3782,17 @@ namespace Ixtevik.DTV_X.ViewModel
                 switch (m_playRate)
                 {
                     // QuickPlay系を打ち、ポーズしている
-                    case PlayRateType.Play2x:
-                    case PlayRateType.Play3x:
-                    case PlayRateType.Play4x:
+                    case PlayRateType.Rapid_20:
+                    case PlayRateType.Rapid_30:
+                    case PlayRateType.Rapid_40:
                         {
                             playRate = m_playRate;
                             break;
                         }
                     // FastForward系を打ち、ポーズしている
-                    case PlayRateType.Play12x:
-                    case PlayRateType.Play13p3x:
-                    case PlayRateType.Play16x:
+                    case PlayRateType.FastForward_12:
+                    case PlayRateType.FastForward_13_3:
+                    case PlayRateType.FastForward_16:
                         {
                             playRate = m_playRate;
                             break;
@@ -3801,7 +3801,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // RePlayからポーズに移行した状態
                     default:
                         {
-                            playRate = PlayRateType.Play2x;
+                            playRate = PlayRateType.Rapid_20;
                             break;
                         }
                 }
@@ -3809,7 +3809,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // 上記以外 通常再生で開始した場合
             else
             {
-                playRate = PlayRateType.Play2x;
+                playRate = PlayRateType.Rapid_20;
             }
             return playRate;
         }
@@ -3838,24 +3838,24 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     
                     // FastForward系を打っている最中
-                    case PlayRateType.Play8x:
+                    case PlayRateType.FastForward_8:
                         {
-                            playRate = PlayRateType.Play12x;
+                            playRate = PlayRateType.FastForward_12;
                             break;
                         }
-                    case PlayRateType.Play12x:
+                    case PlayRateType.FastForward_12:
                         {
-                            playRate = PlayRateType.Play13p3x;
+                            playRate = PlayRateType.FastForward_13_3;
                             break;
                         }
-                    case PlayRateType.Play13p3x:
+                    case PlayRateType.FastForward_13_3:
                         {
-                            playRate = PlayRateType.Play16x;
+                            playRate = PlayRateType.FastForward_16;
                             break;
                         }
-                    case PlayRateType.Play16x:
+                    case PlayRateType.FastForward_16:
                         {
-                            playRate = PlayRateType.Play8x;
+                            playRate = PlayRateType.FastForward_8;
                             break;
                         }
                     default:
@@ -3869,10 +3869,10 @@ namespace Ixtevik.DTV_X.ViewModel
                 switch (m_playRate)
                 {
                     // FastForward系を打ち、ポーズしている
-                    case PlayRateType.Play8x:
-                    case PlayRateType.Play12x:
-                    case PlayRateType.Play13p3x:
-                    case PlayRateType.Play16x:
+                    case PlayRateType.FastForward_8:
+                    case PlayRateType.FastForward_12:
+                    case PlayRateType.FastForward_13_3:
+                    case PlayRateType.FastForward_16:
                         {
                             playRate = m_playRate;
                             break;
@@ -3881,7 +3881,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // RePlayからポーズに移行した状態
                     default:
                         {
-                            playRate = PlayRateType.Play8x;
+                            playRate = PlayRateType.FastForward_8;
                             break;
                         }
                 }
@@ -3889,7 +3889,7 @@ namespace Ixtevik.DTV_X.ViewModel
             else
             {
                 // 上記以外 通常再生で開始した場合
-                playRate = PlayRateType.Play8x;
+                playRate = PlayRateType.FastForward_8;
             }
             return playRate;
         }
@@ -4560,17 +4560,17 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // An uncontrolled error on the soft path records an IPToMpeg mode. The next StartPlay
             // with the Switchable setting then asks for a software-only player.
-            if (VideoProtectionErrorClass.SoftUncontrolled == (VideoProtectionErrorClass)args[1])
+            if (VideoProtectionErrorClass.ProtectionFrameworkUnavailable == (VideoProtectionErrorClass)args[1])
             {
                 if (m_tabViewModel.MainWindowViewModel.ApplicationMode == ApplicationMode.MainApplicationMode)
                 { 
                     // 閲覧の場合
-                    m_previousDxvaMode = DxvaMode.IPToMpegCapable;
+                    m_previousDxvaMode = DxvaMode.DXVA;
                 }
                 else
                 {
                     // 編集の場合
-                    m_previousDxvaMode = DxvaMode.IPToMpegSelectable;
+                    m_previousDxvaMode = DxvaMode.Downscale;
                 }
                 AppTrace.Debug(this.DebugInfo("EventDispatcher_VideoProtectionError:m_previousDxvaMode=" + m_previousDxvaMode)
                             , TraceCategory.VM_FILE_PLAY);

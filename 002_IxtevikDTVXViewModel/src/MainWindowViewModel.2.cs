@@ -276,7 +276,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         // This message is only shown for Broadcast devices that use SoftAP. Other
                         // device types get the tuner start-up message below, and Broadcast without
                         // SoftAP gets none.
-                        if (isShowMessageSdkInitializing && initParameter.CaptureDeviceType == CaptureDeviceType.Broadcast && initParameter.UseSoftAP == true)
+                        if (isShowMessageSdkInitializing && initParameter.CaptureDeviceType == CaptureDeviceType.LegacyWireless && initParameter.UseSoftAP == true)
                         {
                             // UseSoftAPでレシーバーの検出開始が遅く環境によって正常に起動しない場合があるのでその旨を表示する。
                             DialogViewModel dialogViewModel = CreateDialog(MessageID.MSG01_24, DialogType.None, null);  // DIアクセスポイントが切り替えらました。少々お待ちください
@@ -286,7 +286,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                 dialogViewModel.ShowMessageAsync(null);
                             }
                         }
-                        else if (isShowMessageSdkInitializing && initParameter.CaptureDeviceType != CaptureDeviceType.Broadcast)
+                        else if (isShowMessageSdkInitializing && initParameter.CaptureDeviceType != CaptureDeviceType.LegacyWireless)
                         {
                             // チューナーの起動に時間がかかる場合があるのでその旨を表示する。
                             DialogViewModel dialogViewModel = CreateDialog(MessageID.MSG14_06, DialogType.None_TextCenter, null);  // PaceTVを起動中です
@@ -917,7 +917,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug("StopReservationRecord: targetTabViewModel == null", CATEGORY);
                 // No matching tab gives EPG_NO_PLAY_RESERVE, the "target does not exist" result
                 // listed above.
-                return (int)PixResult.EPG_NO_PLAY_RESERVE;
+                return (int)AppConst.kProcNoData;
             }
 
                 // StopRecord gets false. An error from it is passed back unchanged.

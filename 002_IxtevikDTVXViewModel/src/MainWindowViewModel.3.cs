@@ -686,7 +686,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     ExtractProgressViewModel extractProgressViewModel = new ExtractProgressViewModel(m_contentIdForEdit, true, this);
                     // Add throws if this content already has an entry in the list.
                     this.ExtractViewModelList.Add(m_contentIdForEdit, extractProgressViewModel);
-                    int err = (int)iExtract.StartExtract(m_contentIdForEdit, ExtractMode.ExcludeLiveCM);
+                    int err = (int)iExtract.StartExtract(m_contentIdForEdit, ExtractMode.EM_ALL);
                     if (Model.PixResult.IsSuccess(err) == false)
                     {
                         Ixtevik.Tracer.AppTrace.Error("StartAutoChatper: StartExtract retreive  an invalid value", CATEGORY);
@@ -720,7 +720,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 var result = dialogViewModel.ShowMessageSync();
                 if (result == null || result.IsOKCancel == false)
                 {
-                    return (int)AppResult.CanceledCreateAll_CM;
+                    return (int)ErrorCode.ERR_OPERATION_CANCEL;
                 }
             }
             if (!Model.PixResult.IsSuccess(this.AbortExtract(m_contentIdForEdit)))

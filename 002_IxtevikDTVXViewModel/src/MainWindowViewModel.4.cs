@@ -56,7 +56,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Features are not deleted while extraction is still running for this content; the
                 // caller gets 16 back rather than the system error, so it can tell a busy content
                 // apart from a failure.
-                if (state == ExtractState.ExtractStateExtracting)
+                if (state == ExtractState.Extracting)
                 {
                     AppTrace.Debug($"DeleteFeatureValue({contentId}):failed. state ={(int)state}", "[VM:Extract]");
                     return 16;
@@ -539,7 +539,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
                 else
                 {
-                    return BroadcastTypes.ATV;
+                    return BroadcastTypes.TR;
                 }
             }
         }
@@ -585,7 +585,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // With the SDK not initialized, the result is E_COMMON_IGNORE.
                     // channelServiceId stays as already read, and the type and service ID stay as
                     // their markers.
-                    return PixResult.E_COMMON_IGNORE;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 //最後に見たチャンネルの情報
@@ -626,7 +626,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!layerMgr.IsSdkInitialized)
                 {
                     AppTrace.Debug("GetOnAirProgramInfoFromCompeting: SDK isn't initialized", CATEGORY);
-                    return PixResult.E_COMMON_IGNORE;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 List<ProgramInfo> onAirProgramList = null;

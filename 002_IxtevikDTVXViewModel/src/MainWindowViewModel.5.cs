@@ -372,7 +372,7 @@ namespace Ixtevik.DTV_X.ViewModel
             object[] getValue = new object[] { null };
             object[] getLanguageValue = new object[] { null };
             object[] getSuperValue = new object[] { null };
-            CaptionMode captionMode = CaptionMode.Caption;
+            CaptionMode captionMode = CaptionMode.Enable;
             LanguageTag languageTag = LanguageTag.First;
             TextSuperType textSuperType = TextSuperType.Unknown;
             int getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.Subtitle, ref getValue);
@@ -380,14 +380,14 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 return;
             }
-            // CaptionMode.OnLastMode is not restored as-is. Startup always begins in Caption, so a
+            // CaptionMode.ForcedOn is not restored as-is. Startup always begins in Caption, so a
             // mode switch starts from the ON state.
             captionMode = (CaptionMode)getValue[0];
             // ラストで表示モードを保存し、モードを変える時はONから始める仕様の為
             // 起動時もライブ視聴遷移後もOFFスタートとする
-            if (captionMode == CaptionMode.OnLastMode)
+            if (captionMode == CaptionMode.ForcedOn)
             {
-                captionMode = CaptionMode.Caption;
+                captionMode = CaptionMode.Enable;
             }
             getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.SubtitleLanguage, ref getLanguageValue);
             if (getErr != (int)ModelError.ALL_SUCCEEDED)
@@ -399,13 +399,13 @@ namespace Ixtevik.DTV_X.ViewModel
             languageTag = (LanguageTag)getLanguageValue[0];
             // 次回起動時に言語切替情報を引き継がない
             // DBに書き戻す必要はなし
-            getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.SUPP2OVER, ref getSuperValue);
+            getErr = DBManager.GetInstance().GetValue(DBInfo.ModelSettingInfo, 0, Record.TextSuper, ref getSuperValue);
             if (getErr != (int)ModelError.ALL_SUCCEEDED)
             {
                 return;
             }
             // This value is read but not used below.
-            bool isOenotProvCharDisplayStart = (bool)getSuperValue[0];
+            bool isOenotProvCharDisplayStart = (CaptionMode)getSuperValue[0] != CaptionMode.Disable;
 
             // 取得したDB値に合わせて、
             // 文字スーパー、字幕の表示切替状態を起動時の表示モードに戻す
@@ -414,7 +414,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 switch (captionMode)
                 {
-                    case CaptionMode.Caption: // 字幕ON
+                    case CaptionMode.Enable: // 字幕ON
                         switch (languageTag)
                         {
                             case LanguageTag.First: // 日本語
@@ -427,7 +427,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                 break;
                         }
                         break;
-                    case CaptionMode.Superimpose: // 文字スーパーON
+                    case CaptionMode.Disable: // 文字スーパーON
                         switch (languageTag)
                         {
                             case LanguageTag.First: // 日本語
@@ -586,7 +586,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 BroadcastTypes bType = TabViewModel.ConvertBroadcastingTypeToBroadcastTypes(broadcastingType);
                 // Unknown and Datacast cannot be tuned at startup. The method returns before any
                 // window event is raised.
-                if (bType == BroadcastTypes.None || bType == BroadcastTypes.Datacast)
+                if (bType == BroadcastTypes.None || bType == BroadcastTypes.OneSegment)
                 {
                     //指定された放送波では起動できない
                     return (int)ModelError.SLC_DTVMODE_CH_INVALID;

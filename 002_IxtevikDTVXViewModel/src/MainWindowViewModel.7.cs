@@ -655,7 +655,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 List<ChannelInfo> favoriteChannel = appSettingModel.FavoriteChannelList;
 
                 List<ChannelInfo> serviceList = null;
-                int rt = programModel.GetServiceList(SortType.NetworkId, out serviceList);
+                int rt = programModel.GetServiceList(SortType.ServiceIDAscending, out serviceList);
                 if (PixResult.IsSuccess(rt) && favoriteChannel != null)
                 {
                     List<ChannelInfo> channelInfos = new List<ChannelInfo>();

@@ -30,7 +30,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // Fatal closes the device's tabs and, in edit mode only, shuts down the application
             // without a prompt. Warning only closes matching tabs in normal mode. Any other
             // severity closes the tabs and also asks for an OS restart.
-            if (severity == Severity.Fatal)
+            if (severity == Severity.NeedRebuildDevice)
             {
                 bool isTunerAllClosed;
 
@@ -42,7 +42,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     ShutDownApplication(false);
                 }
             }
-            else if (severity == Severity.Warning)
+            else if (severity == Severity.NeedAttachTuner)
             {
                 if (m_applicationMode == ApplicationMode.MainApplicationMode)
                 {
@@ -201,7 +201,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     case CasState.Valid:
                         CloseDialogforCASStateValid();
                         break;
-                    case CasState.WaitingValid:
+                    case CasState.Unknown:
                         break;
                     case CasState.Invalid:
                         break;
@@ -392,7 +392,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // Start-of-writer and still-recording states never produce a message; only states that
             // end or cut a recording reach the lookup below.
-            if (recordState == Ixtevik.DigitalTV.Type.RecordState.InitWriterProc ||
+            if (recordState == Ixtevik.DigitalTV.Type.RecordState.Prepare ||
                 recordState == Ixtevik.DigitalTV.Type.RecordState.Progress)
             {
                 return messageId;
@@ -426,32 +426,32 @@ namespace Ixtevik.DTV_X.ViewModel
             switch (errorState)
             {
                 //対象のデバイスはないので切断の対象外(放送とのチューナー競合, 空きチューナーが無い)
-                case RecordErrorState.RecliveDeviceNotReserved2:
+                case RecordErrorState.DoubleBooking:
                     messageId = MessageID.MSG08_22;
                     break;
 
                 // 対象のデバイスはないので切断の対象外(放送とのチューナー競合, 無効なチューナー)
-                case RecordErrorState.RecliveDeviceNotReserved:
+                case RecordErrorState.AbsentDevice:
                     messageId = MessageID.MSG08_01;
                     break;
                 
                 //対象デバイスあり, データ放送を取らない番組なので2以外でも切断の対象外
-                case RecordErrorState.RecordDataBroadCastNone:
+                case RecordErrorState.DataBroadcastAbsent:
                     messageId = MessageID.NONE;
                     break;
 
-                case RecordErrorState.RecordDataGetTimeOut:
+                case RecordErrorState.DataTimeout:
                     messageId = MessageID.NONE;
                     break;
 
-                case RecordErrorState.RecordWriteAccessSkip:
+                case RecordErrorState.FileAccessError:
                     messageId = MessageID.MSG08_32;
                     break;
 
                 //NAS容量オーバー(容量オーバーで続行不可)
                 case RecordErrorState.DiscFull:
-                case RecordErrorState.RecordCapacityInsufficien1:
-                case RecordErrorState.RecordCapacityInsufficien2:
+                case RecordErrorState.TranscendDeviceLimit:
+                case RecordErrorState.DividedFileLimit:
                     // A capacity error that is neither Completed nor Partial leaves NONE, so no
                     // dialog is shown.
                     if (recordState == Ixtevik.DigitalTV.Type.RecordState.Success)
@@ -465,18 +465,18 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
                     
                 //処理の継続が不可能な外部ディスク容量不足
-                case RecordErrorState.RecordCapacityInsufficien3:
+                case RecordErrorState.ExternalDiscFull:
                     messageId = MessageID.MSG08_11;
                     break;
 
 
                 //処理の継続が不可能な内蔵ハードディスク容量不足
-                case RecordErrorState.RecordCapacityInsufficien4:
+                case RecordErrorState.InternalDiscFull:
                     messageId = MessageID.MSG08_13;
                     break;
 
                 //予約する番組が短すぎるというエラー
-                case RecordErrorState.RecordTimeofReserve:
+                case RecordErrorState.ReservationTooShort:
                     messageId = MessageID.MSG08_14;
                     break;
 
@@ -495,7 +495,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
 
                 // ハードウェア由来のデコードエラー
-                case RecordErrorState.RecordDecoderError:
+                case RecordErrorState.DecoderError:
                     // The metadata is fetched a second time here. If the fetch fails or the
                     // metadata is null, the result stays NONE and nothing is shown.
                     getContentMetaDataRet = m_subWindowViewModel.ContentsListViewModel.GetContentMetadata(contentId, out contentMetadata);
@@ -520,7 +520,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 case RecordErrorState.ApplicationError:
                     messageId = MessageID.MSG08_05;
                     break;
-                case RecordErrorState.RecordOsError:
+                case RecordErrorState.OsError:
                     // GRB版に変更
                     if (AppConfig.AppDestination == AppDestination.GrbDtv)
                     {
@@ -533,28 +533,28 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
 
                 //ffmpegのエラーならssdlibからはRecordApplicationErrorで戻ってくるので理由が不明な場合を扱う
-                case RecordErrorState.RecordApplicationErrorOrUnknown:
+                case RecordErrorState.Unknown:
                     AppTrace.Debug("ApplicationErrorだが原因不明としてメッセージを表示する", "[VM:Record]");
                     messageId = MessageID.MSG08_22;
                     break;
 
                 // CAS認証に失敗したというエラー
-                case RecordErrorState.RecordCasVerificationFailed:
+                case RecordErrorState.CasVerifyFail:
                     messageId = MessageID.MSG08_16;
                     break;
 
                 // CASで無効とされたというエラー
-                case RecordErrorState.RecordInvalidByCas:
+                case RecordErrorState.NonContractualEvent:
                     messageId = MessageID.MSG08_17;
                     break;
 
                 // デコーダ保護要求(DOT)に失敗したというエラー
-                case RecordErrorState.RecordDotFailed:
+                case RecordErrorState.DotFail:
                     messageId = MessageID.MSG08_12;
                     break;
 
                 // 低消費電力モードに移行したというエラー
-                case RecordErrorState.RecordStoppedByLowPowerModeFormat:
+                case RecordErrorState.LowPowerMode:
                     messageId = MessageID.MSG08_07;
                     break;
                     
@@ -568,21 +568,21 @@ namespace Ixtevik.DTV_X.ViewModel
                     break;
 
                 // EIT[p/f]エラー後は前番組視聴
-                case RecordErrorState.RecordEventInformationAbnormalityD2:
+                case RecordErrorState.AbsentEvent:
                     messageId = MessageID.MSG08_22;
                     break;
 
-                case RecordErrorState.RecordProgramEndDetection:
+                case RecordErrorState.EventAbort:
                     messageId = MessageID.MSG08_19;
                     break;
 
                 // SI情報の取得失敗
-                case RecordErrorState.RecordSiInfoAcquisitionFailure:
+                case RecordErrorState.SiAcquireFail:
                     messageId = MessageID.MSG08_22;
                     break;
 
                 // 録画完了
-                case RecordErrorState.RecordRecordingComplete:
+                case RecordErrorState.RecordingComplete:
                     if (isRecPartialFlag)
                     {
                         messageId = MessageID.MSG08_25;
@@ -694,7 +694,7 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
-        /// Lists the device modes that are in transition or have failed, plus the tab states of
+        /// Lists the device modes of devices busy with a task, plus the tab states of
         /// previewing devices. reserveCount is the number of reservations starting within the next
         /// 5 minutes, minus those already being prepared on a tab.
         /// </summary>
@@ -723,14 +723,14 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     switch (info.DeviceMode)
                     {
-                        case DeviceMode.OpeningTuner:
-                        case DeviceMode.ClosingTuner:
-                        case DeviceMode.Bonding:
-                        case DeviceMode.Splitting:
-                        case DeviceMode.LowPower:
-                        case DeviceMode.LowPowerPreview:
-                        case DeviceMode.OpenFailed:
-                        case DeviceMode.DetachedTuner:
+                        case DeviceMode.Record:
+                        case DeviceMode.BackgroundRecord:
+                        case DeviceMode.ChannelScan:
+                        case DeviceMode.ProgramScan:
+                        case DeviceMode.SignalLevel:
+                        case DeviceMode.BoardScan:
+                        case DeviceMode.Writing:
+                        case DeviceMode.FilePlay:
                             // Add throws if the same DeviceId appears twice in the device list.
                             deviceModes.Add(info.DeviceId, info.DeviceMode);
                             break;
@@ -784,17 +784,8 @@ namespace Ixtevik.DTV_X.ViewModel
 
                             break;
 
-                        case DeviceMode.Off:
-                        case DeviceMode.ColdOn:
-                        case DeviceMode.Streaming:
-                        case DeviceMode.Update:
-                        case DeviceMode.On:
-                        case DeviceMode.Suspended:
-                        case DeviceMode.Suspending:
-                        case DeviceMode.Stop:
-                        case DeviceMode.NonLiveReady:
-                        case DeviceMode.NonLiveDownloaded:
-                        case DeviceMode.NonLiveExpired:
+                        case DeviceMode.Idle:
+                        case DeviceMode.Unknown:
                         default:
                             break;
                     }
@@ -833,9 +824,8 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // Manual and review reservations store a channel as TargetId. All other types
                 // store a program, which is resolved to its broadcast type and service first.
-                if (reservationInfo.AppReservationType == AppReservationType.ProgramRecord ||
-                    reservationInfo.AppReservationType == AppReservationType.ReviewHandling ||
-                    reservationInfo.AppReservationType == AppReservationType.ReviewHandlingLd)
+                if (reservationInfo.AppReservationType == AppReservationType.TimerRecord ||
+                    reservationInfo.AppReservationType == AppReservationType.PreChangeTimerRecord)
                 {
                     // チャンネル情報の取得
                     ret = Model.LayerManager.GetInstance().IProgram.GetChannelInfo(reservationInfo.RecordParameter.TargetId, out channelInfo);

@@ -66,7 +66,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         case RecordState.Progress:
                             isRecording = true;
                             break;
-                        case RecordState.PreRecord:
+                        case RecordState.Prepare:
                             isPreRecording = true;
                             break;
                     }
@@ -315,7 +315,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // A forced detach, or a Wi-Fi setup error message already shown, suppresses the
                 // dialog even when a message was chosen.
                 if (tunerDetachMessage != MessageID.NONE
-                    && tunerDetachReason != TunerDetachReason.Forced
+                    && tunerDetachReason != TunerDetachReason.SystemSuspend
                     && !m_isShowWifiSetupErrorMessage)               
                 {
                     dialogViewModel = CreateDialog(tunerDetachMessage, DialogType.Close);
@@ -568,7 +568,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // initialization succeeded.
                     BackupTool backup = new BackupTool();
                     backup.ClearBackup();
-                    DBManager.GetInstance().ResetDBInfo(DBInfo.STBBackupDB);
+                    DBManager.GetInstance().ResetDBInfo(DBInfo.RecordInfo);
 
                     AppTrace.Debug("InitializeAllDeviceによるメインアプリの再起動", "[VM:Event]");
                     if (!RebootSTVX(true))

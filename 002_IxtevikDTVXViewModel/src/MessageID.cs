@@ -373,6 +373,17 @@ namespace Ixtevik.DTV_X.ViewModel
         MSG_FilePlayFinish_EndOfFile,
 
         /// <summary>
+        /// Added after the existing members so that no earlier value shifts.
+        /// </summary>
+        MSG01_46,
+        MSG01_86,
+        MSG01_87,
+        MSG02_38,
+        MSG02_39,
+        MSG03_69,
+        MSG07_19,
+
+        /// <summary>
         /// All is the last member, so its value equals the number of members before it, NONE
         /// included. Code that uses it as a count or upper bound stays correct only while All
         /// remains last.

@@ -293,7 +293,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 int dummyQualityVariation = 0;
                 bool dummyIsWaitFree = false;
                 // 画質設定
-                RecordMode recordMode = RecordMode.Profile1;
+                RecordMode recordMode = RecordMode.DR;
                 // A negative quality index falls back to Profile1. A value of 0 or more is cast to
                 // RecordMode directly.
                 if (reservationInfo.RecordParameter.ICommandRecordingQualityIndex >= 0)
@@ -308,10 +308,10 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Program-based reservations use HDD and the target id. Timer-based ones use GCode
                 // with the start time, duration and title. All of them are registered once, not
                 // repeated.
-                if (reservationInfo.RecordParameter.RecordType == RecordType.ProgramRecTime)
+                if (reservationInfo.RecordParameter.RecordType == RecordType.Event)
                 {
                     // 番組表予約追加
-                    int errSetProgramReservation = reservationListViewModel.SetProgramReservation(AppReservationType.HDD, reservationInfo.RecordParameter.TargetId, AppRepeatType.Once, recordMode,
+                    int errSetProgramReservation = reservationListViewModel.SetProgramReservation(AppReservationType.ProgramRecord, reservationInfo.RecordParameter.TargetId, AppRepeatType.Once, recordMode,
                         isDetachableContents, dummyQualityVariation, reservationInfo.RecordParameter.ICommandReservationId, dummyIsWaitFree);
                     // Code 49 is treated as the end of the session. The loop stops and TaskAborted
                     // is recorded, so the delegate reports an abort rather than completion. Any
@@ -330,11 +330,11 @@ namespace Ixtevik.DTV_X.ViewModel
                         AppTrace.Debug("SetRemoteReservations: errSetProgramReservation = " + errSetProgramReservation, "[VM:RemoteReserve]");
                     }
                 }
-                else if (reservationInfo.RecordParameter.RecordType == RecordType.TimerRecTime)
+                else if (reservationInfo.RecordParameter.RecordType == RecordType.DateTime)
                 {
                     // タイマー予約追加
                     uint reservationId = UInt32.MaxValue;
-                    int errSetTimerReservation = reservationListViewModel.SetTimerReservation(AppReservationType.GCode, reservationInfo.RecordParameter.TargetId, reservationInfo.StartTime, reservationInfo.Duration, AppRepeatType.Once, recordMode,
+                    int errSetTimerReservation = reservationListViewModel.SetTimerReservation(AppReservationType.TimerRecord, reservationInfo.RecordParameter.TargetId, reservationInfo.StartTime, reservationInfo.Duration, AppRepeatType.Once, recordMode,
                         isDetachableContents, reservationInfo.Title, reservationInfo.RecordParameter.TrackingEvent, reservationInfo.RecordParameter.ICommandReservationId, dummyIsWaitFree, out reservationId);
                     // Same handling as the program path: 49 ends the loop with TaskAborted, and
                     // other failures are logged and skipped.

@@ -506,7 +506,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // Custom and timer-manual reservations target a channel-service ID. Every other kind
             // is resolved through broadcast type plus service ID.
             bool isChannelReservation = true;
-            if (contentMetadata.AppReservationType == AppReservationType.CustomReservation ||
+            if (contentMetadata.AppReservationType == AppReservationType.PreChangeTimerRecord ||
                             contentMetadata.AppReservationType == AppReservationType.TimerRecord)
             {
                 isChannelReservation = false;
@@ -707,7 +707,7 @@ namespace Ixtevik.DTV_X.ViewModel
             reservationId = UInt32.MaxValue;
             // Only timer-manual and custom reservations go through this path. Programme
             // reservations use SetProgramReservation.
-            if (appReservationType != AppReservationType.TimerRecord && appReservationType != AppReservationType.CustomReservation)
+            if (appReservationType != AppReservationType.TimerRecord && appReservationType != AppReservationType.PreChangeTimerRecord)
             {
                 AppTrace.Debug("SetTimerReservation:appReservationType != TimerRecord", CATEGORY);
                 return PixResult.EDTV_ERR_INVALID_ARGUMENT;
@@ -746,7 +746,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // The programme-based checks apply only to custom reservations. A plain timer
                 // reservation is not checked against programme end time or copy control.
-                if (appReservationType == AppReservationType.CustomReservation)
+                if (appReservationType == AppReservationType.PreChangeTimerRecord)
                 {
                     //番組情報を取得して、開始時刻から継続時間を計算する
                     ProgramInfo programInfo;
@@ -1162,7 +1162,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("ChangeTimerReservation:FINISH_RESERVATION, reservationState=" + reservationState, CATEGORY);
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -1176,7 +1176,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("ChangeTimerReservation:DURING_RESERVATION, reservationState=" + reservationState, CATEGORY);
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {
@@ -1762,7 +1762,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -1775,7 +1775,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {
@@ -1869,7 +1869,7 @@ namespace Ixtevik.DTV_X.ViewModel
             int result = AppConst.kProcFailed;
             // Defaults that apply only when the SDK settings cannot be read. Both are overwritten
             // under the lock.
-            RecordMode recordMode = RecordMode.Every;
+            RecordMode recordMode = RecordMode.DR;
             bool isDetachable = false;
             List<ProgramInfo> programInfoList = null;
 
@@ -1992,7 +1992,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 AppTrace.Debug(string.Format("[EXCEPTION] SkipRepeatReservation, {0}", e.ToString()), "[VM:ReserveList]");
                 // Any exception becomes E_SKIP_FAIL.
-                result = PixResult.E_SKIP_FAIL;
+                result = AppConst.kProcFailed;
             }
 
             AppTrace.Debug("Leave SkipRepeatReservation", "[VM:ReserveList]");
@@ -2031,7 +2031,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     metadata.ReserveRecordMode, metadata.ReserveIsDetachable, 0, true, true, metadata.ReservationInfo.RecordParameter.TrackingEvent, out reservationId);
             }
             else if (metadata.ReservationInfo.AppReservationType == AppReservationType.TimerRecord ||
-                    metadata.ReservationInfo.AppReservationType == AppReservationType.CustomReservation)
+                    metadata.ReservationInfo.AppReservationType == AppReservationType.PreChangeTimerRecord)
             {
                 string newTitle = String.Empty;
                 newTitle = metadata.ReservationInfo.Title;
@@ -2149,7 +2149,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 return AppConst.kProcFailed;
             }
 
-            int result = PixResult.E_NO_DATA_HAVING_PROGRAM_ID;
+            int result = AppConst.kProcNoData;
             lock (MainWindowViewModel.s_syncModel)
             {
                 foreach (ContentMetadata metadata in m_searchReservationMetadatas)
@@ -2383,7 +2383,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_FINISH_RESERVATION;
                 }
-                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.DuringReservation)
+                if (reservationState == Ixtevik.DigitalTV.Type.ReservationState.Execute)
                 {
                     if (isShowMessage)
                     {
@@ -2396,7 +2396,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return PixResult.E_PIXERROR_DURING_RESERVATION;
                 }
-                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.WatingReservation)
+                else if (reservationState != Ixtevik.DigitalTV.Type.ReservationState.Waiting)
                 {
                     if (isShowMessage)
                     {
@@ -2780,8 +2780,8 @@ namespace Ixtevik.DTV_X.ViewModel
             switch (channelInfo.ServiceType)
             {
                 case ServiceType.TV:
-                case ServiceType.ExtendedTV1Seg:
-                case ServiceType.ExtendedAVControl1Seg:
+                case ServiceType.TempTV:
+                case ServiceType.PromotionTV:
                     return true;
             }
 
@@ -3687,7 +3687,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug("EventDispatcher_StartTrackingEvent: deviceId=" + deviceId + ", reservationId=" + reservationId + ", trackingEvent=" + trackingEvent, "[VM:Event]");
             // 別の番組情報に切り替わった時
-            if (trackingEvent == TrackingEvent.StartProgram || trackingEvent == TrackingEvent.UpdateProgram)
+            if (trackingEvent == TrackingEvent.ReservationTransferred || trackingEvent == TrackingEvent.WaitingScheduleUpdate)
             {
                 // 変わる前の予約時間を取得する
                 DateTime oldReserveStartTime = DateTime.MinValue;

@@ -360,9 +360,8 @@ namespace Ixtevik.DTV_X.ViewModel
                         case BroadcastTypes.TR:
                             searchTrList.Add(info);
                             break;
-                        // Only the BS 4K broadcast type lands in the BS list; channels of any type
-                        // not named here appear only under "All".
-                        case BroadcastTypes.BS4KSuperHighVisionBroadcasting:
+                        // Channels of any type not named here appear only under "All".
+                        case BroadcastTypes.BS:
                             searchBsList.Add(info);
                             break;
                         case BroadcastTypes.CS:
@@ -569,7 +568,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // the in-memory dictionary after a successful registration.
             SetSearchContentsConditionstoDB(registeredSearchConditions, type);
 
-            return (int) ErrorCode.Success;
+            return (int) ErrorCode.ERR_SUCCESS;
         }
 
         /// <summary>
@@ -622,7 +621,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 SetSearchContentsConditionstoDB(registeredSearchConditions, type);
             }
 
-            return (int)ErrorCode.Success;
+            return (int)ErrorCode.ERR_SUCCESS;
         }
 
         /// <summary>
@@ -1053,7 +1052,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 case CommonSearchCondition.BroadcastType.All:
                     return null;
                 case CommonSearchCondition.BroadcastType.BS:
-                    searchItem.Value = BroadcastTypes.BS4KSuperHighVisionBroadcasting;
+                    searchItem.Value = BroadcastTypes.BS;
                     break;
                 case CommonSearchCondition.BroadcastType.CS:
                     searchItem.Value = BroadcastTypes.CS;
@@ -1112,7 +1111,7 @@ namespace Ixtevik.DTV_X.ViewModel
         private SearchItem GetSearchItemforTunerless()
         {
             SearchItem tunerlessSearchItem = new SearchItem();
-            tunerlessSearchItem.SearchKey = SearchKey.IsAvailableInTunerlessMode;
+            tunerlessSearchItem.SearchKey = SearchKey.IsDetachable;
             tunerlessSearchItem.ConditionType = ConditionType.Equal;
             tunerlessSearchItem.SearchLogic = SearchLogic.And;
             tunerlessSearchItem.Value = true;

@@ -250,7 +250,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // コンテンツIDの指定
             SearchItem search = new SearchItem();
-            search.SearchKey = SearchKey.ContentId;
+            search.SearchKey = SearchKey.PrimaryKey;
             search.SearchLogic = SearchLogic.And;
             search.ConditionType = ConditionType.Equal;
             search.Value = contentId;
@@ -430,7 +430,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                         switch (channelInfo.BroadcastTypes)
                         {
-                            case BroadcastTypes.Catv:
+                            case BroadcastTypes.None:
                                 // 今はやらない
                                 continue;
                             case BroadcastTypes.TR:
@@ -898,7 +898,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 case CommonSearchCondition.ReservationType.CUSTOM:
                     // CUSTOM matches both the OXTA and OSS reservation types.
-                    if (content.AppReservationType == AppReservationType.OXTA || content.AppReservationType == AppReservationType.OSS)
+                    if (content.AppReservationType == AppReservationType.TimerRecord || content.AppReservationType == AppReservationType.PreChangeTimerRecord)
                     {
                         return true;
                     }

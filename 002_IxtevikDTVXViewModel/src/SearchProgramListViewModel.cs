@@ -194,8 +194,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Results are requested sorted ascending by ViewsName; the later filtering keeps
                 // this order because it only removes items.
                 SortItem widthSearchKey = new SortItem();
-                widthSearchKey.SearchKey = SearchKey.ViewsName;
-                widthSearchKey.OrderType = OrderType.Asc;
+                widthSearchKey.SearchKey = SearchKey.ServiceName;
+                widthSearchKey.OrderType = OrderType.Ascending;
                 sortCollection.Add(widthSearchKey);
 
                 metadataList = GetSearchResultContentMetadataList(searchCondition, sortCollection);
@@ -233,8 +233,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 // ビューズ名称順で取得
                 Collection<SortItem> sortCollection = new Collection<SortItem>();
                 SortItem widthSearchKey = new SortItem();
-                widthSearchKey.SearchKey = SearchKey.ViewsName;
-                widthSearchKey.OrderType = OrderType.Asc;
+                widthSearchKey.SearchKey = SearchKey.ServiceName;
+                widthSearchKey.OrderType = OrderType.Ascending;
                 sortCollection.Add(widthSearchKey);
 
                 metadataList = GetSearchResultContentMetadataList(searchCondition, sortCollection);

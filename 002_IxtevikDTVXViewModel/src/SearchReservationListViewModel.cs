@@ -380,16 +380,15 @@ namespace Ixtevik.DTV_X.ViewModel
                     return true;
                 // カスタム予約
                 case CommonSearchCondition.ReservationType.CUSTOM:
-                    if (appReservationType == AppReservationType.CustomReservation
-                     || appReservationType == AppReservationType.DetailSearchReservation
-                     || appReservationType == AppReservationType.BlueRayReservation)
+                    if (appReservationType == AppReservationType.PreChangeTimerRecord
+                     || appReservationType == AppReservationType.TimerRecord)
                     {
                         return true;
                     }
                     break;
                 // 番組表予約
                 case CommonSearchCondition.ReservationType.PROGRAM:
-                    if (appReservationType == AppReservationType.TableReservation)
+                    if (appReservationType == AppReservationType.ProgramRecord)
                     {
                         return true;
                     }

@@ -106,13 +106,13 @@ namespace Ixtevik.DTV_X.ViewModel
                 bool d2p1Mode = true;
                 // DMS recording always uses RECORD_MODE_D2. The player is told whether a non-D2
                 // mode is in use through the recMode != D2 argument.
-                RecordMode recMode = dmsRecord ? RecordMode.RECORD_MODE_D2 : LayerManager.GetInstance().IAppSetting.RecordMode;
+                RecordMode recMode = dmsRecord ? RecordMode.DR : LayerManager.GetInstance().IAppSetting.RecordMode;
                 AppTrace.Debug(DebugInfo(string.Concat("StartRecord: Just before to call CreateViewRecPlayer",
                     ", isVideoEncodeTypeThrough = ", d2p1Mode, ", RecordMode = ", recMode)), TraceID.FOR_VM_VIEWRECPLAY);
 
                 ViewRecPlayer viewRecPlayer = null;
                 int errCreatePlayer = LayerManager.GetInstance().CreateViewRecPlayer(videoWindowHandle, out viewRecPlayer,
-                    false, d2p1Mode, dmsRecord, recMode != RecordMode.RECORD_MODE_D2, channelInfo.IsContract, brdRsl);
+                    false, d2p1Mode, dmsRecord, recMode != RecordMode.DR, channelInfo.IsContract, brdRsl);
                 if (!PixResult.IsSuccess(errCreatePlayer) || viewRecPlayer == null)
                 {
                     AppTrace.Fatal(DebugInfo("StartRecord: errCreateViewRecPlayer = " + errCreatePlayer), TraceID.FOR_VM_VIEWRECPLAY);

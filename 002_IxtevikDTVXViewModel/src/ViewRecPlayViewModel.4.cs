@@ -510,11 +510,11 @@ namespace Ixtevik.DTV_X.ViewModel
                     // including ones added later, counts as TV.
                     switch(channelInfo.ServiceType)
                     {
-                        case ServiceType.NoneTvService:     // ラジオ/データはFALSE
-                        case ServiceType.BsHdAudioService:  // ラジオ/データはFALSE
+                        case ServiceType.TempRadio:     // ラジオ/データはFALSE
+                        case ServiceType.PromotionRadio:  // ラジオ/データはFALSE
                         case ServiceType.Radio:      // ラジオ/データはFALSE
-                        case ServiceType.FmSoundWithText:   // ラジオ/データはFALSE
-                        case ServiceType.EmergencyWarning:  // ラジオ/データはFALSE
+                        case ServiceType.TempData:   // ラジオ/データはFALSE
+                        case ServiceType.PromotionData:  // ラジオ/データはFALSE
                         case ServiceType.Data:       // ラジオ/データはFALSE
                             AppTrace.Info("IsTVService:ServiceType is Radio or Data", "[VM:ViewRecPlayVM]");
                             return false;   // ラジオ/データはサムネイル抽出しない
@@ -687,7 +687,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     if (isExtractable)
                     {   // 抽出対象
-                        result = iExtract.StartExtract(m_contentsId, Ixtevik.DigitalTV.Type.ExtractMode.RealTime);
+                        result = iExtract.StartExtract(m_contentsId, Ixtevik.DigitalTV.Type.ExtractMode.EM_ONLY_DEMUX);
 
                         if(PixResult.IsSuccess(result))
                         {

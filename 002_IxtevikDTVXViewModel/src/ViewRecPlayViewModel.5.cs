@@ -71,7 +71,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // Only the STARTING state is handled; other record states just fall through to the
             // exit trace.
-            if (DigitalTV.Type.RecordState.STARTING == detail.RecordState)
+            if (DigitalTV.Type.RecordState.Progress == detail.RecordState)
             {
                 /// 「録画開始するか視聴を継続するかを、利用者が選択するメッセージ」を閉じる
                 CloseRecordUndecidedMessage((uint)args[0]);
@@ -322,7 +322,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // The 4K notice is shown outside the lock. It uses MSG09_17 for a direct recording and
             // MSG07_19 for a reservation, and it closes itself after 10 seconds.
             if ((PixResult.IsSuccess(errorGetRecordInfo) == true) && (recordInfoEx != null) &&
-                    (recordInfoEx.RecordParameter.VideoParameter.VideoEncodeType == DigitalTV_X.Type.VideoEncodeType.PIX_4K))
+                    (recordInfoEx.RecordParameter.VideoParameter.VideoEncodeType == DigitalTV_X.Type.VideoEncodeType.Uhd))
             {
 
                 DialogViewModel dialogModel = m_tabViewModel.MainWindowViewModel.CreateDialog((isRecord) ? MessageID.MSG09_17 : MessageID.MSG07_19, DialogType.Close);
@@ -526,7 +526,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         {
                             if (AppReservationType.TimerRecord == oContentInfo.AppReservationType ||
                                 AppReservationType.AutoRecord == oContentInfo.AppReservationType ||
-                                AppReservationType.AUTO_RECORD_BY_DISK_CAPACITY == oContentInfo.AppReservationType)
+                                AppReservationType.PreChangeTimerRecord == oContentInfo.AppReservationType)
                             {
                                 //タイマー録画予約のときだけ、AppRecordState.SuccessをアプリDBに保存する。
                                 //※画リレー設定がONかつダイレクトレック中に予約録画が開始された場合は、ここには入らなくする。
@@ -678,8 +678,8 @@ namespace Ixtevik.DTV_X.ViewModel
             // args[3] carries the error state that ended the recording. Only resource shortages
             // trigger cleanup of automatic reservations and a preview restart.
             DigitalTV_X.Type.RecordErrorState errorState = (DigitalTV_X.Type.RecordErrorState)args[3];
-            if (errorState == DigitalTV_X.Type.RecordErrorState.NO_FILE_RESOURCE ||
-                errorState == DigitalTV_X.Type.RecordErrorState.NO_TUNER_RESOURCE)
+            if (errorState == DigitalTV_X.Type.RecordErrorState.DiscFull ||
+                errorState == DigitalTV_X.Type.RecordErrorState.DoubleBooking)
             {
                 //リアルタイム抽出なし
                 AutoRecordReserveViewModel autoKeywordReserveViewModel = m_tabViewModel.MainWindowViewModel.SubWindowViewModel.ProgramListViewModel.AutoRecordReserveViewModel;
@@ -738,7 +738,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // five-second alert. Only when that is not the case does an end-of-next-event
                 // timer become end-of-event, because the next event has now started.
                 if (DigitalTV_X.Type.RecordState.Progress == state &&
-                    DigitalTV_X.Type.RecordErrorState.OVER_MAX_RESERVATION == errorState)
+                    DigitalTV_X.Type.RecordErrorState.TranscendAppLimit == errorState)
                 {
                     //「予約あふれ」録画中アラート(継続録画)表示
                     DialogViewModel msgModel = m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG08_18, DialogType.Close);

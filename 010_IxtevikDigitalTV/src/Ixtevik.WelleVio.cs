@@ -391,6 +391,10 @@ namespace Ixtevik.DigitalTV.Type
         FilePlayingMode = 1,
         InvalidService = 2,
         InternalError = 3,
+        Aborted = 4,
+        DownloadFailure = 5,
+        Timeout = 6,
+        TimeoutCasual = 7,
     }
 
     /// <summary>
@@ -429,6 +433,15 @@ namespace Ixtevik.DigitalTV.Type
         ServerCertificateInterpolation = 7,
         CertificateChainError = 8,
         Other = 9,
+        ResourceAcquireFirst = 10,
+        ResourceAcquire = 11,
+        ResourceFileNotFound = 12,
+        PlayError = 13,
+        RecNotEnoughFunds = 14,
+        ChannelChangeError = 15,
+        ChannelChangeReservation = 16,
+        NotConfirm = 17,
+        BrowserRestart = 18,
     }
 
     /// <summary>
@@ -1297,7 +1310,8 @@ namespace Ixtevik.DigitalTV.Type
         Success	= 0,			// Success
         Progress = 1,			// Progress
         Partial = 2,			//Partial
-        Fail = 3				// Fail
+        Fail = 3,				// Fail
+        Prepare = 4,			// Preparing (writer starting, before recording)
     };
 
     /// <summary>
@@ -1343,6 +1357,18 @@ namespace Ixtevik.DigitalTV.Type
         TunerDetach = 25, // tuner detached
         NotSupportDevice = 26, // not support device
         DividedFileLimit = 27,// divided file limit 
+        DataBroadcastAbsent = 28,	// no data broadcast in the event
+        DataTimeout = 29,		// data acquisition timeout
+        ExternalDiscFull = 30,	// external disc full
+        InternalDiscFull = 31,	// internal disc full
+        ReservationTooShort = 32,	// reserved time too short
+        DecoderError = 33,		// decoder error
+        OsError = 34,			// OS error
+        CasVerifyFail = 35,		// CAS verification failed
+        DotFail = 36,			// decoder output protection failed
+        LowPowerMode = 37,		// stopped by low power mode
+        SiAcquireFail = 38,		// SI acquisition failed
+        RecordingComplete = 39,	// recording complete
 
     };
 
@@ -1843,6 +1869,7 @@ namespace Ixtevik.DigitalTV.Type
         OtherError = 10,
         LegacyWirelessTunerNotFound = 11,
         SoftApNoResponse = 12,
+        SettingChange = 13,
     }
 
     /// <summary>
@@ -1899,7 +1926,8 @@ namespace Ixtevik.DigitalTV.Type
         /// </summary>
         Through = 0,
         AvcTranscode = 3,
-        ThroughByFallback = 4
+        ThroughByFallback = 4,
+        Uhd = 5,
     };
 
     /// <summary>

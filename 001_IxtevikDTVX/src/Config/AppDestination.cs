@@ -12,5 +12,6 @@ namespace Ixtevik.DTV_X.Config
         SOLVIMEX,
         DigitalTvRestricted,
         DTVX4P,
+        GrbDtv,
     }
 }

@@ -13,5 +13,9 @@ namespace Ixtevik.DTV_X.Model
 		public const int STATE_INACTIVATING = 2006;
 		public const int STATE_NOT_ACTIVATED = 2007;
 		public const int STATE_INITIALIZE_PROHIBITION = 2008;
+		/// <summary>特徴量抽出ができなかった (区間を作れない)</summary>
+		public const int ExtractFailed = 2009;
+		/// <summary>特徴量抽出がまだ行われていない</summary>
+		public const int ExtractNotExecuted = 2010;
 	}
 }

@@ -189,12 +189,21 @@ namespace Ixtevik.DTV_X.Model
 				case PlayRateType.Rapid_12: return 120;
 				case PlayRateType.Rapid_15: return 150;
 				case PlayRateType.Rapid_20: return 200;
+				case PlayRateType.Rapid_30: return 300;
+				case PlayRateType.Rapid_40: return 400;
+				case PlayRateType.Rewind_0_5: return -50;
+				case PlayRateType.Rewind_0_8: return -80;
+				case PlayRateType.Rewind_1_5: return -150;
 				case PlayRateType.Rewind_2: return -200;
 				case PlayRateType.Rewind_10: return -1000;
 				case PlayRateType.Rewind_60: return -6000;
 				case PlayRateType.Rewind_120: return -12000;
 				case PlayRateType.FastForward_2: return 200;
+				case PlayRateType.FastForward_8: return 800;
 				case PlayRateType.FastForward_10: return 1000;
+				case PlayRateType.FastForward_12: return 1200;
+				case PlayRateType.FastForward_13_3: return 1330;
+				case PlayRateType.FastForward_16: return 1600;
 				case PlayRateType.FastForward_60: return 6000;
 				case PlayRateType.FastForward_120: return 12000;
 				case PlayRateType.Normal:

@@ -33,6 +33,25 @@ namespace Ixtevik.DTV_X.Types
         /// <summary>120倍速早送り</summary>
         FastForward_120,
         /// <summary>無効な倍速率</summary>
-        InvalidRate
+        InvalidRate,
+
+        /// <summary>3倍速再生</summary>
+        Rapid_30,
+        /// <summary>4倍速再生</summary>
+        Rapid_40,
+        /// <summary>8倍速早送り</summary>
+        FastForward_8,
+        /// <summary>12倍速早送り</summary>
+        FastForward_12,
+        /// <summary>13.3倍速早送り</summary>
+        FastForward_13_3,
+        /// <summary>16倍速早送り</summary>
+        FastForward_16,
+        /// <summary>0.5倍速巻き戻し</summary>
+        Rewind_0_5,
+        /// <summary>0.8倍速巻き戻し</summary>
+        Rewind_0_8,
+        /// <summary>1.5倍速巻き戻し</summary>
+        Rewind_1_5,
     }
 }
