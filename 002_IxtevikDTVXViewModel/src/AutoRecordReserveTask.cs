@@ -641,7 +641,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 return errGetAllReservationList;
             }
 
-            RecordMode recordMode = RecordMode.NoReDo;
+            RecordMode recordMode = RecordMode.DR;
             bool isDetachableContents = false;
 
             // Settings are read under the shared model lock, and not at all when the SDK is down.
@@ -697,8 +697,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 switch (programMetadata.ChannelInfo.ServiceType)
                 {
                     case ServiceType.TV:
-                    case ServiceType.TV_4K:
-                    case ServiceType.TV_8K:
+                    case ServiceType.TempTV:
+                    case ServiceType.PromotionTV:
                         break;
 
                     default:
