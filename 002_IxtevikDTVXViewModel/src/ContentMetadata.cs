@@ -179,10 +179,6 @@ namespace Ixtevik.DTV_X.ViewModel
         public bool IsTranscoding { get; set; }
         public bool IsWriting { get; set; }
         public bool IsPlaying { get; set; }
-        /// <summary>
-        /// 削除から保護されているか
-        /// </summary>
-        public bool DeleteProtected { get; set; }
 
         private bool m_deleteProtected;
         /// <summary>
@@ -466,7 +462,6 @@ namespace Ixtevik.DTV_X.ViewModel
             ServiceId = info.ServiceId;
             ServiceName = info.ServiceName;
             RecordParameter = info.RecordParameter;
-            DeleteProtected = info.DeleteProtected;
             CopyRemainCount = info.CopyRemainCount;
             ContentFileName = info.ContentFileName ?? string.Empty;
             ThumbnailFileName = info.ThumbnailFileName ?? string.Empty;
