@@ -1144,6 +1144,21 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
+        /// 視聴を終える (デバイスも消す: ボードの設定を変えるとき)
+        /// </summary>
+        public int FinishPreviewRecord()
+        {
+            if (m_viewRecPlayViewModel == null ||
+                m_viewRecPlayViewModel.ViewRecPlayViewModelState == ViewRecPlayViewModel.State.ViewRecPlayerNotCreatedState)
+            {
+                return PixEnum.APL_SUCCESS;
+            }
+            int result = m_viewRecPlayViewModel.FinishPreviewRecord(true, false);
+            NotifyTabViewModelStateChanged();
+            return result;
+        }
+
+        /// <summary>
         /// タブを閉じる: 再生・視聴・録画を終え、プレーヤの ViewModel を閉じる
         /// </summary>
         public int CloseTabViewModel(bool isFatalError)
