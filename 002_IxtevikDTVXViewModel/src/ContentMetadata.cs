@@ -168,11 +168,6 @@ namespace Ixtevik.DTV_X.ViewModel
         public bool IsTranscoding { get; set; }
         public bool IsWriting { get; set; }
         public bool IsPlaying { get; set; }
-        /// <summary>
-        /// 削除から保護されているか
-        /// </summary>
-        public bool DeleteProtected { get; set; }
-
         private bool m_deleteProtected;
         /// <summary>
         /// 消去禁止
