@@ -18,6 +18,11 @@ namespace Ixtevik.DTV_X.ViewModel
     /// </summary>
     public class AutoRecordReserveViewModel : WorkspaceViewModel
     {
+        /// <summary>
+        /// 条件のタスクが実行中 (一括処理・遠隔予約のタスクと同じ値)
+        /// </summary>
+        private const int RESULT_TASK_RUNNING = 4116;
+
         private readonly ProgramListViewModel m_programListViewModel;
         private readonly List<AutoRecordReserveCondition> m_conditions;
         private readonly List<AutoRecordReserveTask> m_tasks = new List<AutoRecordReserveTask>();
@@ -153,6 +158,10 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 return PixResult.EDTV_ERR_INVALID_ARGUMENT;
             }
+            if (IsTaskRunning(condition.Id))
+            {
+                return RESULT_TASK_RUNNING;
+            }
             lock (m_conditions)
             {
                 if (m_conditions.RemoveAll(c => c.Id == condition.Id) == 0)
@@ -171,9 +180,14 @@ namespace Ixtevik.DTV_X.ViewModel
 
         /// <summary>
         /// 条件のタスクをこのプロセスで始める。終わるまで AutoRecordReserveTasks に入る。
+        /// 同じ条件のタスクが実行中なら始めない。
         /// </summary>
         public int StartAutoRecordReserveTask(ReserveTaskType taskType, int conditionId)
         {
+            if (IsTaskRunning(conditionId))
+            {
+                return RESULT_TASK_RUNNING;
+            }
             return StartTask(new AutoRecordReserveTaskCore(taskType, conditionId, TaskExecutionMode.Internal), null);
         }
 
@@ -245,6 +259,14 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         #endregion
+
+        private bool IsTaskRunning(int conditionId)
+        {
+            lock (m_tasks)
+            {
+                return m_tasks.Any(t => t.ReserveTaskType != ReserveTaskType.DeleteContents && t.AutoRecordReserveConditionId == conditionId);
+            }
+        }
 
         private void StartDeleteContentsTask(TargetType targetType, int targetValue)
         {
