@@ -184,25 +184,25 @@ namespace Ixtevik.DTV_X.ViewModel
         public void DeleteAutomaticallyAutoRecord()
         {
             IAppSetting setting = LayerManager.GetInstance().IAppSetting;
-            DeleteAutomaticallyAutoRecordByContentsNumber((int)setting.LimitCountForAutoRsvContents);
-            DeleteAutomaticallyAutoRecordByNotPlayPeriod((int)setting.LimitDurationForAutoRsvContents);
+            DeleteAutomaticallyAutoRecordByContentsNumber(setting.LimitCountForAutoRsvContents);
+            DeleteAutomaticallyAutoRecordByNotPlayPeriod(setting.LimitDurationForAutoRsvContents);
             DeleteAutomaticallyAutoRecordByDiskCapacity();
         }
 
         /// <summary>
         /// おまかせ録画が件数を超えた分を古いものから削除する
         /// </summary>
-        public void DeleteAutomaticallyAutoRecordByContentsNumber(int limitCount)
+        public void DeleteAutomaticallyAutoRecordByContentsNumber(uint limitCount)
         {
-            StartDeleteContentsTask(TargetType.ContentsNumber, limitCount);
+            StartDeleteContentsTask(TargetType.ContentsNumber, (int)limitCount);
         }
 
         /// <summary>
         /// 未再生のまま日数を過ぎたおまかせ録画を削除する
         /// </summary>
-        public void DeleteAutomaticallyAutoRecordByNotPlayPeriod(int limitDays)
+        public void DeleteAutomaticallyAutoRecordByNotPlayPeriod(uint limitDays)
         {
-            StartDeleteContentsTask(TargetType.NotPlayPeriod, limitDays);
+            StartDeleteContentsTask(TargetType.NotPlayPeriod, (int)limitDays);
         }
 
         /// <summary>

@@ -515,7 +515,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // this instance does not find it.
             return m_subWindowViewModel.ReservationListViewModel.SetTimerReservation(appReservationType,
                 m_channelInfo.ChannelServiceId, m_startTime, m_duration, m_repeatType,
-                m_recordMode, m_isDetachable, m_title, m_enableAutoChange || m_trackEvent, 0L,  true, out reservationId);
+                m_recordMode, m_isDetachable, m_title, m_enableAutoChange || m_trackEvent, true, out reservationId);
         }
 
         /// <summary>

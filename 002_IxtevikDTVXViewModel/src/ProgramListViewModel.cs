@@ -173,7 +173,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// おすすめ番組 (放送種別・サービスID・開始時刻) の番組を、多くとも limit 件取得する。
         /// 番組表にまだない番組は notObtainedPrograms に返す。
         /// </summary>
-        public List<ContentMetadata> GetProgramListMetadatas(HashSet<UserRecommendedProgram> recommendPrograms, out HashSet<UserRecommendedProgram> notObtainedPrograms, int limit)
+        public List<ContentMetadata> GetProgramListMetadatas(HashSet<UserRecommendedProgram> recommendPrograms, out HashSet<UserRecommendedProgram> notObtainedPrograms, uint limit)
         {
             notObtainedPrograms = new HashSet<UserRecommendedProgram>();
             if (recommendPrograms == null)
@@ -188,7 +188,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("GetProgramListMetadatas(recommend): SDK isn't initialized", CATEGORY);
                     return null;
                 }
-                foreach (UserRecommendedProgram recommend in recommendPrograms.Take(limit))
+                foreach (UserRecommendedProgram recommend in recommendPrograms.Take((int)limit))
                 {
                     ProgramInfo program;
                     int result = LayerManager.GetInstance().IProgram.GetProgramInfoIncludingTime(recommend.StartTime,

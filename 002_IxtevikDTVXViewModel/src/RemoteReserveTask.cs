@@ -312,7 +312,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // 番組表予約追加
                     int errSetProgramReservation = reservationListViewModel.SetProgramReservation(AppReservationType.ProgramRecord, reservationInfo.RecordParameter.TargetId, AppRepeatType.Once, recordMode,
-                        isDetachableContents, dummyQualityVariation, reservationInfo.RecordParameter.ICommandReservationId, dummyIsWaitFree);
+                        isDetachableContents, dummyQualityVariation, dummyIsWaitFree);
                     // Code 49 is treated as the end of the session. The loop stops and TaskAborted
                     // is recorded, so the delegate reports an abort rather than completion. Any
                     // other failure is only logged, and the next item is still tried.
@@ -335,7 +335,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // タイマー予約追加
                     uint reservationId = UInt32.MaxValue;
                     int errSetTimerReservation = reservationListViewModel.SetTimerReservation(AppReservationType.TimerRecord, reservationInfo.RecordParameter.TargetId, reservationInfo.StartTime, reservationInfo.Duration, AppRepeatType.Once, recordMode,
-                        isDetachableContents, reservationInfo.Title, reservationInfo.RecordParameter.TrackingEvent, reservationInfo.RecordParameter.ICommandReservationId, dummyIsWaitFree, out reservationId);
+                        isDetachableContents, reservationInfo.Title, reservationInfo.RecordParameter.TrackingEvent, dummyIsWaitFree, out reservationId);
                     // Same handling as the program path: 49 ends the loop with TaskAborted, and
                     // other failures are logged and skipped.
                     if (errSetTimerReservation == 49)

@@ -375,7 +375,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 BroadcastTypes BroadcastTypes = TabViewModel.ConvertBroadcastingTypeToBroadcastTypes(broadcastingType);
                 // Bands that have no last-channel setting (unknown, data) are rejected with 22
                 // before the setting store is read.
-                if (BroadcastTypes == BroadcastTypes.None || BroadcastTypes == BroadcastTypes.DATA)
+                if (BroadcastTypes == BroadcastTypes.None || BroadcastTypes == BroadcastTypes.OneSegment)
                 {
                     return 22;
                 }

@@ -141,5 +141,15 @@ namespace Ixtevik.DigitalTV
         /// Give the text the data broadcast asked for
         /// </summary>
         void SetTextInput(string text, bool isCanceled);
+
+        /// <summary>
+        /// Press a remote-control key for the data broadcast
+        /// </summary>
+        void SetKeyDown(KeyCode keyCode);
+
+        /// <summary>
+        /// Release a remote-control key for the data broadcast
+        /// </summary>
+        void SetKeyUp(KeyCode keyCode);
     }
 }

@@ -383,6 +383,23 @@ namespace Ixtevik.DigitalTV.Stub
             throw new InvalidOperationException("No BML data.");
         }
 
+        /// <summary>
+        /// Keys need a programme being received; the simulated broadcast then has no BML page
+        /// </summary>
+        public void SetKeyDown(KeyCode keyCode)
+        {
+            if (currentProgram() == null)
+            {
+                throw new InvalidOperationException("Key is not available.");
+            }
+            throw new InvalidOperationException("No BML data.");
+        }
+
+        public void SetKeyUp(KeyCode keyCode)
+        {
+            SetKeyDown(keyCode);
+        }
+
         public uint Volume
         {
             get { return parameter.Volume; }

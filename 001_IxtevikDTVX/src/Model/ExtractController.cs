@@ -57,6 +57,34 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
+		/// 抽出されておらず、特徴量もないコンテンツなら抽出できる
+		/// </summary>
+		public int IsExtractable(uint contentId, out bool isExtractable)
+		{
+			isExtractable = false;
+			ExtractState state;
+			int result = Call("GetExtractState", c => c.GetExtractState(contentId), out state);
+			if (!PixResult.IsSuccess(result) || state != ExtractState.NotExtracted)
+			{
+				return result;
+			}
+			bool hasFeatureValue;
+			result = Call("HasFeatureValue", c => c.HasFeatureValue(contentId), out hasFeatureValue);
+			isExtractable = PixResult.IsSuccess(result) && !hasFeatureValue;
+			return result;
+		}
+
+		public int StartExtract(uint contentId, ExtractMode mode)
+		{
+			return SdkInvoker.Invoke(m_extractControl, "StartExtract", c => c.StartExtract(contentId, mode));
+		}
+
+		public int AbortExtract(uint contentId)
+		{
+			return SdkInvoker.Invoke(m_extractControl, "AbortExtract", c => c.AbortExtract(contentId));
+		}
+
+		/// <summary>
 		/// 実行中の抽出をすべて中止する
 		/// </summary>
 		public void AbortAllExtract()

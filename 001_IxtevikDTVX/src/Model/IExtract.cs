@@ -11,6 +11,9 @@ namespace Ixtevik.DTV_X.Model
 		int GetExtractState(uint contentId, out bool isExtracted, out ExtractState state);
 		int GetExtractMode(uint contentId, out ExtractMode mode);
 		int DeleteFeatureValue(uint contentId);
+		int IsExtractable(uint contentId, out bool isExtractable);
+		int StartExtract(uint contentId, ExtractMode mode);
+		int AbortExtract(uint contentId);
 		void AbortAllExtract();
 	}
 }

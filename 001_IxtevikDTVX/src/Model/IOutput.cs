@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
+using Ixtevik.DTV_X.Model.Utility.Volume;
 
 namespace Ixtevik.DTV_X.Model
 {
@@ -14,6 +15,8 @@ namespace Ixtevik.DTV_X.Model
 		int SetVolume(int volume);
 		int GetMute(out bool isMute);
 		int SetMute(bool isMute);
+		int GetMute(out bool isMute, VolumeType volumeType);
+		int SetMute(bool isMute, VolumeType volumeType);
 		DxvaMode GetDxvaMode();
 		int SetDxvaMode(DxvaMode mode);
 		int GetVideoWideMode(out VideoWideMode mode);
@@ -35,6 +38,8 @@ namespace Ixtevik.DTV_X.Model
 		int SuspendParentalControl(uint password);
 		int SetBmlConfirmation(bool isOk);
 		int SetTextInput(string text, bool isCanceled);
+		int SetKeyDown(KeyCode keyCode);
+		int SetKeyUp(KeyCode keyCode);
 		int GetChannelInfo(out ChannelInfo channelInfo);
 		int GetProgramInfo(out ProgramInfo current, out ProgramInfo next);
 	}

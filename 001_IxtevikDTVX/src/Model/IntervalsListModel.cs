@@ -50,6 +50,33 @@ namespace Ixtevik.DTV_X.Model
 			this.IntervalList = intervalList;
 		}
 
+		/// <summary>
+		/// 別の区間一覧の複製を作る (複製への変更は元に影響しない)
+		/// </summary>
+		/// <param name="source">複製元</param>
+		/// <param name="result">PixResult</param>
+		public IntervalsListModel(IntervalsListModel source, out int result)
+		{
+			this.ContentId = source.ContentId;
+			IntervalList from = source.IntervalList;
+			if (from == null)
+			{
+				result = AppConst.kProcNoData;
+				return;
+			}
+			result = SdkInvoker.Invoke("IntervalList", () =>
+			{
+				IntervalList copy = new IntervalList(from.EndPosition);
+				copy.EnableInterval(0, from[0].Enabled);
+				copy.EnableChapter(0, from[0].Chapter);
+				for (int i = 1; i < from.Count; i++)
+				{
+					copy.AddTail(new Interval(from[i].Enabled, from[i].StartPosition, from[i].Chapter));
+				}
+				return copy;
+			}, out m_intervalList);
+		}
+
 		public uint ContentId { get; private set; }
 
 		private IntervalList m_intervalList;
@@ -60,20 +87,34 @@ namespace Ixtevik.DTV_X.Model
 			private set { m_intervalList = value; }
 		}
 
-		public void EnableAllIntervals()
+		/// <summary>
+		/// 全区間の有効/無効を設定する
+		/// </summary>
+		/// <returns>PixResult</returns>
+		public int EnableAllIntervals(bool enable)
 		{
-			for (int i = 0; this.IntervalList != null && i < this.IntervalList.Count; i++)
+			return SdkInvoker.Invoke("EnableAllIntervals", () =>
 			{
-				this.IntervalList.EnableInterval(i, true);
-			}
+				for (int i = 0; this.IntervalList != null && i < this.IntervalList.Count; i++)
+				{
+					this.IntervalList.EnableInterval(i, enable);
+				}
+			});
 		}
 
-		public void EnableAllChapters()
+		/// <summary>
+		/// 全区間のチャプターを設定/解除する
+		/// </summary>
+		/// <returns>PixResult</returns>
+		public int EnableAllChapters(bool enable)
 		{
-			for (int i = 0; this.IntervalList != null && i < this.IntervalList.Count; i++)
+			return SdkInvoker.Invoke("EnableAllChapters", () =>
 			{
-				this.IntervalList.EnableChapter(i, true);
-			}
+				for (int i = 0; this.IntervalList != null && i < this.IntervalList.Count; i++)
+				{
+					this.IntervalList.EnableChapter(i, enable);
+				}
+			});
 		}
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
+using Ixtevik.DTV_X.Model.Utility.Volume;
 using Ixtevik.Tracer;
 
 namespace Ixtevik.DTV_X.Model
@@ -94,6 +95,29 @@ namespace Ixtevik.DTV_X.Model
 		public int SetMute(bool isMute)
 		{
 			return Output("SetMute", o => o.IsMute = isMute);
+		}
+
+		/// <summary>
+		/// VOLUME_TYPE_SELECTED はアプリのミュート、それ以外はプレーヤー出力のミュート
+		/// </summary>
+		public int GetMute(out bool isMute, VolumeType volumeType)
+		{
+			if (volumeType == VolumeType.VOLUME_TYPE_SELECTED)
+			{
+				isMute = VolumeUtility.IsMute;
+				return PixResult.EDTV_SUCCESS;
+			}
+			return GetMute(out isMute);
+		}
+
+		public int SetMute(bool isMute, VolumeType volumeType)
+		{
+			if (volumeType == VolumeType.VOLUME_TYPE_SELECTED)
+			{
+				VolumeUtility.SetMute(isMute);
+				return PixResult.EDTV_SUCCESS;
+			}
+			return SetMute(isMute);
 		}
 
 		public DxvaMode GetDxvaMode()
@@ -210,6 +234,16 @@ namespace Ixtevik.DTV_X.Model
 		public int SetTextInput(string text, bool isCanceled)
 		{
 			return Output("SetTextInput", o => o.SetTextInput(text, isCanceled));
+		}
+
+		public int SetKeyDown(KeyCode keyCode)
+		{
+			return Output("SetKeyDown", o => o.SetKeyDown(keyCode));
+		}
+
+		public int SetKeyUp(KeyCode keyCode)
+		{
+			return Output("SetKeyUp", o => o.SetKeyUp(keyCode));
 		}
 
 		public int GetChannelInfo(out ChannelInfo channelInfo)

@@ -85,6 +85,14 @@ namespace Ixtevik.DTV_X.Model
 				{
 					return DEVICE_DETACHED;
 				}
+				if (e.Message == "Key is not available.")
+				{
+					return ErrorCode.KeyCodeIsUndefined;
+				}
+				if (e.Message == "No BML data.")
+				{
+					return ErrorCode.BmlPageNotFound;
+				}
 			}
 			if (e is NotSupportedException)
 			{

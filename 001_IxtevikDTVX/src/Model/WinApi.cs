@@ -39,6 +39,12 @@ namespace Ixtevik.DTV_X.Model
 		[DllImport("winmm.dll")]
 		public static extern int waveOutGetVolume(IntPtr hwo, out uint dwVolume);
 
+		public const int SM_CXSCREEN = 0;
+		public const int SM_CYSCREEN = 1;
+
+		[DllImport("user32.dll")]
+		public static extern int GetSystemMetrics(int nIndex);
+
 		public const uint WAIT_OBJECT_0 = 0x00000000;
 		public const uint WAIT_TIMEOUT = 0x00000102;
 

@@ -45,5 +45,32 @@ namespace Ixtevik.DTV_X.Model
 			}
 			return BroadcastResolution.S_ALL;
 		}
+
+		/// <summary>
+		/// プライマリ画面の大きさ (ピクセル)
+		/// </summary>
+		public static void GetSystemMetrics(out int width, out int height)
+		{
+			width = WinApi.GetSystemMetrics(WinApi.SM_CXSCREEN);
+			height = WinApi.GetSystemMetrics(WinApi.SM_CYSCREEN);
+		}
+
+		/// <summary>
+		/// 画面の大きさから表示できる程度を求める (1024x576 未満は表示不可、3840x2160 以上で 4K を表示できる)
+		/// </summary>
+		public static ResolutionSupportLevel GetResolutionSupportLevel()
+		{
+			int width, height;
+			GetSystemMetrics(out width, out height);
+			if (width < 1024 || height < 576)
+			{
+				return ResolutionSupportLevel.None;
+			}
+			if (width >= 3840 && height >= 2160)
+			{
+				return ResolutionSupportLevel.Full;
+			}
+			return ResolutionSupportLevel.Partial;
+		}
 	}
 }

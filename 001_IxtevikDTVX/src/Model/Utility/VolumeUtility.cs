@@ -77,6 +77,24 @@ namespace Ixtevik.DTV_X.Model.Utility.Volume
 			Update(Math.Max(0, Math.Min((int)MaxVolume, volume)), isMute);
 		}
 
+		/// <summary>
+		/// アプリのミュート状態
+		/// </summary>
+		public static bool IsMute
+		{
+			get { lock (s_sync) { return s_isMute; } }
+		}
+
+		/// <summary>
+		/// アプリのミュート状態を変更する (音量はそのまま)
+		/// </summary>
+		public static void SetMute(bool isMute)
+		{
+			int volume;
+			lock (s_sync) { volume = s_volume; }
+			Update(volume, isMute);
+		}
+
 		private static void ReadSystemVolume()
 		{
 			uint value;
