@@ -79,7 +79,6 @@ namespace Ixtevik.DTV_X.Model
 				ex.IsDetachable = attr.IsDetachable;
 				ex.AutoRecordReserveConditionId = attr.AutoRecordReserveConditionId;
 				ex.IsDuplicatedReservation = attr.IsDuplicatedReservation;
-				ex.RegisterTime = attr.RegisterTime;
 			}
 			else
 			{
@@ -101,8 +100,6 @@ namespace Ixtevik.DTV_X.Model
 			attr.AutoRecordReserveConditionId = autoRecordReserveConditionId;
 			lock (m_appAttributes)
 			{
-				ReservationInfoEx current;
-				attr.RegisterTime = m_appAttributes.TryGetValue(reservationId, out current) ? current.RegisterTime : DateTime.Now;
 				m_appAttributes[reservationId] = attr;
 			}
 		}

@@ -41,11 +41,6 @@ namespace Ixtevik.DTV_X.Model
 		public bool IsDuplicatedReservation { get; set; }
 
 		/// <summary>
-		/// アプリが予約を登録した日時 (アプリ以外で作られた予約は DateTime.MinValue)
-		/// </summary>
-		public DateTime RegisterTime { get; set; }
-
-		/// <summary>
 		/// 時間が重なるかどうか
 		/// </summary>
 		public bool Overlaps(DateTime startTime, TimeSpan duration)
