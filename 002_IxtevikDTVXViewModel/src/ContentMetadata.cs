@@ -250,6 +250,13 @@ namespace Ixtevik.DTV_X.ViewModel
         /// 配信 (DMS) 用の録画か
         /// </summary>
         public bool IsDelivery { get; set; }
+        /// <summary>
+        /// 8K の番組か (映像コンポーネントの component_type が 4320p)
+        /// </summary>
+        public bool IsProgram8K
+        {
+            get { return ProgramInfo != null && ProgramInfo.VideoComponents != null && ProgramInfo.VideoComponents.Any(c => (c.ComponentType & 0xF0) == 0xA0); }
+        }
         public string ContentFileName { get; set; } = string.Empty;
         public string ThumbnailFileName { get; set; } = string.Empty;
         /// <summary>

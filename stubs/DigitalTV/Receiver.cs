@@ -367,6 +367,10 @@ namespace Ixtevik.DigitalTV.Stub
                     TrackingEvent = asked.TrackingEvent,
                     IsDetachable = asked.IsDetachable,
                     PartitionId1 = primary,
+                    VideoParameter = new VideoParameter
+                    {
+                        VideoEncodeType = channel.BroadcastTypes == BroadcastTypes.ADTV ? VideoEncodeType.Uhd : VideoEncodeType.Through,
+                    },
                 },
                 CopyRemainCount = -1,
                 ContentFileName = string.Empty,

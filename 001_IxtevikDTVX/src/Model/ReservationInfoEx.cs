@@ -41,6 +41,11 @@ namespace Ixtevik.DTV_X.Model
 		public bool IsDuplicatedReservation { get; set; }
 
 		/// <summary>
+		/// 繰り返しの情報 (単発予約は null)
+		/// </summary>
+		public RepeatParameter RepeatParameter { get { return (Info == null || RepeatType == AppRepeatType.Once) ? null : new RepeatParameter(this); } }
+
+		/// <summary>
 		/// 時間が重なるかどうか
 		/// </summary>
 		public bool Overlaps(DateTime startTime, TimeSpan duration)

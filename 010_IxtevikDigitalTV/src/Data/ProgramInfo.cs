@@ -121,6 +121,10 @@ namespace Ixtevik.DigitalTV
     public class VideoComponent
     {
         public byte ComponentTag { get; internal set; }
+        /// <summary>
+        /// component_type (its upper four bits give the resolution: 0x9_ 2160p, 0xA_ 4320p)
+        /// </summary>
+        public byte ComponentType { get; internal set; }
     }
 
     /// <summary>

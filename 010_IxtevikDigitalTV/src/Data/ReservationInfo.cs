@@ -39,6 +39,11 @@ namespace Ixtevik.DigitalTV
     public class RecordParameter
     {
         /// <summary>
+        /// How the video is recorded (the receiver records an advanced BS/CS service as UHD)
+        /// </summary>
+        public VideoParameter VideoParameter { get; set; } = new VideoParameter();
+
+        /// <summary>
         /// Event: TargetId is a programme ID; DateTime: TargetId is a channel service ID
         /// </summary>
         public RecordType RecordType { get; set; }
@@ -74,5 +79,13 @@ namespace Ixtevik.DigitalTV
         /// Recorded into several files
         /// </summary>
         public bool DivideRecordFile { get; set; }
+    }
+
+    /// <summary>
+    /// Video of a recording
+    /// </summary>
+    public class VideoParameter
+    {
+        public VideoEncodeType VideoEncodeType { get; set; }
     }
 }
