@@ -264,7 +264,7 @@ namespace Ixtevik.DTV_X.ViewModel
 				{
 					case 32 :
 						ShowMessage( ( tabVM.SelectedBroadCastingType == prgData.BroadCastingType ) ? 
-						             MessageID.MSG02_38 : MessageID.MSG02_39 ) ;
+						             MessageID.MSG03_07 : MessageID.MSG02_39 ) ;
 						break ;
 
 					case 81 :

@@ -378,7 +378,6 @@ namespace Ixtevik.DTV_X.ViewModel
         MSG01_46,
         MSG01_86,
         MSG01_87,
-        MSG02_38,
         MSG02_39,
         MSG03_69,
         MSG07_19,

@@ -115,6 +115,9 @@ namespace Ixtevik.DTV_X.View.Dialog
         public static readonly string MSG01_42 = "SeeQVault コンテンツ削除ツールが起動中のため、" + APP_NAME + " を起動できません。\n" +
             "起動するには、SeeQVault コンテンツ削除ツールを終了してください。";            // [MSG01_42]
         public static readonly string MSG01_43 = "いずれかの、またはすべてのキャプチャーボードで、保存可能な録画番組数の上限を超えています。不要なコンテンツを削除するなどして空き領域を確保しない限り、同時録画可能な番組数に制限が発生するため、予約時の重複判定で録画が失敗または中断される場合があります。\n\n詳しくは弊社ホームページ(http://www.vendor.example/)でご使用の製品の Q&A をご確認ください。 ";
+        private static readonly string MSG01_46 = "キャプチャーボードが検出できないため、パソコン持ち出し用の録画番組の再生と設定の一部のみ利用できます。";	// [MSG01_46]
+        private static readonly string MSG01_86 = "録画番組の再生中のため放送波を切り換えられません。";	// [MSG01_86]
+        private static readonly string MSG01_87 = "録画番組の再生中のためチャンネルを切り換えられません。";	// [MSG01_87]
 
         // -----------------------
 
@@ -137,6 +140,7 @@ namespace Ixtevik.DTV_X.View.Dialog
             APP_NAME + " を終了すると、配信中の番組を停止し、予約録画を実行できません。よろしいですか？";
         private static readonly string MSG02_12 = "データベースのバックアップを作成中です。しばらくお待ち下さい。"; // DbBackupDisplay
         private static readonly string MSG02_13 = "ゲームバーを表示したため、待機モードに移行します。\nパソコンを再起動してください。"; // XButton2ProcessModal
+        private static readonly string MSG02_39 = "録画中のため放送波を切り換えられません。";	// [MSG02_39]
 
         // メニュー動作系
         private static readonly string MSG03_07 = "録画中のためチャンネルを切り換えられません。";					// [MSG03_07]
@@ -180,6 +184,7 @@ namespace Ixtevik.DTV_X.View.Dialog
         private static readonly string MSG03_56 = "使用中のチューナーが取り外されました。" + Environment.NewLine + "キャプチャーボードの接続を確認してください。";	// [MSG03_56]
         private static readonly string MSG03_57 = "キャプチャーボードにエラーが発生したため、視聴を開始できませんでした。";
         private static readonly string MSG03_58 = "前回の続きから再生できます。つづき再生しますか？";    // [MSG03_58]
+        private static readonly string MSG03_69 = "チューナーが接続されていないため、この録画番組は再生できません。";	// [MSG03_69]
 
         // 放送系 ARIB_STD-B10 ver.5.8
         private static readonly string MSG04_01 = "放送チャンネルではないため、視聴できません。コード：E200";						    // [MSG04_01]
@@ -259,6 +264,7 @@ namespace Ixtevik.DTV_X.View.Dialog
         private static readonly string MSG07_16_1 = "HX以下の画質での同時録画が選択されました。\n";													// [MSG07_16]
         private static readonly string MSG07_16_2 = "\nはDR画質に変更して録画を開始します。";
         private static readonly string MSG07_17 = "HX以下の画質での同時録画が選択されました。\nDR画質に変更して録画を開始します。";					// [MSG07_17]
+        private static readonly string MSG07_19 = "4K放送の番組の予約録画を開始しました。";	// [MSG07_19]
 
         // 録画エラー系
         private static readonly string MSG08_01_1 = "別の予約を優先したため録画を";										// [MSG08_01_1]
@@ -1482,6 +1488,13 @@ namespace Ixtevik.DTV_X.View.Dialog
                 case (ViewModel.MessageID.MSG326):		message = MSG16_11;				 break;
 
 				case (ViewModel.MessageID.MSG327):		message = MSG16_14;				 break;
+
+				case (ViewModel.MessageID.MSG01_46):	message = MSG01_46;				 break;
+				case (ViewModel.MessageID.MSG01_86):	message = MSG01_86;				 break;
+				case (ViewModel.MessageID.MSG01_87):	message = MSG01_87;				 break;
+				case (ViewModel.MessageID.MSG02_39):	message = MSG02_39;				 break;
+				case (ViewModel.MessageID.MSG03_69):	message = MSG03_69;				 break;
+				case (ViewModel.MessageID.MSG07_19):	message = MSG07_19;				 break;
 
 				default: break;
             }
