@@ -55,12 +55,12 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// 録画情報管理ツールの名称
         /// </summary>
-        private const string RECORD_MANAGE_TOOL_NAME = "RecordManageTool";
+        public const string RECORD_MANAGE_TOOL_NAME = "RecordManageTool";
 
         /// <summary>
         /// 録画情報管理ツールの引数
         /// </summary>
-        private const string RECORD_MANAGE_TOOL_ARG = "/retry";
+        public const string RECORD_MANAGE_TOOL_ARG = "/retry";
 
         /// <summary>
         /// Cognitiveアプリの名称

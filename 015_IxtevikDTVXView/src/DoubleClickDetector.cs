@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Threading;
+using Ixtevik.Common.Win32API;
 using Ixtevik.DTV_X.View.RemoconWindow.Viewer;
 using Ixtevik.Tracer;
 

@@ -6,7 +6,6 @@ using System.Windows.Interop;
 using System.ComponentModel;
 
 using Ixtevik.Common.Win32API;
-using Ixtevik.Common.Win32API.Constant;
 using Ixtevik.Tracer;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
@@ -278,7 +277,7 @@ namespace Ixtevik.DTV_X.View
 								}
 								else
 								{
-									ShutdownBlockReasonMessage = DialogManager.GetInstance().GetDialogMessage(blockReasonMessageID);
+									ShutdownBlockReasonMessage = DialogManager.GetInstance().GetDialogMessage(blockReasonMessageID, null);
 									Win32API.ShutdownBlockReasonCreate(windowHandle, ShutdownBlockReasonMessage);
 								}
 							}

@@ -2590,6 +2590,16 @@ namespace Ixtevik.DTV_X.Model
 		}
 		#endregion Tunerless process
 
+		/// <summary>
+		/// 本体アプリ起動用の初期化パラメータを取得する (レコーダーマネージャ用から EPG・予約の制限を外したもの)
+		/// </summary>
+		public InitParameter GetInitParameterForApplication()
+		{
+			InitParameter info = GetInitParameterForRecordManageTool();
+			info.RestrictionFlags = RestrictionFlags.None;
+			return info;
+		}
+
 		#region Private methods
 
 		/// <summary>

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Ixtevik.DTV_X.View.CustomPopup;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.ViewModel.CustomPopup;
 using AppViewModel = Ixtevik.DTV_X.ViewModel;
 
 namespace Ixtevik.DTV_X.View.CustomPopup

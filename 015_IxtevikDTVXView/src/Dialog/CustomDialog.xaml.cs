@@ -1,9 +1,5 @@
 using System.Windows;
-using Ixtevik.DTV_X.ViewModel.Dialog;
-using Ixtevik.DTV_X.Model.Content;
 using System.Windows.Shell;
-using Ixtevik.DTV_X.Executor;
-using Ixtevik.DTV_X.PanelId;
 using Ixtevik.DTV_X.Model;
 
 namespace Ixtevik.DTV_X.View.Dialog

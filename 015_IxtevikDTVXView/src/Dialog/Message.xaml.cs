@@ -8,7 +8,6 @@ using Ixtevik.DTV_X.ViewModel;
 
 using Ixtevik.Common.Win32API;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
-using Ixtevik.DTV_X.Model.Loader;
 using Ixtevik.Tracer;
 using System.ComponentModel;
 

@@ -7,9 +7,7 @@ using System.Windows.Interop;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.ViewModel;
 
-using Ixtevik.DTV_X.Resources;
 using Ixtevik.Common.Win32API;
-using Ixtevik.DTV_X.Presenters;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
 using Ixtevik.Tracer;
 using System.ComponentModel;

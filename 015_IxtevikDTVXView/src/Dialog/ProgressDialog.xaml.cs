@@ -6,7 +6,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Ixtevik.DTV_X.ViewModel;
 using Ixtevik.Tracer;
-using Ixtevik.DTV_X.View.UTAPIControl;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
 
 namespace Ixtevik.DTV_X.View.Dialog

@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Ixtevik.MvvmToolkit.Command;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.DTV_X.ViewModel;
-using Ixtevik.DTV_X.View.CommonUtility;
 using System.Threading;
 using System.Threading.Tasks;
 using wFormsIntegration = System.Windows.Forms.Integration;
@@ -17,16 +15,14 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Ixtevik.DTV_X.View.Utility;
 using Ixtevik.DTV_X.View.RemoconWindow;
+using Ixtevik.Common.Win32API;
 using Ixtevik.Tracer;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
 using wForms = System.Windows.Forms;
 using static Ixtevik.DTV_X.ViewModel.MainWindowViewModel;
 using static Ixtevik.DTV_X.View.RemoconKeyboard.VolumeHandler;
-using Contents.CollaborationUtility;
 using Ixtevik.DTV_X.View.SubWindow;
 using Ixtevik.DTV_X.View.MenuWindow;
-using Ixtevik.DTV_X.View.RemoconWindow.RemoconLogo;
-using Ixtevik.DTV_X.View.RemoconWindow.RemoconKey;
 
 namespace Ixtevik.DTV_X.View.MainViewer
 {
@@ -520,7 +516,7 @@ namespace Ixtevik.DTV_X.View.MainViewer
 				return;
 			}
 
-			if (e.WindowMode == ShowWindowChangedEventArgs.ShowWindowMode.SwitchViewerType)
+			if (e.WindowMode == ShowWindowChangedEventArgs.ShowWindowMode.SwitchPreviewMode)
 			{
 				// View変更要求時は、処理中Workspaceを閉じてからなので、ここではcommand経由で実行する。
 				STVXCommands.SwitchViewerTypeCommand.Execute(null, this);
@@ -533,16 +529,16 @@ namespace Ixtevik.DTV_X.View.MainViewer
 
 			switch (e.WindowMode)
 			{
-				case ShowWindowChangedEventArgs.ShowWindowMode.MainWindow:
+				case ShowWindowChangedEventArgs.ShowWindowMode.Viewer:
 
 					type = PanelType.MainViewer;
 					break;
 
-				case ShowWindowChangedEventArgs.ShowWindowMode.ContentList:
+				case ShowWindowChangedEventArgs.ShowWindowMode.ContentsList:
 					type = PanelType.ContentsList;
 					break;
 
-				case ShowWindowChangedEventArgs.ShowWindowMode.ReservationList:
+				case ShowWindowChangedEventArgs.ShowWindowMode.ReserveList:
 					type = PanelType.ReservationList;
 					break;
 
@@ -550,12 +546,12 @@ namespace Ixtevik.DTV_X.View.MainViewer
 					type = PanelType.ProgramList;
 					break;
 
-				case ShowWindowChangedEventArgs.ShowWindowMode.EPGList:
+				case ShowWindowChangedEventArgs.ShowWindowMode.FirstPrefer:
 					ShowFirstPreferWindow();
 					isPanelChange = false;
 					break;
 
-				case ShowWindowChangedEventArgs.ShowWindowMode.Exit:
+				case ShowWindowChangedEventArgs.ShowWindowMode.TaskTray:
 					try
 					{
 						Close();
@@ -571,7 +567,7 @@ namespace Ixtevik.DTV_X.View.MainViewer
 					isPanelChange = false;
 					break;
 
-				case ShowWindowChangedEventArgs.ShowWindowMode.Logoff:
+				case ShowWindowChangedEventArgs.ShowWindowMode.FinishApp:
 					var app = Application.Current as App;
 					app.NeedStartRecordManageTool = e.LaunchRecordManageTool;
 
@@ -580,11 +576,11 @@ namespace Ixtevik.DTV_X.View.MainViewer
 					isPanelChange = false;
 					break;
 
-				case ShowWindowChangedEventArgs.ShowWindowMode.RelationDataList:
+				case ShowWindowChangedEventArgs.ShowWindowMode.Prefer:
 					var window = CreatePreferView();
 					window.Show();
 					window.Activate();
-					if (e.StartupPreferWorkspace != PreferWorkspace.UnknownWorkspace)
+					if (e.StartupPreferWorkspace != PreferWorkspace.None)
 					{
 						PreferViewModel.GetInstance().OpenWorkspace(e.StartupPreferWorkspace);
 					}
@@ -596,7 +592,7 @@ namespace Ixtevik.DTV_X.View.MainViewer
 			{
 				ShowPanelView(type);
 
-				if (e.ViewMode == ShowWindowChangedEventArgs.PreviewMode.FullScreenMode)
+				if (e.IsFullscreen)
 				{
 					GoToMaximize();
 				}
@@ -640,8 +636,8 @@ namespace Ixtevik.DTV_X.View.MainViewer
 				}
 
 				// Mと連携のV再起動の場合Vを最前に持ってくる
-				if (e.WindowMode == ShowWindowChangedEventArgs.ShowWindowMode.MainWindow &&
-					e.ViewMode == ShowWindowChangedEventArgs.PreviewMode.FullScreenMode)
+				if (e.WindowMode == ShowWindowChangedEventArgs.ShowWindowMode.Viewer &&
+					e.IsFullscreen)
 				{
 					Task.Run(() =>
 					{

@@ -1,5 +1,3 @@
-using DTVAppModel;
-using DTVAppModel.AppSetting;
 using Ixtevik.DTV_X.View.Dialog;
 using Ixtevik.DTV_X.View.MainViewer;
 using Ixtevik.DTV_X.View.RemoconWindow;

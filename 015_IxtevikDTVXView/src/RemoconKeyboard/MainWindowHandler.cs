@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Ixtevik.DTV_X.Config;
-using Ixtevik.DTV_X.Controller;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.DTV_X.View.CustomPopup;
-using Ixtevik.DTV_X.View.TV.MyTV;
 using Ixtevik.DTV_X.ViewModel;
 using Ixtevik.Tracer;
 using System.Windows.Controls;

@@ -8,8 +8,6 @@ using System.Windows.Shell;
 using Microsoft.Win32;
 using Microsoft.VisualBasic;
 
-using AppriViewModel = Ixtevik.DTV_X.ViewModel.DTV_AppRiView;
-using Ixtevik.MvvmToolkit.Extension;
 
 
 namespace Ixtevik.DTV_X.View.RemoconWindow

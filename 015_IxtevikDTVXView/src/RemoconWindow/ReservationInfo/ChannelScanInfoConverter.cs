@@ -1,10 +1,9 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Ixtevik.DTV_X.ModelWrapper.AppData;
 using Ixtevik.DTV_X.View.MainViewer;
 using Ixtevik.Tracer;
-using Ixtevik.DTV_X.ViewModel.ScanPreferViewModel;
+using static Ixtevik.DTV_X.ViewModel.ScanPreferViewModel;
 
 namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
 {

@@ -1,8 +1,6 @@
 using CefSharp;
 using Ixtevik.DTV_X.Config;
 using Ixtevik.DTV_X.Model;
-using Ixtevik.DTV_X.PxDTVSDK;
-using Ixtevik.DTV_X.Resource;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.DTV_X.View.Dialog;
 using Ixtevik.DTV_X.View.RemoconKeyboard;

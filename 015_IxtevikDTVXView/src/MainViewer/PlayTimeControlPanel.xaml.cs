@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Ixtevik.DTV_X.View.MainViewer
+{
+	/// <summary>
+	/// マウス用画面の再生位置 (再生中の番組の位置と長さ、スキップ)
+	/// </summary>
+	public partial class PlayTimeControlPanel : UserControl
+	{
+		public PlayTimeControlPanel()
+		{
+			InitializeComponent();
+		}
+	}
+}
