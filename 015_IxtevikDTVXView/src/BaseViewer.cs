@@ -199,6 +199,30 @@ namespace Ixtevik.DTV_X.View
 			}
 		}
 
+		/// <summary>
+		/// 映像の大きさを 0 にしてから (切替中のパネルにビデオの描画が残らないように) task を呼び、映像の大きさを戻す
+		/// </summary>
+		public bool SetZeroVideoAndCall(Func<bool> task)
+		{
+			if (m_host != null)
+			{
+				m_host.Width = 0;
+				m_host.Height = 0;
+			}
+			try
+			{
+				return task();
+			}
+			finally
+			{
+				if (m_host != null)
+				{
+					m_host.Width = double.NaN;
+					m_host.Height = double.NaN;
+				}
+			}
+		}
+
 		/// <summary>開いている T のウィンドウ (なければ null)</summary>
 		protected T FindExistingWindow<T>() where T : Window
 		{

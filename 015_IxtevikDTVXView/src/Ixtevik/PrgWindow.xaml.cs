@@ -573,7 +573,7 @@ namespace Ixtevik
 		{
 			var tag = ((Button)sender).Tag.ToString();
 			int listIndex = int.Parse(tag.Substring(8, 8));
-			int id = ProItem[listIndex].ID;
+			uint id = ProItem[listIndex].ID;
 		}
 
 		private void resetButtonDay()
