@@ -358,52 +358,52 @@ namespace Ixtevik.DTV_X.View.CustomPopup
             if (loc == TaskBarLocation.Bottom)
             {
                 // タスクバーが下部の場合
-                parent.HorizontalOffset = (workArea.Right).PointToDeviceIndependentUnits(Orientation.Horizontal) - this.ActualWidth - 1;
+                parent.HorizontalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Right, Orientation.Horizontal) - this.ActualWidth - 1;
                 if (!string.IsNullOrEmpty(this.RemainCheckText))
                 {
                     // With the checkbox area counted, the balloon's bottom edge sits on the work
                     // area's bottom edge.
-                    parent.VerticalOffset = (workArea.Bottom).PointToDeviceIndependentUnits(Orientation.Vertical) - this.ActualHeight;
+                    parent.VerticalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Bottom, Orientation.Vertical) - this.ActualHeight;
                 }
                 else
                 {
                     // Without checkbox text, the checkbox area's desired height is subtracted from
                     // the height, so the balloon sits lower by that amount, plus a 1-unit gap.
-                    parent.VerticalOffset = (workArea.Bottom).PointToDeviceIndependentUnits(Orientation.Vertical) - (this.ActualHeight - this.CheckBoxAreaPanel.DesiredSize.Height) - 1;
+                    parent.VerticalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Bottom, Orientation.Vertical) - (this.ActualHeight - this.CheckBoxAreaPanel.DesiredSize.Height) - 1;
                 }
             }
             else if (loc == TaskBarLocation.Top)
             {
                 // タスクバーが上部の場合
-                parent.HorizontalOffset = (workArea.Right).PointToDeviceIndependentUnits(Orientation.Horizontal) - this.ActualWidth - 1;
+                parent.HorizontalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Right, Orientation.Horizontal) - this.ActualWidth - 1;
                 // For a top taskbar the balloon hangs 1 unit below the work area's top edge,
                 // whatever the checkbox state.
-                parent.VerticalOffset = (workArea.Top).PointToDeviceIndependentUnits(Orientation.Vertical) + 1;
+                parent.VerticalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Top, Orientation.Vertical) + 1;
             }
             else if (loc == TaskBarLocation.Left)
             {
                 // タスクバーが左の場合
-                parent.HorizontalOffset = (workArea.Left).PointToDeviceIndependentUnits(Orientation.Horizontal) + 1;
+                parent.HorizontalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Left, Orientation.Horizontal) + 1;
                 if (!string.IsNullOrEmpty(this.RemainCheckText))
                 {
-                    parent.VerticalOffset = (workArea.Bottom).PointToDeviceIndependentUnits(Orientation.Vertical) - this.ActualHeight;
+                    parent.VerticalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Bottom, Orientation.Vertical) - this.ActualHeight;
                 }
                 else
                 {
-                    parent.VerticalOffset = (workArea.Bottom).PointToDeviceIndependentUnits(Orientation.Vertical) - (this.ActualHeight - this.CheckBoxAreaPanel.DesiredSize.Height) - 1;
+                    parent.VerticalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Bottom, Orientation.Vertical) - (this.ActualHeight - this.CheckBoxAreaPanel.DesiredSize.Height) - 1;
                 }
             }
             else if (loc == TaskBarLocation.Right)
             {
                 // タスクバーが右の場合
-                parent.HorizontalOffset = (workArea.Right).PointToDeviceIndependentUnits(Orientation.Horizontal) - this.ActualWidth - 1;
+                parent.HorizontalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Right, Orientation.Horizontal) - this.ActualWidth - 1;
                 if (!string.IsNullOrEmpty(this.RemainCheckText))
                 {
-                    parent.VerticalOffset = (workArea.Bottom).PointToDeviceIndependentUnits(Orientation.Vertical) - this.ActualHeight;
+                    parent.VerticalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Bottom, Orientation.Vertical) - this.ActualHeight;
                 }
                 else
                 {
-                    parent.VerticalOffset = (workArea.Bottom).PointToDeviceIndependentUnits(Orientation.Vertical) - (this.ActualHeight - this.CheckBoxAreaPanel.DesiredSize.Height) - 1;
+                    parent.VerticalOffset = UnitConverter.PointToDeviceIndependentUnits(workArea.Bottom, Orientation.Vertical) - (this.ActualHeight - this.CheckBoxAreaPanel.DesiredSize.Height) - 1;
                 }
             }
 

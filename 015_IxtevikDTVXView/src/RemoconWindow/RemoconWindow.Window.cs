@@ -71,7 +71,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
 		}
 
 		/// <summary>映像の大きさを 0 にしてパネルを移る (移った先で映像の大きさは戻る)</summary>
-		public void SetVideoSizeZeroAndTransit(ITransitionMediator mediator, IViewPanel sender, PanelType nextPanel, object param)
+		public void SetVideoSizeZeroAndTransit(ITransitionMediator mediator, IViewPanel sender, PanelType nextPanel, object param = null)
 		{
 			SetZeroVideoAndCall(() => mediator.Transit(sender, nextPanel, param));
 		}
