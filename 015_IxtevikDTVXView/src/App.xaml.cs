@@ -139,7 +139,10 @@ namespace Ixtevik.DTV_X.View
 			m_serverWaitTimer = null;
 
 			RealViewerType = ViewerType.MouseViewer;
-			MainWindow = new MainWindow(m_viewModel);
+			MainWindow mainWindow = new MainWindow(m_viewModel);
+			MainWindow = mainWindow;
+			// 映像を出すウィンドウは、視聴を始める前に ViewModel に渡しておく
+			mainWindow.CreateVideoScreen();
 
 			// SDK の初期化: 完了の通知で ViewModel が画面を出す (ShowWindowChanged)
 			InitParameter parameter = LayerManager.GetInstance().GetInitParameterForApplication();

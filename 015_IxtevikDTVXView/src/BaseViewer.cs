@@ -387,19 +387,26 @@ namespace Ixtevik.DTV_X.View
 
 		protected virtual void Window_Loaded(object sender, RoutedEventArgs e)
 		{
-			// 映像の画面を作り、そのウィンドウに映像を出すよう ViewModel に渡す
+			// 今の画面に映像の画面がまだなければ作る
 			if (m_host == null && CurrentApp != null && CurrentApp.CurrentViewer == this)
 			{
-				VideoScreenView videoScreen = new VideoScreenView();
-				videoScreen.MouseUp += VideoScreenView_MouseUp;
-				wFormsIntegration.WindowsFormsHost host = new wFormsIntegration.WindowsFormsHost();
-				host.Child = videoScreen;
-				AddVideoScreen(host);
-				MainWindowViewModel vm = DataContext as MainWindowViewModel;
-				if (vm != null && vm.TabViewModel != null)
-				{
-					vm.TabViewModel.ScreenViewModel.VideoWindowHandle = videoScreen.Handle;
-				}
+				CreateVideoScreen();
+			}
+		}
+
+		/// <summary>
+		/// 映像の画面を作って載せ、そのウィンドウに映像を出すよう ViewModel (今のタブ) に渡す
+		/// </summary>
+		public void CreateVideoScreen()
+		{
+			VideoScreenView videoScreen = new VideoScreenView();
+			wFormsIntegration.WindowsFormsHost host = new wFormsIntegration.WindowsFormsHost();
+			host.Child = videoScreen;
+			AddVideoScreen(host);
+			MainWindowViewModel vm = DataContext as MainWindowViewModel;
+			if (vm != null && vm.TabViewModel != null)
+			{
+				vm.TabViewModel.ScreenViewModel.VideoWindowHandle = videoScreen.Handle;
 			}
 		}
 

@@ -61,12 +61,17 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
 		public override void AddVideoScreen(WindowsFormsHost host)
 		{
 			base.AddVideoScreen(host);
+			host.Child.MouseUp += VideoScreenView_MouseUp;
 			m_controller.AddVideoScreen(host);
 		}
 
 		public override WindowsFormsHost RemoveVideoScreen()
 		{
-			base.RemoveVideoScreen();
+			WindowsFormsHost host = base.RemoveVideoScreen();
+			if (host != null)
+			{
+				host.Child.MouseUp -= VideoScreenView_MouseUp;
+			}
 			return m_controller.RemoveVideoScreen();
 		}
 
