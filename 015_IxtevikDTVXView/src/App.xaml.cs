@@ -248,6 +248,9 @@ namespace Ixtevik.DTV_X.View
 				System.Windows.Forms.Integration.WindowsFormsHost host = current != null ? current.RemoveVideoScreen() : null;
 				if (host != null)
 				{
+					// 切替の間 0 にしていた映像の大きさを戻す
+					host.Width = double.NaN;
+					host.Height = double.NaN;
 					next.AddVideoScreen(host);
 				}
 

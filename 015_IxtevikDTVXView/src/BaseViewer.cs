@@ -181,17 +181,21 @@ namespace Ixtevik.DTV_X.View
 		}
 
 		/// <summary>
-		/// 映像の大きさを 0 にしてから (ビデオの描画が切替中の画面に残らないように) 画面の種類を切り替え、type のパネルを出す
+		/// 映像の大きさを 0 にしてから (ビデオの描画が切替中の画面に残らないように) type のパネルを出す。
+		/// viewerType は利用者の選んだ画面 (RealViewerType): マウス用画面は視聴パネルだけを持ち、一覧などのパネルはリモコン用画面で出す
 		/// </summary>
 		public void SetVideoSizeZeroAndSwitchViewerType(App.ViewerType viewerType, PanelType type)
 		{
+			App.RealViewerType = viewerType;
 			if (m_host != null)
 			{
 				m_host.Width = 0;
 				m_host.Height = 0;
 			}
+			App.ViewerType target = (viewerType == App.ViewerType.MouseViewer && type == PanelType.MainViewer)
+				? App.ViewerType.MouseViewer : App.ViewerType.RemoconViewer;
 			App app = CurrentApp;
-			app.SwitchViewerType(viewerType);
+			app.SwitchViewerType(target);
 			BaseViewer viewer = app.CurrentViewer;
 			if (viewer != null && type != PanelType.MainViewer)
 			{

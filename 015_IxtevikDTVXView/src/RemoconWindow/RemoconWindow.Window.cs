@@ -189,8 +189,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
 
 		private void SwitchViewerTypeCommand_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
-			App.RealViewerType = App.ViewerType.MouseViewer;
-			CurrentApp.SwitchViewerType(App.ViewerType.MouseViewer);
+			SetVideoSizeZeroAndSwitchViewerType(App.ViewerType.MouseViewer, PanelType.MainViewer);
 			e.Handled = true;
 		}
 
