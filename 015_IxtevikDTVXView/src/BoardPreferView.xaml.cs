@@ -27,7 +27,7 @@ namespace Ixtevik.DTV_X.View
         private void ListBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // 受信完了状態のみ
-            if (BoardPreferViewModel.GetInstance().BoardStatus == BoardPreferViewModel.BoardState.Complete)
+            if (BoardPreferViewModel.GetInstance().BoardStatus == BoardPreferViewModel.BoardState.NoProblem)
             {
                 // AddedItems is empty when the selection is cleared. The text box then keeps the
                 // last notice.
@@ -94,15 +94,15 @@ namespace Ixtevik.DTV_X.View
         /// </summary>
         private List<int> m_boardStatusList = new List<int>
         {
-            (int) BoardPreferViewModel.BoardState.Complete,
-            (int) BoardPreferViewModel.BoardState.Fetching,
-            (int) BoardPreferViewModel.BoardState.Invalid,
+            (int) BoardPreferViewModel.BoardState.NoProblem,
+            (int) BoardPreferViewModel.BoardState.Scanning,
+            (int) BoardPreferViewModel.BoardState.NotFound,
             (int) BoardPreferViewModel.BoardState.Recording,
             (int) BoardPreferViewModel.BoardState.Previewing,
-            (int) BoardPreferViewModel.BoardState.End,
+            (int) BoardPreferViewModel.BoardState.Reserving,
             (int) BoardPreferViewModel.BoardState.DeviceBusy,
-            (int) BoardPreferViewModel.BoardState.BoardError,
-            (int) BoardPreferViewModel.BoardState.Disconnect
+            (int) BoardPreferViewModel.BoardState.InTunerless,
+            (int) BoardPreferViewModel.BoardState.ToTunerless
         };
 
         private List<string> m_boardStatusStringList = new List<string>

@@ -39,7 +39,7 @@ namespace Ixtevik.DTV_X.View
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // A null or non-CasState value makes the unboxing cast throw.
-            if ((CasState) value == CasState.ValidState)
+            if ((CasState) value == CasState.Valid)
             {
                 // Only ValidState is black. Every other state, including any added later, falls
                 // through to red.

@@ -20,8 +20,8 @@ namespace Ixtevik.DTV_X.View
         readonly Dictionary<ContractStatus, string> m_contactStatusList
             = new Dictionary<ContractStatus, string>
         {
-            { ContractStatus.Available,"あり"},
-            { ContractStatus.NotAvailable, "なし"},
+            { ContractStatus.Contract,"あり"},
+            { ContractStatus.NonContract, "なし"},
         };
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace Ixtevik.DTV_X.View
 					// on it.
 					m_targetId = addItem.MessageId;
 
-					if (false == addItem.HasReadMail)
+					if (false == addItem.HasRead)
 					{
 						AppTrace.Debug("ListBox_SelectionChanged 既読化", "[V:Setting]");
 						// Assigning the id to ReadMessage marks an unread message as read.
