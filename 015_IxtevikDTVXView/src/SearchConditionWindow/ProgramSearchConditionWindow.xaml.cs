@@ -456,7 +456,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     }
                     ComboBoxItem comboboxitem = new ComboBoxItem();
                     comboboxitem.Content = key;
-                    if ((DataContext as SearchProgramListViewModel).CheckIsAutoReservationRegisted(key))
+                    if ((DataContext as SearchProgramListViewModel).CheckIsAutoReservationRegistered(key))
                     {
                         // Red marks a condition that drives automatic recording. The selection
                         // handler tests for this colour to show the label.
@@ -536,7 +536,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 {
                     // When the overwritten condition drives automatic recording, its reservations
                     // are updated from the new condition.
-                    if ((DataContext as SearchProgramListViewModel).CheckIsAutoReservationRegisted(conditionName))
+                    if ((DataContext as SearchProgramListViewModel).CheckIsAutoReservationRegistered(conditionName))
                     {
                         // 検索条件を元に予約処理を行う。
                         (DataContext as SearchProgramListViewModel).UpdateAutoReservation(conditionName);
