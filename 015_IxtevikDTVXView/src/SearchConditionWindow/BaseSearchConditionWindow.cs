@@ -1,5 +1,6 @@
 using Ixtevik.Common.Win32API;
 using Ixtevik.DigitalTV;
+using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
 using Ixtevik.DTV_X.ViewModel;
@@ -288,16 +289,16 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 string strText = string.Empty;
                 switch (type)
                 {
-                    case CommonSearchCondition.BroadcastType.BroadcastAll:
+                    case CommonSearchCondition.BroadcastType.All:
                         strText = "すべて";
                         break;
-                    case CommonSearchCondition.BroadcastType.Ground:
+                    case CommonSearchCondition.BroadcastType.TR:
                         strText = "地上Ｄ";
                         break;
-                    case CommonSearchCondition.BroadcastType.Satellite:
+                    case CommonSearchCondition.BroadcastType.BS:
                         strText = "ＢＳ";
                         break;
-                    case CommonSearchCondition.BroadcastType.Cable:
+                    case CommonSearchCondition.BroadcastType.CS:
                         strText = "ＣＳ";
                         break;
                     default:
@@ -370,13 +371,13 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 string strText = string.Empty;
                 switch (mode)
                 {
-                    case CommonSearchCondition.IsFreeCAMode.IsFreeCAAll:
+                    case CommonSearchCondition.IsFreeCAMode.All:
                         strText = "すべて";
                         break;
-                    case CommonSearchCondition.IsFreeCAMode.IsFreeCAPaid:
+                    case CommonSearchCondition.IsFreeCAMode.Pay:
                         strText = "無料";
                         break;
-                    case CommonSearchCondition.IsFreeCAMode.IsFreeCAFree:
+                    case CommonSearchCondition.IsFreeCAMode.Free:
                         strText = "有料";
                         break;
                     default:
@@ -403,25 +404,25 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 string strText = string.Empty;
                 switch (timeZone)
                 {
-                    case CommonSearchCondition.TimeZone.TimeZoneAll:
+                    case CommonSearchCondition.TimeZone.All:
                         strText = "すべて";
                         break;
-                    case CommonSearchCondition.TimeZone.EarlyMorning:
+                    case CommonSearchCondition.TimeZone.Earlymorning:
                         strText = "早朝 3:00～6:00";
                         break;
                     case CommonSearchCondition.TimeZone.Morning:
                         strText = "朝 5:00～11:00";
                         break;
-                    case CommonSearchCondition.TimeZone.Daytime:
+                    case CommonSearchCondition.TimeZone.Noon:
                         strText = "昼 10:00～16:00";
                         break;
-                    case CommonSearchCondition.TimeZone.EveningTime:
+                    case CommonSearchCondition.TimeZone.Evening:
                         strText = "夕方 15:00～19:00";
                         break;
-                    case CommonSearchCondition.TimeZone.NightTime:
+                    case CommonSearchCondition.TimeZone.Night:
                         strText = "夜 18:00～23:00";
                         break;
-                    case CommonSearchCondition.TimeZone.MidnightTime:
+                    case CommonSearchCondition.TimeZone.Midnight:
                         strText = "深夜 22:00～4:00";
                         break;
                     default:
@@ -446,7 +447,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 string strText = string.Empty;
                 switch (weekDay)
                 {
-                    case CommonSearchCondition.WeekDay.WeekDayAll:
+                    case CommonSearchCondition.WeekDay.All:
                         strText = "すべて";
                         break;
                     case CommonSearchCondition.WeekDay.Sunday:
@@ -489,13 +490,13 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 string strText = string.Empty;
                 switch (watchingType)
                 {
-                    case CommonSearchCondition.IsWatchingType.IsWatchingAll:
+                    case CommonSearchCondition.IsWatchingType.All:
                         strText = "すべて";
                         break;
-                    case CommonSearchCondition.IsWatchingType.Watched:
+                    case CommonSearchCondition.IsWatchingType.AfterWatch:
                         strText = "視聴済み";
                         break;
-                    case CommonSearchCondition.IsWatchingType.NotWatched:
+                    case CommonSearchCondition.IsWatchingType.BeforeWatch:
                         strText = "未視聴";
                         break;
                     default:
@@ -516,7 +517,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 string strText = string.Empty;
                 switch (protectedType)
                 {
-                    case CommonSearchCondition.IsProtectedType.IsProtectedAll:
+                    case CommonSearchCondition.IsProtectedType.All:
                         strText = "すべて";
                         break;
                     case CommonSearchCondition.IsProtectedType.Protected:
@@ -543,16 +544,16 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 string strText = string.Empty;
                 switch (recResultType)
                 {
-                    case CommonSearchCondition.RecordResultType.RecResultAll:
+                    case CommonSearchCondition.RecordResultType.All:
                         strText = "すべて";
                         break;
-                    case CommonSearchCondition.RecordResultType.RecSuccess:
+                    case CommonSearchCondition.RecordResultType.Success:
                         strText = "成功";
                         break;
-                    case CommonSearchCondition.RecordResultType.RecInterruption:
+                    case CommonSearchCondition.RecordResultType.Partial:
                         strText = "中断";
                         break;
-                    case CommonSearchCondition.RecordResultType.RecCancel:
+                    case CommonSearchCondition.RecordResultType.Fail:
                         strText = "中止";
                         break;
                     default:
@@ -580,16 +581,16 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     string strBroadcastType = string.Empty;
                     switch (broadcastType)
                     {
-                        case CommonSearchCondition.BroadcastType.BroadcastAll:
+                        case CommonSearchCondition.BroadcastType.All:
                             strBroadcastType = "すべて";
                             break;
-                        case CommonSearchCondition.BroadcastType.Ground:
+                        case CommonSearchCondition.BroadcastType.TR:
                             strBroadcastType = "地上Ｄ";
                             break;
-                        case CommonSearchCondition.BroadcastType.Satellite:
+                        case CommonSearchCondition.BroadcastType.BS:
                             strBroadcastType = "ＢＳ";
                             break;
-                        case CommonSearchCondition.BroadcastType.Cable:
+                        case CommonSearchCondition.BroadcastType.CS:
                             strBroadcastType = "ＣＳ";
                             break;
                         default:
@@ -618,13 +619,13 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     string strIsFreeCAMode = string.Empty;
                     switch (isFreeCAMode)
                     {
-                        case CommonSearchCondition.IsFreeCAMode.IsFreeCAAll:
+                        case CommonSearchCondition.IsFreeCAMode.All:
                             strIsFreeCAMode = "すべて";
                             break;
-                        case CommonSearchCondition.IsFreeCAMode.IsFreeCAPaid:
+                        case CommonSearchCondition.IsFreeCAMode.Pay:
                             strIsFreeCAMode = "無料";
                             break;
-                        case CommonSearchCondition.IsFreeCAMode.IsFreeCAFree:
+                        case CommonSearchCondition.IsFreeCAMode.Free:
                             strIsFreeCAMode = "有料";
                             break;
                         default:
@@ -653,25 +654,25 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     string strTimeZone = string.Empty;
                     switch (timeZone)
                     {
-                        case CommonSearchCondition.TimeZone.TimeZoneAll:
+                        case CommonSearchCondition.TimeZone.All:
                             strTimeZone = "すべて";
                             break;
-                        case CommonSearchCondition.TimeZone.EarlyMorning:
+                        case CommonSearchCondition.TimeZone.Earlymorning:
                             strTimeZone = "早朝 3:00～6:00";
                             break;
                         case CommonSearchCondition.TimeZone.Morning:
                             strTimeZone = "朝 5:00～11:00";
                             break;
-                        case CommonSearchCondition.TimeZone.Daytime:
+                        case CommonSearchCondition.TimeZone.Noon:
                             strTimeZone = "昼 10:00～16:00";
                             break;
-                        case CommonSearchCondition.TimeZone.EveningTime:
+                        case CommonSearchCondition.TimeZone.Evening:
                             strTimeZone = "夕方 15:00～19:00";
                             break;
-                        case CommonSearchCondition.TimeZone.NightTime:
+                        case CommonSearchCondition.TimeZone.Night:
                             strTimeZone = "夜 18:00～23:00";
                             break;
-                        case CommonSearchCondition.TimeZone.MidnightTime:
+                        case CommonSearchCondition.TimeZone.Midnight:
                             strTimeZone = "深夜 22:00～4:00";
                             break;
                         default:
@@ -696,7 +697,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     string strWeekDay = string.Empty;
                     switch (weekDay)
                     {
-                        case CommonSearchCondition.WeekDay.WeekDayAll:
+                        case CommonSearchCondition.WeekDay.All:
                             strWeekDay = "すべて";
                             break;
                         case CommonSearchCondition.WeekDay.Sunday:
@@ -742,13 +743,13 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     string strWatchingType = string.Empty;
                     switch (watchingType)
                     {
-                        case CommonSearchCondition.IsWatchingType.IsWatchingAll:
+                        case CommonSearchCondition.IsWatchingType.All:
                             strWatchingType = "すべて";
                             break;
-                        case CommonSearchCondition.IsWatchingType.Watched:
+                        case CommonSearchCondition.IsWatchingType.AfterWatch:
                             strWatchingType = "視聴済み";
                             break;
-                        case CommonSearchCondition.IsWatchingType.NotWatched:
+                        case CommonSearchCondition.IsWatchingType.BeforeWatch:
                             strWatchingType = "未視聴";
                             break;
                         default:
@@ -773,7 +774,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     string strProtectedType = string.Empty;
                     switch (protectedType)
                     {
-                        case CommonSearchCondition.IsProtectedType.IsProtectedAll:
+                        case CommonSearchCondition.IsProtectedType.All:
                             strProtectedType = "すべて";
                             break;
                         case CommonSearchCondition.IsProtectedType.NotProtected:
@@ -808,16 +809,16 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     string strProtectedType = string.Empty;
                     switch (prectedType)
                     {
-                        case CommonSearchCondition.RecordResultType.RecResultAll:
+                        case CommonSearchCondition.RecordResultType.All:
                             strProtectedType = "すべて";
                             break;
-                        case CommonSearchCondition.RecordResultType.RecSuccess:
+                        case CommonSearchCondition.RecordResultType.Success:
                             strProtectedType = "成功";
                             break;
-                        case CommonSearchCondition.RecordResultType.RecInterruption:
+                        case CommonSearchCondition.RecordResultType.Partial:
                             strProtectedType = "中断";
                             break;
-                        case CommonSearchCondition.RecordResultType.RecCancel:
+                        case CommonSearchCondition.RecordResultType.Fail:
                             strProtectedType = "中止";
                             break;
                         default:
@@ -859,7 +860,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             {
                 // Channels of service type PTS are never listed, so the channel indices can differ
                 // from those in chInfoList.
-                if (chInfo.ServiceType != ServiceType.PTS)
+                if (chInfo.ServiceType != ServiceType.Data)
                 {
                     // 通信常設の場合は弾く
                     list.Add(CreateDigitalNumberAndServiceNameString(chInfo));
@@ -875,22 +876,22 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
         /// </summary>
         protected virtual CommonSearchCondition.BroadcastType ConvertStrirngToBroadcastType(string value)
         {
-            CommonSearchCondition.BroadcastType broadcast = CommonSearchCondition.BroadcastType.BroadcastAll;
+            CommonSearchCondition.BroadcastType broadcast = CommonSearchCondition.BroadcastType.All;
             if (value != null)
             {
                 switch (value)
                 {
                     case "すべて":
-                        broadcast = CommonSearchCondition.BroadcastType.BroadcastAll;
+                        broadcast = CommonSearchCondition.BroadcastType.All;
                         break;
                     case "地上Ｄ":
-                        broadcast = CommonSearchCondition.BroadcastType.Ground;
+                        broadcast = CommonSearchCondition.BroadcastType.TR;
                         break;
                     case "ＢＳ":
-                        broadcast = CommonSearchCondition.BroadcastType.Satellite;
+                        broadcast = CommonSearchCondition.BroadcastType.BS;
                         break;
                     case "ＣＳ":
-                        broadcast = CommonSearchCondition.BroadcastType.Cable;
+                        broadcast = CommonSearchCondition.BroadcastType.CS;
                         break;
                     default:
                         break;
@@ -923,19 +924,19 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
         /// </summary>
         protected virtual CommonSearchCondition.IsFreeCAMode ConvertStringToIsFreeCAMode(string strIsFreeCA)
         {
-            CommonSearchCondition.IsFreeCAMode mode = CommonSearchCondition.IsFreeCAMode.IsFreeCAAll;
+            CommonSearchCondition.IsFreeCAMode mode = CommonSearchCondition.IsFreeCAMode.All;
             if (strIsFreeCA != null)
             {
                 switch (strIsFreeCA)
                 {
                     case "すべて":
-                        mode = CommonSearchCondition.IsFreeCAMode.IsFreeCAAll;
+                        mode = CommonSearchCondition.IsFreeCAMode.All;
                         break;
                     case "無料":
-                        mode = CommonSearchCondition.IsFreeCAMode.IsFreeCAPaid;
+                        mode = CommonSearchCondition.IsFreeCAMode.Pay;
                         break;
                     case "有料":
-                        mode = CommonSearchCondition.IsFreeCAMode.IsFreeCAFree;
+                        mode = CommonSearchCondition.IsFreeCAMode.Free;
                         break;
                     default:
                         break;
@@ -950,31 +951,31 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
         /// </summary>
         protected virtual CommonSearchCondition.TimeZone ConvertStringToTimeZone(string strTimeZone)
         {
-            CommonSearchCondition.TimeZone timeZone = CommonSearchCondition.TimeZone.TimeZoneAll;
+            CommonSearchCondition.TimeZone timeZone = CommonSearchCondition.TimeZone.All;
             if (strTimeZone != null)
             {
                 switch (strTimeZone)
                 {
                     case "すべて":
-                        timeZone = CommonSearchCondition.TimeZone.TimeZoneAll;
+                        timeZone = CommonSearchCondition.TimeZone.All;
                         break;
                     case "早朝 3:00～6:00":
-                        timeZone = CommonSearchCondition.TimeZone.EarlyMorning;
+                        timeZone = CommonSearchCondition.TimeZone.Earlymorning;
                         break;
                     case "朝 5:00～11:00":
                         timeZone = CommonSearchCondition.TimeZone.Morning;
                         break;
                     case "昼 10:00～16:00":
-                        timeZone = CommonSearchCondition.TimeZone.Daytime;
+                        timeZone = CommonSearchCondition.TimeZone.Noon;
                         break;
                     case "夕方 15:00～19:00":
-                        timeZone = CommonSearchCondition.TimeZone.EveningTime;
+                        timeZone = CommonSearchCondition.TimeZone.Evening;
                         break;
                     case "夜 18:00～23:00":
-                        timeZone = CommonSearchCondition.TimeZone.NightTime;
+                        timeZone = CommonSearchCondition.TimeZone.Night;
                         break;
                     case "深夜 22:00～4:00":
-                        timeZone = CommonSearchCondition.TimeZone.MidnightTime;
+                        timeZone = CommonSearchCondition.TimeZone.Midnight;
                         break;
                     default:
                         break;
@@ -985,13 +986,13 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
 
         protected virtual CommonSearchCondition.WeekDay ConvertStringToWeekDay(string strWeekDay)
         {
-            CommonSearchCondition.WeekDay weekDay = CommonSearchCondition.WeekDay.WeekDayAll;
+            CommonSearchCondition.WeekDay weekDay = CommonSearchCondition.WeekDay.All;
             if (strWeekDay != null)
             {
                 switch (strWeekDay)
                 {
                     case "すべて":
-                        weekDay = CommonSearchCondition.WeekDay.WeekDayAll;
+                        weekDay = CommonSearchCondition.WeekDay.All;
                         break;
                     case "日":
                         weekDay = CommonSearchCondition.WeekDay.Sunday;
@@ -1023,19 +1024,19 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
 
         protected virtual CommonSearchCondition.IsWatchingType ConvertStringToWatchingType(string strWatchingType)
         {
-            CommonSearchCondition.IsWatchingType watchingType = CommonSearchCondition.IsWatchingType.IsWatchingAll;
+            CommonSearchCondition.IsWatchingType watchingType = CommonSearchCondition.IsWatchingType.All;
             if (strWatchingType != null)
             {
                 switch (strWatchingType)
                 {
                     case "すべて":
-                        watchingType = CommonSearchCondition.IsWatchingType.IsWatchingAll;
+                        watchingType = CommonSearchCondition.IsWatchingType.All;
                         break;
                     case "視聴済み":
-                        watchingType = CommonSearchCondition.IsWatchingType.Watched;
+                        watchingType = CommonSearchCondition.IsWatchingType.AfterWatch;
                         break;
                     case "未視聴":
-                        watchingType = CommonSearchCondition.IsWatchingType.NotWatched;
+                        watchingType = CommonSearchCondition.IsWatchingType.BeforeWatch;
                         break;
                     default:
                         break;
@@ -1046,13 +1047,13 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
 
         protected virtual CommonSearchCondition.IsProtectedType ConvertStringToProtectedType(string strProtectedType)
         {
-            CommonSearchCondition.IsProtectedType protectedType = CommonSearchCondition.IsProtectedType.IsProtectedAll;
+            CommonSearchCondition.IsProtectedType protectedType = CommonSearchCondition.IsProtectedType.All;
             if (strProtectedType != null)
             {
                 switch (strProtectedType)
                 {
                     case "すべて":
-                        protectedType = CommonSearchCondition.IsProtectedType.IsProtectedAll;
+                        protectedType = CommonSearchCondition.IsProtectedType.All;
                         break;
                     case "未保護":
                         protectedType = CommonSearchCondition.IsProtectedType.NotProtected;
@@ -1069,22 +1070,22 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
 
         protected virtual CommonSearchCondition.RecordResultType ConvertStringToRecordResultType(string strRecordResultType)
         {
-            CommonSearchCondition.RecordResultType recResultType = CommonSearchCondition.RecordResultType.RecResultAll;
+            CommonSearchCondition.RecordResultType recResultType = CommonSearchCondition.RecordResultType.All;
             if (strRecordResultType != null)
             {
                 switch (strRecordResultType)
                 {
                     case "すべて":
-                        recResultType = CommonSearchCondition.RecordResultType.RecResultAll;
+                        recResultType = CommonSearchCondition.RecordResultType.All;
                         break;
                     case "成功":
-                        recResultType = CommonSearchCondition.RecordResultType.RecSuccess;
+                        recResultType = CommonSearchCondition.RecordResultType.Success;
                         break;
                     case "中断":
-                        recResultType = CommonSearchCondition.RecordResultType.RecInterruption;
+                        recResultType = CommonSearchCondition.RecordResultType.Partial;
                         break;
                     case "中止":
-                        recResultType = CommonSearchCondition.RecordResultType.RecCancel;
+                        recResultType = CommonSearchCondition.RecordResultType.Fail;
                         break;
                     default:
                         break;

@@ -219,7 +219,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             List<Ixtevik.DigitalTV.ChannelInfo> channelList = null;
             // Only the DTV list is searched, whatever broadcast type is selected, so the chosen
             // service must appear there to be found.
-            bool isExistServices = (DataContext as SearchProgramListViewModel).BroadcastServiceList.TryGetValue(CommonSearchCondition.BroadcastType.DTV, out channelList);
+            bool isExistServices = (DataContext as SearchProgramListViewModel).BroadcastServiceList.TryGetValue(CommonSearchCondition.BroadcastType.All, out channelList);
             if (isExistServices && channelList != null)
             {
                 foreach (Ixtevik.DigitalTV.ChannelInfo info in channelList)
@@ -376,7 +376,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             {
                 // 局名：サービス名で指定してある場合
                 List<Ixtevik.DigitalTV.ChannelInfo> channelList = null;
-                bool isExistServices = (DataContext as SearchProgramListViewModel).BroadcastServiceList.TryGetValue(CommonSearchCondition.BroadcastType.DTV, out channelList);
+                bool isExistServices = (DataContext as SearchProgramListViewModel).BroadcastServiceList.TryGetValue(CommonSearchCondition.BroadcastType.All, out channelList);
                 if (isExistServices && channelList != null)
                 {
                     foreach (Ixtevik.DigitalTV.ChannelInfo info in channelList)
@@ -439,9 +439,9 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             listComboboxItems.Add(noselectitem);
 
             // 登録済み検索条件の一覧を表示
-            if ((DataContext as SearchProgramListViewModel).RegistedProgramSearchConditions != null)
+            if ((DataContext as SearchProgramListViewModel).RegisteredSearchConditions != null)
             {
-                foreach (String key in (DataContext as SearchProgramListViewModel).RegistedProgramSearchConditions.Keys)
+                foreach (String key in (DataContext as SearchProgramListViewModel).RegisteredSearchConditions.Values.Select(pair => pair.Key))
                 {
                     // The NotSelectedKey entry holds the last unnamed search. It is kept out of
                     // the list, but if no previous condition was passed in, it is used as the
@@ -450,7 +450,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     {
                         if (m_previousSearchCondition == null)
                         {
-                            m_previousSearchCondition = (DataContext as SearchProgramListViewModel).RegistedProgramSearchConditions[key];
+                            m_previousSearchCondition = (DataContext as SearchProgramListViewModel).GetRegisteredSearchCondition(key);
                         }
                         continue;
                     }
@@ -491,7 +491,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             {
                 ComboBoxItem comboBoxItem = (ComboBoxItem)cbRegistedSearchCondition.SelectedItem;
                 selectedSearchKey = (String)comboBoxItem.Content;
-                (DataContext as SearchProgramListViewModel).DeleteRegistedSearchCondition(CommonSearchCondition.NotSelectedKey);
+                (DataContext as SearchProgramListViewModel).DeleteRegisteredSearchCondition(CommonSearchCondition.NotSelectedKey);
             }
 
             // [無し]を指定している場合と、登録済み検索条件選択していても、条件が変えられている場合は登録せず、指定している条件検索を使う
@@ -525,9 +525,9 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             }
             // Picking a saved name overwrites that condition after the user confirms. Otherwise a
             // name-entry dialog opens.
-            if ((conditionName != CommonSearchCondition.NotSelectedKey) && ((DataContext as SearchProgramListViewModel).RegistedProgramSearchConditions.ContainsKey(conditionName)))
+            if ((conditionName != CommonSearchCondition.NotSelectedKey) && ((DataContext as SearchProgramListViewModel).RegisteredSearchConditions.Values.Any(pair => pair.Key == conditionName)))
             {
-                if (DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG09_06, DialogType.Message, false) == false)
+                if (DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG09_06, DialogType.None, false) == false)
                 {
                     return;
                 }
@@ -581,13 +581,13 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 return;
             }
 
-            if (DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG10_11, DialogType.Message, false) == false)
+            if (DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG10_11, DialogType.None, false) == false)
             {
                 return;
             }
 
             // 対象キーを削除し、再度ドロップボックスを作成
-            int result = (DataContext as SearchProgramListViewModel).DeleteRegistedSearchCondition(selectedSearchKey);
+            int result = (DataContext as SearchProgramListViewModel).DeleteRegisteredSearchCondition(selectedSearchKey);
             if (PixResult.IsSuccess(result))
             {
                 // The combo is reset to entry 0 and the fields are cleared.
@@ -682,7 +682,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
         // 検索条件を登録または再登録にFBした際に呼び出される
         private void viewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if ("RegistedProgramSearchConditions".Equals(e.PropertyName))
+            if ("RegisteredSearchConditions".Equals(e.PropertyName))
             {
                 // コンボボックスの一覧を作る
                 CreateRegistedKeyList();
@@ -733,11 +733,11 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 return;
             }
 
-            CommonSearchCondition.BroadcastType broadcastType = CommonSearchCondition.BroadcastType.DTV;
+            CommonSearchCondition.BroadcastType broadcastType = CommonSearchCondition.BroadcastType.All;
             switch (index)
             {
-                case 0: broadcastType = CommonSearchCondition.BroadcastType.DTV; break;
-                case 1: broadcastType = CommonSearchCondition.BroadcastType.GR; break;
+                case 0: broadcastType = CommonSearchCondition.BroadcastType.All; break;
+                case 1: broadcastType = CommonSearchCondition.BroadcastType.TR; break;
                 case 2: broadcastType = CommonSearchCondition.BroadcastType.BS; break;
                 case 3: broadcastType = CommonSearchCondition.BroadcastType.CS; break;
             }
@@ -862,7 +862,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             else
             {
                 CommonSearchCondition registedCondition = null;
-                if (((DataContext as SearchProgramListViewModel).RegistedProgramSearchConditions.TryGetValue(selectedSearchKey, out registedCondition)) && (registedCondition != null))
+                if (((registedCondition = (DataContext as SearchProgramListViewModel).GetRegisteredSearchCondition(selectedSearchKey)) != null) && (registedCondition != null))
                 {
                     m_isSelectedSearchKey = true;
                     this.SetSearchConditionUI(registedCondition);

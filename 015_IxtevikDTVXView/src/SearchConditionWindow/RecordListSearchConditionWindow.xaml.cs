@@ -175,7 +175,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
         /// </summary>
         private void viewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "RegistedSearchConditions")
+            if (e.PropertyName == "RegisteredSearchConditions")
             {
                 this.CreateRegistedKeyList();
             }
@@ -357,7 +357,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 ViewModel.CommonSearchCondition cond = null;
                 // An unknown key or a null entry leaves m_isSelectedSearchKey and the fields as
                 // they were.
-                if ((this.DataContext as ViewModel.SearchContentsListViewModel).RegistedSearchConditions.TryGetValue(searchKey, out cond) && cond != null)
+                if ((cond = (this.DataContext as ViewModel.SearchContentsListViewModel).GetRegisteredSearchCondition(searchKey)) != null && cond != null)
                 {
                     this.m_isSelectedSearchKey = true;
                     this.SetSearchConditionUI(cond);
@@ -381,15 +381,15 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 return;
             }
 
-            ViewModel.CommonSearchCondition.BroadcastType selectedBroadcastType = ViewModel.CommonSearchCondition.BroadcastType.all;
+            ViewModel.CommonSearchCondition.BroadcastType selectedBroadcastType = ViewModel.CommonSearchCondition.BroadcastType.All;
             // Index order must match the order of the strings set into cbBroadCastType at load: 0
             // all, 1 BS, 2 CS, 3 DT.
             switch (selIndex)
             {
-                case 0: selectedBroadcastType = ViewModel.CommonSearchCondition.BroadcastType.all; break;
+                case 0: selectedBroadcastType = ViewModel.CommonSearchCondition.BroadcastType.All; break;
                 case 1: selectedBroadcastType = ViewModel.CommonSearchCondition.BroadcastType.BS; break;
                 case 2: selectedBroadcastType = ViewModel.CommonSearchCondition.BroadcastType.CS; break;
-                case 3: selectedBroadcastType = ViewModel.CommonSearchCondition.BroadcastType.DT; break;
+                case 3: selectedBroadcastType = ViewModel.CommonSearchCondition.BroadcastType.TR; break;
                 default: break;
             }
 
@@ -572,9 +572,9 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             // A name that is already registered, other than NotSelectedKey, is overwritten after
             // confirmation. Any other selection opens a window that asks for a new name.
             if (searchKey != ViewModel.CommonSearchCondition.NotSelectedKey &&
-                (this.DataContext as ViewModel.SearchContentsListViewModel).RegistedSearchConditions.ContainsKey(searchKey))
+                (this.DataContext as ViewModel.SearchContentsListViewModel).RegisteredSearchConditions.Values.Any(pair => pair.Key == searchKey))
             {
-                if (Dialog.DialogManager.GetInstance().ShowOKCancelDialogForView(Dialog.DialogManager.MSG09_06, ViewModel.DialogType.Information_OKCancel, false) == false)
+                if (Dialog.DialogManager.GetInstance().ShowOKCancelDialogForView(Dialog.DialogManager.MSG09_06, ViewModel.DialogType.YesNo, false) == false)
                 {
                     return;
                 }
@@ -615,7 +615,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 // 検索キーのリストを渡す
                 selectedSerarchKey = (string)this.cbRegistedSearchCondition.SelectedItem;
                 // 未選択1個前検索条件削除
-                (this.DataContext as ViewModel.SearchContentsListViewModel).DeleteRegistedSearchCondition(ViewModel.CommonSearchCondition.NotSelectedKey);
+                (this.DataContext as ViewModel.SearchContentsListViewModel).DeleteRegisteredSearchCondition(ViewModel.CommonSearchCondition.NotSelectedKey);
             }
 
             // 選択してるキーがない場合
@@ -643,12 +643,12 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 return;
             }
 
-            if (Dialog.DialogManager.GetInstance().ShowOKCancelDialogForView(Dialog.DialogManager.MSG09_07, ViewModel.DialogType.Information_OKCancel, false) == false)
+            if (Dialog.DialogManager.GetInstance().ShowOKCancelDialogForView(Dialog.DialogManager.MSG09_07, ViewModel.DialogType.YesNo, false) == false)
             {
                 return;
             }
 
-            int result = (this.DataContext as ViewModel.SearchContentsListViewModel).DeleteRegistedSearchCondition(selectedKey);
+            int result = (this.DataContext as ViewModel.SearchContentsListViewModel).DeleteRegisteredSearchCondition(selectedKey);
             if (PixResult.IsSuccess(result))
             {
                 // Index 0 is the placeholder entry, so after a deletion no key is selected.
@@ -758,9 +758,9 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             list.Add(m_strNoSelectedSearchKey);
 
             // 登録内容の検索キーリストが空ではない場合、追加する
-            if ((this.DataContext as ViewModel.SearchContentsListViewModel).RegistedSearchConditions != null)
+            if ((this.DataContext as ViewModel.SearchContentsListViewModel).RegisteredSearchConditions != null)
             {
-                foreach (var key in (this.DataContext as ViewModel.SearchContentsListViewModel).RegistedSearchConditions.Keys)
+                foreach (var key in (this.DataContext as ViewModel.SearchContentsListViewModel).RegisteredSearchConditions.Values.Select(pair => pair.Key))
                 {
                     // The NotSelectedKey entry never appears in the list. It only supplies
                     // m_previousSearchCondition, and only when none was passed to the constructor.
@@ -769,7 +769,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                         if (m_previousSearchCondition == null)
                         {
                             m_previousSearchCondition = (
-                                this.DataContext as ViewModel.SearchContentsListViewModel).RegistedSearchConditions[key];
+                                this.DataContext as ViewModel.SearchContentsListViewModel).GetRegisteredSearchCondition(key);
                         }
                         continue;
                     }
@@ -778,7 +778,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             }
             // 検索キーをコンボボックスにセットする
             this.cbRegistedSearchCondition.ItemsSource = list;
-            // Every rebuild, including the one triggered by a change to RegistedSearchConditions,
+            // Every rebuild, including the one triggered by a change to RegisteredSearchConditions,
             // returns the selection to the placeholder. AfterRegistSearchCondition selects the
             // just-registered key again afterwards.
             this.cbRegistedSearchCondition.SelectedIndex = 0;
@@ -939,7 +939,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     // The "all" list is searched so the station is found whatever broadcast type
                     // is selected. The inactive list is searched only if the active list gave no
                     // match.
-                    bool isok = (this.DataContext as ViewModel.SearchContentsListViewModel).BroadcastServiceList.TryGetValue(ViewModel.CommonSearchCondition.BroadcastType.all, out activeServicelist);
+                    bool isok = (this.DataContext as ViewModel.SearchContentsListViewModel).BroadcastServiceList.TryGetValue(ViewModel.CommonSearchCondition.BroadcastType.All, out activeServicelist);
 
                     if (isok && activeServicelist != null)
                     {
@@ -960,7 +960,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                     if (tempStr.Equals("すべて"))
                     {
                         activeServicelist = null;
-                        isok = (this.DataContext as ViewModel.SearchContentsListViewModel).BroadcastServiceList_InActive.TryGetValue(ViewModel.CommonSearchCondition.BroadcastType.all, out activeServicelist);
+                        isok = (this.DataContext as ViewModel.SearchContentsListViewModel).BroadcastServiceList_InActive.TryGetValue(ViewModel.CommonSearchCondition.BroadcastType.All, out activeServicelist);
                         if (isok && activeServicelist != null)
                         {
                             foreach (var info in activeServicelist)
@@ -1005,7 +1005,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             List<ChannelInfo> activeServicelist = null;
 
             bool isFound = false;
-            bool isok = (this.DataContext as ViewModel.SearchContentsListViewModel).BroadcastServiceList.TryGetValue(ViewModel.CommonSearchCondition.BroadcastType.all, out activeServicelist);
+            bool isok = (this.DataContext as ViewModel.SearchContentsListViewModel).BroadcastServiceList.TryGetValue(ViewModel.CommonSearchCondition.BroadcastType.All, out activeServicelist);
             if (isok && activeServicelist != null)
             {
                 foreach (var info in activeServicelist)
@@ -1033,7 +1033,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             if (!isFound)
             {
                 activeServicelist = null;
-                isok = (this.DataContext as ViewModel.SearchContentsListViewModel).BroadcastServiceList_InActive.TryGetValue(ViewModel.CommonSearchCondition.BroadcastType.all, out activeServicelist);
+                isok = (this.DataContext as ViewModel.SearchContentsListViewModel).BroadcastServiceList_InActive.TryGetValue(ViewModel.CommonSearchCondition.BroadcastType.All, out activeServicelist);
                 if (isok && activeServicelist != null)
                 {
                     foreach (var info in activeServicelist)
