@@ -170,9 +170,9 @@ namespace Ixtevik.DTV_X.View.MenuWindow
 
             switch (prgListType)
             {
-                case ProgramListType.Terrestrial:
-                case ProgramListType.CSNW:
-                case ProgramListType.CSW:
+                case ProgramListType.TR:
+                case ProgramListType.BS:
+                case ProgramListType.CS:
                     // The broadcasting type is computed once and captured, so the filter stays
                     // fixed until a new one is created.
                     var broadcastType = CompetitiveProgramListViewModel.ConvertProgramListType(prgListType);
@@ -288,11 +288,11 @@ namespace Ixtevik.DTV_X.View.MenuWindow
             }
             else {
                 // ProgramListTypeの値変更でフィルタを更新する．
-                if (viewModel.ProgramListType == ProgramListType.Terrestrial) {
+                if (viewModel.ProgramListType == ProgramListType.TR) {
                     viewModel.ProgramListType = ProgramListType.Favorite;
                 }
                 else {
-                    viewModel.ProgramListType = ProgramListType.Terrestrial;
+                    viewModel.ProgramListType = ProgramListType.TR;
                 }
             }
 

@@ -1,5 +1,3 @@
-using DTVAppModel;
-using DTVAppModel.AppSetting;
 using Ixtevik.DTV_X.View.Dialog;
 using Ixtevik.DTV_X.View.MainViewer;
 using Ixtevik.DTV_X.View.RemoconWindow;
@@ -161,7 +159,7 @@ namespace Ixtevik.DTV_X.View.MenuWindow
                     if (isDMSrecording)
                     {
                         if (!DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG14_xx,
-                                DialogType.Warning, false))
+                                DialogType.YesNo, false))
                         {
                             return;
                         }

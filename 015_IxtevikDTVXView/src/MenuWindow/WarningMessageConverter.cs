@@ -44,9 +44,9 @@ namespace Ixtevik.DTV_X.View.MenuWindow
             string warningMessage = string.Empty;
             switch (prgListType)
             {
-                case ProgramListType.Terrestrial:
-                case ProgramListType.CSNW:
-                case ProgramListType.CSW:
+                case ProgramListType.TR:
+                case ProgramListType.BS:
+                case ProgramListType.CS:
                     BroadcastingType broadcastType = CompetitiveProgramListViewModel.ConvertProgramListType(prgListType);
                     // The warning appears only when the list's broadcasting type is missing from
                     // the supported collection.
