@@ -545,6 +545,7 @@ namespace Ixtevik.DTV_X.ViewModel
         private void SetReservations()
         {
             AppTrace.Debug("Enter SetReservations()", ViewModelConst.cgAutoRecord );
+            bool isNotifiedByInner = false;
             try
             {
                 List<ContentMetadata> programMetadatas = this.GetSearchResultProgramMetadataList();
@@ -555,6 +556,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 int errSetReservations = this.SetReservations(programMetadatas, true);
+                isNotifiedByInner = true;
                 if (PixResult.IsSuccess(errSetReservations) == false)
                 {
                     AppTrace.Debug("SetReservations(): errSetReservations = " + errSetReservations, ViewModelConst.cgAutoRecord );
@@ -567,10 +569,10 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             finally
             {
-                // Only External mode notifies here. In Internal mode the inner
-                // SetReservations(list, true) has already notified, or the job returned early.
+                // In Internal mode the inner SetReservations(list, true) has already notified;
+                // a job that ended before it (no condition or search) notifies here.
                 if ((this.m_taskCompleteDelegate != null) &&
-                    (this.TaskExecutionMode == TaskExecutionMode.External))
+                    (this.TaskExecutionMode == TaskExecutionMode.External || !isNotifiedByInner))
                 {
                     this.m_taskCompleteDelegate(this, this.m_TaskCompleteErrorCode);
                 }
@@ -639,7 +641,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 return errGetAllReservationList;
             }
 
-            RecordMode recordMode = RecordMode.NoReDo;
+            RecordMode recordMode = RecordMode.DR;
             bool isDetachableContents = false;
 
             // Settings are read under the shared model lock, and not at all when the SDK is down.
@@ -695,8 +697,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 switch (programMetadata.ChannelInfo.ServiceType)
                 {
                     case ServiceType.TV:
-                    case ServiceType.TV_4K:
-                    case ServiceType.TV_8K:
+                    case ServiceType.TempTV:
+                    case ServiceType.PromotionTV:
                         break;
 
                     default:
@@ -704,7 +706,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 // すでに同じ番組が予約登録されているかチェック
-                if (reservationList.Any(reservationInfo => reservationInfo.RecordParameter.RecordType == RecordType.Program &&
+                if (reservationList.Any(reservationInfo => reservationInfo.RecordParameter.RecordType == RecordType.Event &&
                                                              reservationInfo.RecordParameter.TargetId == programMetadata.ProgramId) == true)
                 {
                     AppTrace.Debug("SetReservations: 同じ番組がすでに予約登録されているので、おまかせ予約を登録しない。" +
@@ -1151,7 +1153,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // Completed recordings are left out, so they never block a new booking or get
                 // deleted as stale.
-                if (reservationInfo.ReservationState != ReservationState.RecordingCompleted)
+                if (reservationInfo.ReservationState != ReservationState.CompleteExecute)
                 {
                     reservationList.Add(reservationInfo);
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model;
@@ -114,6 +115,14 @@ namespace Ixtevik.DTV_X.ViewModel
         public uint DigitalNumber { get; set; }
         public uint BranchNumber { get; set; }
         public bool IsServiceTypeTV { get { return ChannelInfo != null && ChannelInfo.ServiceType == ServiceType.TV; } }
+        /// <summary>
+        /// 有料放送でカードの契約がない
+        /// </summary>
+        public bool IsNotContracted { get; set; }
+        /// <summary>
+        /// タイムシフトを始められるか (番組があり、契約のある TV サービス)
+        /// </summary>
+        public bool CanStartTimeShift { get { return ProgramInfo != null && IsServiceTypeTV && !IsNotContracted; } }
 
         #endregion
 
@@ -125,6 +134,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public TimeSpan ReserveDuration { get; set; }
         public DateTime ReserveEndTime { get { return ReserveStartTime + ReserveDuration; } }
         public string ReserveTitle { get; set; }
+        public DateTime ReserveRegisterTime { get; set; }
         public RecordParameter ReserveRecordParameter { get; set; }
         public AppRepeatType ReserveRepeatType { get; set; }
         public RecordMode ReserveRecordMode { get; set; }
@@ -160,6 +170,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public TimeSpan RecordDuration { get; set; }
         public RecordState RecordState { get; set; }
         public RecordErrorState RecordErrorState { get; set; }
+        public DeleteState DeleteState { get; set; }
         public RecordMode RecordMode { get; set; }
         public AppExtractionState AppExtractionState { get; set; }
         public EditorialState EditorialState { get; private set; }
@@ -224,6 +235,137 @@ namespace Ixtevik.DTV_X.ViewModel
             return result;
         }
 
+        public DateTime RecordEndTime { get { return RecordStartTime + RecordDuration; } }
+        /// <summary>
+        /// 録画時の録画パラメータ (PartitionId1 は今あるパーティション)
+        /// </summary>
+        public RecordParameter RecordParameter { get; set; }
+        public bool IsDetachable { get { return RecordParameter != null ? RecordParameter.IsDetachable : ReserveIsDetachable; } }
+        public bool IsPartitionConnected { get; set; }
+        /// <summary>
+        /// コピー可能残数 (-1: 無制限、int.MaxValue: 未取得)
+        /// </summary>
+        public int CopyRemainCount { get; set; } = int.MaxValue;
+        /// <summary>
+        /// 配信 (DMS) 用の録画か
+        /// </summary>
+        public bool IsDelivery { get; set; }
+        /// <summary>
+        /// 8K の番組か (映像コンポーネントの component_type が 4320p)
+        /// </summary>
+        public bool IsProgram8K
+        {
+            get { return ProgramInfo != null && ProgramInfo.VideoComponents != null && ProgramInfo.VideoComponents.Any(c => (c.ComponentType & 0xF0) == 0xA0); }
+        }
+        public string ContentFileName { get; set; } = string.Empty;
+        public string ThumbnailFileName { get; set; } = string.Empty;
+        /// <summary>
+        /// コンテンツ本体、コンテンツ検査情報、サムネイルのバイト数
+        /// </summary>
+        public long ContentSize { get; set; }
+        public long CheckoutSize { get; set; }
+        public long ThumbnailSize { get; set; }
+        public TimeSpan LowerLayerSwitchTime { get; set; }
+        /// <summary>
+        /// データ放送 (DSM-CC) も録画されているか
+        /// </summary>
+        public bool IsExistDsmcc { get; set; }
+
+        private uint m_resumePosition;
+        /// <summary>
+        /// 続きから再生する位置 (ms)、コンテンツの DB にも保存する
+        /// </summary>
+        public uint ResumePosition
+        {
+            get { return m_resumePosition; }
+            set
+            {
+                m_resumePosition = StoreRecordValue(DB.Record.ResumePosition, value);
+                if (RecordInfo != null) RecordInfo.ResumePosition = value;
+            }
+        }
+
+        private bool m_isPlayedAfterUpdate;
+        /// <summary>
+        /// アップデート後に再生したか、コンテンツの DB にも保存する
+        /// </summary>
+        public bool IsPlayedAfterUpdate
+        {
+            get { return m_isPlayedAfterUpdate; }
+            set
+            {
+                m_isPlayedAfterUpdate = StoreRecordValue(DB.Record.IsPlayedAfterUpdate, value);
+                if (RecordInfo != null) RecordInfo.IsPlayedAfterUpdate = value;
+            }
+        }
+
+        private T StoreRecordValue<T>(DB.Record record, T value)
+        {
+            DB.DBManager.GetInstance().SetValue(DB.DBInfo.RecordInfo, ContentId, record, new object[] { value });
+            return value;
+        }
+
+        /// <summary>
+        /// 書き出し (ムーブ・ダビング) できるか
+        /// </summary>
+        /// <param name="infoList">できない理由と、それが一時的か</param>
+        /// <param name="isCheckAll">すべての理由を集める (false なら最初の理由で止める)</param>
+        /// <param name="isIgnorePlaying">再生中を理由にしない</param>
+        public bool IsWritable(out List<NotWritableInfo> infoList, bool isCheckAll, bool isIgnorePlaying)
+        {
+            infoList = new List<NotWritableInfo>();
+            if (RecordInfo == null)
+            {
+                infoList.Add(new NotWritableInfo(NotWritableReason.NotStoredInDB, NotWritableStatus.Permanent));
+                return false;
+            }
+            var checks = new List<Tuple<bool, NotWritableReason, NotWritableStatus>>
+            {
+                Tuple.Create(BroadcastingType == BroadcastingType.ADTV, NotWritableReason.ADTVContent, NotWritableStatus.Permanent),
+                Tuple.Create(RecordState == RecordState.Fail, NotWritableReason.RecordNotCompleted, NotWritableStatus.Permanent),
+                Tuple.Create(ChannelInfo != null && !IsServiceTypeTV, NotWritableReason.ServiceTypeIsNotTV, NotWritableStatus.Permanent),
+                Tuple.Create(CopyRemainCount == 0, IsDetachable ? NotWritableReason.NoCopyRemainDetachableContent : NotWritableReason.NoCopyRemainAndAlreadyMoved, NotWritableStatus.Permanent),
+                Tuple.Create(IsDelivery, NotWritableReason.ForDelivery, NotWritableStatus.Permanent),
+                Tuple.Create(RecordState == RecordState.Progress || IsRecording, NotWritableReason.RecordStateProgress, NotWritableStatus.Temporary),
+                Tuple.Create(!IsPartitionConnected, NotWritableReason.PartitionNotConnected, NotWritableStatus.Temporary),
+                Tuple.Create(IsPlaying && !isIgnorePlaying, NotWritableReason.Playing, NotWritableStatus.Temporary),
+                Tuple.Create(IsWriting || IsTranscoding, NotWritableReason.Writing, NotWritableStatus.Temporary),
+            };
+            foreach (var check in checks.Where(c => c.Item1).Take(isCheckAll ? int.MaxValue : 1))
+            {
+                infoList.Add(new NotWritableInfo(check.Item2, check.Item3));
+            }
+            return infoList.Count == 0;
+        }
+
+        /// <summary>
+        /// チャプター編集できるか
+        /// </summary>
+        /// <param name="infoList">できない理由と、それが一時的か</param>
+        /// <param name="isCheckAll">すべての理由を集める (false なら最初の理由で止める)</param>
+        public bool IsEditable(out List<NotEditableInfo> infoList, bool isCheckAll)
+        {
+            infoList = new List<NotEditableInfo>();
+            if (RecordInfo == null)
+            {
+                infoList.Add(new NotEditableInfo(NotEditableReason.NotFoundContentMetaData, NotEditableStatus.Permanent));
+                return false;
+            }
+            var checks = new List<Tuple<bool, NotEditableReason, NotEditableStatus>>
+            {
+                Tuple.Create(BroadcastingType == BroadcastingType.ADTV, NotEditableReason.ADTVContent, NotEditableStatus.Permanent),
+                Tuple.Create(RecordState == RecordState.Fail, NotEditableReason.RecordStateFail, NotEditableStatus.Permanent),
+                Tuple.Create(RecordState == RecordState.Progress || IsRecording, NotEditableReason.RecordStateProgress, NotEditableStatus.Temporary),
+                Tuple.Create(IsPlaying, NotEditableReason.Playing, NotEditableStatus.Temporary),
+                Tuple.Create(IsWriting || IsTranscoding, NotEditableReason.Writing, NotEditableStatus.Temporary),
+            };
+            foreach (var check in checks.Where(c => c.Item1).Take(isCheckAll ? int.MaxValue : 1))
+            {
+                infoList.Add(new NotEditableInfo(check.Item2, check.Item3));
+            }
+            return infoList.Count == 0;
+        }
+
         #endregion
 
         #region 更新
@@ -269,6 +411,7 @@ namespace Ixtevik.DTV_X.ViewModel
             ServiceName = channelInfo.ServiceName;
             DigitalNumber = channelInfo.DigitalNumber;
             BranchNumber = channelInfo.BranchNumber;
+            IsNotContracted = FreeCAMode && !channelInfo.IsContract;
         }
 
         /// <summary>
@@ -285,6 +428,7 @@ namespace Ixtevik.DTV_X.ViewModel
             ReserveStartTime = reservationInfo.StartTime;
             ReserveDuration = reservationInfo.Duration;
             ReserveTitle = reservationInfo.Title;
+            ReserveRegisterTime = reservationInfo.RegisterTime;
             ReserveRecordParameter = reservationInfo.RecordParameter;
             ReserveRepeatType = reservationInfo.RepeatType;
             ReserveRecordMode = reservationInfo.RecordMode;
@@ -312,16 +456,33 @@ namespace Ixtevik.DTV_X.ViewModel
             RecordDuration = recordInfo.Duration;
             RecordState = recordInfo.RecordState;
             RecordErrorState = recordInfo.Metadata.RecordErrorState;
+            DeleteState = recordInfo.Metadata.DeleteState;
             RecordMode = recordInfo.RecordMode;
             AppReservationType = recordInfo.AppReservationType;
             AppExtractionState = recordInfo.AppExtractionState;
             EditorialState = recordInfo.EditorialState;
             IsFileWatched = recordInfo.IsWatched;
+            DeleteProtected = recordInfo.DeleteProtected;
             ContentInfo info = recordInfo.Metadata;
             ChannelServiceId = info.ChannelServiceId;
             BroadcastingType = ToBroadcastingType(info.BroadcastTypes);
             ServiceId = info.ServiceId;
             ServiceName = info.ServiceName;
+            RecordParameter = info.RecordParameter;
+            CopyRemainCount = info.CopyRemainCount;
+            ContentFileName = info.ContentFileName ?? string.Empty;
+            ThumbnailFileName = info.ThumbnailFileName ?? string.Empty;
+            ContentSize = info.ContentSize;
+            CheckoutSize = info.CheckoutSize;
+            ThumbnailSize = info.ThumbnailSize;
+            IsExistDsmcc = info.IsExistDsmcc;
+            m_resumePosition = recordInfo.ResumePosition;
+            m_isPlayedAfterUpdate = recordInfo.IsPlayedAfterUpdate;
+            LowerLayerSwitchTime = recordInfo.LowerLayerSwitchTime;
+            IsDelivery = recordInfo.IsDelivery;
+            IAppSetting appSetting = LayerManager.GetInstance().IAppSetting;
+            List<PartitionInfo> partitions = appSetting == null ? null : appSetting.PartitionList;
+            IsPartitionConnected = partitions != null && partitions.Any(p => p.PartitionId == info.PartitionId);
             UpdateContentMetadata(recordInfo.ProgramInfo);
         }
 
@@ -337,6 +498,93 @@ namespace Ixtevik.DTV_X.ViewModel
             IsRecording = contentState.IsRecording;
             IsTranscoding = contentState.IsTranscoding;
             IsWriting = contentState.IsWriting;
+        }
+
+        /// <summary>
+        /// すべての欄を空にする (作ったときと同じ)
+        /// </summary>
+        public void Clear()
+        {
+            ProgramInfo = null;
+            ProgramId = 0;
+            EventId = 0;
+            EventName = null;
+            EventDescription = null;
+            ExtendItems = null;
+            EventContent = null;
+            ProgramStartTime = default(DateTime);
+            ProgramDuration = TimeSpan.Zero;
+            FreeCAMode = false;
+            ParentalRate = 0xFF;
+            ChannelInfo = null;
+            ChannelServiceId = UInt32.MaxValue;
+            BroadcastingType = BroadcastingType.Other;
+            ServiceId = 0;
+            ServiceName = null;
+            DigitalNumber = 0;
+            BranchNumber = 0;
+            ClearReservationInfoMetadata();
+            ClearRecordInfoMetadata();
+        }
+
+        /// <summary>
+        /// 予約の欄を消す (予約がなくなったとき)
+        /// </summary>
+        public void ClearReservationInfoMetadata()
+        {
+            ReservationInfo = null;
+            ReservationId = 0;
+            ReserveStartTime = default(DateTime);
+            ReserveDuration = TimeSpan.Zero;
+            ReserveTitle = null;
+            ReserveRegisterTime = default(DateTime);
+            ReserveRecordParameter = null;
+            ReserveRepeatType = default(AppRepeatType);
+            ReserveRecordMode = default(RecordMode);
+            ReserveIsDetachable = false;
+            ReservationState = default(ReservationState);
+            AppReservationType = AppReservationType.Unknown;
+            AutoRecordReserveConditionId = 0;
+            IsDuplicatedReservation = false;
+            IsGetDetailReserveInfo = false;
+        }
+
+        /// <summary>
+        /// 録画の欄を消す (録画が終わって別のコンテンツになったとき)
+        /// </summary>
+        public void ClearRecordInfoMetadata()
+        {
+            RecordInfo = null;
+            IsGetDetailRecordInfo = false;
+            ContentId = 0;
+            RecordTitle = null;
+            RecordStartTime = default(DateTime);
+            RecordDuration = TimeSpan.Zero;
+            RecordState = default(RecordState);
+            RecordErrorState = default(RecordErrorState);
+            RecordMode = default(RecordMode);
+            AppExtractionState = default(AppExtractionState);
+            EditorialState = default(EditorialState);
+            IsFileWatched = false;
+            IsRecording = false;
+            IsTranscoding = false;
+            IsWriting = false;
+            RecordParameter = null;
+            IsPartitionConnected = false;
+            DeleteProtected = false;
+            CopyRemainCount = int.MaxValue;
+            IsDelivery = false;
+            ContentFileName = string.Empty;
+            ThumbnailFileName = string.Empty;
+            ContentSize = 0;
+            CheckoutSize = 0;
+            ThumbnailSize = 0;
+            IsExistDsmcc = false;
+            Thumbnail = null;
+            LowerLayerSwitchTime = TimeSpan.Zero;
+            m_resumePosition = 0;
+            m_isPlayedAfterUpdate = false;
+            IsPlaying = false;
         }
 
         #endregion

@@ -221,6 +221,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
                 // モデルの初期化
                 LayerManager layerManager = LayerManager.GetInstance();
+                m_initParameter = initParameter;
 
                 // The model's app events go to EventDispatcher. This handler is added each time
                 // Initialize runs, and OnDispose shown here does not remove it.
@@ -275,7 +276,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         // This message is only shown for Broadcast devices that use SoftAP. Other
                         // device types get the tuner start-up message below, and Broadcast without
                         // SoftAP gets none.
-                        if (isShowMessageSdkInitializing && initParameter.CaptureDeviceType == CaptureDeviceType.Broadcast && initParameter.UseSoftAP == true)
+                        if (isShowMessageSdkInitializing && initParameter.CaptureDeviceType == CaptureDeviceType.LegacyWireless && initParameter.UseSoftAP == true)
                         {
                             // UseSoftAPでレシーバーの検出開始が遅く環境によって正常に起動しない場合があるのでその旨を表示する。
                             DialogViewModel dialogViewModel = CreateDialog(MessageID.MSG01_24, DialogType.None, null);  // DIアクセスポイントが切り替えらました。少々お待ちください
@@ -285,7 +286,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                 dialogViewModel.ShowMessageAsync(null);
                             }
                         }
-                        else if (isShowMessageSdkInitializing && initParameter.CaptureDeviceType != CaptureDeviceType.Broadcast)
+                        else if (isShowMessageSdkInitializing && initParameter.CaptureDeviceType != CaptureDeviceType.LegacyWireless)
                         {
                             // チューナーの起動に時間がかかる場合があるのでその旨を表示する。
                             DialogViewModel dialogViewModel = CreateDialog(MessageID.MSG14_06, DialogType.None_TextCenter, null);  // PaceTVを起動中です
@@ -581,7 +582,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowPreviewMode(broadcastingType, serviceId, isFullscreen);
                 ShowConfirmPxDMSConfigDialog();
@@ -613,7 +614,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationPreferMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowChangedEventArgs args = new ShowWindowChangedEventArgs();
                 args.WindowMode = ShowWindowChangedEventArgs.ShowWindowMode.Prefer;
@@ -649,7 +650,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationFilePlayMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowFilePlayMode(contentId, resumePlay, type);
                 ShowConfirmPxDMSConfigDialog();
@@ -677,7 +678,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationHomeOfflineMode - SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowHomeAndMain();
                 ShowConfirmPxDMSConfigDialog();
@@ -709,7 +710,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationContentsListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowContentsList();
                 ShowConfirmPxDMSConfigDialog();
@@ -734,7 +735,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationiEPGReservation_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowIEPGReservation(path);
                 ShowConfirmPxDMSConfigDialog();
@@ -762,7 +763,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug("StartApplicationProgramListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowProgramList();
                 ShowConfirmPxDMSConfigDialog();
@@ -786,7 +787,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationReserveListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowReservationList();
                 ShowConfirmPxDMSConfigDialog();
@@ -811,7 +812,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationReserveListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowSearchList();
                 ShowConfirmPxDMSConfigDialog();
@@ -831,7 +832,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug($"StartApplicationToStartDMSRecord_SDKActive_result: {result}", CATEGORY);
 
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowToStartDMSRecord(broadcastingType, serviceId);
                 // The DMS config dialog is only offered when the record window opened without
@@ -863,7 +864,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug($"StartApplicationToStartLiveRecord_SDKActive_result: {result}", CATEGORY);
 
-            if (result == (int)PixResult.NEED_EPG_CHECK)
+            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowToStartLiveRecord(broadcastingType, serviceId, eventId);
             }
@@ -916,7 +917,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug("StopReservationRecord: targetTabViewModel == null", CATEGORY);
                 // No matching tab gives EPG_NO_PLAY_RESERVE, the "target does not exist" result
                 // listed above.
-                return (int)PixResult.EPG_NO_PLAY_RESERVE;
+                return (int)AppConst.kProcNoData;
             }
 
                 // StopRecord gets false. An error from it is passed back unchanged.

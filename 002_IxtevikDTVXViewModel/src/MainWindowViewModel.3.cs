@@ -34,59 +34,6 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
-        /// Asks every recording tab to stop, then polls every 200 ms until no tab is in a recording
-        /// state. There is no time limit, so a tab that never leaves a recording state keeps this
-        /// loop running. Being async void, callers cannot await it and exceptions are not passed
-        /// back to them.
-        /// </summary>
-        public async void StopAllRecord()
-        {
-            Ixtevik.Tracer.AppTrace.Debug(String.Format("Enter StopAllRecord()"), CATEGORY);
-
-            foreach (TabViewModel tab in this.TabViewModels)
-            {
-                if (tab.TabViewModelState == TabViewModel.State.LiveRecordState ||
-                    tab.TabViewModelState == TabViewModel.State.LiveReserveRecordState ||
-                    tab.TabViewModelState == TabViewModel.State.BackgroundRecordState
-                    || tab.TabViewModelState == TabViewModel.State.TimeShiftRecordState)
-                {
-                    if (tab.IsDMSRecording)
-                    {
-                        tab.StopDMSRecord();
-                    }
-                    else
-                    {
-                        tab.StopRecord(this);
-                    }
-                }
-            }
-            while (true)
-            {
-                int recordCount = 0;
-                foreach (TabViewModel tab in this.TabViewModels)
-                {
-                    if (tab.TabViewModelState == TabViewModel.State.LiveRecordState ||
-                        tab.TabViewModelState == TabViewModel.State.LiveReserveRecordState ||
-                        tab.TabViewModelState == TabViewModel.State.BackgroundRecordState
-                        || tab.TabViewModelState == TabViewModel.State.TimeShiftRecordState)
-                    {
-                        recordCount++;
-                        // One recording tab is enough to keep waiting, so the count never goes
-                        // past 1.
-                        break;
-                    }
-                }
-                if (recordCount == 0)
-                {
-                    break;
-                }
-                await Task.Delay(200);
-            }
-
-            Ixtevik.Tracer.AppTrace.Debug("Leave StopAllRecord()", CATEGORY);
-        }
-
-        /// <summary>
         /// TabViewModelの終了可否確認　※DMS公開録画は、別処理
         /// </summary>
         private FinishBlockReasonTypes CanFinishTabViewModels(out TabViewModel dmsRecordingTab)
@@ -146,7 +93,7 @@ namespace Ixtevik.DTV_X.ViewModel
                             if (3 * 60 < timeSpan.TotalMinutes)
                             {
                                 Ixtevik.Tracer.AppTrace.Debug("CanFinishApplication: 番組中止の予約あり, 録画停止前, 時間差(分)=" + timeSpan.TotalMinutes, CATEGORY);
-                                tabViewModel.StopRecord(this);
+                                tabViewModel.StopRecord(true);
                                 Ixtevik.Tracer.AppTrace.Debug("CanFinishApplication: 番組中止の予約あり, 録画停止後", CATEGORY);
                             }
                             else
@@ -739,7 +686,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     ExtractProgressViewModel extractProgressViewModel = new ExtractProgressViewModel(m_contentIdForEdit, true, this);
                     // Add throws if this content already has an entry in the list.
                     this.ExtractViewModelList.Add(m_contentIdForEdit, extractProgressViewModel);
-                    int err = (int)iExtract.StartExtract(m_contentIdForEdit, ExtractMode.ExcludeLiveCM);
+                    int err = (int)iExtract.StartExtract(m_contentIdForEdit, ExtractMode.EM_ALL);
                     if (Model.PixResult.IsSuccess(err) == false)
                     {
                         Ixtevik.Tracer.AppTrace.Error("StartAutoChatper: StartExtract retreive  an invalid value", CATEGORY);
@@ -773,7 +720,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 var result = dialogViewModel.ShowMessageSync();
                 if (result == null || result.IsOKCancel == false)
                 {
-                    return (int)AppResult.CanceledCreateAll_CM;
+                    return (int)ErrorCode.ERR_OPERATION_CANCEL;
                 }
             }
             if (!Model.PixResult.IsSuccess(this.AbortExtract(m_contentIdForEdit)))
@@ -905,7 +852,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     else
                     {
                         // ダイジェスト再生検出
-                        err = Model.LayerManager.GetInstance().IDetect.DetectDigestInterval(contentId, (byte)DigestConstraint.DiscardCmScene, digestTime, out intervalsListModel);
+                        err = Model.LayerManager.GetInstance().IDetect.DetectDigestInterval(contentId, (byte)DigestConstraint.DiscardCmScene, (uint)digestTime.TotalSeconds, out intervalsListModel);
                         // The same dialog and ExtractFailed result are used when digest detection
                         // reports ExtractFailed.
                         if (err == (int)AppResult.ExtractFailed)

@@ -12,7 +12,6 @@ using Ixtevik.DTV_X.Model;
 using Ixtevik.DTV_X.Types;
 using Ixtevik.Tracer;
 using System.Threading;
-using Ixtevik.WebSocket.DTVAccess;
 
 #pragma warning restore 0414
 
@@ -57,7 +56,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Features are not deleted while extraction is still running for this content; the
                 // caller gets 16 back rather than the system error, so it can tell a busy content
                 // apart from a failure.
-                if (state == ExtractState.ExtractStateExtracting)
+                if (state == ExtractState.Extracting)
                 {
                     AppTrace.Debug($"DeleteFeatureValue({contentId}):failed. state ={(int)state}", "[VM:Extract]");
                     return 16;
@@ -540,7 +539,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
                 else
                 {
-                    return BroadcastTypes.ATV;
+                    return BroadcastTypes.TR;
                 }
             }
         }
@@ -586,7 +585,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // With the SDK not initialized, the result is E_COMMON_IGNORE.
                     // channelServiceId stays as already read, and the type and service ID stay as
                     // their markers.
-                    return PixResult.E_COMMON_IGNORE;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 //最後に見たチャンネルの情報
@@ -627,7 +626,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (!layerMgr.IsSdkInitialized)
                 {
                     AppTrace.Debug("GetOnAirProgramInfoFromCompeting: SDK isn't initialized", CATEGORY);
-                    return PixResult.E_COMMON_IGNORE;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 List<ProgramInfo> onAirProgramList = null;
@@ -671,9 +670,9 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (tabVM != null)
                 {
                     // programstandby 通知
-                    DtvControl.OnProgramStandby(tabVM.ContentMetadata.ContentId);
+                    Ixtevik.WebSocket.DTVAccess.DtvControl.OnProgramStandby(tabVM.ContentMetadata.ContentId);
 
-                    DtvControl.OnCurrentEventUpdate();
+                    Ixtevik.WebSocket.DTVAccess.DtvControl.OnCurrentEventUpdate();
                 }
             }
         }

@@ -6,7 +6,6 @@ using Ixtevik.DigitalTV.Type;
 using Ixtevik.DTV_X.Model;
 using Ixtevik.Tracer;
 using System;
-using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace Ixtevik.DTV_X.ViewModel
@@ -376,7 +375,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 BroadcastTypes BroadcastTypes = TabViewModel.ConvertBroadcastingTypeToBroadcastTypes(broadcastingType);
                 // Bands that have no last-channel setting (unknown, data) are rejected with 22
                 // before the setting store is read.
-                if (BroadcastTypes == BroadcastTypes.None || BroadcastTypes == BroadcastTypes.DATA)
+                if (BroadcastTypes == BroadcastTypes.None || BroadcastTypes == BroadcastTypes.OneSegment)
                 {
                     return 22;
                 }

@@ -1024,6 +1024,18 @@ namespace Ixtevik.DTV_X.DB
 								m_mSettingInfo.IsDetachableContents = (bool)obj[0];
 								break;
 
+							case Record.AppSolidMode :
+								AppTrace.Debug("SetValue: MSettingInfo: AppSolidMode: " + obj[0],
+										"[DB] [Setting]");
+								m_mSettingInfo.AppSolidMode = (int)obj[0];
+								break;
+
+							case Record.SolidModeReversalFlag :
+								AppTrace.Debug("SetValue: MSettingInfo: SolidModeReversalFlag: " + obj[0],
+										"[DB] [Setting]");
+								m_mSettingInfo.SolidModeReversalFlag = (bool)obj[0];
+								break;
+
 							case Record.EPGViewSize :
 								AppTrace.Debug("SetValue: MSettingInfo: IsDetachableContents: " + obj[0],
 										"[DB] [Setting]");
@@ -1416,6 +1428,11 @@ namespace Ixtevik.DTV_X.DB
 									"[DB][Setting]");
                                 m_recordInfo[id].IsPlayedAfterUpdate = (bool)obj[0];
                                 break;
+							case Record.DeleteProtected :
+								AppTrace.Debug("SetValue: RecordInfo: DeleteProtected: " + id + ": " + obj[0],
+									"[DB][Setting]");
+								m_recordInfo[id].DeleteProtected = (bool)obj[0];
+								break;
 							default :
 								break;
 						}
@@ -2007,6 +2024,16 @@ namespace Ixtevik.DTV_X.DB
 								AppTrace.Debug("GetValue: MSettingInfo: IsDetachableContents: " + obj[0],
 									"[DB] [Setting]");
 								break;
+							case Record.AppSolidMode:
+								obj[0] = m_mSettingInfo.AppSolidMode;
+								AppTrace.Debug("GetValue: MSettingInfo: AppSolidMode: " + obj[0],
+									"[DB] [Setting]");
+								break;
+							case Record.SolidModeReversalFlag:
+								obj[0] = m_mSettingInfo.SolidModeReversalFlag;
+								AppTrace.Debug("GetValue: MSettingInfo: SolidModeReversalFlag: " + obj[0],
+									"[DB] [Setting]");
+								break;
 							case Record.EPGViewSize:
 								obj[0] = m_mSettingInfo.EPGViewSize;
 								AppTrace.Debug("GetValue: MSettingInfo: EPGViewSize: " + obj[0],
@@ -2265,6 +2292,9 @@ namespace Ixtevik.DTV_X.DB
 								break;
 							case Record.IsPlayedAfterUpdate:
 								obj[0] = m_recordInfo[id].IsPlayedAfterUpdate;
+								break;
+							case Record.DeleteProtected:
+								obj[0] = m_recordInfo[id].DeleteProtected;
 								break;
 							default:
 								break;

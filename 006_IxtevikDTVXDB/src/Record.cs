@@ -116,6 +116,8 @@ namespace Ixtevik.DTV_X.DB
         DigestPlaySetting,
         RealtimeExtractEnabled,
         IsDetachableContents,
+        AppSolidMode,
+        SolidModeReversalFlag,
         EPGViewSize,
         ProgramHourHeight,
         IsPermitBrowserConnect,
@@ -171,5 +173,6 @@ namespace Ixtevik.DTV_X.DB
         StopForDoubleBooking,
         ResumePosition,
         IsPlayedAfterUpdate,
+        DeleteProtected,
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the receiver hardware and the native DTV SDK under the Ixtevik.DigitalTV
 // interfaces: one simulated receiver per SdkRoot. It keeps devices, channels, programmes,
-// reservations, contents, partitions and settings in memory, takes what it receives and holds
+// reservations (also in a file: ReservationFile.cs), contents, partitions and settings in memory, takes what it receives and holds
 // (devices, partitions and their recordings) from its data file (ReceiverData) and raises the SDK events, in order, on its own event thread.
 using System;
 using System.Collections.Concurrent;
@@ -118,6 +118,10 @@ namespace Ixtevik.DigitalTV.Stub
                         RecordState = RecordState.Success,
                         RecordErrorState = RecordErrorState.Success,
                         DeleteState = DeleteState.Existing,
+                        RecordParameter = new RecordParameter { RecordType = RecordType.DateTime, PartitionId1 = partitionId },
+                        CopyRemainCount = -1,
+                        ContentFileName = string.Empty,
+                        ThumbnailFileName = string.Empty,
                     });
                     ContentStates.Add(nextContentId++, new ContentState());
                 }
@@ -128,6 +132,8 @@ namespace Ixtevik.DigitalTV.Stub
                 Mails.Add(mailId, new MailInfo { MailId = mailId, Message = text });
                 mailId++;
             }
+
+            LoadReservations(ReceiverData.FilePath);
 
             this.eventThread = new Thread(RaiseEvents);
             this.eventThread.IsBackground = true;
@@ -163,6 +169,11 @@ namespace Ixtevik.DigitalTV.Stub
         /// </summary>
         public void Raise(DtvEvent dtvEvent, params object[] args)
         {
+            if (dtvEvent == DtvEvent.RESERVATION_ADDED || dtvEvent == DtvEvent.RESERVATION_UPDATED || dtvEvent == DtvEvent.RESERVATION_DELETED)
+            {
+                // Each change of a reservation raises one of these: the reservation file follows it
+                SaveReservations();
+            }
             if (!events.IsAddingCompleted)
             {
                 events.Add(new DtvEventArgs(dtvEvent, Array.AsReadOnly(args)));
@@ -328,6 +339,10 @@ namespace Ixtevik.DigitalTV.Stub
             }
             DateTime now = DateTime.Now;
             ProgramInfo program = ProgramAt(channelServiceId, now);
+            // A reservation's recording keeps what the reservation asked for; a direct one records the channel.
+            ReservationInfo reservation;
+            RecordParameter asked = Reservations.TryGetValue(reservationId, out reservation) && reservation.RecordParameter != null
+                ? reservation.RecordParameter : new RecordParameter { RecordType = RecordType.DateTime, TargetId = channelServiceId };
             ContentInfo content = new ContentInfo
             {
                 ContentId = nextContentId++,
@@ -345,6 +360,21 @@ namespace Ixtevik.DigitalTV.Stub
                 RecordState = RecordState.Progress,
                 RecordErrorState = RecordErrorState.Success,
                 DeleteState = DeleteState.Existing,
+                RecordParameter = new RecordParameter
+                {
+                    RecordType = asked.RecordType,
+                    TargetId = asked.TargetId,
+                    TrackingEvent = asked.TrackingEvent,
+                    IsDetachable = asked.IsDetachable,
+                    PartitionId1 = primary,
+                    VideoParameter = new VideoParameter
+                    {
+                        VideoEncodeType = channel.BroadcastTypes == BroadcastTypes.ADTV ? VideoEncodeType.Uhd : VideoEncodeType.Through,
+                    },
+                },
+                CopyRemainCount = -1,
+                ContentFileName = string.Empty,
+                ThumbnailFileName = string.Empty,
             };
             Contents.Add(content.ContentId, content);
             ContentStates.Add(content.ContentId, new ContentState { IsRecording = true });

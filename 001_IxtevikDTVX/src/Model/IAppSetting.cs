@@ -26,6 +26,7 @@ namespace Ixtevik.DTV_X.Model
 		IldbControl IldbControl { get; set; }
 		bool UseSbr { get; set; }
 		bool IsDateTimeAutoAdjust { get; set; }
+		AreaCode AreaCode { get; set; }
 		bool HavePassword();
 		bool IsCorrectPassword(uint password);
 		int SetNewPassword(uint oldPassword, uint newPassword);
@@ -51,6 +52,8 @@ namespace Ixtevik.DTV_X.Model
 		DigestPlaySetting DigestPlaySetting { get; set; }
 		bool RealtimeExtractEnabled { get; set; }
 		bool IsDetachableContents { get; set; }
+		AppSolidMode AppSolidMode { get; set; }
+		bool SolidModeReversalFlag { get; set; }
 		uint LimitCountForAutoRsvContents { get; set; }
 		uint LimitDurationForAutoRsvContents { get; set; }
 		bool IsCognitiveEnable { get; set; }
@@ -78,6 +81,7 @@ namespace Ixtevik.DTV_X.Model
 		void NotifyAudioVolumeChanged(int val, bool isMute);
 		int GetICommandParameter(out ICommandParameter parameter);
 		int SetICommandParameter(ICommandParameter parameter);
+		int SetICommandRecordingQualityParameter(RecordMode recordMode);
 		bool IsFocusProgramPopup { get; set; }
 		bool IsProgramThumbnailEnable { get; set; }
 	}

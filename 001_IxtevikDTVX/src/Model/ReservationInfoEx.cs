@@ -28,6 +28,7 @@ namespace Ixtevik.DTV_X.Model
 		public DateTime StartTime { get { return Info == null ? DateTime.MinValue : Info.StartTime; } }
 		public TimeSpan Duration { get { return Info == null ? TimeSpan.Zero : Info.Duration; } }
 		public DateTime EndTime { get { return StartTime + Duration; } }
+		public DateTime RegisterTime { get { return Info == null ? DateTime.MinValue : Info.RegisterTime; } }
 		public string Title { get { return Info == null ? string.Empty : Info.Title; } }
 		public ReservationState ReservationState { get { return Info == null ? ReservationState.Waiting : Info.ReservationState; } }
 
@@ -38,6 +39,11 @@ namespace Ixtevik.DTV_X.Model
 		public int AutoRecordReserveConditionId { get; set; }
 		public long ICommandReservationId { get; set; }
 		public bool IsDuplicatedReservation { get; set; }
+
+		/// <summary>
+		/// 繰り返しの情報 (単発予約は null)
+		/// </summary>
+		public RepeatParameter RepeatParameter { get { return (Info == null || RepeatType == AppRepeatType.Once) ? null : new RepeatParameter(this); } }
 
 		/// <summary>
 		/// 時間が重なるかどうか

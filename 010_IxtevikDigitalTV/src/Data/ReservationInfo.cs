@@ -26,6 +26,11 @@ namespace Ixtevik.DigitalTV
         public RecordParameter RecordParameter { get; set; }
 
         public ReservationState ReservationState { get; set; }
+
+        /// <summary>
+        /// When the receiver registered it
+        /// </summary>
+        public DateTime RegisterTime { get; set; }
     }
 
     /// <summary>
@@ -33,6 +38,11 @@ namespace Ixtevik.DigitalTV
     /// </summary>
     public class RecordParameter
     {
+        /// <summary>
+        /// How the video is recorded (the receiver records an advanced BS/CS service as UHD)
+        /// </summary>
+        public VideoParameter VideoParameter { get; set; } = new VideoParameter();
+
         /// <summary>
         /// Event: TargetId is a programme ID; DateTime: TargetId is a channel service ID
         /// </summary>
@@ -54,5 +64,28 @@ namespace Ixtevik.DigitalTV
         /// Recording quality chosen on the remote reservation server (-1: none)
         /// </summary>
         public int ICommandRecordingQualityIndex { get; set; }
+
+        /// <summary>
+        /// Partition recorded to (a recorded content's: where it is now)
+        /// </summary>
+        public uint PartitionId1 { get; set; }
+
+        /// <summary>
+        /// Recorded so that it stays playable with the capture device detached
+        /// </summary>
+        public bool IsDetachable { get; set; }
+
+        /// <summary>
+        /// Recorded into several files
+        /// </summary>
+        public bool DivideRecordFile { get; set; }
+    }
+
+    /// <summary>
+    /// Video of a recording
+    /// </summary>
+    public class VideoParameter
+    {
+        public VideoEncodeType VideoEncodeType { get; set; }
     }
 }
