@@ -159,7 +159,7 @@ namespace Ixtevik.DTV_X.View.MenuWindow
                     if (isDMSrecording)
                     {
                         if (!DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG14_xx,
-                                DialogType.Warning, false))
+                                DialogType.YesNo, false))
                         {
                             return;
                         }
