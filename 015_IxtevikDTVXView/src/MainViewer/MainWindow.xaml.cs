@@ -197,25 +197,6 @@ namespace Ixtevik.DTV_X.View.MainViewer
 
 		#region 公開メソッド
 
-		/// <summary>予約一覧ウィンドウ生成</summary>
-		public PrgWindow CreatePrgWindow()
-		{
-			PrgWindow prgWnd = FindExistingWindow<PrgWindow>();
-			if (prgWnd == null)
-			{
-				SubWindowViewModel subVM = null;
-				var mainVM = this.DataContext as MainWindowViewModel;
-				if (mainVM != null)
-				{
-					subVM = mainVM.SubWindowViewModel;
-				}
-				// If DataContext is not a MainWindowViewModel, subVM stays null and this
-				// dereference throws.
-				prgWnd = new PrgWindow(subVM.ProgramListViewModel);
-			}
-			return prgWnd;
-		}
-
 		/// <summary>アプリ小窓生成</summary>
 		public SubWindow.SubWindow CreateSubWindow()
 		{
