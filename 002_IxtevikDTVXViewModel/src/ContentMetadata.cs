@@ -382,7 +382,7 @@ namespace Ixtevik.DTV_X.ViewModel
             ProgramInfo = programInfo;
             ProgramId = programInfo.ProgramId;
             ChannelServiceId = programInfo.ChannelServiceId;
-            BroadcastingType = ToBroadcastingType(programInfo.BroadcastTypes);
+            BroadcastingType = ProgramListUtility.ConvertBroadcastTyepsToBroadcastingType(programInfo.BroadcastTypes);
             ServiceId = programInfo.ServiceId;
             EventId = programInfo.EventId;
             EventName = programInfo.EventName;
@@ -406,7 +406,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             ChannelInfo = channelInfo;
             ChannelServiceId = channelInfo.ChannelServiceId;
-            BroadcastingType = ToBroadcastingType(channelInfo.BroadcastTypes);
+            BroadcastingType = ProgramListUtility.ConvertBroadcastTyepsToBroadcastingType(channelInfo.BroadcastTypes);
             ServiceId = channelInfo.ServiceId;
             ServiceName = channelInfo.ServiceName;
             DigitalNumber = channelInfo.DigitalNumber;
@@ -465,7 +465,7 @@ namespace Ixtevik.DTV_X.ViewModel
             DeleteProtected = recordInfo.DeleteProtected;
             ContentInfo info = recordInfo.Metadata;
             ChannelServiceId = info.ChannelServiceId;
-            BroadcastingType = ToBroadcastingType(info.BroadcastTypes);
+            BroadcastingType = ProgramListUtility.ConvertBroadcastTyepsToBroadcastingType(info.BroadcastTypes);
             ServiceId = info.ServiceId;
             ServiceName = info.ServiceName;
             RecordParameter = info.RecordParameter;
@@ -588,22 +588,5 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         #endregion
-
-        private static BroadcastingType ToBroadcastingType(BroadcastTypes types)
-        {
-            switch (types)
-            {
-                case BroadcastTypes.TR:
-                    return BroadcastingType.TR;
-                case BroadcastTypes.BS:
-                    return BroadcastingType.BS;
-                case BroadcastTypes.CS:
-                    return BroadcastingType.CS;
-                case BroadcastTypes.ADTV:
-                    return BroadcastingType.ADTV;
-                default:
-                    return BroadcastingType.Other;
-            }
-        }
     }
 }
