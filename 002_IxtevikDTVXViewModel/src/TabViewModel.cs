@@ -857,19 +857,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
         public static BroadcastTypes ConvertBroadcastingTypeToBroadcastTypes(BroadcastingType broadcastingType)
         {
-            switch (broadcastingType)
-            {
-                case BroadcastingType.TR:
-                    return BroadcastTypes.TR;
-                case BroadcastingType.BS:
-                    return BroadcastTypes.BS;
-                case BroadcastingType.CS:
-                    return BroadcastTypes.CS;
-                case BroadcastingType.ADTV:
-                    return BroadcastTypes.ADTV;
-                default:
-                    return BroadcastTypes.None;
-            }
+            return Utility.Convert.ToBroadcastTypesFromBroadcastingType(broadcastingType);
         }
 
         #endregion
