@@ -676,5 +676,53 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         #endregion
+
+        #region 画面の種類・設定画面
+
+        /// <summary>利用者の選んだ画面の種類 (DB の LastWidnowMode に置く)</summary>
+        public enum WindowMode
+        {
+            /// <summary>マウス用画面</summary>
+            MOUSE_MODE,
+            /// <summary>リモコン用画面</summary>
+            REMOCON_MODE,
+        }
+
+        /// <summary>
+        /// 利用者の選んだ画面の種類を DB から読む (読めなければマウス用画面)
+        /// </summary>
+        public int GetWindowMode(out WindowMode windowMode)
+        {
+            windowMode = WindowMode.MOUSE_MODE;
+            object[] value = new object[1];
+            int result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastWidnowMode, ref value);
+            if (result != 0 || value == null || !(value[0] is int))
+            {
+                AppTrace.Error("GetWindowMode: result=" + result, CATEGORY);
+                return result != 0 ? result : AppConst.kProcFailed;
+            }
+            windowMode = (WindowMode)(int)value[0];
+            return result;
+        }
+
+        /// <summary>
+        /// 利用者の選んだ画面の種類を DB に書く
+        /// </summary>
+        public int SetWindowMode(WindowMode windowMode)
+        {
+            int result = DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0, Record.LastWidnowMode, new object[] { (int)windowMode });
+            AppTrace.Debug("SetWindowMode: windowMode=" + windowMode + ", result=" + result, CATEGORY);
+            return result;
+        }
+
+        /// <summary>
+        /// 表示中の設定画面を作り直す (オフラインから戻った時: この受信機で使えるページと、その設定を読み直す)
+        /// </summary>
+        public void NotifyResetPreferView()
+        {
+            m_prefViewModel.ResetWorkspaces();
+        }
+
+        #endregion
     }
 }

@@ -381,6 +381,7 @@ namespace Ixtevik.DTV_X.ViewModel
         MSG02_39,
         MSG03_69,
         MSG07_19,
+        MSG01_20,
 
         /// <summary>
         /// All is the last member, so its value equals the number of members before it, NONE

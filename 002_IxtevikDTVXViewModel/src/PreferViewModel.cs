@@ -230,6 +230,19 @@ namespace Ixtevik.DTV_X.ViewModel {
         }
 
         /// <summary>
+        /// 表示中ならページを作り直して、全ページの設定を読み込み直す (受信機が変わった時: 使えるページが変わる)
+        /// </summary>
+        public void ResetWorkspaces() {
+            if (!this.IsVisible) {
+                return;
+            }
+            this.ShowWorkspace(null);
+            m_workspaces = null;
+            OnPropertyChanged("Workspaces");
+            this.show();
+        }
+
+        /// <summary>
         /// ページを非表示にして閉じる
         /// </summary>
         public void HandleClosed() {

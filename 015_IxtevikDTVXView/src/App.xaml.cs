@@ -57,9 +57,17 @@ namespace Ixtevik.DTV_X.View
 		private bool m_isUpdateInfoShown;
 
 		/// <summary>
-		/// 利用者の選んだ画面の種類 (マウスモードからリモコン用画面に移るとき、リモコン用とする)
+		/// 利用者の選んだ画面の種類 (マウスモードからリモコン用画面に移るとき、リモコン用とする)。
+		/// ViewModel の画面の種類 (WindowMode) に置き、パネルの遷移はそれを読む
 		/// </summary>
-		public static ViewerType RealViewerType { get; set; }
+		public static ViewerType RealViewerType
+		{
+			set
+			{
+				((App)Current).m_viewModel.SetWindowMode(value == ViewerType.MouseViewer
+					? MainWindowViewModel.WindowMode.MOUSE_MODE : MainWindowViewModel.WindowMode.REMOCON_MODE);
+			}
+		}
 
 		/// <summary>表示中の画面 (マウス用またはリモコン用)</summary>
 		public BaseViewer CurrentViewer

@@ -14,7 +14,7 @@ namespace Ixtevik.DTV_X.View
     /// ビューモデル (BrowserWindowViewModelBase) の画面の URL (WebSocket サーバーのポート番号付き) を、
     /// ブラウザの初期化が済んだ時と URL が変わった時にブラウザに読み込む。
     /// </summary>
-    public class BrowserWindowBase : Window
+    public class BrowserWindowBase : Window, IDisposable
     {
         private readonly string CATEGORY = "[V:BrowserBase]";
 
@@ -35,6 +35,19 @@ namespace Ixtevik.DTV_X.View
         public bool SendKeyEvent(int msg, IntPtr wParam, IntPtr lParam)
         {
             return this.SendKeyEventInternal(msg, wParam, lParam);
+        }
+
+        /// <summary>
+        /// ブラウザを解放する
+        /// </summary>
+        public void Dispose()
+        {
+            this.RemoveBrowserEventHandler();
+            if (this.browser_ != null)
+            {
+                this.browser_.Dispose();
+                this.browser_ = null;
+            }
         }
         #endregion
 

@@ -590,7 +590,7 @@ namespace Ixtevik.DTV_X.View.Dialog
 
             if (
                 //予約を削除を閉じる\番組検索をはじめに戻す
-                dlg.DialogType == DialogType.OKCancel || dlg.DialogType == DialogType.OKCancelEnter)
+                dlg.DialogType == DialogType.YesNo || dlg.DialogType == DialogType.YesNo_Modal)
             {
                 IEnumerable<string> messages = m_msgToClose.Where(m => dlg.Message.StartsWith(m));
                 return messages.Any();
@@ -863,41 +863,39 @@ namespace Ixtevik.DTV_X.View.Dialog
         {
             switch (type)
             {
-                case (DialogType.None):
-                case (DialogType.Normal):
-                case (DialogType.Reserve):
-                case (DialogType.ReservePpv):
+                case (DialogType.Yes):
+                case (DialogType.Yes_Modal):
+                case (DialogType.Close):
+                case (DialogType.Close_Modal):
                     {
                         // 録画系のダイアログ OK
                         Dispatcher.BeginInvoke(new MessageDelegate(ShowOKDialog), model);
                         break;
                     }
-                case (DialogType.OKCancel):
-                case (DialogType.ReserveWait):
-                case (DialogType.PlayResume):
-                case (DialogType.ReservePpvWait):
+                case (DialogType.YesNo):
+                case (DialogType.YesNo_Text):
+                case (DialogType.YesNo_Pass):
                     {
                         // OK Cancel
                         Dispatcher.BeginInvoke(new MessageDelegate(ShowOKCancelDialog), model);
                         break;
                     }
-                case (DialogType.OKCancelEnter):
+                case (DialogType.YesNo_Modal):
                     {
                         // 同期
                         Dispatcher.Invoke(new MessageDelegate(ShowOKCancelDialog), model);
                         break;
                     }
 
-                case (DialogType.TransitionNormal):
-                case (DialogType.TransitionCaution):
-                case (DialogType.TransitionWarning):
+                case (DialogType.None):
+                case (DialogType.None_TimeOut):
                     {
                         // 通常のメッセージダイアログ　(トランジション中のメッセージ)
                         Dispatcher.BeginInvoke(new MessageDelegate(ShowNormalMessage), model);
                         break;
                     }
 
-                case (DialogType.NormalSync):
+                case (DialogType.None_Invoke):
                     {
 						if (Dispatcher.CheckAccess())
 						{
@@ -910,14 +908,14 @@ namespace Ixtevik.DTV_X.View.Dialog
 						break;
                     }
 
-                case (DialogType.TextCenter):
+                case (DialogType.None_TextCenter):
                     {
  						Dispatcher.BeginInvoke(new MessageDelegate(ShowTextCenterMessage), model);
 
 						break;
 					}
 
-				case (DialogType.TextCenterSync):
+				case (DialogType.None_TextCenter_Invoke):
 					{
 						if (Dispatcher.CheckAccess())
 						{
@@ -930,7 +928,7 @@ namespace Ixtevik.DTV_X.View.Dialog
 						break;
 					}
 
-				case (DialogType.ProgressNormal):
+				case (DialogType.Cancel_Progress):
 					{
 						Dispatcher.BeginInvoke(new MessageDelegate(ShowProgressDialog), model);
 
@@ -1162,7 +1160,7 @@ namespace Ixtevik.DTV_X.View.Dialog
                 case (ViewModel.MessageID.MSG01_17):		message = MSG01_17;				break;
                 case (ViewModel.MessageID.MSG01_19):		message = MSG01_19;				break;
 				case (ViewModel.MessageID.MSG01_19_RETAIL):		message = MSG01_19_RETAIL;				break;
-                case (ViewModel.MessageID.MSG20):		message = MSG01_20;				break;
+                case (ViewModel.MessageID.MSG01_20):		message = MSG01_20;				break;
                 case (ViewModel.MessageID.MSG01_21):		message = MSG01_21;				break;
                 case (ViewModel.MessageID.MSG01_22):		message = MSG01_22;				break;
                 case (ViewModel.MessageID.MSG01_23):		message = MSG01_23;				break;
@@ -1538,16 +1536,16 @@ namespace Ixtevik.DTV_X.View.Dialog
 			switch (model.RecordMode)
 			{
 				// Mp4モードのない機能なのでPS関連のみ考慮
-				case (Types.RecordMode.HX):
+				case (Types.RecordMode.AVC_H):
 					resultString = MSG_RECMODE_HX;
 					break;
-				case (Types.RecordMode.HS):
+				case (Types.RecordMode.AVC_M):
 					resultString = MSG_RECMODE_HS;
 					break;
-				case (Types.RecordMode.HL):
+				case (Types.RecordMode.AVC_L):
 					resultString = MSG_RECMODE_HL;
 					break;
-				case (Types.RecordMode.HE):
+				case (Types.RecordMode.AVC_LL):
 					resultString = MSG_RECMODE_HE;
 					break;
 				default:
@@ -1800,15 +1798,15 @@ namespace Ixtevik.DTV_X.View.Dialog
 
             switch (model.DialogType)
             {
-                case (DialogType.OKCancel):
-                case (DialogType.OKCancelEnter):
-                case (DialogType.ReserveWait):
-				case (DialogType.PlayResume):
+                case (DialogType.YesNo):
+                case (DialogType.YesNo_Modal):
+                case (DialogType.YesNo_Text):
+				case (DialogType.YesNo_Pass):
                 {
 
                     bool resultBool = false;
 
-                    if (model.DefaultButton == ViewModel.DefaultButton.OK)
+                    if (model.DefaultButton == ViewModel.DefaultButton.Yes)
                     {
                         resultBool = true;
                     }
@@ -2109,12 +2107,10 @@ namespace Ixtevik.DTV_X.View.Dialog
             bool isModal = false;
             switch (dialogType)
             {
-                case DialogType.Normal:
-                case DialogType.OKCancelEnter:
-                case DialogType.ReservePpv:
-                case DialogType.ReserveWait:
-                case DialogType.ProgressNormal:
-                case DialogType.ReservePpvWait:
+                case DialogType.Yes_Modal:
+                case DialogType.YesNo_Modal:
+                case DialogType.Close_Modal:
+                case DialogType.Cancel_Progress:
                     {
                         isModal = true;
                         break;

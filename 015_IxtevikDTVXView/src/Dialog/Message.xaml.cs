@@ -60,10 +60,10 @@ namespace Ixtevik.DTV_X.View.Dialog
                 if (dialogViewModel.IsShowDialog)
                 {
                     WindowShowCloseDelegate d = ShowNoModalDialog;
-                    // FolderInfo dialogs are shown synchronously, directly when already on the UI
+                    // None_Invoke dialogs are shown synchronously, directly when already on the UI
                     // thread, so the window exists before the notifier continues. Other types are
                     // queued so the caller is not blocked.
-                    if (dialogViewModel.DialogType == DialogType.FolderInfo)
+                    if (dialogViewModel.DialogType == DialogType.None_Invoke)
                     {
                         if (this.CheckAccess())
                         {

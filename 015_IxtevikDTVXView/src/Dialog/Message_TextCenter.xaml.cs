@@ -82,9 +82,9 @@ namespace Ixtevik.DTV_X.View.Dialog
                     WindowShowCloseDelegate showDelegate = new WindowShowCloseDelegate(this.ShowNoModalDialog);
 
                     // 外部入力中継起動ダイアログ表示の時は、同期で表示を待つ
-                    if (dialogViewModel.DialogType == DialogType.MessageBinCoop)
+                    if (dialogViewModel.DialogType == DialogType.None_TextCenter_Invoke)
                     {
-                        // For MessageBinCoop the caller waits until the window is shown: run
+                        // For None_TextCenter_Invoke the caller waits until the window is shown: run
                         // inline when already on the UI thread, since a synchronous Invoke is only
                         // needed from another thread.
                         if (this.CheckAccess())

@@ -17,7 +17,7 @@ namespace Ixtevik.DTV_X.View.Dialog
 		#region メンバ
 
 		/// <summary>
-		/// Fixed labels for OK_ONLY and the Yes/No types. OK_CANCEL instead shows the labels passed
+		/// Fixed labels for the Yes/No types and OK/Cancel. CustomLabel instead shows the labels passed
 		/// to the five-argument constructor.
 		/// </summary>
 		private const string BUTTON_YES = "はい";
@@ -79,7 +79,7 @@ namespace Ixtevik.DTV_X.View.Dialog
 			// Topmost unset.
 			m_okButtonLabel = okButtonLabel;
 			m_cancelButtonLabel = cancelButtonLabel;
-			this.Initialize(message, DialogType.OK_CANCEL, isInitFocusOK, isModal);
+			this.Initialize(message, DialogType.CustomLabel, isInitFocusOK, isModal);
 		}
 
 		/// <summary>
@@ -118,10 +118,9 @@ namespace Ixtevik.DTV_X.View.Dialog
 			{
 				switch(m_dialogType)
 				{
-					case DialogType.OK_ONLY:		return BUTTON_OK;
-					case DialogType.YES_NO:			return BUTTON_YES;
-					case DialogType.YES_NO_ONLY:    return BUTTON_YES;
-					case DialogType.OK_CANCEL:      return m_okButtonLabel;
+					case DialogType.YesNo:			return BUTTON_YES;
+					case DialogType.YesNo_Modal:    return BUTTON_YES;
+					case DialogType.CustomLabel:    return m_okButtonLabel;
 				}
 				// Types not listed here fall back to the fixed OK and Cancel labels.
 				return BUTTON_OK;
@@ -134,10 +133,9 @@ namespace Ixtevik.DTV_X.View.Dialog
 			{
 				switch(m_dialogType)
 				{
-					case DialogType.OK_ONLY:        return BUTTON_CANCEL;
-					case DialogType.YES_NO:         return BUTTON_NO;
-					case DialogType.YES_NO_ONLY:    return BUTTON_NO;
-					case DialogType.OK_CANCEL:      return m_cancelButtonLabel;
+					case DialogType.YesNo:          return BUTTON_NO;
+					case DialogType.YesNo_Modal:    return BUTTON_NO;
+					case DialogType.CustomLabel:    return m_cancelButtonLabel;
 				}
 				return BUTTON_CANCEL;
 			}
@@ -285,7 +283,7 @@ namespace Ixtevik.DTV_X.View.Dialog
 			// focus. These two types read dialogViewModel without a null check and need the
 			// ViewModel constructor. A BrowserInputText limit takes the place of
 			// InputStringMaxLength, and uint.MaxValue means no limit is set.
-			if (DialogType.YES_NO_INPUT == m_dialogType) //ブラウザダイアログ内 InuputText
+			if (DialogType.YesNo_Text == m_dialogType) //ブラウザダイアログ内 InuputText
 			{
 				if (null != dialogViewModel.BrowserInputText)
 				{
@@ -313,7 +311,7 @@ namespace Ixtevik.DTV_X.View.Dialog
 				}
 				return true;
 			}
-			else if (DialogType.YES_NO_INPUT_PASSWORD == m_dialogType)	//パスワード入力ダイアログ
+			else if (DialogType.YesNo_Pass == m_dialogType)	//パスワード入力ダイアログ
 			{
 				passwordBox.Visibility = Visibility.Visible;
 				if ( dialogViewModel.InputStringMaxLength != uint.MaxValue)	// MaxLengthを指定あるとき
@@ -450,11 +448,11 @@ namespace Ixtevik.DTV_X.View.Dialog
 				var args = new DialogEventArgs();
 				args.IsOKCancel = true;
 				// InputString is filled only for the two input types; other types leave it unset.
-				if(DialogType.YES_NO_INPUT == m_dialogType)
+				if(DialogType.YesNo_Text == m_dialogType)
 				{
 					args.InputString = inputBox.Text;
 				}
-				else if(DialogType.YES_NO_INPUT_PASSWORD == m_dialogType)
+				else if(DialogType.YesNo_Pass == m_dialogType)
 				{
 					args.InputString = passwordBox.Password;
 				}

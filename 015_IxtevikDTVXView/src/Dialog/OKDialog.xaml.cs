@@ -26,10 +26,10 @@ namespace Ixtevik.DTV_X.View.Dialog
         {
             get
             {
-                // These two error types label the button "close" instead of "yes", and they also
+                // The two Close types label the button "close" instead of "yes", and they also
                 // accept the Back and Clear remote keys (see OKWindow_Initialized).
-                if (this.m_dialogType == DialogType.RadioFormatError ||
-                    this.m_dialogType == DialogType.DRMError1)
+                if (this.m_dialogType == DialogType.Close ||
+                    this.m_dialogType == DialogType.Close_Modal)
                 {
                     return BUTTON_CLOSE;
                 }
@@ -366,8 +366,8 @@ namespace Ixtevik.DTV_X.View.Dialog
                     args.Handled = true;
                 }));
 
-            if (this.m_dialogType == DialogType.RadioFormatError ||
-                this.m_dialogType == DialogType.DRMError1)
+            if (this.m_dialogType == DialogType.Close ||
+                this.m_dialogType == DialogType.Close_Modal)
             {
                 this.AddHandler(STVCommand.BackCommandInput,
                new RoutedEventHandler((sdr, args) =>

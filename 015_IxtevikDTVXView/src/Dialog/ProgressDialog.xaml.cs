@@ -291,7 +291,7 @@ namespace Ixtevik.DTV_X.View.Dialog
             if ( dialogViewModel.AbortProgressDelegateProperty != null )
             {
                 res = dialogViewModel.AbortProgressDelegateProperty(false);
-                if ( res == (int)StatusMessageData.Info.UTAPI_CANCEL ) { return; }
+                if ( res == Model.ErrorCode.ERR_OPERATION_CANCEL ) { return; }
             }
 
             if ( this.closeTiemr != null )

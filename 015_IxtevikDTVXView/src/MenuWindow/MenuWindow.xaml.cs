@@ -5,6 +5,7 @@ namespace Ixtevik.DTV_X.View.MenuWindow
 	using System.Windows.Controls;
 	using System.Windows.Input;
 	using System.Windows.Interop;
+	using Ixtevik.Common.Win32API;
 	using Ixtevik.DTV_X.View.MainViewer;
 	using Ixtevik.DTV_X.View.RemoconKeyboard;
 	using Ixtevik.DTV_X.View.RemoconWindow.Viewer;

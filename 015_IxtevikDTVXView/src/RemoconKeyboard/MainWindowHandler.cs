@@ -46,7 +46,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         /// </summary>
         public static void Num0(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            MainWindowHandler.InputBmlKey(BmlKeyCode.Num0, true, tabViewModel);
+            MainWindowHandler.InputBmlKey(BmlKeyCode.Key0, true, tabViewModel);
             args.Handled = true;
         }
 
@@ -56,7 +56,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         /// </summary>
         public static void Num0Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num0, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key0, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -69,7 +69,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         /// </summary>
         public static void Num1(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num1, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key1, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(1);
             }
@@ -78,7 +78,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num1Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num1, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key1, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -90,7 +90,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         /// </summary>
         public static void Num2(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num2, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key2, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(2);
             }
@@ -98,7 +98,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         }
         public static void Num2Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num2, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key2, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -106,7 +106,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num3(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num3, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key3, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(3);
             }
@@ -114,7 +114,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         }
         public static void Num3Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num3, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key3, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -122,7 +122,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num4(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num4, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key4, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(4);
             }
@@ -131,7 +131,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num4Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num4, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key4, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -139,7 +139,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num5(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num5, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key5, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(5);
             }
@@ -148,7 +148,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num5Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num5, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key5, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -156,7 +156,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num6(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num6, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key6, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(6);
             }
@@ -165,14 +165,14 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num6Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num6, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key6, false, tabViewModel))
             {
                 args.Handled = true;
             }
         }
         public static void Num7(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num7, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key7, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(7);
             }
@@ -181,14 +181,14 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num7Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num7, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key7, false, tabViewModel))
             {
                 args.Handled = true;
             }
         }
         public static void Num8(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num8, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key8, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(8);
             }
@@ -197,7 +197,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num8Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num8, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key8, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -205,7 +205,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num9(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num9, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key9, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(9);
             }
@@ -214,7 +214,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num9Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num9, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key9, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -226,7 +226,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         /// </summary>
         public static void Num10(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num10, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key10, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(10);
             }
@@ -235,7 +235,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num10Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num10, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key10, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -243,7 +243,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num11(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num11, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key11, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(11);
             }
@@ -252,7 +252,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num11Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num11, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key11, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -260,7 +260,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num12(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Num12, true, tabViewModel))
+            if (!MainWindowHandler.InputBmlKey(BmlKeyCode.Key12, true, tabViewModel))
             {
                 tabViewModel.SelectOneTouchChannel(12);
             }
@@ -269,7 +269,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void Num12Keyup(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Num12, false, tabViewModel))
+            if (MainWindowHandler.InputBmlKey(BmlKeyCode.Key12, false, tabViewModel))
             {
                 args.Handled = true;
             }
@@ -327,13 +327,13 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         }
 
         /// <summary>
-        /// The skip direction follows the app setting. Any SkipType other than TimeSkip, not only a
+        /// The skip direction follows the app setting. Any SkipType other than Time, not only a
         /// chapter value, falls through to chapter skip.
         /// </summary>
         public static void AdaptiveSkipForward(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
             var setting = LayerManager.GetInstance().IAppSetting;
-            if (SkipType.TimeSkip == setting.SkipType)
+            if (SkipType.Time == setting.SkipType)
             {
                 SkipForward(tabViewModel, args);
             }
@@ -343,13 +343,13 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
             }
         }
         /// <summary>
-        /// Mirror of AdaptiveSkipForward. TimeSkip gives a time skip back, and every other setting
+        /// Mirror of AdaptiveSkipForward. Time gives a time skip back, and every other setting
         /// gives a chapter skip back.
         /// </summary>
         public static void AdaptiveSkipBackward(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
             var setting = LayerManager.GetInstance().IAppSetting;
-            if (SkipType.TimeSkip == setting.SkipType)
+            if (SkipType.Time == setting.SkipType)
             {
                 SkipBackward(tabViewModel, args);
             }
@@ -378,12 +378,12 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
         public static void CollaboPause(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            tabViewModel.CollaboPausePlayCommand.Execute(null);
+            tabViewModel.PausePlayCommand.Execute(null);
             args.Handled = true;
         }
         public static void CollaboPlay(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            tabViewModel.CollaboRePlayCommand.Execute(null);
+            tabViewModel.RePlayCommand.Execute(null);
             args.Handled = true;
         }
 
@@ -399,19 +399,21 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         {
             switch (tabViewModel.TabViewModelState)
             {
-                case TabViewModel.State.TimeShift:
+                case TabViewModel.State.TimeShiftPreviewState:
+                case TabViewModel.State.TimeShiftPreviewStopState:
+                case TabViewModel.State.TimeShiftRecordState:
                     tabViewModel.StopPlayCommand.Execute(null);
                     args.Handled = true;
                     break;
-                case TabViewModel.State.Standby:
-                case TabViewModel.State.LiveOrBackground:
-                case TabViewModel.State.CommunalReservation:
+                case TabViewModel.State.PreviewState:
+                case TabViewModel.State.LiveRecordState:
+                case TabViewModel.State.LiveReserveRecordState:
                     tabViewModel.StopRecButtonCommand.Execute(null);
                     args.Handled = true;
                     break;
                 // During normal recording, stop is allowed only when foreground recording is
                 // disabled and the tab reports it can stop. Otherwise the event stays unhandled.
-                case TabViewModel.State.NormalRecording:
+                case TabViewModel.State.BackgroundRecordState:
                     //前面録画をしないとき(地デジチューナ上限数を超えている（=最低一つ、地デジテレビ画面に切り替えられないチューナが存在する）ときふくむ)はTVの停止は許可しない、次見(前面リアルタイム視聴で空いているチューナが存在する)の停止はありとする
                     if (!AppConfig.CanRecordForeground && tabViewModel.CanStopRecord)
                     {
@@ -622,13 +624,13 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
             }
             else if (tabViewModel.IsLiveRecording)
             {
-                // Each press during live recording moves the off timer one step: PushOff →
-                // Off30min → Off3hr → PushOff.
+                // Each press during live recording moves the off timer one step: UnLimited →
+                // EndOfEvent → EndOfNextEvent → UnLimited.
                 var curr = tabViewModel.RecOffTimerType;
                 var next = NextType(curr);
                 tabViewModel.SetRecordOffTimer(next);
             }
-            else if (tabViewModel.TabViewModelState == TabViewModel.State.Playback && tabViewModel.MainWindowViewModel.IsTunerlessMode)
+            else if (tabViewModel.TabViewModelState == TabViewModel.State.FilePlayState && tabViewModel.MainWindowViewModel.IsTunerlessMode)
             {
                 tabViewModel.RecButtonCommand.Execute(null);
             }
@@ -768,7 +770,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         /// </summary>
         public static void PreviewCommand(TabViewModel tabViewModel, System.Windows.RoutedEventArgs args)
         {
-            if (TabViewModel.State.TimeShift == tabViewModel.TabViewModelState)
+            if (tabViewModel.IsTimeShift)
             {
                 InvalidMessageController controller = new InvalidMessageController();
                 controller.ShowMessagePopup("無効なキー操作です。", 2);
@@ -785,7 +787,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         {
             switch (tabViewModel.TabViewModelState)
             {
-                case TabViewModel.State.Playback:
+                case TabViewModel.State.FilePlayState:
                     //次見の先頭位置でキャンセル
                     if (args.RoutedEvent == STVCommand.PauseCommandInput && tabViewModel.MainWindowViewModel.IsTunerlessMode)
                     {
@@ -795,15 +797,17 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 
                 // In time shift, only a pause pressed while already trick-play paused is rejected.
                 // Every other command passes through.
-                case TabViewModel.State.TimeShift:
+                case TabViewModel.State.TimeShiftPreviewState:
+                case TabViewModel.State.TimeShiftPreviewStopState:
+                case TabViewModel.State.TimeShiftRecordState:
                     //トリックプレイ一時停止中の一時停止のみ無効
-                    if (args.RoutedEvent != STVCommand.PauseCommandInput || tabViewModel.TrickPlayMode != TrickPlayMode.TrickPlayPause)
+                    if (args.RoutedEvent != STVCommand.PauseCommandInput || tabViewModel.TrickPlayMode != TrickPlayMode.Pause)
                     {
                         return;
                     }
                     break;
                 //二番組タイムシフト
-                case TabViewModel.State.NormalRecording:
+                case TabViewModel.State.BackgroundRecordState:
                     // Matches the Stop handler's normal-recording rule, so a stop that Stop would
                     // accept is let through here.
                     if (!AppConfig.CanRecordForeground && args.RoutedEvent == STVCommand.StopCommandInput && tabViewModel.CanStopRecord)
@@ -812,18 +816,18 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
                         return;
                     }
                     if (args.RoutedEvent == STVCommand.PauseCommandInput
-                     && tabViewModel.ContentMetadata.CanStartTimeShift && tabViewModel.CanPause) //二番組タイムシフト問題(201409-2)
+                     && tabViewModel.ContentMetadata.CanStartTimeShift && tabViewModel.IsPreview) //二番組タイムシフト問題(201409-2)
                     {
                         //停止されているならＯＫ
                         return;
                     }
                     break;
                 //一番組タイムシフト
-                case TabViewModel.State.Standby:
+                case TabViewModel.State.PreviewState:
                 // In live or standby, Stop is let through because the Stop handler turns it into
                 // stopping the recording. Pause passes only when a time shift can start. Anything
                 // else is rejected.
-                case TabViewModel.State.LiveOrBackground:
+                case TabViewModel.State.LiveRecordState:
                     if (args.RoutedEvent == STVCommand.StopCommandInput)
                     {
                         //停止はキャンセル
@@ -837,7 +841,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
                     }
                     break;
                 //共聴タイムシフト
-                case TabViewModel.State.CommunalReservation:
+                case TabViewModel.State.LiveReserveRecordState:
                     //停止はキャンセル
                     if (args.RoutedEvent == STVCommand.StopCommandInput)
                     {
@@ -880,15 +884,15 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
         {
             switch (curr)
             {
-                case RecOffTimerType.PushOff:
-                    return RecOffTimerType.Off30min;
-                case RecOffTimerType.Off30min:
-                    return RecOffTimerType.Off3hr;
-                case RecOffTimerType.Off3hr:
-                    return RecOffTimerType.PushOff;
+                case RecOffTimerType.UnLimited:
+                    return RecOffTimerType.EndOfEvent;
+                case RecOffTimerType.EndOfEvent:
+                    return RecOffTimerType.EndOfNextEvent;
+                case RecOffTimerType.EndOfNextEvent:
+                    return RecOffTimerType.UnLimited;
                 default:
                     AppTrace.Error("NextType() Invalid RecOffTimerType: " + curr.ToString(), "[V:RemoconKeyboard]");
-                    return RecOffTimerType.PushOff;
+                    return RecOffTimerType.UnLimited;
             }
         }
         #endregion
