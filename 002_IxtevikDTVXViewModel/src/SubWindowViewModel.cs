@@ -26,6 +26,7 @@ namespace Ixtevik.DTV_X.ViewModel
         private ContentsListViewModel m_contentsListViewModel;
         private ReservationListViewModel m_reservationListViewModel;
         private ProgramListViewModel m_programListViewModel;
+        private CustomReservationViewModel m_customReservationViewModel;
         private MultipleSelectionProgressViewModel m_multipleSelectionProgressViewModel;
 
         /// <summary>
@@ -46,6 +47,8 @@ namespace Ixtevik.DTV_X.ViewModel
         public ReservationListViewModel ReservationListViewModel => m_reservationListViewModel;
 
         public ProgramListViewModel ProgramListViewModel => m_programListViewModel;
+
+        public CustomReservationViewModel CustomReservationViewModel => m_customReservationViewModel;
 
         public MultipleSelectionProgressViewModel MultipleSelectionProgressViewModel
         {
@@ -86,6 +89,7 @@ namespace Ixtevik.DTV_X.ViewModel
             m_contentsListViewModel = new ContentsListViewModel(this);
             m_reservationListViewModel = new ReservationListViewModel(this);
             m_programListViewModel = new ProgramListViewModel(this);
+            m_customReservationViewModel = new CustomReservationViewModel(this);
 
             // ウィンドウを閉じようとした時
             RequestClose += SubWindowViewModel_RequestClose;

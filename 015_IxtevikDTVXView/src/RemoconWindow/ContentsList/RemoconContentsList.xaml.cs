@@ -158,7 +158,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
         {
             get
             {
-                if(AppConfig.AppDestination.Equals(AppDestination.StationTV_X_SSMini))
+                if(AppConfig.AppDestination.Equals(AppDestination.DigitalTvRestricted))
                 {
                     return Visibility.Collapsed;
                 }
@@ -692,7 +692,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
             {
                 cbSearchCondition.SelectedIndex = 0;
 
-                DialogManager.GetInstance().ShowOKDialogForView(DialogManager.MSG09_38, DialogType.No09_DialogType, true, new TimeSpan(0, 0, 5));
+                DialogManager.GetInstance().ShowOKDialogForView(DialogManager.MSG09_38, DialogType.Yes, true, new TimeSpan(0, 0, 5));
                 AppTrace.Info(DialogManager.MSG12_35, "[V:Move]");
             }
         }
@@ -700,7 +700,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
         // ビューモデルの検索オプションモデルが変更された時
         private void SearchContentsListViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "RegistedSearchConditions")
+            if (e.PropertyName == "RegisteredSearchConditions")
             {
                 cbSearchCondition_Update();
             }
@@ -712,9 +712,9 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
         /// <param name="tasktype">サブタスクタイプ</param>
         private void MultipleSelectionTaskCompleted(MultipleSelectionTaskType tasktype)
         {
-            if (MultipleSelectionTaskType.Delete == tasktype
-                || MultipleSelectionTaskType.Protect == tasktype
-                || MultipleSelectionTaskType.ReleaseProtect == tasktype)
+            if (MultipleSelectionTaskType.DeleteContents == tasktype
+                || MultipleSelectionTaskType.ProtectContents == tasktype
+                || MultipleSelectionTaskType.UnprotectContents == tasktype)
             {
                 AppTrace.Debug("MultipleSelectionTaskCompleted : taskType = " + tasktype, "[V:ContentsList]");
                 // Focusを該当位置に移動
@@ -945,7 +945,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
             {
                 // 複数選択の場合は削除する前に先にフォーカスを移動する
                 bool bOk = DialogManager.GetInstance().ShowOKCancelDialogForView(
-                    DialogManager.MSG09_08, DialogType.No02_DialogType, false);
+                    DialogManager.MSG09_08, DialogType.YesNo, false);
                 if (bOk)
                 {
                     // The focus target is computed while the selection and indexes still describe
@@ -1056,7 +1056,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
         {
             if ((DataContext as ContentsListViewModel).SubWindowViewModel.MainWindowViewModel.IsTunerlessMode == true)
             {
-                DialogManager.GetInstance().ShowOKDialogForView(DialogManager.MSG12_47, DialogType.No09_DialogType, false, new TimeSpan(0, 0, 5));
+                DialogManager.GetInstance().ShowOKDialogForView(DialogManager.MSG12_47, DialogType.Yes, false, new TimeSpan(0, 0, 5));
                 AppTrace.Info(DialogManager.MSG12_47, "[V:Move]");
             }
             else
@@ -1155,33 +1155,31 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
 
                 switch (item.Division)
                 {
-                    case SearchConditionListHelper.ConditionDivision.AllContents:    // 予めセットしてある条件
-                        break;
-                    case SearchConditionListHelper.ConditionDivision.ConditionEnum:    // 予めセットしてある条件
+                    case SearchConditionListHelper.Division.All:    // 予めセットしてある条件
                         break;
 
-                    case SearchConditionListHelper.ConditionDivision.NotWatched:    // 未視聴のみ
-                        condition.IsWatchingtype = CommonSearchCondition.IsWatchingType.NotWatched;
+                    case SearchConditionListHelper.Division.BeforeWatch:    // 未視聴のみ
+                        condition.IsWatchingtype = CommonSearchCondition.IsWatchingType.BeforeWatch;
                         break;
 
-                    case SearchConditionListHelper.ConditionDivision.Protected:    // 保護のみ
+                    case SearchConditionListHelper.Division.Protected:    // 保護のみ
                         condition.IsProtectedtype = CommonSearchCondition.IsProtectedType.Protected;
                         break;
 
-                    case SearchConditionListHelper.ConditionDivision.Reservation:   // ジャンルのみ
+                    case SearchConditionListHelper.Division.Genre:   // ジャンルのみ
                         condition.Genre.GenreCode = item.Code;
                         condition.Genre.SubGenreCode = 0xFF;
                         break;
 
-                    case SearchConditionListHelper.ConditionDivision.SuccessfullyRecorded:    // 成功のみ
-                        condition.RecordResulttype = CommonSearchCondition.RecordResultType.SuccessfullyRecorded;
+                    case SearchConditionListHelper.Division.Partial:    // 中断のみ
+                        condition.RecordResulttype = CommonSearchCondition.RecordResultType.Partial;
                         break;
 
-                    case SearchConditionListHelper.ConditionDivision.UnsuccessfullyRecorded:    // 失敗のみ
-                        condition.RecordResulttype = CommonSearchCondition.RecordResultType.FailedAtRecording;
+                    case SearchConditionListHelper.Division.Fail:    // 中止のみ
+                        condition.RecordResulttype = CommonSearchCondition.RecordResultType.Fail;
                         break;
 
-                    case SearchConditionListHelper.ConditionDivision.DetailCondition:
+                    case SearchConditionListHelper.Division.DetailSearch:
                         // The detail-search entry reruns the last detail search only while Loaded
                         // is running. A user selection opens the search window instead.
                         if (true == m_isLoaded)
@@ -1198,22 +1196,22 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
                         // the method.
                         return true;
 
-                    case SearchConditionListHelper.ConditionDivision.RegisterCondition: // ユーザー指定
+                    case SearchConditionListHelper.Division.UserCustom: // ユーザー指定
                         string key = item.Name;
                         // If the key is not registered, condition keeps the empty
                         // CommonSearchCondition created above.
-                        if(viewModel.SearchContentsListViewModel.RegistedSearchConditions.ContainsKey(key))
+                        if(viewModel.SearchContentsListViewModel.IsRegisteredCondition(key, out _))
                         {
-                            viewModel.SearchContentsListViewModel.RegistedSearchConditions.TryGetValue(key, out condition);
+                            condition = viewModel.SearchContentsListViewModel.GetRegisteredSearchCondition(key);
                         }
                         break;
 
-                    case SearchConditionListHelper.ConditionDivision.ReceiveEnable:    // チューナレス用の視聴可能フィルター
+                    case SearchConditionListHelper.Division.Tunerless:    // チューナレス用の視聴可能フィルター
                         condition.IsAvailableInTunerlessMode = true;
                         break;
 
-                    case SearchConditionListHelper.ConditionDivision.ReservationOnly: // 予約のみ
-                        condition.Reservationtype = CommonSearchCondition.ReservationType.Reservationtype;
+                    case SearchConditionListHelper.Division.AutoRsv: // おまかせ予約のみ
+                        condition.Reservationtype = CommonSearchCondition.ReservationType.AUTO;
                         break;
 
                     default:
@@ -1461,7 +1459,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
             {
                 m_conditionSearchItems = new SearchContentsListHelper();
                 m_conditionSearchItems.CreateUserCustomItemsList(
-                    (DataContext as ContentsListViewModel).SearchContentsListViewModel.RegistedSearchConditions);
+                    (DataContext as ContentsListViewModel).SearchContentsListViewModel.RegisteredSearchConditions.Values.ToDictionary(pair => pair.Key, pair => pair.Value));
 
                 List<SearchConditionListHelper.ConditionItem> item = m_conditionSearchItems.DisplayList;
 
@@ -2039,7 +2037,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
                 {
                     message = DialogManager.MSG09_08;
                     bOk = DialogManager.GetInstance().ShowOKCancelDialogForView(
-                        message, DialogType.No02_DialogType, false);
+                        message, DialogType.YesNo, false);
                 }
             }
 
@@ -2650,7 +2648,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
 
                 m_conditionSearchItems = new SearchContentsListHelper();
                 m_conditionSearchItems.CreateUserCustomItemsList(
-                    (DataContext as ContentsListViewModel).SearchContentsListViewModel.RegistedSearchConditions);
+                    (DataContext as ContentsListViewModel).SearchContentsListViewModel.RegisteredSearchConditions.Values.ToDictionary(pair => pair.Key, pair => pair.Value));
 
                 List<SearchConditionListHelper.ConditionItem> item = m_conditionSearchItems.DisplayList;
 

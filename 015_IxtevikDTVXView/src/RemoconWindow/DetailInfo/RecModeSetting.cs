@@ -50,7 +50,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.DetailInfo
         {
             string result = string.Empty;
 
-            // Every label starts with a space. Any mode not listed here, RecordMode.HL in
+            // Every label starts with a space. Any mode not listed here, RecordMode.AVC_L in
             // particular when GR is disabled, gets its own text. Otherwise the result is the empty
             // string.
             switch (this.recMode)
@@ -59,22 +59,22 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.DetailInfo
                     result = " DR(最高画質)";
                     break;
 
-                case RecordMode.HX:
+                case RecordMode.AVC_H:
                     result = " HX(高画質)";
                     break;
 
-                case RecordMode.HS:
+                case RecordMode.AVC_M:
                     result = " HS(長時間)";
                     break;
 
-                case RecordMode.HL:
+                case RecordMode.AVC_L:
                     result = " HL(超長時間1)";
                     // When the GR recording modes are disabled, HL loses its "1" suffix. HE's
                     // label is left as it is.
                     if (AppConfig.GetDisabledRecMode == DisabledRecMode.GR) result = " HL(超長時間)";
                     break;
 
-                case RecordMode.HE:
+                case RecordMode.AVC_LL:
                     result = " HE(超長時間2)";
                     break;
             }

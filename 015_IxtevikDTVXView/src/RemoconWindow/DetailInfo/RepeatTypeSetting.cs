@@ -57,19 +57,19 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.DetailInfo
                     result = " 1回";
                     break;
 
-                case AppRepeatType.Weekly:
+                case AppRepeatType.EveryWeek:
                     result = " 毎週";
                     break;
 
-                case AppRepeatType.Daily:
+                case AppRepeatType.EveryDay:
                     result = " 毎日";
                     break;
 
-                case AppRepeatType.MonToFri:
+                case AppRepeatType.Weekday:
                     result = " 月－金";
                     break;
 
-                case AppRepeatType.MonToSat:
+                case AppRepeatType.ExceptSunday:
                     result = " 月－土";
                     break;
             }

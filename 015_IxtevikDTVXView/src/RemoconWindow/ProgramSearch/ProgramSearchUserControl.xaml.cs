@@ -104,7 +104,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
             // The detail search window opens automatically when there is no transition controller,
             // when the previous panel is unknown, or when the previous panel is the reservation
             // list.
-            if (controller == null || controller.PreviousPanelType == PanelType.Unknown || controller.PreviousPanelType == PanelType.ReservationList)
+            if (controller == null || controller.PreviousPanelType == PanelType.ReservationList)
             {
                 ShowSetDetailSearchConditionWindow();
             }
@@ -182,7 +182,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
 
         private void SearchProgramListViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "RegistedProgramSearchConditions")
+            if (e.PropertyName == "RegisteredSearchConditions")
             {
                 cbSearchCondition_Update(SearchCondtionUpdate.AddDelete);
             }
@@ -279,7 +279,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                 // is a one-key recording booked, so an existing booking is never repeated.
                 if (contentMetadata.ReservationId == uint.MaxValue)
                 {
-                    (this.DataContext as ProgramListViewModel).QuickReserveProgram(contentMetadata.ProgramId, Ixtevik.DTV_X.Types.AppReservationType.Record);
+                    (this.DataContext as ProgramListViewModel).QuickReserveProgram(contentMetadata.ProgramId, Ixtevik.DTV_X.Types.AppReservationType.ProgramRecord);
                 }
             }
 
@@ -675,7 +675,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
             {
                 //USER CUSTOM
                 m_conditionSearchItems = new SearchProgramListHelper();
-                m_conditionSearchItems.CreateUserCustomItemsList((this.DataContext as ProgramListViewModel).SearchProgramListViewModel.RegistedProgramSearchConditions, autoRecordReserveConditions);
+                m_conditionSearchItems.CreateUserCustomItemsList((this.DataContext as ProgramListViewModel).SearchProgramListViewModel.RegisteredSearchConditions.Values.ToDictionary(pair => pair.Key, pair => pair.Value), autoRecordReserveConditions);
 
                 List<SearchConditionListHelper.ConditionItem> cotentsList = m_conditionSearchItems.DisplayList;
                 foreach (SearchConditionListHelper.ConditionItem item in cotentsList)
@@ -687,7 +687,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                     cbi.IsEnabled = item.CanSelect;
 
                     // おまかせ予約ブロック--------------------------------------
-                    if (item.Division == (byte)SearchCondition.AutoReservation)
+                    if (item.Division == (byte)MenuType.ID_REGISTER)
                     {
                         if (item.IsAutoReserved)
                         {
@@ -869,20 +869,20 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                 switch (selectedItem.Division)
                 {
                     // ジャンル選択
-                    case (byte)SearchCondition.Genre:
+                    case SearchConditionListHelper.Division.Genre:
                         condition.Genre.GenreCode = selectedItem.Code;
                         // 0xff is used as the sub-genre code here, which searches on the main
                         // genre code alone.
                         condition.Genre.SubGenreCode = 0xff;
                         break;
                     // おまかせ予約条件選択
-                    case (byte)SearchCondition.AutoReservation:
+                    case (byte)MenuType.ID_REGISTER:
                         string autoRsvtName = selectedItem.Name;
                         // おまかせ予約は条件登録済
-                        if (viewModel.SearchProgramListViewModel.RegistedProgramSearchConditions.ContainsKey(selectedItem.Name))
+                        if (viewModel.SearchProgramListViewModel.IsRegisteredCondition(selectedItem.Name, out _))
                         {
                             //おまかせ予約条件を取得
-                            viewModel.SearchProgramListViewModel.RegistedProgramSearchConditions.TryGetValue(autoRsvtName, out condition);
+                            condition = viewModel.SearchProgramListViewModel.GetRegisteredSearchCondition(autoRsvtName);
                             //おまかせ予約
                             if (viewModel.IsEnableAutoRsvUI)
                             {
@@ -908,7 +908,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                         }
                         break;
                     // 詳細検索選択
-                    case (byte)SearchCondition.Detail:
+                    case (byte)MenuType.ID_BROADCASTINGSTATION:
                         // 復元中でなければ詳細検索条件設定画面を開く
                         if (!m_isRestoreSearchCondition)
                         {
@@ -960,7 +960,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                 var autoRecordReserveConditions = new List<AutoRecordReserveCondition>((this.DataContext as ProgramListViewModel).AutoRecordReserveViewModel.AutoRecordReserveConditions);
                 m_autoRsvCount = autoRecordReserveConditions.Count();
 
-                m_conditionSearchItems.CreateUserCustomItemsList((this.DataContext as ProgramListViewModel).SearchProgramListViewModel.RegistedProgramSearchConditions, autoRecordReserveConditions);
+                m_conditionSearchItems.CreateUserCustomItemsList((this.DataContext as ProgramListViewModel).SearchProgramListViewModel.RegisteredSearchConditions.Values.ToDictionary(pair => pair.Key, pair => pair.Value), autoRecordReserveConditions);
                 List<SearchConditionListHelper.ConditionItem> cotentsList = m_conditionSearchItems.DisplayList;
                 foreach (SearchConditionListHelper.ConditionItem item in cotentsList)
                 {
@@ -971,7 +971,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                     cbi.IsEnabled = item.CanSelect;
 
                     // おまかせ予約ブロック--------------------------------------
-                    if (item.Division == (byte)SearchCondition.AutoReservation)
+                    if (item.Division == (byte)MenuType.ID_REGISTER)
                     {
                         if (item.IsAutoReserved)
                         {

@@ -274,7 +274,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
             // navigates back. Focus and the snapshot below are still set first.
             if(cbBroadcast.Items.Count <= 0)
             {
-                DialogManager.GetInstance().ShowOKDialogForView(DialogManager.MSG10_03, DialogType.Error, true);
+                DialogManager.GetInstance().ShowOKDialogForView(DialogManager.MSG10_03, DialogType.Yes, true);
                 RemoconWindow window = System.Windows.Application.Current.MainWindow as RemoconWindow;
                 window.SetVideoSizeZeroAndBack(m_mediator);
             }
@@ -303,7 +303,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
         private void CaptureDefaultValues()
         {
             BroadcastingType         bt = this.ViewModel.ReservationBroadcastingType;
-            uint                 svcId = this.ViewModel.ReserveChannelInfo.ServiceId;
+            uint                 svcId = this.ViewModel.ReserveChannelInfo.ChannelServiceId;
             TimeSpan            rsvTs  = this.ViewModel.ReserveDuration;
             DateTime            rsvTm  = this.ViewModel.ReserveStartTime;
             bool                trkEvt = this.ViewModel.ReserveIsTrackEvent;
@@ -319,7 +319,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
                 bool res;
 
                 res  = bt     == w.ReservationBroadcastingType;
-                res &= svcId  == w.ReserveChannelInfo.ServiceId;
+                res &= svcId  == w.ReserveChannelInfo.ChannelServiceId;
                 res &= rsvTs  == w.ReserveDuration;
                 res &= rsvTm  == w.ReserveStartTime;
                 res &= trkEvt == w.ReserveIsTrackEvent;
@@ -420,7 +420,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
             }
             String strMsg = String.Empty;
             // The confirmation text differs for one-off and repeating reservations.
-            if (this.ViewModel.ReserveRepeatType == AppRepeatType.None)
+            if (this.ViewModel.ReserveRepeatType == AppRepeatType.Once)
             {
                 strMsg = DialogManager.MSG11_08;
             }
@@ -428,7 +428,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
             {
                 strMsg = DialogManager.MSG11_09;
             }
-            bool res = DialogManager.GetInstance().ShowOKCancelDialogForView(strMsg, DialogType.Confirm, false);
+            bool res = DialogManager.GetInstance().ShowOKCancelDialogForView(strMsg, DialogType.YesNo, false);
             if (res)
             {
                 int ret = this.ViewModel.DeleteTimerReservation();
@@ -612,17 +612,6 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
                 {
                     return false;
                 }
-            }
-            if (item.RecMode == RecordMode.RAW)
-            {
-                if (AppConfig.GetDisabledRecMode == DisabledRecMode.RAW || AppConfig.GetDisabledRecMode == DisabledRecMode.RAWTS)
-                {
-                    return false;
-                }
-            }
-            else if (item.RecMode == RecordMode.TS && AppConfig.GetDisabledRecMode == DisabledRecMode.RAWTS)
-            {
-                return false;
             }
 
             return true;

@@ -435,7 +435,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
         /// <param name="tasktype"></param>
         private void MultipleSelectionTaskCompleted(MultipleSelectionTaskType tasktype)
         {
-            if (tasktype == MultipleSelectionTaskType.DeleteTask)
+            if (tasktype == MultipleSelectionTaskType.DeleteReservation)
             {
                 AppTrace.Debug("MultipleSelectionTaskCompleted : taskType = " + tasktype, "[V:ContentsList]");
                 // Focus is restored through the dispatcher so the list has already been refreshed
@@ -478,8 +478,8 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
             }
 
             RemoconWindow parentWindow = Application.Current.MainWindow as RemoconWindow;
-            if (AppReservationType.TimerRec == cm.AppReservationType ||
-                AppReservationType.CustomProgram == cm.AppReservationType)
+            if (AppReservationType.TimerRecord == cm.AppReservationType ||
+                AppReservationType.CustomReservation == cm.AppReservationType)
             {
                 CustomReservationInfoOpeningParam param = new CustomReservationInfoOpeningParam(
                         CustomReservationInfoType.EditExisting,
@@ -524,14 +524,14 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
             // 削除の確認
             string confermMessage = null;
             // ClickConcierge番組登録を削除する時は連続登録についてのメッセージを表示しない
-            if (cm.AppReservationType == AppReservationType.ClickConcierge)
+            if (cm.AppReservationType == AppReservationType.AutoRecord)
             {
                 confermMessage = DialogManager.MSG11_26;
             }
             else
             {
                 // 繰り返し指定があるかどうか、で文言は異なる
-                if (cm.ReserveRepeatType == AppRepeatType.None)
+                if (cm.ReserveRepeatType == AppRepeatType.Once)
                 {
                     confermMessage = "予約を削除しますか？";
                 }
@@ -540,7 +540,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
                     confermMessage = "繰り返し録画が設定されています。予約を削除すると、以降の繰り返し録画は実行されません。予約を削除しますか？";
                 }
             }
-            bool result = DialogManager.GetInstance().ShowOKCancelDialogForView(confermMessage, DialogType.Confermation);
+            bool result = DialogManager.GetInstance().ShowOKCancelDialogForView(confermMessage, DialogType.YesNo, false);
             if (result == true)
             {
                 ReservationListViewModel viewModel = this.DataContext as ReservationListViewModel;
@@ -622,7 +622,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
         /// <param name="e"></param>
         private void btnMultiDelete_Click(object sender, RoutedEventArgs e)
         {
-            if (DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG11_32, DialogType.Confermation))
+            if (DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG11_32, DialogType.YesNo, false))
             {
                 // The focus target must be chosen before the delete, while the selected items and
                 // their positions are still in the list.
@@ -1059,21 +1059,21 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
                 switch (SearchInfo.Division)
                 {
                     case 8: //重複予約
-                        condition.Duplicatedreservation = CommonSearchCondition.DuplicatedReservation.Duplicated;
+                        condition.Duplicatedreservation = CommonSearchCondition.DuplicatedReservation.TRUE;
                         break;
                     case 3: //ジャンル番組
                         condition.Genre.GenreCode = SearchInfo.Code;
                         // 0xFF is passed as the sub-genre code for a whole-genre search.
                         condition.Genre.SubGenreCode = 0xFF;
                         break;
-                    case 9: //受信ｷｬﾝｾﾙ予約
-                        condition.Reservationtype = CommonSearchCondition.ReservationType.ReceiverCancel;
+                    case 9: //カスタム予約
+                        condition.Reservationtype = CommonSearchCondition.ReservationType.CUSTOM;
                         break;
-                    case 10: //通知機能ｷｬﾝｾﾙ予約
-                        condition.Reservationtype = CommonSearchCondition.ReservationType.NotificationCancel;
+                    case 10: //番組表予約
+                        condition.Reservationtype = CommonSearchCondition.ReservationType.PROGRAM;
                         break;
-                    case 14: // ｶｽﾀﾏｲｽﾞ番組(ClickConcierge番組表から登録した予約)
-                        condition.Reservationtype = CommonSearchCondition.ReservationType.ClickConcierge;
+                    case 14: // おまかせ予約
+                        condition.Reservationtype = CommonSearchCondition.ReservationType.AUTO;
                         break;
                     case 13:
                         condition.IsAvailableInTunerlessMode = true;
@@ -1131,7 +1131,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
 
             // autoRsvRegisteredNameの表示条件を抽出するだけの属性情報を生成する
 
-            res.Reservationtype = CommonSearchCondition.ReservationType.ClickConcierge;
+            res.Reservationtype = CommonSearchCondition.ReservationType.AUTO;
             res.AutoRecordReserveConditionId = cond.Id;
             return res;
         }
@@ -1156,7 +1156,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
                 ReservationListViewModel viewModel = this.DataContext as ReservationListViewModel;
                 if (viewModel != null &&
                     viewModel.SubWindowViewModel.MultipleSelectionProgressViewModel != null &&
-                    viewModel.SubWindowViewModel.MultipleSelectionProgressViewModel.MultipleSelectionTaskType == MultipleSelectionTaskType.DeleteTask)
+                    viewModel.SubWindowViewModel.MultipleSelectionProgressViewModel.MultipleSelectionTaskType == MultipleSelectionTaskType.DeleteReservation)
                 {
                     ReSelectItemsForMultiSelectTask(e.RemovedItems, e.AddedItems);
                 }

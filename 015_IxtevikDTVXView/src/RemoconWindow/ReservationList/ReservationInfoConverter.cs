@@ -21,8 +21,8 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList {
         /// </summary>
         private static Dictionary<string, Converter<object, object>> s_converters = new Dictionary<string, Converter<object, object>>(16) {
             {"IsDuplicatedReservation", value =>ContentInfoConverter.ToVisibility((bool)value)},
-            {"IsPreparing", value => ContentInfoConverter.ToVisibility((ReservationState)value == ReservationState.Preparing)},
-            {"IsExecuting", value => ContentInfoConverter.ToVisibility((ReservationState)value == ReservationState.Executing)},
+            {"IsPreparing", value => ContentInfoConverter.ToVisibility((ReservationState)value == ReservationState.PrepareExecute)},
+            {"IsExecuting", value => ContentInfoConverter.ToVisibility((ReservationState)value == ReservationState.Execute)},
             {"IsReserve", value => ContentInfoConverter.ToVisibility((uint)value == uint.MaxValue)},
             {"StartTime",value =>{ DateTime startTime=(DateTime)value;return startTime.Second==0?startTime.ToString("yyyy/M/d(ddd) H:mm").Trim():startTime.ToString("yyyy/M/d(ddd) H:mm:ss").Trim();}},
             {"EndTime", value =>{ DateTime endTime=(DateTime)value;return endTime.Second==0?endTime.ToString("H:mm").Trim():endTime.ToString("H:mm:ss").Trim(); } },
@@ -49,7 +49,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList {
                     string broadcasting=string.Empty;
                     BroadcastingType broadcastingType=(BroadcastingType)value;
                     switch (broadcastingType) {
-                        case BroadcastingType.Terrestrial:
+                        case BroadcastingType.TR:
                             broadcasting="地上D";
                             break;
                         case BroadcastingType.BS:
@@ -82,11 +82,11 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList {
             },
             {"GenreInforList", value =>{
                     string genreName="";
-                    List<Genre> genreList=value as List<Genre>;
+                    List<Ixtevik.DigitalTV.Genre> genreList=value as List<Ixtevik.DigitalTV.Genre>;
                     // Only the first genre is shown; a null, non-List or empty value, or a first
                     // genre with no name, gives "なし".
                     if (null!=genreList && genreList.Count>=1) {
-                        Genre genre=genreList[0];
+                        Ixtevik.DigitalTV.Genre genre=genreList[0];
                         genreName=genre.GenreName;
                     }
                     return string.IsNullOrEmpty(genreName)?"なし":genreName.Trim();
@@ -99,16 +99,16 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList {
                         case RecordMode.DR:
                             reserveRecordMode = "DR";
                             break;
-                        case RecordMode.HX:
+                        case RecordMode.AVC_H:
                             reserveRecordMode = "HX";
                             break;
-                        case RecordMode.HS:
+                        case RecordMode.AVC_M:
                             reserveRecordMode = "HS";
                             break;
-                        case RecordMode.HL:
+                        case RecordMode.AVC_L:
                             reserveRecordMode = "HL";
                             break;
-                        case RecordMode.HE:
+                        case RecordMode.AVC_LL:
                             reserveRecordMode = "HE";
                             break;
                     }
@@ -124,22 +124,22 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList {
                         case RecordMode.DR:
                             recordModeSetting = "[DR(最高画質)]";
                             break;
-                        case RecordMode.HX:
+                        case RecordMode.AVC_H:
                             recordModeSetting = "[HX(高画質)]";
                             break;
-                        case RecordMode.HS:
+                        case RecordMode.AVC_M:
                             recordModeSetting = "[HS(長時間)]";
                             break;
 
-                        case RecordMode.HL:
+                        case RecordMode.AVC_L:
                             recordModeSetting = "[HL(超長時間1)]";
                             // When the configuration disables a record mode (Disabled1), HL has no
                             // numbered sibling, so its label drops the "1".
-                            if(AppConfig.GetDisabledRecMode == DisabledRecMode.Disabled1) {
+                            if(AppConfig.GetDisabledRecMode == DisabledRecMode.GR) {
                                 recordModeSetting = "[HL(超長時間)]";
                             }
                             break;
-                        case RecordMode.HE:
+                        case RecordMode.AVC_LL:
                             recordModeSetting = "[HE(超長時間2)]";
                             break;
                     }
