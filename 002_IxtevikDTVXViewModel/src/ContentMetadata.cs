@@ -64,7 +64,10 @@ namespace Ixtevik.DTV_X.ViewModel
         #region 番組
 
         public ProgramInfo ProgramInfo { get; set; }
-        public uint ProgramId { get; set; }
+        /// <summary>
+        /// 番組ID (未設定は UInt32.MaxValue)
+        /// </summary>
+        public uint ProgramId { get; set; } = UInt32.MaxValue;
         /// <summary>
         /// チャンネルサービスID (未設定は UInt32.MaxValue)
         /// </summary>
@@ -129,7 +132,10 @@ namespace Ixtevik.DTV_X.ViewModel
         #region 予約
 
         public ReservationInfoEx ReservationInfo { get; set; }
-        public uint ReservationId { get; set; }
+        /// <summary>
+        /// 予約ID (未設定は UInt32.MaxValue)
+        /// </summary>
+        public uint ReservationId { get; set; } = UInt32.MaxValue;
         public DateTime ReserveStartTime { get; set; }
         public TimeSpan ReserveDuration { get; set; }
         public DateTime ReserveEndTime { get { return ReserveStartTime + ReserveDuration; } }
@@ -506,7 +512,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public void Clear()
         {
             ProgramInfo = null;
-            ProgramId = 0;
+            ProgramId = UInt32.MaxValue;
             EventId = 0;
             EventName = null;
             EventDescription = null;
@@ -533,7 +539,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public void ClearReservationInfoMetadata()
         {
             ReservationInfo = null;
-            ReservationId = 0;
+            ReservationId = UInt32.MaxValue;
             ReserveStartTime = default(DateTime);
             ReserveDuration = TimeSpan.Zero;
             ReserveTitle = null;
