@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -843,9 +843,9 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     var program = programInfoList[i];
 
-                    // 前後の予約が同一イベント（Share先イベントがない場合）
+                    // 他局のイベントを共有する番組 (共有イベントに自局がない。共有のない番組は空: 番組表と同じく残す)
                     if ((program.SharedEvents == null)
-                        || (!program.SharedEvents.Any(s => s.ServiceId == program.ServiceId)))
+                        || (program.SharedEvents.Count > 0 && !program.SharedEvents.Any(s => s.ServiceId == program.ServiceId)))
                     {
                         programInfoList.RemoveAt(i);
                     }

@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.Linq;
+using Ixtevik.DigitalTV;
+using Ixtevik.DigitalTV.Type;
+using Ixtevik.DTV_X.Model;
+using Ixtevik.DTV_X.Types;
+using Ixtevik.DTV_X.ViewModel;
+using Xunit;
+
+/// <summary>
+/// The programme search (SearchProgramListViewModel under ProgramListViewModel) over the model and the simulated
+/// receiver, as the remote UI and the auto-reservation task call it; the list screen's GetSearchResult(condition)
+/// shows its result under MainWindowViewModel's lock (WPF), which does not load under Mono.
+/// </summary>
+[Collection(DbFolder.Collection)]
+public class SearchTests
+{
+    /// <summary>
+    /// Tomorrow's programmes besides those of ModelSession: a morning drama on the first channel
+    /// </summary>
+    const string MorningDrama =
+        "<Program BroadcastType='TR' ServiceId='1024' EventId='3' Day='1' Start='07:00' Duration='30' Genre='0x61' Name='Morning Drama' Description='d' />";
+
+    public SearchTests(DbFolder folder)
+    {
+        folder.Clear();
+    }
+
+    /// <summary>
+    /// Scans the terrestrial channels, makes the first favourite ones and runs the check on the search view model
+    /// </summary>
+    static void WithSearch(int favourites, System.Action<SearchProgramListViewModel> check)
+    {
+        using (var session = new ModelSession(extra: MorningDrama))
+        {
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.InitializeResult);
+            session.WaitFor(AppEvent.InitializeComplete);
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IScan.StartChannelScan(BroadcastTypes.TR, AreaCode.Tokyo, true));
+            session.WaitFor(AppEvent.ChannelScanComplete);
+            List<ChannelInfo> channels;
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IProgram.GetServiceList(BroadcastTypes.TR, out channels));
+            session.Model.IAppSetting.FavoriteChannelList = channels.Take(favourites).ToList();
+            check(new ProgramListViewModel(null).SearchProgramListViewModel);
+        }
+    }
+
+    static string[] Found(SearchProgramListViewModel search, CommonSearchCondition condition)
+    {
+        List<ContentMetadata> found;
+        Assert.Equal((int)ResultCode.SUCCESS, search.GetSearchResult(condition, out found));
+        return found.Select(c => c.EventName).OrderBy(t => t).ToArray();
+    }
+
+    static CommonSearchCondition Condition(string keywords, byte genre = 255, CommonSearchCondition.TimeZone time = CommonSearchCondition.TimeZone.All)
+    {
+        // as the search window splits its free word
+        return new CommonSearchCondition { KeyWords = keywords.Split(' ', '　').ToList(), Genre = new Genre(genre, 255), Timezone = time };
+    }
+
+    [Fact]
+    public void ARegisteredConditionPicksTheProgrammesOfTheScannedListOnKeywordGenreAndTime()
+    {
+        WithSearch(2, search =>
+        {
+            Assert.Equal((int)ErrorCode.ERR_SUCCESS, search.RegistSearchCondition("evening drama", Condition("drama", 6, CommonSearchCondition.TimeZone.Night)));
+            Assert.Equal(new[] { "Drama" }, Found(search, search.GetRegisteredSearchCondition("evening drama")));
+
+            Assert.Equal(new[] { "Drama", "Morning Drama" }, Found(search, Condition("DRAMA")));
+            Assert.Equal(new[] { "Science" }, Found(search, Condition("", 5)));
+            Assert.Equal(new[] { "Morning Drama" }, Found(search, Condition("", 255, CommonSearchCondition.TimeZone.Morning)));
+        });
+    }
+
+    [Fact]
+    public void EmptyKeywordsAreSkippedAndALeadingMinusExcludesAWord()
+    {
+        WithSearch(2, search =>
+        {
+            Assert.Equal(new[] { "Drama", "Morning Drama", "News", "Science" }, Found(search, Condition("")));
+            Assert.Equal(new[] { "News" }, Found(search, new CommonSearchCondition { KeyWords = new List<string> { "news", "", null } }));
+            Assert.Equal(new[] { "News", "Science" }, Found(search, Condition("-drama")));
+        });
+    }
+
+    [Fact]
+    public void TheListKeepsTheFavouriteChannelsWhileTheCountTakesAllAndANullConditionIsRefusedOnlyByTheCount()
+    {
+        WithSearch(1, search =>
+        {
+            Assert.Equal(new[] { "Drama", "Morning Drama", "News" }, Found(search, Condition("")));
+            uint count;
+            Assert.Equal((int)ResultCode.SUCCESS, search.GetSearchCount(Condition(""), out count));
+            Assert.Equal(4u, count);
+
+            List<ContentMetadata> found;
+            Assert.Equal((int)ResultCode.SUCCESS, search.GetSearchResult(null, out found));
+            Assert.Empty(found);
+            Assert.Equal((int)ResultCode.InvalidParameter, search.GetSearchCount(null, out count));
+        });
+    }
+}
