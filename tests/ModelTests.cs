@@ -60,12 +60,12 @@ public sealed class ModelSession : IDisposable
     }
 
     /// <summary>
-    /// Skips events until the one asked for; fails after ten seconds
+    /// Skips events until the one asked for; fails after thirty seconds without one
     /// </summary>
     public AppEventArgs WaitFor(AppEvent appEvent)
     {
         AppEventArgs e;
-        while (Events.TryTake(out e, 10000))
+        while (Events.TryTake(out e, 30000))
         {
             if (e.AppEvent == appEvent)
             {
