@@ -176,8 +176,13 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <returns>存在すればtrue</returns>
         public bool IsSTVXEditorExists()
         {
-            // The lookup is by process name only, so any process with that name counts, and so
-            // does more than one.
+            // The model keeps the editor it started (under Mono its process is not named after the
+            // program); before the model is up, any process with the program's name counts.
+            IChapterEditor editor = LayerManager.GetInstance().IChapterEditor;
+            if (editor != null)
+            {
+                return editor.IsEditorActive();
+            }
             Process[] processes = Process.GetProcessesByName(STVXEDITOR_NAME);
             if (processes != null && processes.Length > 0)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -62,7 +63,8 @@ namespace Ixtevik.DTV_X.Model
 		/// <summary>
 		/// プログラムを起動する
 		/// </summary>
-		public int Start(string arguments)
+		/// <param name="eventArgs">起動・終了の通知 (AppEventArgs.Args) に添える値</param>
+		public int Start(string arguments, params object[] eventArgs)
 		{
 			if (IsRunning)
 			{
@@ -74,11 +76,10 @@ namespace Ixtevik.DTV_X.Model
 				AppTrace.Error("ChildProcess.Start: " + path + " がない", "[M:Process]");
 				return AppConst.kProcNotSupported;
 			}
+			Process process;
 			try
 			{
-				Process process = Process.Start(new ProcessStartInfo(path, arguments) { UseShellExecute = false });
-				process.EnableRaisingEvents = true;
-				process.Exited += (s, e) => Notify(this.TerminatedEvent);
+				process = Process.Start(new ProcessStartInfo(path, arguments) { UseShellExecute = false });
 				lock (this)
 				{
 					m_process = process;
@@ -89,11 +90,15 @@ namespace Ixtevik.DTV_X.Model
 				AppTrace.Error("ChildProcess.Start: " + e.Message, "[M:Process]");
 				return AppConst.kProcFailed;
 			}
-			Notify(this.StartedEvent);
+			ReadOnlyCollection<object> args = new ReadOnlyCollection<object>(eventArgs);
+			Notify(this.StartedEvent, args);
+			// すぐ終わるプログラムでも、終了は起動の後に通知する
+			process.Exited += (s, e) => Notify(this.TerminatedEvent, args);
+			process.EnableRaisingEvents = true;
 			return PixResult.EDTV_SUCCESS;
 		}
 
-		private void Notify(AppEvent? appEvent)
+		private void Notify(AppEvent? appEvent, ReadOnlyCollection<object> args)
 		{
 			EventHandler handler = this.RunningChanged;
 			if (handler != null)
@@ -102,7 +107,7 @@ namespace Ixtevik.DTV_X.Model
 			}
 			if (appEvent.HasValue)
 			{
-				EventManager.GetInstance().EventHandler(this, new AppEventArgs(appEvent.Value, null));
+				EventManager.GetInstance().EventHandler(this, new AppEventArgs(appEvent.Value, args));
 			}
 		}
 

@@ -24,11 +24,16 @@ namespace Ixtevik.DTV_X.Model
 		}
 
 		/// <summary>
-		/// 編集プログラムを起動する (引数は編集する録画のID)
+		/// 編集プログラムを起動する (引数は編集する録画のID。起動・終了の通知も、そのIDを添える)
 		/// </summary>
 		public int StartEditor(uint contentId)
 		{
-			return m_process.Start(contentId.ToString());
+			return m_process.Start(contentId.ToString(), contentId);
+		}
+
+		public bool IsEditorActive()
+		{
+			return m_process.IsRunning;
 		}
 
 		public void Dispose()
