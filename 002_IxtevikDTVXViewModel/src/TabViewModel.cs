@@ -311,6 +311,13 @@ namespace Ixtevik.DTV_X.ViewModel
         public bool IsIgnoreVideoProtectionError
         {
             get { return CurrentPlayViewModel != null && CurrentPlayViewModel.IsIgnoreVideoProtectionError; }
+            set
+            {
+                if (CurrentPlayViewModel != null)
+                {
+                    CurrentPlayViewModel.IsIgnoreVideoProtectionError = value;
+                }
+            }
         }
 
         public BroadcastingType SelectedBroadCastingType
@@ -1024,6 +1031,19 @@ namespace Ixtevik.DTV_X.ViewModel
                 return PixEnum.APL_SUCCESS;
             }
             int result = m_filePlayViewModel.FinishPlay(false);
+            NotifyTabViewModelStateChanged();
+            return result;
+        }
+
+        /// <summary>
+        /// SuspendPlay で止めた再生を続きから始め直す (parameter が null なら今の再生の種類で)。
+        /// 区間一覧は作り直さず、編集中のものを使う
+        /// </summary>
+        public int RestartPlay(FilePlayParameter parameter)
+        {
+            bool resumePlay = parameter == null || parameter.ResumePlay;
+            PlayType playType = parameter == null ? m_filePlayViewModel.PlayType : parameter.PlayType;
+            int result = m_filePlayViewModel.RestartPlay(resumePlay, playType, false, false);
             NotifyTabViewModelStateChanged();
             return result;
         }

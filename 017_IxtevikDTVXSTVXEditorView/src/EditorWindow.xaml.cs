@@ -4,17 +4,15 @@ using System.Windows.Interop;
 using System.Text;
 using AppTrace = Ixtevik.Tracer.AppTrace;
 using VM = Ixtevik.DTV_X.ViewModel;
-using S = Ixtevik.DTV_X.Model.Settings;
 using Ixtevik.DTV_X.Model;
 using System.ComponentModel;
 using Ixtevik.DTV_X.View.Dialog;
 using System.Windows.Forms.Integration;
 using Ixtevik.DTV_X.Utility;
-using Ixtevik.DTV_X.Settings;
 using Ixtevik.DTV_X.ViewModel;
-using Ixtevik.DTV_X.Model.Settings;
 using Ixtevik.DTV_X.View;
-using static Ixtevik.DTV_X.View.Win32API;
+using Ixtevik.Common.Win32API;
+using static Ixtevik.Common.Win32API.Win32API;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.Windows.Input;
@@ -82,9 +80,9 @@ namespace Ixtevik.DTV_X.STVXEditor.View
                 VM.MainWindowViewModel mwVM = this.DataContext as VM.MainWindowViewModel;
                 if (mwVM == null || mwVM.TabViewModel == null || mwVM.TabViewModel.ContentMetadata == null)
                     return false;
-                bool didExtraction = (mwVM.TabViewModel.ContentMetadata.AppExtractionState == AppExtractionState.Done);
+                bool didExtraction = (mwVM.TabViewModel.ContentMetadata.AppExtractionState == AppExtractionState.Extracted);
                 // True only when extraction finished during this session. If extraction was
-                // already Done when playback started, m_isInitiallyExtracted is set and this stays
+                // already Extracted when playback started, m_isInitiallyExtracted is set and this stays
                 // false, so closing does not prompt for or delete data that existed before.
                 return (m_isInitiallyExtracted == true) ? false : didExtraction;
             }
@@ -246,7 +244,7 @@ namespace Ixtevik.DTV_X.STVXEditor.View
             }
 
             // ViewModelからメッセージを受けるのは「Editorモード」のみ、他の場合はここで処理を終了
-            if (e.AppMode != VM.ApplicationMode.Editor)
+            if (e.AppMode != VM.ApplicationMode.EditApplicationMode)
             {
                 return;
             }
@@ -284,7 +282,7 @@ namespace Ixtevik.DTV_X.STVXEditor.View
 
             switch (e.WindowMode)
             {
-                case VM.ShowWindowChangedEventArgs.ShowWindowMode.Show:
+                case VM.ShowWindowChangedEventArgs.ShowWindowMode.Viewer:
                     {
                         try
                         {
@@ -305,7 +303,7 @@ namespace Ixtevik.DTV_X.STVXEditor.View
                                 // Records the extraction state right after playback starts, as the
                                 // baseline for DidExtraction. Until a Show with a play parameter
                                 // arrives it stays false.
-                                m_isInitiallyExtracted = (vmMainWindow.TabViewModel.ContentMetadata.AppExtractionState == AppExtractionState.Done);
+                                m_isInitiallyExtracted = (vmMainWindow.TabViewModel.ContentMetadata.AppExtractionState == AppExtractionState.Extracted);
                             }
                             else
                                 AppTrace.Error("想定外のShowWindowChanged", "[V:ViewModel_Event]");
@@ -318,7 +316,7 @@ namespace Ixtevik.DTV_X.STVXEditor.View
                         }
                         break;
                     }
-                case VM.ShowWindowChangedEventArgs.ShowWindowMode.Close:
+                case VM.ShowWindowChangedEventArgs.ShowWindowMode.FinishApp:
                     {
                         // STVXEditorはアプリケーションを終了する。
                         App.Current.Shutdown();
@@ -343,14 +341,14 @@ namespace Ixtevik.DTV_X.STVXEditor.View
             {
                 // The information dialog stays up while StartPlay runs. The finally block closes
                 // it whether StartPlay succeeds, fails or throws.
-                dialogVM = vmMainWindow.CreateDialog(MessageID.MSG01_05, DialogType.Information);
+                dialogVM = vmMainWindow.CreateDialog(MessageID.MSG01_05, DialogType.None);
                 if (dialogVM != null)
                 {
                     dialogVM.IsChild = false;
                     dialogVM.ShowMessageAsync();
                 }
 
-                int result = vmMainWindow.StartPlay(contentId, isResumePlay, PlayType.New, true);
+                int result = vmMainWindow.StartPlay(contentId, isResumePlay, PlayType.Normal, true);
                 // On failure it only logs. The window stays open without playback.
                 if (!PixResult.IsSuccess(result))
                 {
@@ -389,7 +387,7 @@ namespace Ixtevik.DTV_X.STVXEditor.View
                     // Closing is a synchronous event, so this modal OK/Cancel must return before
                     // the close can continue. Cancel sets e.Cancel and leaves the ViewModel
                     // untouched and alive.
-                    bool dialogResult = DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG16_07, DialogType.OKCancel);
+                    bool dialogResult = DialogManager.GetInstance().ShowOKCancelDialogForView(DialogManager.MSG16_07, DialogType.YesNo_Modal, false);
                     if (!dialogResult)
                     {
                         AppTrace.Info("STVXEditor cancel closing.", "[Edit] [Cancel]");
@@ -471,7 +469,7 @@ namespace Ixtevik.DTV_X.STVXEditor.View
                 tab.IsIgnoreVideoProtectionError = false;
                 VM.TabViewModel.State tabState = tab.TabViewModelState;
 
-                if (tabState == VM.TabViewModel.State.Play)
+                if (tabState == VM.TabViewModel.State.FilePlayState)
                 {
                     // 再生だった時は、もう一度再生（再生ボタンを押し直す）
                     tab.RestartPlay(null);
@@ -890,7 +888,7 @@ namespace Ixtevik.DTV_X.STVXEditor.View
                                     // s_syncModel keeps the play state and the protection flag
                                     // consistent with Window_LocationChanged and other model
                                     // users.
-                                    if (vmMainWindow.TabViewModel.TabViewModelState == VM.TabViewModel.State.Play)
+                                    if (vmMainWindow.TabViewModel.TabViewModelState == VM.TabViewModel.State.FilePlayState)
                                         vmMainWindow.TabViewModel.SuspendPlay();
 
                                     // VideoProtectionエラーが出ないので再検出しない対処を行う
@@ -914,7 +912,7 @@ namespace Ixtevik.DTV_X.STVXEditor.View
                                     // VideoProtectionエラーが出ることがなくなるので再検出は行わない
                                     vmMainWindow.TabViewModel.IsIgnoreVideoProtectionError = false;
 
-                                    if (vmMainWindow.TabViewModel.TabViewModelState == VM.TabViewModel.State.Play)
+                                    if (vmMainWindow.TabViewModel.TabViewModelState == VM.TabViewModel.State.FilePlayState)
                                     {
                                         // 再生だった時は、もう一度再生（再生ボタンを押し直す）
                                         vmMainWindow.TabViewModel.RestartPlay(null);

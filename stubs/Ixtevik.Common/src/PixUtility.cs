@@ -1,5 +1,6 @@
 // Stands in for the maker's common library (Ixtevik.Common), which is not in this tree:
-// the helpers the view models call on times and on the machine's processor.
+// the helpers the view models call on times and on the machine's processor, and the chapter editor's check of a
+// window position against the screens.
 using System;
 using System.IO;
 using Microsoft.Win32;
@@ -15,6 +16,20 @@ namespace Ixtevik.Common
         public static DateTime ToLocalTime(long unixTime)
         {
             return DateTimeOffset.FromUnixTimeSeconds(unixTime).LocalDateTime;
+        }
+
+        /// <summary>Whether a window at this position and size overlaps one of the screens.</summary>
+        public static bool IntersectsWithScreens(System.Windows.Point position, System.Windows.Size size)
+        {
+            var window = new System.Drawing.Rectangle((int)position.X, (int)position.Y, (int)size.Width, (int)size.Height);
+            foreach (System.Windows.Forms.Screen screen in System.Windows.Forms.Screen.AllScreens)
+            {
+                if (screen.Bounds.IntersectsWith(window))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>Whether this machine's processor is a Celeron (read once).</summary>
