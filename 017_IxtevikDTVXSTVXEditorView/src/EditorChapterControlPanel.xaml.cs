@@ -84,7 +84,10 @@ namespace Ixtevik.DTV_X.STVXEditor.View
 			AppTrace.Info("StartAutoChapter: result=" + result, CATEGORY);
 		}
 
-		/// <summary>確かめてから区間一覧を録画に保存する (再生する区間が一つも無ければ保存しない)</summary>
+		/// <summary>
+		/// 確かめてから区間一覧を録画に保存し、編集済みにして閉じる (再生する区間が一つも無ければ保存しない)。
+		/// 閉じるときの破棄の確認は、保存したので出さない
+		/// </summary>
 		private void btnSave_Click(object sender, RoutedEventArgs e)
 		{
 			MainWindowViewModel vm = ViewModel;
@@ -104,9 +107,17 @@ namespace Ixtevik.DTV_X.STVXEditor.View
 			}
 			int result = intervals.SaveIntervalsList();
 			AppTrace.Info("SaveIntervalsList: result=" + result, CATEGORY);
-			if (PixResult.IsSuccess(result))
+			if (!PixResult.IsSuccess(result))
 			{
-				vm.TabViewModel.ContentMetadata.SetEditorialState(EditorialState.Edited);
+				return;
+			}
+			vm.TabViewModel.ContentMetadata.SetEditorialState(EditorialState.Edited);
+			// 閉じるとき (ForceClose: FinishApplication(true)) に書き戻す状態も編集済みにする
+			vm.SetEditingContentPreviousEditorialState(EditorialState.Edited);
+			EditorWindow window = Window.GetWindow(this) as EditorWindow;
+			if (window != null)
+			{
+				window.ForceClose();
 			}
 		}
 	}
