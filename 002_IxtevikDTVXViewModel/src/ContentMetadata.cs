@@ -64,7 +64,10 @@ namespace Ixtevik.DTV_X.ViewModel
         #region 番組
 
         public ProgramInfo ProgramInfo { get; set; }
-        public uint ProgramId { get; set; }
+        /// <summary>
+        /// 番組ID (未設定は UInt32.MaxValue)
+        /// </summary>
+        public uint ProgramId { get; set; } = UInt32.MaxValue;
         /// <summary>
         /// チャンネルサービスID (未設定は UInt32.MaxValue)
         /// </summary>
@@ -129,7 +132,10 @@ namespace Ixtevik.DTV_X.ViewModel
         #region 予約
 
         public ReservationInfoEx ReservationInfo { get; set; }
-        public uint ReservationId { get; set; }
+        /// <summary>
+        /// 予約ID (未設定は UInt32.MaxValue)
+        /// </summary>
+        public uint ReservationId { get; set; } = UInt32.MaxValue;
         public DateTime ReserveStartTime { get; set; }
         public TimeSpan ReserveDuration { get; set; }
         public DateTime ReserveEndTime { get { return ReserveStartTime + ReserveDuration; } }
@@ -382,7 +388,7 @@ namespace Ixtevik.DTV_X.ViewModel
             ProgramInfo = programInfo;
             ProgramId = programInfo.ProgramId;
             ChannelServiceId = programInfo.ChannelServiceId;
-            BroadcastingType = ToBroadcastingType(programInfo.BroadcastTypes);
+            BroadcastingType = ProgramListUtility.ConvertBroadcastTyepsToBroadcastingType(programInfo.BroadcastTypes);
             ServiceId = programInfo.ServiceId;
             EventId = programInfo.EventId;
             EventName = programInfo.EventName;
@@ -406,7 +412,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
             ChannelInfo = channelInfo;
             ChannelServiceId = channelInfo.ChannelServiceId;
-            BroadcastingType = ToBroadcastingType(channelInfo.BroadcastTypes);
+            BroadcastingType = ProgramListUtility.ConvertBroadcastTyepsToBroadcastingType(channelInfo.BroadcastTypes);
             ServiceId = channelInfo.ServiceId;
             ServiceName = channelInfo.ServiceName;
             DigitalNumber = channelInfo.DigitalNumber;
@@ -465,7 +471,7 @@ namespace Ixtevik.DTV_X.ViewModel
             DeleteProtected = recordInfo.DeleteProtected;
             ContentInfo info = recordInfo.Metadata;
             ChannelServiceId = info.ChannelServiceId;
-            BroadcastingType = ToBroadcastingType(info.BroadcastTypes);
+            BroadcastingType = ProgramListUtility.ConvertBroadcastTyepsToBroadcastingType(info.BroadcastTypes);
             ServiceId = info.ServiceId;
             ServiceName = info.ServiceName;
             RecordParameter = info.RecordParameter;
@@ -506,7 +512,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public void Clear()
         {
             ProgramInfo = null;
-            ProgramId = 0;
+            ProgramId = UInt32.MaxValue;
             EventId = 0;
             EventName = null;
             EventDescription = null;
@@ -533,7 +539,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public void ClearReservationInfoMetadata()
         {
             ReservationInfo = null;
-            ReservationId = 0;
+            ReservationId = UInt32.MaxValue;
             ReserveStartTime = default(DateTime);
             ReserveDuration = TimeSpan.Zero;
             ReserveTitle = null;
@@ -588,22 +594,5 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         #endregion
-
-        private static BroadcastingType ToBroadcastingType(BroadcastTypes types)
-        {
-            switch (types)
-            {
-                case BroadcastTypes.TR:
-                    return BroadcastingType.TR;
-                case BroadcastTypes.BS:
-                    return BroadcastingType.BS;
-                case BroadcastTypes.CS:
-                    return BroadcastingType.CS;
-                case BroadcastTypes.ADTV:
-                    return BroadcastingType.ADTV;
-                default:
-                    return BroadcastingType.Other;
-            }
-        }
     }
 }

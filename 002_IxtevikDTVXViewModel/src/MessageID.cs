@@ -378,10 +378,10 @@ namespace Ixtevik.DTV_X.ViewModel
         MSG01_46,
         MSG01_86,
         MSG01_87,
-        MSG02_38,
         MSG02_39,
         MSG03_69,
         MSG07_19,
+        MSG01_20,
 
         /// <summary>
         /// All is the last member, so its value equals the number of members before it, NONE

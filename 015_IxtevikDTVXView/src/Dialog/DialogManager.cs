@@ -10,8 +10,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using Ixtevik.DTV_X.ViewModel;
-using Ixtevik.DTV_X.View.Component.Dialog;
-using Ixtevik.DTV_X.ViewModel.Component.Dialog;
 
 namespace Ixtevik.DTV_X.View.Dialog
 {
@@ -25,7 +23,7 @@ namespace Ixtevik.DTV_X.View.Dialog
         private delegate bool OKCancelDialogForViewDelegate(Window owner, string message, DialogType type, bool isInitFocusOK);
         private delegate void CloseDialogForViewDelegate();
 
-        private static readonly string APP_NAME = (Application.Current as Ixtevik.DTV_X.IAppHasName).AppName;
+        private static readonly string APP_NAME = (Application.Current as IAppHasName).AppName;
 
         #region メッセージ定数
 
@@ -115,6 +113,9 @@ namespace Ixtevik.DTV_X.View.Dialog
         public static readonly string MSG01_42 = "SeeQVault コンテンツ削除ツールが起動中のため、" + APP_NAME + " を起動できません。\n" +
             "起動するには、SeeQVault コンテンツ削除ツールを終了してください。";            // [MSG01_42]
         public static readonly string MSG01_43 = "いずれかの、またはすべてのキャプチャーボードで、保存可能な録画番組数の上限を超えています。不要なコンテンツを削除するなどして空き領域を確保しない限り、同時録画可能な番組数に制限が発生するため、予約時の重複判定で録画が失敗または中断される場合があります。\n\n詳しくは弊社ホームページ(http://www.vendor.example/)でご使用の製品の Q&A をご確認ください。 ";
+        private static readonly string MSG01_46 = "キャプチャーボードが検出できないため、パソコン持ち出し用の録画番組の再生と設定の一部のみ利用できます。";	// [MSG01_46]
+        private static readonly string MSG01_86 = "録画番組の再生中のため放送波を切り換えられません。";	// [MSG01_86]
+        private static readonly string MSG01_87 = "録画番組の再生中のためチャンネルを切り換えられません。";	// [MSG01_87]
 
         // -----------------------
 
@@ -137,6 +138,7 @@ namespace Ixtevik.DTV_X.View.Dialog
             APP_NAME + " を終了すると、配信中の番組を停止し、予約録画を実行できません。よろしいですか？";
         private static readonly string MSG02_12 = "データベースのバックアップを作成中です。しばらくお待ち下さい。"; // DbBackupDisplay
         private static readonly string MSG02_13 = "ゲームバーを表示したため、待機モードに移行します。\nパソコンを再起動してください。"; // XButton2ProcessModal
+        private static readonly string MSG02_39 = "録画中のため放送波を切り換えられません。";	// [MSG02_39]
 
         // メニュー動作系
         private static readonly string MSG03_07 = "録画中のためチャンネルを切り換えられません。";					// [MSG03_07]
@@ -180,6 +182,7 @@ namespace Ixtevik.DTV_X.View.Dialog
         private static readonly string MSG03_56 = "使用中のチューナーが取り外されました。" + Environment.NewLine + "キャプチャーボードの接続を確認してください。";	// [MSG03_56]
         private static readonly string MSG03_57 = "キャプチャーボードにエラーが発生したため、視聴を開始できませんでした。";
         private static readonly string MSG03_58 = "前回の続きから再生できます。つづき再生しますか？";    // [MSG03_58]
+        private static readonly string MSG03_69 = "チューナーが接続されていないため、この録画番組は再生できません。";	// [MSG03_69]
 
         // 放送系 ARIB_STD-B10 ver.5.8
         private static readonly string MSG04_01 = "放送チャンネルではないため、視聴できません。コード：E200";						    // [MSG04_01]
@@ -259,6 +262,7 @@ namespace Ixtevik.DTV_X.View.Dialog
         private static readonly string MSG07_16_1 = "HX以下の画質での同時録画が選択されました。\n";													// [MSG07_16]
         private static readonly string MSG07_16_2 = "\nはDR画質に変更して録画を開始します。";
         private static readonly string MSG07_17 = "HX以下の画質での同時録画が選択されました。\nDR画質に変更して録画を開始します。";					// [MSG07_17]
+        private static readonly string MSG07_19 = "4K放送の番組の予約録画を開始しました。";	// [MSG07_19]
 
         // 録画エラー系
         private static readonly string MSG08_01_1 = "別の予約を優先したため録画を";										// [MSG08_01_1]
@@ -586,7 +590,7 @@ namespace Ixtevik.DTV_X.View.Dialog
 
             if (
                 //予約を削除を閉じる\番組検索をはじめに戻す
-                dlg.DialogType == DialogType.OKCancel || dlg.DialogType == DialogType.OKCancelEnter)
+                dlg.DialogType == DialogType.YesNo || dlg.DialogType == DialogType.YesNo_Modal)
             {
                 IEnumerable<string> messages = m_msgToClose.Where(m => dlg.Message.StartsWith(m));
                 return messages.Any();
@@ -859,41 +863,39 @@ namespace Ixtevik.DTV_X.View.Dialog
         {
             switch (type)
             {
-                case (DialogType.None):
-                case (DialogType.Normal):
-                case (DialogType.Reserve):
-                case (DialogType.ReservePpv):
+                case (DialogType.Yes):
+                case (DialogType.Yes_Modal):
+                case (DialogType.Close):
+                case (DialogType.Close_Modal):
                     {
                         // 録画系のダイアログ OK
                         Dispatcher.BeginInvoke(new MessageDelegate(ShowOKDialog), model);
                         break;
                     }
-                case (DialogType.OKCancel):
-                case (DialogType.ReserveWait):
-                case (DialogType.PlayResume):
-                case (DialogType.ReservePpvWait):
+                case (DialogType.YesNo):
+                case (DialogType.YesNo_Text):
+                case (DialogType.YesNo_Pass):
                     {
                         // OK Cancel
                         Dispatcher.BeginInvoke(new MessageDelegate(ShowOKCancelDialog), model);
                         break;
                     }
-                case (DialogType.OKCancelEnter):
+                case (DialogType.YesNo_Modal):
                     {
                         // 同期
                         Dispatcher.Invoke(new MessageDelegate(ShowOKCancelDialog), model);
                         break;
                     }
 
-                case (DialogType.TransitionNormal):
-                case (DialogType.TransitionCaution):
-                case (DialogType.TransitionWarning):
+                case (DialogType.None):
+                case (DialogType.None_TimeOut):
                     {
                         // 通常のメッセージダイアログ　(トランジション中のメッセージ)
                         Dispatcher.BeginInvoke(new MessageDelegate(ShowNormalMessage), model);
                         break;
                     }
 
-                case (DialogType.NormalSync):
+                case (DialogType.None_Invoke):
                     {
 						if (Dispatcher.CheckAccess())
 						{
@@ -906,14 +908,14 @@ namespace Ixtevik.DTV_X.View.Dialog
 						break;
                     }
 
-                case (DialogType.TextCenter):
+                case (DialogType.None_TextCenter):
                     {
  						Dispatcher.BeginInvoke(new MessageDelegate(ShowTextCenterMessage), model);
 
 						break;
 					}
 
-				case (DialogType.TextCenterSync):
+				case (DialogType.None_TextCenter_Invoke):
 					{
 						if (Dispatcher.CheckAccess())
 						{
@@ -926,7 +928,7 @@ namespace Ixtevik.DTV_X.View.Dialog
 						break;
 					}
 
-				case (DialogType.ProgressNormal):
+				case (DialogType.Cancel_Progress):
 					{
 						Dispatcher.BeginInvoke(new MessageDelegate(ShowProgressDialog), model);
 
@@ -1139,349 +1141,356 @@ namespace Ixtevik.DTV_X.View.Dialog
             switch (id)
             {
                 // 開始・終了系
-                case (ViewModel.MessageID.MSG01):		message = MSG01_01;				break;
-                case (ViewModel.MessageID.MSG02):		message = MSG01_02;				break;
-                case (ViewModel.MessageID.MSG03):		message = MSG01_03;				break;
-                case (ViewModel.MessageID.MSG04):		message = MSG01_04;				break;
-                case (ViewModel.MessageID.MSG05):		message = MSG01_05;				break;
-                case (ViewModel.MessageID.MSG06):		message = MSG01_06;				break;
-                case (ViewModel.MessageID.MSG07):		message = MSG01_07;				break;
-                case (ViewModel.MessageID.MSG08):		message = MSG01_08;				break;
-                case (ViewModel.MessageID.MSG09):		message = MSG01_09;				break;
-                case (ViewModel.MessageID.MSG10):		message = MSG01_10;				break;
-                case (ViewModel.MessageID.MSG11):		message = MSG01_11;				break;
+                case (ViewModel.MessageID.MSG01_01):		message = MSG01_01;				break;
+                case (ViewModel.MessageID.MSG01_02):		message = MSG01_02;				break;
+                case (ViewModel.MessageID.MSG01_03):		message = MSG01_03;				break;
+                case (ViewModel.MessageID.MSG01_04):		message = MSG01_04;				break;
+                case (ViewModel.MessageID.MSG01_05):		message = MSG01_05;				break;
+                case (ViewModel.MessageID.MSG01_06):		message = MSG01_06;				break;
+                case (ViewModel.MessageID.MSG01_07):		message = MSG01_07;				break;
+                case (ViewModel.MessageID.MSG01_08):		message = MSG01_08;				break;
+                case (ViewModel.MessageID.MSG01_09):		message = MSG01_09;				break;
+                case (ViewModel.MessageID.MSG01_10):		message = MSG01_10;				break;
+                case (ViewModel.MessageID.MSG01_11):		message = MSG01_11;				break;
 
-                case (ViewModel.MessageID.MSG13):		message = MSG01_13;				break;
-                case (ViewModel.MessageID.MSG14):		message = MSG01_14;				break;
-                case (ViewModel.MessageID.MSG15):		message = MSG01_15;				break;
-                case (ViewModel.MessageID.MSG16):		message = MSG01_16;				break;
-                case (ViewModel.MessageID.MSG17):		message = MSG01_17;				break;
-                case (ViewModel.MessageID.MSG18):		message = MSG01_19;				break;
-				case (ViewModel.MessageID.MSG19):		message = MSG01_19_RETAIL;				break;
-                case (ViewModel.MessageID.MSG20):		message = MSG01_20;				break;
-                case (ViewModel.MessageID.MSG21):		message = MSG01_21;				break;
-                case (ViewModel.MessageID.MSG22):		message = MSG01_22;				break;
-                case (ViewModel.MessageID.MSG23):		message = MSG01_23;				break;
-                case (ViewModel.MessageID.MSG24):		message = MSG01_24;				break;
-                case (ViewModel.MessageID.MSG25):		message = MSG01_26;				break;
-                case (ViewModel.MessageID.MSG26):		message = MSG01_27;				break;
-                case (ViewModel.MessageID.MSG27):		message = MSG01_28;				break;
-                case (ViewModel.MessageID.MSG28):		message = MSG01_29;				break;
-                case (ViewModel.MessageID.MSG29):		message = MSG01_30;				break;
-                case (ViewModel.MessageID.MSG30):		message = MSG01_31;				break;
-                case (ViewModel.MessageID.MSG31):		message = MSG01_32;				break;
-                case (ViewModel.MessageID.MSG32):		message = MSG01_34_EX001;		break;
-                case (ViewModel.MessageID.MSG33):		message = MSG01_34_EX002;		break;
-                case (ViewModel.MessageID.MSG34):		message = MSG01_34_EX003;		break;
-                case (ViewModel.MessageID.MSG35):		message = MSG01_34_EX004;		break;
-                case (ViewModel.MessageID.MSG36):		message = MSG01_34_EX005;		break;
-                case (ViewModel.MessageID.MSG37):		message = MSG01_34_EX006;		break;
-                case (ViewModel.MessageID.MSG38):		message = MSG01_34_EX007;		break;
-                case (ViewModel.MessageID.MSG39):		message = MSG01_34_EX008;		break;
-                case (ViewModel.MessageID.MSG40):		message = MSG01_34_EX009;		break;
-                case (ViewModel.MessageID.MSG41):		message = MSG01_35;				break;
-                case (ViewModel.MessageID.MSG42):		message = MSG01_36;				break;
-                case (ViewModel.MessageID.MSG43):		message = MSG01_37;				break;
-                case (ViewModel.MessageID.MSG44):		message = MSG01_38;				break;
-                case (ViewModel.MessageID.MSG45):		message = MSG01_39;				break;
-                case (ViewModel.MessageID.MSG46):		message = MSG01_40;				break;
-                case (ViewModel.MessageID.MSG47):		message = MSG01_41;				break;
-                case (ViewModel.MessageID.MSG48):		message = MSG01_42;				break;
-                case (ViewModel.MessageID.MSG49):		message = MSG01_43;				break;
-                case (ViewModel.MessageID.MSG50):		message = MSG01_47;				break;
+                case (ViewModel.MessageID.MSG01_13):		message = MSG01_13;				break;
+                case (ViewModel.MessageID.MSG01_14):		message = MSG01_14;				break;
+                case (ViewModel.MessageID.MSG01_15):		message = MSG01_15;				break;
+                case (ViewModel.MessageID.MSG01_16):		message = MSG01_16;				break;
+                case (ViewModel.MessageID.MSG01_17):		message = MSG01_17;				break;
+                case (ViewModel.MessageID.MSG01_19):		message = MSG01_19;				break;
+				case (ViewModel.MessageID.MSG01_19_RETAIL):		message = MSG01_19_RETAIL;				break;
+                case (ViewModel.MessageID.MSG01_20):		message = MSG01_20;				break;
+                case (ViewModel.MessageID.MSG01_21):		message = MSG01_21;				break;
+                case (ViewModel.MessageID.MSG01_22):		message = MSG01_22;				break;
+                case (ViewModel.MessageID.MSG01_23):		message = MSG01_23;				break;
+                case (ViewModel.MessageID.MSG01_24):		message = MSG01_24;				break;
+                case (ViewModel.MessageID.MSG01_26):		message = MSG01_26;				break;
+                case (ViewModel.MessageID.MSG01_27):		message = MSG01_27;				break;
+                case (ViewModel.MessageID.MSG01_28):		message = MSG01_28;				break;
+                case (ViewModel.MessageID.MSG01_29):		message = MSG01_29;				break;
+                case (ViewModel.MessageID.MSG01_30):		message = MSG01_30;				break;
+                case (ViewModel.MessageID.MSG01_31):		message = MSG01_31;				break;
+                case (ViewModel.MessageID.MSG01_32):		message = MSG01_32;				break;
+                case (ViewModel.MessageID.MSG01_34_EX001):		message = MSG01_34_EX001;		break;
+                case (ViewModel.MessageID.MSG01_34_EX002):		message = MSG01_34_EX002;		break;
+                case (ViewModel.MessageID.MSG01_34_EX003):		message = MSG01_34_EX003;		break;
+                case (ViewModel.MessageID.MSG01_34_EX004):		message = MSG01_34_EX004;		break;
+                case (ViewModel.MessageID.MSG01_34_EX005):		message = MSG01_34_EX005;		break;
+                case (ViewModel.MessageID.MSG01_34_EX006):		message = MSG01_34_EX006;		break;
+                case (ViewModel.MessageID.MSG01_34_EX007):		message = MSG01_34_EX007;		break;
+                case (ViewModel.MessageID.MSG01_34_EX008):		message = MSG01_34_EX008;		break;
+                case (ViewModel.MessageID.MSG01_34_EX009):		message = MSG01_34_EX009;		break;
+                case (ViewModel.MessageID.MSG01_35):		message = MSG01_35;				break;
+                case (ViewModel.MessageID.MSG01_36):		message = MSG01_36;				break;
+                case (ViewModel.MessageID.MSG01_37):		message = MSG01_37;				break;
+                case (ViewModel.MessageID.MSG01_38):		message = MSG01_38;				break;
+                case (ViewModel.MessageID.MSG01_39):		message = MSG01_39;				break;
+                case (ViewModel.MessageID.MSG01_40):		message = MSG01_40;				break;
+                case (ViewModel.MessageID.MSG01_41):		message = MSG01_41;				break;
+                case (ViewModel.MessageID.MSG01_42):		message = MSG01_42;				break;
+                case (ViewModel.MessageID.MSG01_43):		message = MSG01_43;				break;
+                case (ViewModel.MessageID.MSG01_47):		message = MSG01_47;				break;
 
                 // -----------------------
 
                 // アプリケーション終了系
-                case (ViewModel.MessageID.MSG51):		message = MSG02_01;				break;
-                case (ViewModel.MessageID.MSG52):		message = MSG02_02;				break;
-                case (ViewModel.MessageID.MSG53):		message = MSG02_03;				break;
-                case (ViewModel.MessageID.MSG54):		message = MSG02_04;				break;
-                case (ViewModel.MessageID.MSG55):		message = MSG02_05;				break;
-                case (ViewModel.MessageID.MSG56):		message = MSG02_06;				break;
-                case (ViewModel.MessageID.MSG57):		message = MSG02_07;				break;
-                case (ViewModel.MessageID.MSG58):		message = MSG02_08;				break;
-                case (ViewModel.MessageID.MSG59):		message = MSG02_09;				break;
-                case (ViewModel.MessageID.MSG60):		message = MSG02_10;				break;
-                case (ViewModel.MessageID.MSG61):		message = MSG02_11;				break;
-                case (ViewModel.MessageID.MSG62):		message = MSG02_12;				break;
-                case (ViewModel.MessageID.MSG63):		message = MSG02_13;				break;
+                case (ViewModel.MessageID.MSG02_01):		message = MSG02_01;				break;
+                case (ViewModel.MessageID.MSG02_02):		message = MSG02_02;				break;
+                case (ViewModel.MessageID.MSG02_03):		message = MSG02_03;				break;
+                case (ViewModel.MessageID.MSG02_04):		message = MSG02_04;				break;
+                case (ViewModel.MessageID.MSG02_05):		message = MSG02_05;				break;
+                case (ViewModel.MessageID.MSG02_06):		message = MSG02_06;				break;
+                case (ViewModel.MessageID.MSG02_07):		message = MSG02_07;				break;
+                case (ViewModel.MessageID.MSG02_08):		message = MSG02_08;				break;
+                case (ViewModel.MessageID.MSG02_09):		message = MSG02_09;				break;
+                case (ViewModel.MessageID.MSG02_10):		message = MSG02_10;				break;
+                case (ViewModel.MessageID.MSG02_11):		message = MSG02_11;				break;
+                case (ViewModel.MessageID.MSG02_12):		message = MSG02_12;				break;
+                case (ViewModel.MessageID.MSG02_13):		message = MSG02_13;				break;
 
                 // メニュー動作系
-                case (ViewModel.MessageID.MSG70):		message = MSG03_07;				break;
-                case (ViewModel.MessageID.MSG71):		message = MSG03_08;				break;
+                case (ViewModel.MessageID.MSG03_07):		message = MSG03_07;				break;
+                case (ViewModel.MessageID.MSG03_08):		message = MSG03_08;				break;
 
-                case (ViewModel.MessageID.MSG80):		message = MSG03_17;				break;
-                case (ViewModel.MessageID.MSG81):		message = MSG03_18;				break;
-                case (ViewModel.MessageID.MSG82):		message = MSG03_19;				break;
-                case (ViewModel.MessageID.MSG83):		message = MSG03_20;				break;
-                case (ViewModel.MessageID.MSG84):		message = MSG03_21;				break;
-                case (ViewModel.MessageID.MSG85):		message = MSG03_22;				break;
-                case (ViewModel.MessageID.MSG86):		message = MSG03_23;				break;
-                case (ViewModel.MessageID.MSG87):		message = MSG03_24;				break;
-                case (ViewModel.MessageID.MSG88):		message = MSG03_25;				break;
-                case (ViewModel.MessageID.MSG89):		message = MSG03_26;				break;
-                case (ViewModel.MessageID.MSG90):		message = MSG03_27;				break;
-                case (ViewModel.MessageID.MSG91):		message = MSG03_28;				break;
-                case (ViewModel.MessageID.MSG92):		message = MSG03_29;				break;
-                case (ViewModel.MessageID.MSG93):		message = MSG03_32;				break;
+                case (ViewModel.MessageID.MSG03_17):		message = MSG03_17;				break;
+                case (ViewModel.MessageID.MSG03_18):		message = MSG03_18;				break;
+                case (ViewModel.MessageID.MSG03_19):		message = MSG03_19;				break;
+                case (ViewModel.MessageID.MSG03_20):		message = MSG03_20;				break;
+                case (ViewModel.MessageID.MSG03_21):		message = MSG03_21;				break;
+                case (ViewModel.MessageID.MSG03_22):		message = MSG03_22;				break;
+                case (ViewModel.MessageID.MSG03_23):		message = MSG03_23;				break;
+                case (ViewModel.MessageID.MSG03_24):		message = MSG03_24;				break;
+                case (ViewModel.MessageID.MSG03_25):		message = MSG03_25;				break;
+                case (ViewModel.MessageID.MSG03_26):		message = MSG03_26;				break;
+                case (ViewModel.MessageID.MSG03_27):		message = MSG03_27;				break;
+                case (ViewModel.MessageID.MSG03_28):		message = MSG03_28;				break;
+                case (ViewModel.MessageID.MSG03_29):		message = MSG03_29;				break;
+                case (ViewModel.MessageID.MSG03_32):		message = MSG03_32;				break;
 
-                case (ViewModel.MessageID.MSG94):		message = MSG03_37;				break;
-                case (ViewModel.MessageID.MSG95):		message = MSG03_38;				break;
-                case (ViewModel.MessageID.MSG96):		message = MSG03_39;				break;
-                case (ViewModel.MessageID.MSG97):		message = MSG03_40;				break;
-                case (ViewModel.MessageID.MSG98):		message = MSG03_41;				break;
+                case (ViewModel.MessageID.MSG03_37):		message = MSG03_37;				break;
+                case (ViewModel.MessageID.MSG03_38):		message = MSG03_38;				break;
+                case (ViewModel.MessageID.MSG03_39):		message = MSG03_39;				break;
+                case (ViewModel.MessageID.MSG03_40):		message = MSG03_40;				break;
+                case (ViewModel.MessageID.MSG03_41):		message = MSG03_41;				break;
 
-                case (ViewModel.MessageID.MSG99):		message = MSG03_42;				break;
-                case (ViewModel.MessageID.MSG100):		message = MSG03_43;				break;
-                case (ViewModel.MessageID.MSG101):		message = MSG03_44;				break;
-                case (ViewModel.MessageID.MSG102):		message = MSG03_46;				break;
-                case (ViewModel.MessageID.MSG103):		message = MSG03_49;				break;
-                case (ViewModel.MessageID.MSG104):		message = MSG03_50;				break;
-                case (ViewModel.MessageID.MSG105):		message = MSG03_51;				break;
-                case (ViewModel.MessageID.MSG106):		message = MSG03_52;				break;
-                case (ViewModel.MessageID.MSG107):		message = MSG03_53;				break;
-                case (ViewModel.MessageID.MSG108):		message = MSG03_54;				break;
-                case (ViewModel.MessageID.MSG109):		message = MSG03_55;				break;
-                case (ViewModel.MessageID.MSG110):		message = MSG03_56;				break;
-                case (ViewModel.MessageID.MSG111):		message = MSG03_57;				break;
-                case (ViewModel.MessageID.MSG112):		message = MSG03_58;				break;
+                case (ViewModel.MessageID.MSG03_42):		message = MSG03_42;				break;
+                case (ViewModel.MessageID.MSG03_43):		message = MSG03_43;				break;
+                case (ViewModel.MessageID.MSG03_44):		message = MSG03_44;				break;
+                case (ViewModel.MessageID.MSG03_46):		message = MSG03_46;				break;
+                case (ViewModel.MessageID.MSG03_49):		message = MSG03_49;				break;
+                case (ViewModel.MessageID.MSG03_50):		message = MSG03_50;				break;
+                case (ViewModel.MessageID.MSG03_51):		message = MSG03_51;				break;
+                case (ViewModel.MessageID.MSG03_52):		message = MSG03_52;				break;
+                case (ViewModel.MessageID.MSG03_53):		message = MSG03_53;				break;
+                case (ViewModel.MessageID.MSG03_54):		message = MSG03_54;				break;
+                case (ViewModel.MessageID.MSG03_55):		message = MSG03_55;				break;
+                case (ViewModel.MessageID.MSG03_56):		message = MSG03_56;				break;
+                case (ViewModel.MessageID.MSG03_57):		message = MSG03_57;				break;
+                case (ViewModel.MessageID.MSG03_58):		message = MSG03_58;				break;
                 // 放送系 ARIB_STD-B10 ver.5.8
-                case (ViewModel.MessageID.MSG113):		message = MSG04_01;				break;
-                case (ViewModel.MessageID.MSG114):		message = MSG04_02;				break;
-                case (ViewModel.MessageID.MSG115):		message = MSG04_03;				break;
-                case (ViewModel.MessageID.MSG116):		message = MSG04_04;				break;
-                case (ViewModel.MessageID.MSG117):		message = MSG04_05;				break;
-                case (ViewModel.MessageID.MSG118):		message = MSG04_06;				break;
-                case (ViewModel.MessageID.MSG119):		message = MSG04_07;				break;
-                case (ViewModel.MessageID.MSG120):		message = MSG04_08;				break;
-                case (ViewModel.MessageID.MSG121):		message = MSG04_09;				break;
-                case (ViewModel.MessageID.MSG122):		message = MSG04_10;				break;
-                case (ViewModel.MessageID.MSG123):		message = MSG04_11;				break;
-                case (ViewModel.MessageID.MSG124):		message = MSG04_12;				break;
-                case (ViewModel.MessageID.MSG125):		message = MSG04_13;				break;
+                case (ViewModel.MessageID.MSG04_01):		message = MSG04_01;				break;
+                case (ViewModel.MessageID.MSG04_02):		message = MSG04_02;				break;
+                case (ViewModel.MessageID.MSG04_03):		message = MSG04_03;				break;
+                case (ViewModel.MessageID.MSG04_04):		message = MSG04_04;				break;
+                case (ViewModel.MessageID.MSG04_05):		message = MSG04_05;				break;
+                case (ViewModel.MessageID.MSG04_06):		message = MSG04_06;				break;
+                case (ViewModel.MessageID.MSG04_07):		message = MSG04_07;				break;
+                case (ViewModel.MessageID.MSG04_08):		message = MSG04_08;				break;
+                case (ViewModel.MessageID.MSG04_09):		message = MSG04_09;				break;
+                case (ViewModel.MessageID.MSG04_10):		message = MSG04_10;				break;
+                case (ViewModel.MessageID.MSG04_11):		message = MSG04_11;				break;
+                case (ViewModel.MessageID.MSG04_12):		message = MSG04_12;				break;
+                case (ViewModel.MessageID.MSG04_13):		message = MSG04_13;				break;
                 // 受信系 ARIB_STD-B25 ver.4.8
-                case (ViewModel.MessageID.MSG126):		message = MSG05_01;				break;
-                case (ViewModel.MessageID.MSG127):		message = MSG05_02;				break;
-                case (ViewModel.MessageID.MSG128):		message = MSG05_03;				break;
-                case (ViewModel.MessageID.MSG129):		message = MSG05_04;				break;
-                case (ViewModel.MessageID.MSG130):		message = MSG05_05;				break;
-                case (ViewModel.MessageID.MSG131):		message = MSG05_06;				break;
-                case (ViewModel.MessageID.MSG132):		message = MSG05_07;				break;
-                case (ViewModel.MessageID.MSG133):		message = MSG05_08;				break;
-                case (ViewModel.MessageID.MSG134):		message = MSG05_09;				break;
-                case (ViewModel.MessageID.MSG135):		message = MSG05_10;				break;
-                case (ViewModel.MessageID.MSG136):		message = MSG05_11;				break;
-                case (ViewModel.MessageID.MSG137):		message = MSG05_12;				break;
-                case (ViewModel.MessageID.MSG138):		message = MSG05_13;				break;
-                case (ViewModel.MessageID.MSG139):		message = MSG05_14;				break;
-                case (ViewModel.MessageID.MSG140):		message = MSG05_15;				break;
-                case (ViewModel.MessageID.MSG141):		message = MSG05_16;				break;
+                case (ViewModel.MessageID.MSG05_01):		message = MSG05_01;				break;
+                case (ViewModel.MessageID.MSG05_02):		message = MSG05_02;				break;
+                case (ViewModel.MessageID.MSG05_03):		message = MSG05_03;				break;
+                case (ViewModel.MessageID.MSG05_04):		message = MSG05_04;				break;
+                case (ViewModel.MessageID.MSG05_05):		message = MSG05_05;				break;
+                case (ViewModel.MessageID.MSG05_06):		message = MSG05_06;				break;
+                case (ViewModel.MessageID.MSG05_07):		message = MSG05_07;				break;
+                case (ViewModel.MessageID.MSG05_08):		message = MSG05_08;				break;
+                case (ViewModel.MessageID.MSG05_09):		message = MSG05_09;				break;
+                case (ViewModel.MessageID.MSG05_10):		message = MSG05_10;				break;
+                case (ViewModel.MessageID.MSG05_11):		message = MSG05_11;				break;
+                case (ViewModel.MessageID.MSG05_12):		message = MSG05_12;				break;
+                case (ViewModel.MessageID.MSG05_13):		message = MSG05_13;				break;
+                case (ViewModel.MessageID.MSG05_14):		message = MSG05_14;				break;
+                case (ViewModel.MessageID.MSG05_15):		message = MSG05_15;				break;
+                case (ViewModel.MessageID.MSG05_16):		message = MSG05_16;				break;
 				// 番組切り換え確認
-                case (ViewModel.MessageID.MSG142):		message = GetCASubstitutionString(model) + MSG05_17;	break;
-                case (ViewModel.MessageID.MSG143):		message = MSG05_18;				break;
-				case (ViewModel.MessageID.MSG144):		message = MSG05_19;				break;
+                case (ViewModel.MessageID.MSG05_17):		message = GetCASubstitutionString(model) + MSG05_17;	break;
+                case (ViewModel.MessageID.MSG05_18):		message = MSG05_18;				break;
+				case (ViewModel.MessageID.MSG05_19):		message = MSG05_19;				break;
 
                 // データ放送系
-                case (ViewModel.MessageID.MSG145):		message = MSG06_01;				break;
-                case (ViewModel.MessageID.MSG146):		message = MSG06_02;				break;
-                case (ViewModel.MessageID.MSG147):		message = GetBmlString(model);	break;
-                case (ViewModel.MessageID.MSG148):		message = MSG06_04;				break;
-                case (ViewModel.MessageID.MSG149):		message = MSG06_05;				break;
-                case (ViewModel.MessageID.MSG150):		message = MSG06_06;				break;
-                case (ViewModel.MessageID.MSG151):		message = MSG06_07;				break;
-                case (ViewModel.MessageID.MSG152):		message = MSG06_08;				break;
-                case (ViewModel.MessageID.MSG153):		message = MSG06_09;				break;
-                case (ViewModel.MessageID.MSG154):		message = MSG06_10;				break;
-                case (ViewModel.MessageID.MSG155):		message = MSG06_11;				break;
-                case (ViewModel.MessageID.MSG156):		message = MSG06_12;				break;
-                case (ViewModel.MessageID.MSG157):		message = MSG06_13;				break;
-                case (ViewModel.MessageID.MSG158):		message = MSG06_15;				break;
-                case (ViewModel.MessageID.MSG159):		message = MSG06_16;				break;
-                case (ViewModel.MessageID.MSG160):		message = MSG06_17;				break;
-                case (ViewModel.MessageID.MSG161):		message = MSG06_18;				break;
-                case (ViewModel.MessageID.MSG162):		message = MSG06_19;				break;
+                case (ViewModel.MessageID.MSG06_01):		message = MSG06_01;				break;
+                case (ViewModel.MessageID.MSG06_02):		message = MSG06_02;				break;
+                case (ViewModel.MessageID.MSG06_03):		message = GetBmlString(model);	break;
+                case (ViewModel.MessageID.MSG06_04):		message = MSG06_04;				break;
+                case (ViewModel.MessageID.MSG06_05):		message = MSG06_05;				break;
+                case (ViewModel.MessageID.MSG06_06):		message = MSG06_06;				break;
+                case (ViewModel.MessageID.MSG06_07):		message = MSG06_07;				break;
+                case (ViewModel.MessageID.MSG06_08):		message = MSG06_08;				break;
+                case (ViewModel.MessageID.MSG06_09):		message = MSG06_09;				break;
+                case (ViewModel.MessageID.MSG06_10):		message = MSG06_10;				break;
+                case (ViewModel.MessageID.MSG06_11):		message = MSG06_11;				break;
+                case (ViewModel.MessageID.MSG06_12):		message = MSG06_12;				break;
+                case (ViewModel.MessageID.MSG06_13):		message = MSG06_13;				break;
+                case (ViewModel.MessageID.MSG06_15):		message = MSG06_15;				break;
+                case (ViewModel.MessageID.MSG06_16):		message = MSG06_16;				break;
+                case (ViewModel.MessageID.MSG06_17):		message = MSG06_17;				break;
+                case (ViewModel.MessageID.MSG06_18):		message = MSG06_18;				break;
+                case (ViewModel.MessageID.MSG06_19):		message = MSG06_19;				break;
 
                 // タイマー系
-                case (ViewModel.MessageID.MSG165):		message = GetReserveInfo(model) + MSG07_03;				break;
-                case (ViewModel.MessageID.MSG166):		message = GetReserveInfo(model) + MSG07_04;				break;
-                case (ViewModel.MessageID.MSG167):		message = MSG07_05_1 + GetReserveInfo(model) + MSG07_05_2;				break;
-                case (ViewModel.MessageID.MSG168):		message = MSG07_06_1 + GetReserveInfo(model) + MSG07_06_2;				break;
-                case (ViewModel.MessageID.MSG169):		message = MSG07_07;				break;
-                case (ViewModel.MessageID.MSG170):		message = MSG07_08_1 + GetEventRelayString(model) + MSG07_08_2;				break;
-                case (ViewModel.MessageID.MSG171):		message = GetReserveInfo(model) + MSG07_09;				break;
-                case (ViewModel.MessageID.MSG172):		message = MSG07_11_1 + GetReserveInfo(model) + MSG07_11_2;				break;
-                case (ViewModel.MessageID.MSG174):		message = MSG07_13_1 + GetReserveInfo(model) + MSG07_13_2;				break;
-                case (ViewModel.MessageID.MSG175):		message = MSG07_14;				break;
-                case (ViewModel.MessageID.MSG176):		message = MSG07_15;				break;
-                case (ViewModel.MessageID.MSG177):		message = MSG07_16_1 + GetReserveInfo(model) + MSG07_16_2;				break;
-                case (ViewModel.MessageID.MSG178):		message = MSG07_17;				break;
+                case (ViewModel.MessageID.MSG07_03):		message = GetReserveInfo(model) + MSG07_03;				break;
+                case (ViewModel.MessageID.MSG07_04):		message = GetReserveInfo(model) + MSG07_04;				break;
+                case (ViewModel.MessageID.MSG07_05):		message = MSG07_05_1 + GetReserveInfo(model) + MSG07_05_2;				break;
+                case (ViewModel.MessageID.MSG07_06):		message = MSG07_06_1 + GetReserveInfo(model) + MSG07_06_2;				break;
+                case (ViewModel.MessageID.MSG07_07):		message = MSG07_07;				break;
+                case (ViewModel.MessageID.MSG07_08):		message = MSG07_08_1 + GetEventRelayString(model) + MSG07_08_2;				break;
+                case (ViewModel.MessageID.MSG07_09):		message = GetReserveInfo(model) + MSG07_09;				break;
+                case (ViewModel.MessageID.MSG07_11):		message = MSG07_11_1 + GetReserveInfo(model) + MSG07_11_2;				break;
+                case (ViewModel.MessageID.MSG07_13):		message = MSG07_13_1 + GetReserveInfo(model) + MSG07_13_2;				break;
+                case (ViewModel.MessageID.MSG07_14):		message = MSG07_14;				break;
+                case (ViewModel.MessageID.MSG07_15):		message = MSG07_15;				break;
+                case (ViewModel.MessageID.MSG07_16):		message = MSG07_16_1 + GetReserveInfo(model) + MSG07_16_2;				break;
+                case (ViewModel.MessageID.MSG07_17):		message = MSG07_17;				break;
                 
                 // 録画エラー系
-                case (ViewModel.MessageID.MSG179):		message = MSG08_01_1 + GetRecResultString(model) + MSG08_01_2;	break;
-                case (ViewModel.MessageID.MSG180):		message = MSG08_02;				break;
-                case (ViewModel.MessageID.MSG181):		message = MSG08_03_1 + GetRecResultString(model) + MSG08_03_2;	break;
-                case (ViewModel.MessageID.MSG182):		message = MSG08_04;				break;
-                case (ViewModel.MessageID.MSG183):		message = MSG08_05;				break;
-                case (ViewModel.MessageID.MSG184):		message = MSG08_06_1 + MSG08_06_2;				break;
-                case (ViewModel.MessageID.MSG185):		message = MSG08_07;				break;
-                case (ViewModel.MessageID.MSG186):		message = MSG08_08;				break;
-                case (ViewModel.MessageID.MSG187):		message = MSG08_09;				break;
-                case (ViewModel.MessageID.MSG189):		message = MSG08_11_1 + GetRecResultString(model) + MSG08_11_2;	break;
-                case (ViewModel.MessageID.MSG190):		message = MSG08_12_1 + GetRecResultString(model) + MSG08_12_2;	break;
-                case (ViewModel.MessageID.MSG191):		message = MSG08_13;				break;
-                case (ViewModel.MessageID.MSG192):		message = MSG08_14_1 + GetRecResultString(model) + MSG08_14_2;	break;
-                case (ViewModel.MessageID.MSG193):		message = MSG08_15;				break;
-                case (ViewModel.MessageID.MSG194):		message = MSG08_16;				break;
-                case (ViewModel.MessageID.MSG195):		message = MSG08_17;				break;
-                case (ViewModel.MessageID.MSG196):		message = GetRecModeString(model) + MSG08_18;		break;
-                case (ViewModel.MessageID.MSG197):		message = MSG08_19;				break;
-                case (ViewModel.MessageID.MSG199):		message = MSG08_21;				break;
-                case (ViewModel.MessageID.MSG200):		message = MSG08_22_1 + GetRecResultString(model) + MSG08_22_2; break;
-                case (ViewModel.MessageID.MSG201):		message = MSG08_23;				break;
-                case (ViewModel.MessageID.MSG203):		message = MSG08_25;				break;
-                case (ViewModel.MessageID.MSG202):		message = MSG08_24;				break;
-                case (ViewModel.MessageID.MSG204):		message = MSG08_26;				break;
-                case (ViewModel.MessageID.MSG205):		message = MSG08_27;				break;
-                case (ViewModel.MessageID.MSG206):		message = MSG08_28_1 + MSG08_28_2;	break;
-                case (ViewModel.MessageID.MSG207):		message = MSG08_29;				break;
-                case (ViewModel.MessageID.MSG208):		message = MSG08_30;				break;
-                case (ViewModel.MessageID.MSG209):		message = MSG08_31;				break;
-                case (ViewModel.MessageID.MSG210):		message = MSG08_32_1 + GetRecResultString(model) + MSG08_32_2;	break;
+                case (ViewModel.MessageID.MSG08_01):		message = MSG08_01_1 + GetRecResultString(model) + MSG08_01_2;	break;
+                case (ViewModel.MessageID.MSG08_02):		message = MSG08_02;				break;
+                case (ViewModel.MessageID.MSG08_03):		message = MSG08_03_1 + GetRecResultString(model) + MSG08_03_2;	break;
+                case (ViewModel.MessageID.MSG08_04):		message = MSG08_04;				break;
+                case (ViewModel.MessageID.MSG08_05):		message = MSG08_05;				break;
+                case (ViewModel.MessageID.MSG08_06):		message = MSG08_06_1 + MSG08_06_2;				break;
+                case (ViewModel.MessageID.MSG08_07):		message = MSG08_07;				break;
+                case (ViewModel.MessageID.MSG08_08):		message = MSG08_08;				break;
+                case (ViewModel.MessageID.MSG08_09):		message = MSG08_09;				break;
+                case (ViewModel.MessageID.MSG08_11):		message = MSG08_11_1 + GetRecResultString(model) + MSG08_11_2;	break;
+                case (ViewModel.MessageID.MSG08_12):		message = MSG08_12_1 + GetRecResultString(model) + MSG08_12_2;	break;
+                case (ViewModel.MessageID.MSG08_13):		message = MSG08_13;				break;
+                case (ViewModel.MessageID.MSG08_14):		message = MSG08_14_1 + GetRecResultString(model) + MSG08_14_2;	break;
+                case (ViewModel.MessageID.MSG08_15):		message = MSG08_15;				break;
+                case (ViewModel.MessageID.MSG08_16):		message = MSG08_16;				break;
+                case (ViewModel.MessageID.MSG08_17):		message = MSG08_17;				break;
+                case (ViewModel.MessageID.MSG08_18):		message = GetRecModeString(model) + MSG08_18;		break;
+                case (ViewModel.MessageID.MSG08_19):		message = MSG08_19;				break;
+                case (ViewModel.MessageID.MSG08_21):		message = MSG08_21;				break;
+                case (ViewModel.MessageID.MSG08_22):		message = MSG08_22_1 + GetRecResultString(model) + MSG08_22_2; break;
+                case (ViewModel.MessageID.MSG08_23):		message = MSG08_23;				break;
+                case (ViewModel.MessageID.MSG08_25):		message = MSG08_25;				break;
+                case (ViewModel.MessageID.MSG08_24):		message = MSG08_24;				break;
+                case (ViewModel.MessageID.MSG08_26):		message = MSG08_26;				break;
+                case (ViewModel.MessageID.MSG08_27):		message = MSG08_27;				break;
+                case (ViewModel.MessageID.MSG08_28):		message = MSG08_28_1 + MSG08_28_2;	break;
+                case (ViewModel.MessageID.MSG08_29):		message = MSG08_29;				break;
+                case (ViewModel.MessageID.MSG08_30):		message = MSG08_30;				break;
+                case (ViewModel.MessageID.MSG08_31):		message = MSG08_31;				break;
+                case (ViewModel.MessageID.MSG08_32):		message = MSG08_32_1 + GetRecResultString(model) + MSG08_32_2;	break;
 
                 // 録画 / 再生 / チャプター系
-                case (ViewModel.MessageID.MSG211):		message = MSG09_01;				break;
-                case (ViewModel.MessageID.MSG212):		message = MSG09_02;				break;
-                case (ViewModel.MessageID.MSG213):		message = MSG09_03;				break;
-                case (ViewModel.MessageID.MSG214):		message = MSG09_04;				break;
-                case (ViewModel.MessageID.MSG215):		message = MSG09_05;				break;
-                case (ViewModel.MessageID.MSG216):		message = MSG09_06;				break;
-                case (ViewModel.MessageID.MSG217):		message = MSG09_07;				break;
-                case (ViewModel.MessageID.MSG218):		message = MSG09_08;				break;
-                case (ViewModel.MessageID.MSG219):		message = MSG09_09;				break;
-                case (ViewModel.MessageID.MSG220):		message = MSG09_10;				break;
-                case (ViewModel.MessageID.MSG221):		message = MSG09_11;				break;
-                case (ViewModel.MessageID.MSG222):		message = MSG09_12;				break;
-                case (ViewModel.MessageID.MSG223):		message = MSG09_13;				break;
-                case (ViewModel.MessageID.MSG224):		message = MSG09_15;				break;
-                case (ViewModel.MessageID.MSG225):		message = MSG09_16;				break;
-                case (ViewModel.MessageID.MSG226):		message = MSG09_17;				break;
-                case (ViewModel.MessageID.MSG227):		message = MSG09_18;				break;
-                case (ViewModel.MessageID.MSG228):		message = MSG09_20;				break;
-                case (ViewModel.MessageID.MSG229):		message = MSG09_21;				break;
-                case (ViewModel.MessageID.MSG230):		message = MSG09_22;				break;
-                case (ViewModel.MessageID.MSG231):		message = MSG09_23;				break;
-                case (ViewModel.MessageID.MSG232):		message = MSG09_25;				break;
-                case (ViewModel.MessageID.MSG233):		message = MSG09_26;				break;
-                case (ViewModel.MessageID.MSG234):		message = MSG09_27;				break;
-                case (ViewModel.MessageID.MSG235):		message = MSG09_28;				break;
-                case (ViewModel.MessageID.MSG236):		message = MSG09_29;				break;
-                case (ViewModel.MessageID.MSG237):		message = MSG09_30;				break;
-                case (ViewModel.MessageID.MSG238):		message = MSG09_31;				break;
-                case (ViewModel.MessageID.MSG239):		message = MSG09_32;				break;
-                case (ViewModel.MessageID.MSG240):		message = MSG09_33;				break;
-                case (ViewModel.MessageID.MSG241):		message = MSG09_34;				break;
-                case (ViewModel.MessageID.MSG242):		message = MSG09_35;				break;
-                case (ViewModel.MessageID.MSG243):		message = MSG09_36;				break;
-                case (ViewModel.MessageID.MSG244):		message = MSG09_37;				break;
-                case (ViewModel.MessageID.MSG245):		message = MSG09_38;				break;
-                case (ViewModel.MessageID.MSG246):		message = MSG09_39;				break;
-                case (ViewModel.MessageID.MSG247):		message = MSG09_40;				break;
+                case (ViewModel.MessageID.MSG09_01):		message = MSG09_01;				break;
+                case (ViewModel.MessageID.MSG09_02):		message = MSG09_02;				break;
+                case (ViewModel.MessageID.MSG09_03):		message = MSG09_03;				break;
+                case (ViewModel.MessageID.MSG09_04):		message = MSG09_04;				break;
+                case (ViewModel.MessageID.MSG09_05):		message = MSG09_05;				break;
+                case (ViewModel.MessageID.MSG09_06):		message = MSG09_06;				break;
+                case (ViewModel.MessageID.MSG09_07):		message = MSG09_07;				break;
+                case (ViewModel.MessageID.MSG09_08):		message = MSG09_08;				break;
+                case (ViewModel.MessageID.MSG09_09):		message = MSG09_09;				break;
+                case (ViewModel.MessageID.MSG09_10):		message = MSG09_10;				break;
+                case (ViewModel.MessageID.MSG09_11):		message = MSG09_11;				break;
+                case (ViewModel.MessageID.MSG09_12):		message = MSG09_12;				break;
+                case (ViewModel.MessageID.MSG09_13):		message = MSG09_13;				break;
+                case (ViewModel.MessageID.MSG09_15):		message = MSG09_15;				break;
+                case (ViewModel.MessageID.MSG09_16):		message = MSG09_16;				break;
+                case (ViewModel.MessageID.MSG09_17):		message = MSG09_17;				break;
+                case (ViewModel.MessageID.MSG09_18):		message = MSG09_18;				break;
+                case (ViewModel.MessageID.MSG09_20):		message = MSG09_20;				break;
+                case (ViewModel.MessageID.MSG09_21):		message = MSG09_21;				break;
+                case (ViewModel.MessageID.MSG09_22):		message = MSG09_22;				break;
+                case (ViewModel.MessageID.MSG09_23):		message = MSG09_23;				break;
+                case (ViewModel.MessageID.MSG09_25):		message = MSG09_25;				break;
+                case (ViewModel.MessageID.MSG09_26):		message = MSG09_26;				break;
+                case (ViewModel.MessageID.MSG09_27):		message = MSG09_27;				break;
+                case (ViewModel.MessageID.MSG09_28):		message = MSG09_28;				break;
+                case (ViewModel.MessageID.MSG09_29):		message = MSG09_29;				break;
+                case (ViewModel.MessageID.MSG09_30):		message = MSG09_30;				break;
+                case (ViewModel.MessageID.MSG09_31):		message = MSG09_31;				break;
+                case (ViewModel.MessageID.MSG09_32):		message = MSG09_32;				break;
+                case (ViewModel.MessageID.MSG09_33):		message = MSG09_33;				break;
+                case (ViewModel.MessageID.MSG09_34):		message = MSG09_34;				break;
+                case (ViewModel.MessageID.MSG09_35):		message = MSG09_35;				break;
+                case (ViewModel.MessageID.MSG09_36):		message = MSG09_36;				break;
+                case (ViewModel.MessageID.MSG09_37):		message = MSG09_37;				break;
+                case (ViewModel.MessageID.MSG09_38):		message = MSG09_38;				break;
+                case (ViewModel.MessageID.MSG09_39):		message = MSG09_39;				break;
+                case (ViewModel.MessageID.MSG09_40):		message = MSG09_40;				break;
 
                 // 番組情報 / おまかせ系
-                case (ViewModel.MessageID.MSG248):		message = MSG10_01;				break;
-                case (ViewModel.MessageID.MSG249):		message = MSG10_02;				break;
-                case (ViewModel.MessageID.MSG250):		message = MSG10_03;				break;
-                case (ViewModel.MessageID.MSG251):		message = MSG10_04;				break;
-                case (ViewModel.MessageID.MSG252):		message = MSG10_05;				break;
-                case (ViewModel.MessageID.MSG253):		message = MSG10_06;				break;
-                case (ViewModel.MessageID.MSG254):		message = MSG10_07;				break;
-                case (ViewModel.MessageID.MSG255):		message = MSG10_08;				break;
-                case (ViewModel.MessageID.MSG256):		message = MSG10_09;				break;
-                case (ViewModel.MessageID.MSG257):		message = MSG10_10;				break;
-                case (ViewModel.MessageID.MSG258):		message = MSG10_11;				break;
-                case (ViewModel.MessageID.MSG259):		message = MSG10_12;				break;
-                case (ViewModel.MessageID.MSG261):		message = MSG10_14;				break;
-                case (ViewModel.MessageID.MSG262):		message = MSG10_15;				break;
-                case (ViewModel.MessageID.MSG263):		message = MSG10_16;				break;
-                case (ViewModel.MessageID.MSG264):		message = MSG10_17;				break;
-                case (ViewModel.MessageID.MSG265):		message = MSG10_18;				break;
-                case (ViewModel.MessageID.MSG266):		message = MSG10_19;				break;
-                case (ViewModel.MessageID.MSG267):		message = GetReserveInfo(model) + MSG10_20;		break;
-                case (ViewModel.MessageID.MSG268):		message = GetReserveInfo(model) + MSG10_21;		break;
-                case (ViewModel.MessageID.MSG269):		message = MSG10_22;				break;
-                case (ViewModel.MessageID.MSG270):		message = MSG10_23;				break;
-                case (ViewModel.MessageID.MSG271):		message = MSG10_24;				break;
-                case (ViewModel.MessageID.MSG272):		message = MSG10_25;				break;
-                case (ViewModel.MessageID.MSG273):		message = MSG10_27;				break;
-                case (ViewModel.MessageID.MSG274):		message = MSG10_28;				break;
-                case (ViewModel.MessageID.MSG275):		message = MSG10_29;				break;
-                case (ViewModel.MessageID.MSG276):		message = MSG10_32;				break;
-                case (ViewModel.MessageID.MSG277):		message = MSG10_33;				break;
-                case (ViewModel.MessageID.MSG278):		message = MSG10_34;				break;
-                case (ViewModel.MessageID.MSG279):		message = MSG10_35;				break;
-                case (ViewModel.MessageID.MSG280):		message = MSG10_36;				break;
-                case (ViewModel.MessageID.MSG281):		message = MSG10_37;				break;
-                case (ViewModel.MessageID.MSG282):		message = GetReserveInfo(model) + MSG10_44;				break;
+                case (ViewModel.MessageID.MSG10_01):		message = MSG10_01;				break;
+                case (ViewModel.MessageID.MSG10_02):		message = MSG10_02;				break;
+                case (ViewModel.MessageID.MSG10_03):		message = MSG10_03;				break;
+                case (ViewModel.MessageID.MSG10_04):		message = MSG10_04;				break;
+                case (ViewModel.MessageID.MSG10_05):		message = MSG10_05;				break;
+                case (ViewModel.MessageID.MSG10_06):		message = MSG10_06;				break;
+                case (ViewModel.MessageID.MSG10_07):		message = MSG10_07;				break;
+                case (ViewModel.MessageID.MSG10_08):		message = MSG10_08;				break;
+                case (ViewModel.MessageID.MSG10_09):		message = MSG10_09;				break;
+                case (ViewModel.MessageID.MSG10_10):		message = MSG10_10;				break;
+                case (ViewModel.MessageID.MSG10_11):		message = MSG10_11;				break;
+                case (ViewModel.MessageID.MSG10_12):		message = MSG10_12;				break;
+                case (ViewModel.MessageID.MSG10_14):		message = MSG10_14;				break;
+                case (ViewModel.MessageID.MSG10_15):		message = MSG10_15;				break;
+                case (ViewModel.MessageID.MSG10_16):		message = MSG10_16;				break;
+                case (ViewModel.MessageID.MSG10_17):		message = MSG10_17;				break;
+                case (ViewModel.MessageID.MSG10_18):		message = MSG10_18;				break;
+                case (ViewModel.MessageID.MSG10_19):		message = MSG10_19;				break;
+                case (ViewModel.MessageID.MSG10_20):		message = GetReserveInfo(model) + MSG10_20;		break;
+                case (ViewModel.MessageID.MSG10_21):		message = GetReserveInfo(model) + MSG10_21;		break;
+                case (ViewModel.MessageID.MSG10_22):		message = MSG10_22;				break;
+                case (ViewModel.MessageID.MSG10_23):		message = MSG10_23;				break;
+                case (ViewModel.MessageID.MSG10_24):		message = MSG10_24;				break;
+                case (ViewModel.MessageID.MSG10_25):		message = MSG10_25;				break;
+                case (ViewModel.MessageID.MSG10_27):		message = MSG10_27;				break;
+                case (ViewModel.MessageID.MSG10_28):		message = MSG10_28;				break;
+                case (ViewModel.MessageID.MSG10_29):		message = MSG10_29;				break;
+                case (ViewModel.MessageID.MSG10_32):		message = MSG10_32;				break;
+                case (ViewModel.MessageID.MSG10_33):		message = MSG10_33;				break;
+                case (ViewModel.MessageID.MSG10_34):		message = MSG10_34;				break;
+                case (ViewModel.MessageID.MSG10_35):		message = MSG10_35;				break;
+                case (ViewModel.MessageID.MSG10_36):		message = MSG10_36;				break;
+                case (ViewModel.MessageID.MSG10_37):		message = MSG10_37;				break;
+                case (ViewModel.MessageID.MSG10_44):		message = GetReserveInfo(model) + MSG10_44;				break;
 
                 // 予約一覧 / おまかせ系
-                case (ViewModel.MessageID.MSG283):		message = MSG11_01;				break;
-                case (ViewModel.MessageID.MSG284):		message = MSG11_02;				break;
-                case (ViewModel.MessageID.MSG285):		message = MSG11_03;				break;
-                case (ViewModel.MessageID.MSG286):		message = MSG11_04;				break;
-                case (ViewModel.MessageID.MSG287):		message = MSG11_05;				break;
-                case (ViewModel.MessageID.MSG288):		message = MSG11_06;				break;
-                case (ViewModel.MessageID.MSG289):		message = MSG11_07;				break;
-                case (ViewModel.MessageID.MSG290):		message = MSG11_08;				break;
-                case (ViewModel.MessageID.MSG291):		message = MSG11_09;				break;
-                case (ViewModel.MessageID.MSG292):		message = MSG11_10;				break;
+                case (ViewModel.MessageID.MSG11_01):		message = MSG11_01;				break;
+                case (ViewModel.MessageID.MSG11_02):		message = MSG11_02;				break;
+                case (ViewModel.MessageID.MSG11_03):		message = MSG11_03;				break;
+                case (ViewModel.MessageID.MSG11_04):		message = MSG11_04;				break;
+                case (ViewModel.MessageID.MSG11_05):		message = MSG11_05;				break;
+                case (ViewModel.MessageID.MSG11_06):		message = MSG11_06;				break;
+                case (ViewModel.MessageID.MSG11_07):		message = MSG11_07;				break;
+                case (ViewModel.MessageID.MSG11_08):		message = MSG11_08;				break;
+                case (ViewModel.MessageID.MSG11_09):		message = MSG11_09;				break;
+                case (ViewModel.MessageID.MSG11_10):		message = MSG11_10;				break;
 
-                case (ViewModel.MessageID.MSG293):		message = MSG11_11;				break;
-                case (ViewModel.MessageID.MSG294):		message = MSG11_12;				break;
-                case (ViewModel.MessageID.MSG295):		message = MSG11_13;				break;
-                case (ViewModel.MessageID.MSG296):		message = MSG11_14;				break;
-                case (ViewModel.MessageID.MSG297):		message = MSG11_15;				break;
-                case (ViewModel.MessageID.MSG298):		message = MSG11_16;				break;
-                case (ViewModel.MessageID.MSG299):		message = MSG11_17;				break;
-                case (ViewModel.MessageID.MSG300):		message = MSG11_18;				break;
-                case (ViewModel.MessageID.MSG301):		message = MSG11_19;				break;
-                case (ViewModel.MessageID.MSG302):		message = MSG11_20;				break;
-                case (ViewModel.MessageID.MSG303):		message = MSG11_21;				break;
-                case (ViewModel.MessageID.MSG304):		message = MSG11_22;				break;
-                case (ViewModel.MessageID.MSG305):		message = MSG11_23;				break;
-                case (ViewModel.MessageID.MSG306):		message = MSG11_24;				break;
+                case (ViewModel.MessageID.MSG11_11):		message = MSG11_11;				break;
+                case (ViewModel.MessageID.MSG11_12):		message = MSG11_12;				break;
+                case (ViewModel.MessageID.MSG11_13):		message = MSG11_13;				break;
+                case (ViewModel.MessageID.MSG11_14):		message = MSG11_14;				break;
+                case (ViewModel.MessageID.MSG11_15):		message = MSG11_15;				break;
+                case (ViewModel.MessageID.MSG11_16):		message = MSG11_16;				break;
+                case (ViewModel.MessageID.MSG11_17):		message = MSG11_17;				break;
+                case (ViewModel.MessageID.MSG11_18):		message = MSG11_18;				break;
+                case (ViewModel.MessageID.MSG11_19):		message = MSG11_19;				break;
+                case (ViewModel.MessageID.MSG11_20):		message = MSG11_20;				break;
+                case (ViewModel.MessageID.MSG11_21):		message = MSG11_21;				break;
+                case (ViewModel.MessageID.MSG11_22):		message = MSG11_22;				break;
+                case (ViewModel.MessageID.MSG11_23):		message = MSG11_23;				break;
+                case (ViewModel.MessageID.MSG11_24):		message = MSG11_24;				break;
 
-                case (ViewModel.MessageID.MSG307):		message = MSG11_27;				break;
-                case (ViewModel.MessageID.MSG308):		message = MSG11_28;				break;
-                case (ViewModel.MessageID.MSG309):		message = MSG11_29;				break;
-                case (ViewModel.MessageID.MSG310):		message = MSG11_30;				break;
-                case (ViewModel.MessageID.MSG311):		message = MSG11_31;				break;
+                case (ViewModel.MessageID.MSG11_27):		message = MSG11_27;				break;
+                case (ViewModel.MessageID.MSG11_28):		message = MSG11_28;				break;
+                case (ViewModel.MessageID.MSG11_29):		message = MSG11_29;				break;
+                case (ViewModel.MessageID.MSG11_30):		message = MSG11_30;				break;
+                case (ViewModel.MessageID.MSG11_31):		message = MSG11_31;				break;
 
                 // 書き出し系
-                case (ViewModel.MessageID.MSG312):		message = MSG12_43;				break;
+                case (ViewModel.MessageID.MSG12_43):		message = MSG12_43;				break;
 
                 // その他
-                case (ViewModel.MessageID.MSG313):		message = MSG13_04;				break;
-                case (ViewModel.MessageID.MSG314):		message = MSG13_06;				break;
-                case (ViewModel.MessageID.MSG315):		message = MSG13_23;				break;
-                case (ViewModel.MessageID.MSG316):		message = MSG13_45;				break;
+                case (ViewModel.MessageID.MSG13_04):		message = MSG13_04;				break;
+                case (ViewModel.MessageID.MSG13_06):		message = MSG13_06;				break;
+                case (ViewModel.MessageID.MSG13_23):		message = MSG13_23;				break;
+                case (ViewModel.MessageID.MSG13_45):		message = MSG13_45;				break;
 
-                case (ViewModel.MessageID.MSG317):		message = MSG13_60;				break;
-				case (ViewModel.MessageID.MSG318):		message = MSG13_61;				break;
+                case (ViewModel.MessageID.MSG13_60):		message = MSG13_60;				break;
+				case (ViewModel.MessageID.MSG13_61):		message = MSG13_61;				break;
 				// 設定系											
-				case (ViewModel.MessageID.MSG319):		message = MSG14_06;             break;
+				case (ViewModel.MessageID.MSG14_06):		message = MSG14_06;             break;
 
 				// コラボレーション機能                            
-				case (ViewModel.MessageID.MSG320):		message = MSG16_03;              break;
-                case (ViewModel.MessageID.MSG321):		message = MSG16_04;              break;
-                case (ViewModel.MessageID.MSG322):		message = MSG16_05;              break;
+				case (ViewModel.MessageID.MSG16_03):		message = MSG16_03;              break;
+                case (ViewModel.MessageID.MSG16_04):		message = MSG16_04;              break;
+                case (ViewModel.MessageID.MSG16_05):		message = MSG16_05;              break;
 
-                case (ViewModel.MessageID.MSG323):		message = MSG16_07;              break;
-                case (ViewModel.MessageID.MSG324):		message = MSG16_08;              break;
-                case (ViewModel.MessageID.MSG325):		message = MSG16_09;              break;
-                case (ViewModel.MessageID.MSG326):		message = MSG16_11;				 break;
+                case (ViewModel.MessageID.MSG16_07):		message = MSG16_07;              break;
+                case (ViewModel.MessageID.MSG16_08):		message = MSG16_08;              break;
+                case (ViewModel.MessageID.MSG16_09):		message = MSG16_09;              break;
+                case (ViewModel.MessageID.MSG16_11):		message = MSG16_11;				 break;
 
-				case (ViewModel.MessageID.MSG327):		message = MSG16_14;				 break;
+				case (ViewModel.MessageID.MSG16_14):		message = MSG16_14;				 break;
+
+				case (ViewModel.MessageID.MSG01_46):	message = MSG01_46;				 break;
+				case (ViewModel.MessageID.MSG01_86):	message = MSG01_86;				 break;
+				case (ViewModel.MessageID.MSG01_87):	message = MSG01_87;				 break;
+				case (ViewModel.MessageID.MSG02_39):	message = MSG02_39;				 break;
+				case (ViewModel.MessageID.MSG03_69):	message = MSG03_69;				 break;
+				case (ViewModel.MessageID.MSG07_19):	message = MSG07_19;				 break;
 
 				default: break;
             }
@@ -1527,16 +1536,16 @@ namespace Ixtevik.DTV_X.View.Dialog
 			switch (model.RecordMode)
 			{
 				// Mp4モードのない機能なのでPS関連のみ考慮
-				case (Types.RecordMode.HX):
+				case (Types.RecordMode.AVC_H):
 					resultString = MSG_RECMODE_HX;
 					break;
-				case (Types.RecordMode.HS):
+				case (Types.RecordMode.AVC_M):
 					resultString = MSG_RECMODE_HS;
 					break;
-				case (Types.RecordMode.HL):
+				case (Types.RecordMode.AVC_L):
 					resultString = MSG_RECMODE_HL;
 					break;
-				case (Types.RecordMode.HE):
+				case (Types.RecordMode.AVC_LL):
 					resultString = MSG_RECMODE_HE;
 					break;
 				default:
@@ -1789,15 +1798,15 @@ namespace Ixtevik.DTV_X.View.Dialog
 
             switch (model.DialogType)
             {
-                case (DialogType.OKCancel):
-                case (DialogType.OKCancelEnter):
-                case (DialogType.ReserveWait):
-				case (DialogType.PlayResume):
+                case (DialogType.YesNo):
+                case (DialogType.YesNo_Modal):
+                case (DialogType.YesNo_Text):
+				case (DialogType.YesNo_Pass):
                 {
 
                     bool resultBool = false;
 
-                    if (model.DefaultButton == ViewModel.DefaultButton.OK)
+                    if (model.DefaultButton == ViewModel.DefaultButton.Yes)
                     {
                         resultBool = true;
                     }
@@ -1838,7 +1847,7 @@ namespace Ixtevik.DTV_X.View.Dialog
             DialogSize result = DialogSize.Large;
             if (mainWindow != null)
             {
-                if ((mainWindow.ApplicationMode == ViewModel.ApplicationMode.WindowVideo) || (mainWindow.IsShowMoveWindow == true))
+                if ((mainWindow.ApplicationMode == ViewModel.ApplicationMode.MainApplicationMode) || (mainWindow.IsShowMoveWindow == true))
                 {
                     if ((Application.Current.MainWindow as BaseViewer).ViewerType == App.ViewerType.MouseViewer ||
                         mainWindow.IsShowMoveWindow == true)
@@ -1864,7 +1873,7 @@ namespace Ixtevik.DTV_X.View.Dialog
                     }
 
                 }
-                else if (mainWindow.ApplicationMode == ViewModel.ApplicationMode.FullScreen)
+                else if (mainWindow.ApplicationMode == ViewModel.ApplicationMode.MainApplicationMode)
                 {
                     result = DialogSize.Small;
                 }
@@ -2098,12 +2107,10 @@ namespace Ixtevik.DTV_X.View.Dialog
             bool isModal = false;
             switch (dialogType)
             {
-                case DialogType.Normal:
-                case DialogType.OKCancelEnter:
-                case DialogType.ReservePpv:
-                case DialogType.ReserveWait:
-                case DialogType.ProgressNormal:
-                case DialogType.ReservePpvWait:
+                case DialogType.Yes_Modal:
+                case DialogType.YesNo_Modal:
+                case DialogType.Close_Modal:
+                case DialogType.Cancel_Progress:
                     {
                         isModal = true;
                         break;

@@ -8,7 +8,6 @@ using Ixtevik.DTV_X.ViewModel;
 
 using Ixtevik.Common.Win32API;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
-using Ixtevik.DTV_X.Model.Loader;
 using Ixtevik.Tracer;
 using System.ComponentModel;
 
@@ -61,10 +60,10 @@ namespace Ixtevik.DTV_X.View.Dialog
                 if (dialogViewModel.IsShowDialog)
                 {
                     WindowShowCloseDelegate d = ShowNoModalDialog;
-                    // FolderInfo dialogs are shown synchronously, directly when already on the UI
+                    // None_Invoke dialogs are shown synchronously, directly when already on the UI
                     // thread, so the window exists before the notifier continues. Other types are
                     // queued so the caller is not blocked.
-                    if (dialogViewModel.DialogType == DialogType.FolderInfo)
+                    if (dialogViewModel.DialogType == DialogType.None_Invoke)
                     {
                         if (this.CheckAccess())
                         {

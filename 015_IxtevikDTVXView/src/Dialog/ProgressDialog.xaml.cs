@@ -6,7 +6,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Ixtevik.DTV_X.ViewModel;
 using Ixtevik.Tracer;
-using Ixtevik.DTV_X.View.UTAPIControl;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
 
 namespace Ixtevik.DTV_X.View.Dialog
@@ -292,7 +291,7 @@ namespace Ixtevik.DTV_X.View.Dialog
             if ( dialogViewModel.AbortProgressDelegateProperty != null )
             {
                 res = dialogViewModel.AbortProgressDelegateProperty(false);
-                if ( res == (int)StatusMessageData.Info.UTAPI_CANCEL ) { return; }
+                if ( res == Model.ErrorCode.ERR_OPERATION_CANCEL ) { return; }
             }
 
             if ( this.closeTiemr != null )
