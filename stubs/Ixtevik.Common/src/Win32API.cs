@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 
 namespace Ixtevik.Common.Win32API
 {
-    public static class Win32API
+    public static partial class Win32API
     {
         /// <summary>The calling thread's last Win32 error, as set by the last P/Invoke that asked for it.</summary>
         public static uint GetLastError()
