@@ -51,10 +51,10 @@ public class SearchTests
         return found.Select(c => c.EventName).OrderBy(t => t).ToArray();
     }
 
-    static CommonSearchCondition Condition(string keywords, byte genre = 255, CommonSearchCondition.TimeZone time = CommonSearchCondition.TimeZone.All)
+    static CommonSearchCondition Condition(string keywords, byte genre = 255, CommonSearchCondition.TimeZone time = CommonSearchCondition.TimeZone.All, byte subGenre = 255)
     {
         // as the search window splits its free word
-        return new CommonSearchCondition { KeyWords = keywords.Split(' ', '　').ToList(), Genre = new Genre(genre, 255), Timezone = time };
+        return new CommonSearchCondition { KeyWords = keywords.Split(' ', '　').ToList(), Genre = new Genre(genre, subGenre), Timezone = time };
     }
 
     [Fact]
@@ -67,6 +67,7 @@ public class SearchTests
 
             Assert.Equal(new[] { "Drama", "Morning Drama" }, Found(search, Condition("DRAMA")));
             Assert.Equal(new[] { "Science" }, Found(search, Condition("", 5)));
+            Assert.Equal(new[] { "Morning Drama" }, Found(search, Condition("", 6, subGenre: 1)));
             Assert.Equal(new[] { "Morning Drama" }, Found(search, Condition("", 255, CommonSearchCondition.TimeZone.Morning)));
         });
     }

@@ -68,6 +68,12 @@ namespace Ixtevik.DigitalTV.Stub
                 {
                     continue;
                 }
+                else if (condition.SearchKey == SearchKey.Genre && condition.Value is byte[] && ((byte[])condition.Value).Length == 2)
+                {
+                    // A genre with its subgenre: both codes, as a pair
+                    byte[] pair = (byte[])condition.Value;
+                    value = Equals(field(item, SearchKey.Genre), pair[0]) && Equals(field(item, SearchKey.Subgenre), pair[1]);
+                }
                 else
                 {
                     value = Test(field(item, condition.SearchKey), condition);
