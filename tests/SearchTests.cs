@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
@@ -98,5 +100,38 @@ public class SearchTests
             Assert.Empty(found);
             Assert.Equal((int)ResultCode.InvalidParameter, search.GetSearchCount(null, out count));
         });
+    }
+
+    [Fact]
+    public void ARecordingSearchPicksTheRecordingsOnKeywordAndWatchedState()
+    {
+        string drive = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(drive);
+        try
+        {
+            using (var session = new ModelSession(extra: "<Partition Path='" + drive + "'><Content Title='Evening News' /><Content Title='Drama' /></Partition>"))
+            {
+                session.WaitFor(AppEvent.InitializeComplete);
+                var search = new ContentsListViewModel(null).SearchContentsListViewModel;
+                Func<CommonSearchCondition, string[]> found = condition =>
+                {
+                    List<ContentMetadata> list;
+                    Assert.Equal(0, search.GetSearchResult(condition, out list));
+                    return list.Select(c => c.RecordTitle).OrderBy(t => t).ToArray();
+                };
+
+                Assert.Equal(new[] { "Evening News" }, found(Condition("news")));
+                List<ContentMetadata> all;
+                search.GetSearchResult(Condition(""), out all);
+                Assert.Equal(PixResult.EDTV_SUCCESS, all.Single(c => c.RecordTitle == "Drama").SetFileWatchedFlag(true));
+                var unwatched = Condition("");
+                unwatched.IsWatchingtype = CommonSearchCondition.IsWatchingType.BeforeWatch;
+                Assert.Equal(new[] { "Evening News" }, found(unwatched));
+            }
+        }
+        finally
+        {
+            Directory.Delete(drive, true);
+        }
     }
 }
