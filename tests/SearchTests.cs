@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Ixtevik.DigitalTV;
 using Ixtevik.DigitalTV.Type;
@@ -51,10 +53,10 @@ public class SearchTests
         return found.Select(c => c.EventName).OrderBy(t => t).ToArray();
     }
 
-    static CommonSearchCondition Condition(string keywords, byte genre = 255, CommonSearchCondition.TimeZone time = CommonSearchCondition.TimeZone.All)
+    static CommonSearchCondition Condition(string keywords, byte genre = 255, CommonSearchCondition.TimeZone time = CommonSearchCondition.TimeZone.All, byte subGenre = 255)
     {
         // as the search window splits its free word
-        return new CommonSearchCondition { KeyWords = keywords.Split(' ', '　').ToList(), Genre = new Genre(genre, 255), Timezone = time };
+        return new CommonSearchCondition { KeyWords = keywords.Split(' ', '　').ToList(), Genre = new Genre(genre, subGenre), Timezone = time };
     }
 
     [Fact]
@@ -67,6 +69,7 @@ public class SearchTests
 
             Assert.Equal(new[] { "Drama", "Morning Drama" }, Found(search, Condition("DRAMA")));
             Assert.Equal(new[] { "Science" }, Found(search, Condition("", 5)));
+            Assert.Equal(new[] { "Morning Drama" }, Found(search, Condition("", 6, subGenre: 1)));
             Assert.Equal(new[] { "Morning Drama" }, Found(search, Condition("", 255, CommonSearchCondition.TimeZone.Morning)));
         });
     }
@@ -97,5 +100,38 @@ public class SearchTests
             Assert.Empty(found);
             Assert.Equal((int)ResultCode.InvalidParameter, search.GetSearchCount(null, out count));
         });
+    }
+
+    [Fact]
+    public void ARecordingSearchPicksTheRecordingsOnKeywordAndWatchedState()
+    {
+        string drive = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(drive);
+        try
+        {
+            using (var session = new ModelSession(extra: "<Partition Path='" + drive + "'><Content Title='Evening News' /><Content Title='Drama' /></Partition>"))
+            {
+                session.WaitFor(AppEvent.InitializeComplete);
+                var search = new ContentsListViewModel(null).SearchContentsListViewModel;
+                Func<CommonSearchCondition, string[]> found = condition =>
+                {
+                    List<ContentMetadata> list;
+                    Assert.Equal(0, search.GetSearchResult(condition, out list));
+                    return list.Select(c => c.RecordTitle).OrderBy(t => t).ToArray();
+                };
+
+                Assert.Equal(new[] { "Evening News" }, found(Condition("news")));
+                List<ContentMetadata> all;
+                search.GetSearchResult(Condition(""), out all);
+                Assert.Equal(PixResult.EDTV_SUCCESS, all.Single(c => c.RecordTitle == "Drama").SetFileWatchedFlag(true));
+                var unwatched = Condition("");
+                unwatched.IsWatchingtype = CommonSearchCondition.IsWatchingType.BeforeWatch;
+                Assert.Equal(new[] { "Evening News" }, found(unwatched));
+            }
+        }
+        finally
+        {
+            Directory.Delete(drive, true);
+        }
     }
 }
