@@ -300,10 +300,10 @@ namespace Ixtevik.DTV_X.ViewModel
                 return AppConst.kProcFailed;
             }
 
-            // Returns only after the worker reports alive. A StopTask that follows at once then
-            // finds a running task and does not return INVALID_STATUS. This loop has no time
-            // limit.
-            while (this.IsTaskRuning() == false)
+            // Returns only after the worker reports alive, or has already ended (a job that ends
+            // at once, e.g. for a condition whose search is gone). A StopTask that follows at once
+            // then finds a running task and does not return INVALID_STATUS.
+            while (this.IsTaskRuning() == false && this.m_thread.WaitOne(0) == false)
             {
                 Thread.Sleep(1);
             }

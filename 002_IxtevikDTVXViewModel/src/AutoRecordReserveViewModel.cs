@@ -179,7 +179,8 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
-        /// 条件のタスクをこのプロセスで始める。終わるまで AutoRecordReserveTasks に入る。
+        /// 条件のタスクを始める。予約の削除はこのプロセスで、登録・更新はこのプロセス (ADTV) と
+        /// おまかせ予約実行アプリケーション (スレーブ、ADTV 以外) の対で行う。終わるまで AutoRecordReserveTasks に入る。
         /// 同じ条件のタスクが実行中なら始めない。
         /// </summary>
         public int StartAutoRecordReserveTask(ReserveTaskType taskType, int conditionId)
@@ -188,7 +189,17 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 return RESULT_TASK_RUNNING;
             }
-            return StartTask(new AutoRecordReserveTaskCore(taskType, conditionId, TaskExecutionMode.Internal), null);
+            if (taskType == ReserveTaskType.DeleteReservation)
+            {
+                return StartTask(new AutoRecordReserveTaskCore(taskType, conditionId, TaskExecutionMode.Internal), null);
+            }
+            int result = PixResult.EDTV_SUCCESS;
+            foreach (TaskExecutionMode mode in new[] { TaskExecutionMode.External, TaskExecutionMode.Internal })
+            {
+                int started = StartTask(new AutoRecordReserveTaskCore(taskType, conditionId, mode), null);
+                result = PixResult.IsSuccess(result) ? started : result;
+            }
+            return result;
         }
 
         #region おまかせ録画の自動削除
