@@ -1392,7 +1392,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
                     case 2:
                         m_listingDataView.SortDescriptions.Clear();
                         m_listingDataView.SortDescriptions.Add(
-                            new SortDescription("RecordTitleForSort", ListSortDirection.Ascending));
+                            new SortDescription("RecordTitle", ListSortDirection.Ascending));
                         m_listingDataView.SortDescriptions.Add(
                             new SortDescription("RecordStartTime", ListSortDirection.Ascending));
                         m_listingDataView.SortDescriptions.Add(
@@ -1401,7 +1401,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
                     case 3:
                         m_listingDataView.SortDescriptions.Clear();
                         m_listingDataView.SortDescriptions.Add(
-                            new SortDescription("RecordTitleForSort", ListSortDirection.Descending));
+                            new SortDescription("RecordTitle", ListSortDirection.Descending));
                         m_listingDataView.SortDescriptions.Add(
                             new SortDescription("RecordStartTime", ListSortDirection.Descending));
                         m_listingDataView.SortDescriptions.Add(

@@ -593,7 +593,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                         m_listingDataView.SortDescriptions.Add(
                             new SortDescription
                             {
-                                PropertyName = "EventNameForSort",
+                                PropertyName = "EventName",
                                 Direction = ListSortDirection.Ascending,
                             });
 
@@ -617,7 +617,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                         m_listingDataView.SortDescriptions.Add(
                             new SortDescription
                             {
-                                PropertyName = "EventNameForSort",
+                                PropertyName = "EventName",
                                 Direction = ListSortDirection.Descending,
                             });
 

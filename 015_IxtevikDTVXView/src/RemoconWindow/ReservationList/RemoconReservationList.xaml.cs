@@ -801,13 +801,13 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
                         break;
                     case 2:  // 番組名あいうえお順
                         m_listingDataView.SortDescriptions.Clear();
-                        m_listingDataView.SortDescriptions.Add(new SortDescription("ReserveTitleForSort", ListSortDirection.Ascending));
+                        m_listingDataView.SortDescriptions.Add(new SortDescription("ReserveTitle", ListSortDirection.Ascending));
                         m_listingDataView.SortDescriptions.Add(new SortDescription("ReserveStartTime", ListSortDirection.Ascending));
                         m_listingDataView.SortDescriptions.Add(new SortDescription("ReserveDuration", ListSortDirection.Ascending));
                         break;
                     case 3:  // 番組名逆順
                         m_listingDataView.SortDescriptions.Clear();
-                        m_listingDataView.SortDescriptions.Add(new SortDescription("ReserveTitleForSort", ListSortDirection.Descending));
+                        m_listingDataView.SortDescriptions.Add(new SortDescription("ReserveTitle", ListSortDirection.Descending));
                         m_listingDataView.SortDescriptions.Add(new SortDescription("ReserveStartTime", ListSortDirection.Descending));
                         m_listingDataView.SortDescriptions.Add(new SortDescription("ReserveDuration", ListSortDirection.Descending));
                         break;
