@@ -716,6 +716,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (!m_inhibitNotifyContentListChanged)
             {
                 OnPropertyChanged("ContentMetadatas");
+                OnPropertyChanged(nameof(AllRecordContentsCount));
             }
         }
     }
