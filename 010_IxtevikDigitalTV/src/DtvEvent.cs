@@ -65,7 +65,7 @@ namespace Ixtevik.DigitalTV
         START_UP_FOR_RESERVATION,
         /// <summary>Play reached the end of the content (deviceId, contentId)</summary>
         END_OF_STREAM,
-        /// <summary>Play rate changed (deviceId, rate)</summary>
+        /// <summary>Play rate changed (deviceId, rate; the model hands it on as content, device, PlayRateType)</summary>
         PLAY_RATE_CHANGED,
         /// <summary>A receiver message arrived (mailId)</summary>
         NEW_MAIL,

@@ -1345,6 +1345,18 @@ namespace Ixtevik.DTV_X.Model
 					StoreReservationRecording((uint)e.Args[2]);
 					break;
 
+				case AppEvent.PlayRateChanged:
+					// The SDK tells the device and its own rate; the view models take the content,
+					// the device and the model's PlayRateType, which the file player holds.
+					FilePlayer filePlayer = DeviceManager.GetInstance().GetPlayer((uint)e.Args[0]) as FilePlayer;
+					if (filePlayer != null)
+					{
+						uint contentId, position, duration;
+						filePlayer.GetPlaytimeInfo(out contentId, out position, out duration);
+						e = new AppEventArgs(AppEvent.PlayRateChanged, new ReadOnlyCollection<object>(new object[] { contentId, e.Args[0], filePlayer.PlayRate }));
+					}
+					break;
+
 				case AppEvent.StopRecord:
 					AppTrace.Debug("LayerManager StopRecordイベント", "[M:event]");
 					ContentController.SetDBValue((uint)e.Args[1], Record.IsRecording, false);
