@@ -9,9 +9,9 @@ using Ixtevik.STVXContentsManageApp.ViewModel;
 using Xunit;
 
 /// <summary>
-/// The contents manager's managers and writing list over the recordings of the simulated receiver's
-/// data file, with the SDK started as its App does (ContentMoveTool.Initialize). Its list and search
-/// window view models hold WPF drag types and are checked by reading.
+/// The contents manager's list manager (over the view models' recordings search) and writing list over the
+/// recordings of the simulated receiver's data file, with the SDK started as its App does (ContentMoveTool.Initialize).
+/// Its list view model holds WPF drag types and its search window reads MainWindowViewModel's lock: checked by reading.
 /// </summary>
 [Collection(DbFolder.Collection)]
 public class ContentsManagerTests : IDisposable
@@ -38,6 +38,14 @@ public class ContentsManagerTests : IDisposable
         Directory.Delete(folder, true);
     }
 
+    /// <summary>
+    /// The recordings' search of the view models, which the contents manager's root makes
+    /// </summary>
+    static SearchContentsListViewModel Search()
+    {
+        return new Ixtevik.DTV_X.ViewModel.ContentsListViewModel(null).SearchContentsListViewModel;
+    }
+
     static string[] Titles(ContentsListManager list)
     {
         return list.FilteredContents.Select(c => c.RecordTitle).OrderBy(t => t).ToArray();
@@ -46,7 +54,7 @@ public class ContentsManagerTests : IDisposable
     [Fact]
     public void RecordingsAreListedAndFoundByAPresetAndADetailedSearch()
     {
-        var search = new ContentsSearchManager();
+        var search = Search();
         var list = new ContentsListManager(search);
         string changed = null;
         list.PropertyChanged += (sender, e) => changed = e.PropertyName;
@@ -63,7 +71,7 @@ public class ContentsManagerTests : IDisposable
 
         // a registered preset
         Assert.Equal(0, search.RegistSearchCondition("ニュース", new CommonSearchCondition { KeyWords = { "news" } }));
-        list.UpdateSearchCondition(search.RegistedSearchConditions.Single(p => p.Key == "ニュース").Value, string.Empty);
+        list.UpdateSearchCondition(search.GetRegisteredSearchCondition("ニュース"), string.Empty);
         Assert.Equal(new[] { "Evening News", "Night News" }, Titles(list));
 
         // a detailed search: keyword, exclusion and watched state
@@ -80,7 +88,7 @@ public class ContentsManagerTests : IDisposable
     [Fact]
     public void EmptyKeywordsAreSkippedAndTheTypedKeywordNarrowsTheSelectedCondition()
     {
-        var list = new ContentsListManager(new ContentsSearchManager());
+        var list = new ContentsListManager(Search());
         var news = new CommonSearchCondition { KeyWords = { "News" } };
 
         list.UpdateSearchCondition(new CommonSearchCondition(), null);
@@ -97,7 +105,7 @@ public class ContentsManagerTests : IDisposable
     [Fact]
     public void SearchConditionsAreSavedReadBackOverwrittenAndDeleted()
     {
-        var search = new ContentsSearchManager();
+        var search = Search();
         var condition = new CommonSearchCondition
         {
             KeyWords = { "News", "-Night" },
@@ -111,7 +119,7 @@ public class ContentsManagerTests : IDisposable
         Assert.Equal(0, search.RegistSearchCondition("other", new CommonSearchCondition()));
 
         DbFolder.NewInstance();
-        CommonSearchCondition read = new ContentsSearchManager().RegistedSearchConditions.Single(p => p.Key == "mine").Value;
+        CommonSearchCondition read = Search().GetRegisteredSearchCondition("mine");
         Assert.Equal(new[] { "News", "-Night" }, read.KeyWords);
         Assert.Equal(CommonSearchCondition.BroadcastType.BS, read.Broadcasttype);
         Assert.Equal(CommonSearchCondition.IsWatchingType.BeforeWatch, read.IsWatchingtype);
@@ -127,11 +135,11 @@ public class ContentsManagerTests : IDisposable
             Assert.Equal(0, search.RegistSearchCondition("c" + i, new CommonSearchCondition()));
         }
         Assert.NotEqual(0, search.RegistSearchCondition("one too many", new CommonSearchCondition()));
-        Assert.Equal(0, search.DeleteRegistedSearchCondition("other"));
-        Assert.NotEqual(0, search.DeleteRegistedSearchCondition("other"));
+        Assert.Equal(0, search.DeleteRegisteredSearchCondition("other"));
+        Assert.NotEqual(0, search.DeleteRegisteredSearchCondition("other"));
 
         DbFolder.NewInstance();
-        var names = new ContentsSearchManager().RegistedSearchConditions;
+        var names = Search().RegisteredSearchConditions.Values.ToList();
         Assert.Equal(19, names.Count);
         Assert.Equal("mine", names[0].Key);
         Assert.Equal(new[] { "Drama" }, names[0].Value.KeyWords);
@@ -139,9 +147,19 @@ public class ContentsManagerTests : IDisposable
     }
 
     [Fact]
+    public void TheTvProgramsUnnamedSearchIsSavedUnderTheKeyTheContentsManagerLeavesOut()
+    {
+        // The TV program's recordings search window saves its last unnamed search under NotSelectedKey; the contents
+        // manager's list and search window leave out the saved search "---" (read only: both need WPF types).
+        Assert.Equal(0, Search().RegistSearchCondition(CommonSearchCondition.NotSelectedKey, new CommonSearchCondition()));
+        DbFolder.NewInstance();
+        Assert.Equal("---", Search().RegisteredSearchConditions.Values.Single().Key);
+    }
+
+    [Fact]
     public void ItemsPutOnTheWritingListAreHandedToTheWriter()
     {
-        var list = new ContentsListManager(new ContentsSearchManager());
+        var list = new ContentsListManager(Search());
         list.UpdateSearchCondition(new CommonSearchCondition(), string.Empty);
         var writer = new WriterViewModel(null);
 

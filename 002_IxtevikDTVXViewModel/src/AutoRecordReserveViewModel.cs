@@ -189,14 +189,15 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 return RESULT_TASK_RUNNING;
             }
+            AutoRecordReserveTask task = NewTask(new AutoRecordReserveTaskCore(taskType, conditionId, TaskExecutionMode.Internal), null);
             if (taskType == ReserveTaskType.DeleteReservation)
             {
-                return StartTask(new AutoRecordReserveTaskCore(taskType, conditionId, TaskExecutionMode.Internal), null);
+                return StartTask(task, null);
             }
             int result = PixResult.EDTV_SUCCESS;
-            foreach (TaskExecutionMode mode in new[] { TaskExecutionMode.External, TaskExecutionMode.Internal })
+            foreach (AutoRecordReserveTask pairTask in task.CreateAutoRecordReserveTaskMainSub())
             {
-                int started = StartTask(new AutoRecordReserveTaskCore(taskType, conditionId, mode), null);
+                int started = StartTask(pairTask, null);
                 result = PixResult.IsSuccess(result) ? started : result;
             }
             return result;
@@ -281,7 +282,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
         private void StartDeleteContentsTask(TargetType targetType, int targetValue)
         {
-            StartTask(new AutoRecordReserveTaskCore(ReserveTaskType.DeleteContents, new AutoRecordReserveTaskTargetParameter(targetType, targetValue)), null);
+            StartTask(NewTask(new AutoRecordReserveTaskCore(ReserveTaskType.DeleteContents, new AutoRecordReserveTaskTargetParameter(targetType, targetValue)), null), null);
         }
 
         /// <summary>
@@ -291,25 +292,24 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             using (ManualResetEvent ended = new ManualResetEvent(false))
             {
-                if (PixResult.IsSuccess(StartTask(new AutoRecordReserveTaskCore(ReserveTaskType.DeleteContents,
-                    new AutoRecordReserveTaskTargetParameter(targetType, targetValue)), () => ended.Set())))
+                Action onEnd = () => ended.Set();
+                if (PixResult.IsSuccess(StartTask(NewTask(new AutoRecordReserveTaskCore(ReserveTaskType.DeleteContents,
+                    new AutoRecordReserveTaskTargetParameter(targetType, targetValue)), onEnd), onEnd)))
                 {
                     ended.WaitOne();
                 }
             }
         }
 
-        /// <param name="onEnd">タスクが終わったとき (始まらなかったときも) 呼ぶ</param>
-        private int StartTask(AutoRecordReserveTaskCore core, Action onEnd)
+        /// <param name="onEnd">タスクが終わったとき呼ぶ</param>
+        private AutoRecordReserveTask NewTask(AutoRecordReserveTaskCore core, Action onEnd)
         {
-            AutoRecordReserveTask task = new AutoRecordReserveTask(this, core, (t, errorCode) =>
-            {
-                TaskCompleted(t, errorCode);
-                if (onEnd != null)
-                {
-                    onEnd();
-                }
-            });
+            return new AutoRecordReserveTask(this, core, (t, errorCode) => TaskCompleted(t, errorCode, onEnd));
+        }
+
+        /// <param name="onEnd">タスクが始まらなかったとき呼ぶ (タスクを作ったときと同じもの)</param>
+        private int StartTask(AutoRecordReserveTask task, Action onEnd)
+        {
             lock (m_tasks)
             {
                 m_tasks.Add(task);
@@ -317,17 +317,13 @@ namespace Ixtevik.DTV_X.ViewModel
             int result = task.StartTask();
             if (!PixResult.IsSuccess(result))
             {
-                AppTrace.Debug("StartTask: " + core.ReserveTaskType + " returned " + result, ViewModelConst.cgAutoRecord);
-                TaskCompleted(task, TaskCompleteErrorCode.TaskAborted);
-                if (onEnd != null)
-                {
-                    onEnd();
-                }
+                AppTrace.Debug("StartTask: " + task.ReserveTaskType + " returned " + result, ViewModelConst.cgAutoRecord);
+                TaskCompleted(task, TaskCompleteErrorCode.TaskAborted, onEnd);
             }
             return result;
         }
 
-        private void TaskCompleted(AutoRecordReserveTask task, TaskCompleteErrorCode errorCode)
+        private void TaskCompleted(AutoRecordReserveTask task, TaskCompleteErrorCode errorCode, Action onEnd)
         {
             AppTrace.Debug("TaskCompleted: " + task.ReserveTaskType + ", " + errorCode, ViewModelConst.cgAutoRecord);
             lock (m_tasks)
@@ -335,6 +331,10 @@ namespace Ixtevik.DTV_X.ViewModel
                 m_tasks.Remove(task);
             }
             OnPropertyChanged("AutoRecordReserveTasks");
+            if (onEnd != null)
+            {
+                onEnd();
+            }
         }
 
         /// <summary>

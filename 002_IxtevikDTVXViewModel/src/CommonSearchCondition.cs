@@ -14,7 +14,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// 名前を付けずに行った最後の検索条件を保存するキー
         /// </summary>
-        public const string NotSelectedKey = "__NotSelected__";
+        public const string NotSelectedKey = "---";
 
         /// <summary>
         /// 放送波

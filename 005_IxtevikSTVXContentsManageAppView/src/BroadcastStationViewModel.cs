@@ -1,3 +1,4 @@
+using Ixtevik.DigitalTV;
 using Ixtevik.DTV_X.ViewModel;
 
 namespace Ixtevik.STVXContentsManageApp.ViewModel
@@ -10,6 +11,14 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
         public BroadcastStationViewModel(CommonSearchCondition.BroadCastStation broadcastStation)
         {
             BroadcastStation = broadcastStation;
+        }
+
+        /// <summary>
+        /// 検索の放送局一覧 (SearchContentsListViewModel.BroadcastServiceList) の放送局
+        /// </summary>
+        public BroadcastStationViewModel(ChannelInfo channel)
+            : this(new CommonSearchCondition.BroadCastStation { ServiceId = channel.ServiceId, ServiceName = channel.ServiceName })
+        {
         }
 
         public CommonSearchCondition.BroadCastStation BroadcastStation { get; private set; }

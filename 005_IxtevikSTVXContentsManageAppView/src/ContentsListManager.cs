@@ -1,19 +1,20 @@
 using Ixtevik.DTV_X.ViewModel;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Ixtevik.STVXContentsManageApp.ViewModel
 {
     /// <summary>
-    /// 表示する録画番組 (選んだ検索条件とキーワードで絞り込んだもの)
+    /// 表示する録画番組 (選んだ検索条件とキーワードで絞り込んだもの、検索は本体の録画番組検索で行う)
     /// </summary>
     public class ContentsListManager : ViewModel
     {
-        private readonly ContentsSearchManager m_searchManager;
+        private readonly SearchContentsListViewModel m_searchContentsListViewModel;
         private readonly object m_sync = new object();
 
-        public ContentsListManager(ContentsSearchManager searchManager)
+        public ContentsListManager(SearchContentsListViewModel searchContentsListViewModel)
         {
-            m_searchManager = searchManager;
+            m_searchContentsListViewModel = searchContentsListViewModel;
             m_filteredContents = new List<ContentMetadata>();
         }
 
@@ -33,10 +34,19 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
         /// <param name="keyword">空白 (半角・全角) で区切ったキーワード、空なら条件だけで絞り込む</param>
         public void UpdateSearchCondition(CommonSearchCondition condition, string keyword)
         {
-            string[] keywords = string.IsNullOrEmpty(keyword) ? new string[0] : keyword.Split(' ', '　');
             lock (m_sync)
             {
-                FilteredContents = m_searchManager.Search(condition, keywords);
+                List<ContentMetadata> contents;
+                m_searchContentsListViewModel.GetSearchResult(condition, out contents);
+                if (!string.IsNullOrEmpty(keyword))
+                {
+                    // 条件の結果のうち、キーワードだけの検索にも合うもの
+                    List<ContentMetadata> matched;
+                    m_searchContentsListViewModel.GetSearchResult(new CommonSearchCondition { KeyWords = keyword.Split(' ', '　').ToList() }, out matched);
+                    var ids = new HashSet<uint>(matched.Select(content => content.ContentId));
+                    contents = contents.Where(content => ids.Contains(content.ContentId)).ToList();
+                }
+                FilteredContents = contents;
             }
         }
     }

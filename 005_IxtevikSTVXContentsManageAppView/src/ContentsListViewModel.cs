@@ -319,7 +319,7 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
             SearchItemCollection.Add(new SearchItemViewModel(SearchItemViewModel.SearchComboboxItemType.Separator));
 
             // 登録済み検索条件
-            foreach (var preset in RootViewModel.ContentsSearchManager.RegistedSearchConditions)
+            foreach (var preset in RootViewModel.ContentsSearchManager.RegisteredSearchConditions.Values)
             {
                 // Entries keyed "---" are skipped and not shown as search items.
                 if (preset.Key != "---")

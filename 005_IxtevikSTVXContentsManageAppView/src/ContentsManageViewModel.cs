@@ -14,7 +14,7 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
         public ContentsManageViewModel()
         {
             // 一覧は作られるとすぐ登録済み検索条件を読み、最初の検索をするので最後に作る
-            ContentsSearchManager = new ContentsSearchManager();
+            ContentsSearchManager = new Ixtevik.DTV_X.ViewModel.ContentsListViewModel(null).SearchContentsListViewModel;
             ContentsListManager = new ContentsListManager(ContentsSearchManager);
             DetailedInfoViewModel = new DetailedInfoViewModel(this);
             WriterViewModel = new WriterViewModel(this);
@@ -24,7 +24,10 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
             KeywordSearchCommand = new DelegateCommand(KeywordSearchCommandExecute);
         }
 
-        public ContentsSearchManager ContentsSearchManager { get; private set; }
+        /// <summary>
+        /// 録画番組の検索 (本体の録画一覧と同じ検索と登録済み検索条件)
+        /// </summary>
+        public SearchContentsListViewModel ContentsSearchManager { get; private set; }
 
         public ContentsListManager ContentsListManager { get; private set; }
 

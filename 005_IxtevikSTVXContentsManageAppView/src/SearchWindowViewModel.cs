@@ -521,7 +521,7 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
 
         public int UnRegisterSearchCondition(string name)
         {
-            int ret = RootViewModel.ContentsSearchManager.DeleteRegistedSearchCondition(name);
+            int ret = RootViewModel.ContentsSearchManager.DeleteRegisteredSearchCondition(name);
             // On failure, the list and the selection are left unchanged.
             if (!PixResult.IsSuccess(ret))
             {
@@ -549,7 +549,7 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
                     // thread. The lists assigned after this block are replaced whole through
                     // property setters.
                     SearchItemCollection.Clear();
-                    foreach (var pair in searchManager.RegistedSearchConditions)
+                    foreach (var pair in searchManager.RegisteredSearchConditions.Values)
                     {
                         // "---" is the key of the detail entry, so it is skipped here to keep it
                         // from appearing twice.
