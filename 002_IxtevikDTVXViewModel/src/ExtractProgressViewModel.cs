@@ -321,11 +321,12 @@ namespace Ixtevik.DTV_X.ViewModel
 			}
 
 			// NULL解析でエラーなしの場合はインターバルは作成されているので取得する
-			if ((m_extractMode == ExtractMode.EM_ONLY_DEMUX) &&
+			if ((m_extractMode == ExtractMode.EM_ALL) &&
 			    (result == ExtractErrorCode.Success))
 			{
-				// A Null-mode run that ended without error has produced the intervals, so the list
-				// is rebuilt from them; other modes or results leave the tab unchanged.
+				// The editor's automatic-chapters run (EM_ALL) that ended without error has
+				// produced the intervals, so the list is rebuilt from them; other modes or results
+				// leave the tab unchanged.
 				IntervalsListViewModel intervalsListViewModel;
 				m_mainWindowViewModel.DetectCMInterval(out intervalsListViewModel);
 				m_mainWindowViewModel.TabViewModel.IntervalsListViewModel = intervalsListViewModel;

@@ -61,7 +61,6 @@ namespace Ixtevik.DTV_X.ViewModel
         private FilePlayViewModel m_filePlayViewModel;
         private readonly ScreenViewModel m_screenViewModel;
         private readonly DisplayTimer m_displayTimer;
-        private IntervalsListViewModel m_intervalsListViewModel;
         private ContentMetadata m_contentMetadata;
         private ContentMetadata m_contentMetadataOSD;
         private State m_state = State.IdleState;
@@ -187,12 +186,8 @@ namespace Ixtevik.DTV_X.ViewModel
 
         public IntervalsListViewModel IntervalsListViewModel
         {
-            get { return m_intervalsListViewModel; }
-            set
-            {
-                m_intervalsListViewModel = value;
-                NotifyIntervalsListViewModelChanged();
-            }
+            get { return m_filePlayViewModel.IntervalsListViewModel; }
+            set { m_filePlayViewModel.IntervalsListViewModel = value; }
         }
 
         public RecOffTimerType RecOffTimerType

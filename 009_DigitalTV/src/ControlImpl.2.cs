@@ -53,31 +53,28 @@ internal sealed partial class ExtractControlImpl {
 
 internal sealed partial class DetectControlImpl {
 	public unsafe IntervalList DetectCmInterval( UInt32 contentId ) {
-	    return Detect( contentId, 0 );
+	    return Detect( contentId, 0, 0 );
 	}
 
-	/// <summary>
-	/// The recordings carry no CM scenes to leave out, so the constraint changes nothing.
-	/// </summary>
 	public unsafe IntervalList DetectDigestInterval( UInt32 contentId, Byte constraint, UInt32 digestTime ) {
 	    if( 0 == digestTime ) {
 		throw new ArgumentOutOfRangeException( "digestTime" );
 	    }
-	    return Detect( contentId, digestTime );
+	    return Detect( contentId, constraint, digestTime );
 	}
 
 	/// <summary>
-	/// A digest time of 0 asks for CM detection. The native interval array is released here
-	/// whether or not it converts.
+	/// A digest time of 0 asks for CM detection; the constraint names the scenes a digest leaves
+	/// out. The native interval array is released here whether or not it converts.
 	/// </summary>
-	private unsafe IntervalList Detect( UInt32 contentId, UInt32 digestTime ) {
+	private unsafe IntervalList Detect( UInt32 contentId, Byte constraint, UInt32 digestTime ) {
 	    if( !NativeMethods.HasFeatureValue( NativeControl, contentId ) ) {
 		throw new InvalidOperationException( StatusMessages.NotFoundFeatureValue );
 	    }
 	    ValraTroInterval__pNative* pIntervals = null;
 	    UInt32 intervalCount = 0;
 	    Ixtevik_DigitalTV_Type__ExtractErrorCode error;
-	    if( !NativeMethods.DetectInterval( NativeControl, contentId, digestTime, &pIntervals, &intervalCount, out error ) ) {
+	    if( !NativeMethods.DetectInterval( NativeControl, contentId, constraint, digestTime, &pIntervals, &intervalCount, out error ) ) {
 		throw new InvalidOperationException( NativeConverter.ToStatusMessage( NativeConverter.ToExtractErrorCode( error ) ) );
 	    }
 	    try {

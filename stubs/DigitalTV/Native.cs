@@ -242,8 +242,9 @@ internal static unsafe class NativeMethods {
 	/// detection gives one enabled segment over the whole content, and a digest of digestTime
 	/// milliseconds is the opening of that length, the rest disabled. Both segments keep the
 	/// minimum interval of a list; a digest that leaves no room for the rest is the whole content.
+	/// With no CM found, the constraint (the scenes a digest leaves out: CM) leaves nothing out.
 	/// </summary>
-	public static bool DetectInterval( XtControl__pNative* control, uint contentId, uint digestTime, ValraTroInterval__pNative** intervals, uint* count, out Ixtevik_DigitalTV_Type__ExtractErrorCode error ) {
+	public static bool DetectInterval( XtControl__pNative* control, uint contentId, byte constraint, uint digestTime, ValraTroInterval__pNative** intervals, uint* count, out Ixtevik_DigitalTV_Type__ExtractErrorCode error ) {
 	    if( !CheckContent( contentId, out error ) ) {
 		return false;
 	    }
