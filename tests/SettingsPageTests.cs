@@ -133,6 +133,27 @@ public class SettingsPageTests
     }
 
     [Fact]
+    public void TheMessagesPageListsTheReceiversMessagesAndOneMarkedReadStaysRead()
+    {
+        // The first start over an empty store deletes the receiver's messages; the messages are
+        // kept from the second start on
+        var first = Start();
+        first.Stop();
+        using (var session = new ModelSession(extra: "<Mail Text='First' /><Mail Text='Second' />", dataFile: first.DataFile))
+        {
+            session.WaitFor(AppEvent.InitializeComplete);
+            var page = TeleMsgPreferViewModel.GetInstance();
+            Assert.Equal(0, page.ReadDB());
+            Assert.Equal(new[] { "First", "Second" }, page.ReceiverMessageList.Select(m => m.Message).ToArray());
+            Assert.DoesNotContain(page.ReceiverMessageList, m => m.HasRead);
+
+            page.ReadMessage = page.ReceiverMessageList[1].MessageId;
+            page.ReadDB();
+            Assert.Equal(new[] { false, true }, page.ReceiverMessageList.Select(m => m.HasRead).ToArray());
+        }
+    }
+
+    [Fact]
     public void TheSolidModePageTurnsAStoredFlatModeIntoHalf()
     {
         using (var session = Start())

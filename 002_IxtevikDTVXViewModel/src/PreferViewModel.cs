@@ -3,7 +3,6 @@ namespace Ixtevik.DTV_X.ViewModel {
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
-    using System.Windows;
     using System.Windows.Input;
     using Ixtevik.DTV_X.Config;
     using Ixtevik.DTV_X.Model;
@@ -253,26 +252,6 @@ namespace Ixtevik.DTV_X.ViewModel {
         }
 
         /// <summary>
-        /// スキャン開始: 進捗ページを表示する
-        /// </summary>
-        protected override void OnStartChannelScan(object sender, EventArgs e) {
-            base.OnStartChannelScan(sender, e);
-            if (this.SubWorkspace is ScanPreferViewModel) {
-                this.InvokeOnDispatcher(() => this.SetActiveSubWorkspace(ScanPreferProgressViewModel.GetInstance()));
-            }
-        }
-
-        /// <summary>
-        /// スキャン終了: スキャンページに戻る
-        /// </summary>
-        protected override void OnStopChannelScan(object sender, EventArgs e) {
-            base.OnStopChannelScan(sender, e);
-            if (this.SubWorkspace is ScanPreferProgressViewModel) {
-                this.InvokeOnDispatcher(() => this.ShowWorkspace(ScanPreferViewModel.GetInstance()));
-            }
-        }
-
-        /// <summary>
         /// 設定画面を開いている間、スキャンページのスキャン開始・終了を受ける (スキャン中は進捗ページを表示する)
         /// </summary>
         private void SubscribeChannelScan(bool isSubscribe) {
@@ -282,17 +261,6 @@ namespace Ixtevik.DTV_X.ViewModel {
             if (isSubscribe) {
                 scan.StartScan += this.OnStartChannelScan;
                 scan.StopScan += this.OnStopChannelScan;
-            }
-        }
-
-        /// <summary>
-        /// 表示の切り替えは UI スレッドで行う (スキャンの通知はモデルのスレッドから来る)
-        /// </summary>
-        private void InvokeOnDispatcher(Action action) {
-            if (Application.Current == null || Application.Current.Dispatcher.CheckAccess()) {
-                action();
-            } else {
-                Application.Current.Dispatcher.BeginInvoke(action);
             }
         }
 
@@ -310,6 +278,7 @@ namespace Ixtevik.DTV_X.ViewModel {
             list.Add(ProgramTablePreferViewModel.GetInstance());
             list.Add(PlayPreferViewModel.GetInstance());
             list.Add(DigestPlayPreferViewModel.GetInstance());
+            list.Add(RealtimeExtractPreferViewModel.GetInstance());
             list.Add(SubtitlePreferViewModel.GetInstance());
             list.Add(SuperPreferViewModel.GetInstance());
             list.Add(AutoReservationPreferViewModel.GetInstance());
@@ -321,6 +290,7 @@ namespace Ixtevik.DTV_X.ViewModel {
             }
             list.Add(BoardPreferViewModel.GetInstance());
             list.Add(TeleDetailPreferViewModel.GetInstance());
+            list.Add(TeleMsgPreferViewModel.GetInstance());
             if (AppConfig.IsEnableOfflineRecord) {
                 list.Add(DetachableContentsPreferViewModel.GetInstance());
             }
@@ -334,6 +304,7 @@ namespace Ixtevik.DTV_X.ViewModel {
             }
             list.Add(EasyPreferViewModel.GetInstance());
             list.Add(InitPreferViewModel.GetInstance());
+            list.Add(VersionPreferViewModel.GetInstance());
             return list;
         }
     }

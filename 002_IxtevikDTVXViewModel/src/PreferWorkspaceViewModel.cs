@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 
 using Ixtevik.DTV_X.Model;
 using Ixtevik.Tracer;
@@ -229,21 +230,49 @@ namespace Ixtevik.DTV_X.ViewModel
         #region チャンネルスキャン
 
         /// <summary>
-        /// チャンネルスキャン開始の通知 (ScanPreferViewModel.StartScan)
+        /// チャンネルスキャン開始の通知 (ScanPreferViewModel.StartScan): スキャンページの代わりに進捗ページを表示する
         /// </summary>
         protected virtual void OnStartChannelScan(object sender, EventArgs e)
         {
             AppTrace.Debug("チャンネルスキャン開始: " + GetType().Name, CATEGORY);
             IsChannelScanning = true;
+            if (SubWorkspace is ScanPreferViewModel)
+            {
+                InvokeOnDispatcher(() => SetActiveSubWorkspace(ScanPreferProgressViewModel.GetInstance()));
+            }
         }
 
         /// <summary>
-        /// チャンネルスキャン終了の通知 (ScanPreferViewModel.StopScan)
+        /// チャンネルスキャン終了の通知 (ScanPreferViewModel.StopScan): 進捗ページからスキャンページに戻る
         /// </summary>
         protected virtual void OnStopChannelScan(object sender, EventArgs e)
         {
             AppTrace.Debug("チャンネルスキャン終了: " + GetType().Name, CATEGORY);
             IsChannelScanning = false;
+            if (SubWorkspace is ScanPreferProgressViewModel)
+            {
+                InvokeOnDispatcher(() =>
+                {
+                    ScanPreferViewModel scan = ScanPreferViewModel.GetInstance();
+                    SetActiveSubWorkspace(scan);
+                    scan.StartUpdateSignalParameterCommand.Execute(null);
+                });
+            }
+        }
+
+        /// <summary>
+        /// 表示の切り替えは UI スレッドで行う (スキャンの通知はモデルのスレッドから来る)
+        /// </summary>
+        private static void InvokeOnDispatcher(Action action)
+        {
+            if (Application.Current == null || Application.Current.Dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                Application.Current.Dispatcher.BeginInvoke(action);
+            }
         }
 
         #endregion

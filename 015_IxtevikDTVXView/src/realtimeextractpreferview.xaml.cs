@@ -65,7 +65,7 @@ namespace Ixtevik.DTV_X.View
                     // restored afterwards.
                     var topMost = pWindow.Topmost;
                     pWindow.Topmost = true;
-                    if (!DialogManager.GetInstance().ShowOKCancelDialogForView(pWindow, DialogManager.MSG13_60, DialogType.NONE, false))
+                    if (!DialogManager.GetInstance().ShowOKCancelDialogForView(pWindow, DialogManager.MSG13_60, DialogType.None, false))
                     {
                         // Cancelling turns the setting back off.
                         dataContext.RealtimeExtractEnabled = false;
