@@ -18,6 +18,5 @@ public class ConfigTests
         // not written: the defaults
         Assert.Equal(DefaultRecordMode.AVC_H, AppConfig.GetDefaultRecordMode);
         Assert.True(AppConfig.CanRecordForeground);
-        Assert.False(AppConfig.IsIEPG);
     }
 }

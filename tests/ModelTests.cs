@@ -613,4 +613,40 @@ public class ModelTests
             Assert.Equal(AppConst.kProcNotDetect, level.Start("no such board", BroadcastTypes.TR));
         }
     }
+
+    [Fact]
+    public void TheRemoteServiceTakesItsAccountOnlyAndASyncHandsOverItsReservations()
+    {
+        const string service = @"
+  <RemoteService UserName='viewer' Password='secret'>
+    <Reservation BroadcastType='TR' ServiceId='1024' EventId='2' />
+    <Reservation BroadcastType='TR' ServiceId='1032' Day='2' Start='21:00' Duration='45' Title='Late Science' />
+  </RemoteService>";
+        using (var session = new ModelSession(extra: service))
+        {
+            session.WaitFor(AppEvent.InitializeComplete);
+            var channels = Scan(session, BroadcastTypes.TR, AreaCode.Tokyo);
+            var account = new ICommandParameter { Enable = true, UserName = "viewer", Password = "guess" };
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IAppSetting.SetICommandParameter(account));
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IRemoteReserve.StartSettingSync());
+            Assert.Equal(ICommandErrorCode.AuthenticateFailed, session.WaitFor(AppEvent.SettingSyncError).Args[0]);
+
+            account.Password = "secret";
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IAppSetting.SetICommandParameter(account));
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IRemoteReserve.StartSettingSync());
+            session.WaitFor(AppEvent.SettingSyncComplete);
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IRemoteReserve.StartSync(true));
+
+            var added = session.WaitFor(AppEvent.SyncReservationAdd).Args.Cast<ReservationInfo>().ToList();
+            Assert.Equal(2, added.Count);
+            Assert.Equal(RecordType.Event, added[0].RecordParameter.RecordType);
+            Assert.Equal(Tomorrow(session.Model, channels[0].ChannelServiceId, 20, 0).ProgramId, added[0].RecordParameter.TargetId);
+            Assert.Equal(RecordType.DateTime, added[1].RecordParameter.RecordType);
+            Assert.Equal(channels[1].ChannelServiceId, added[1].RecordParameter.TargetId);
+            Assert.Equal(DateTime.Today.AddDays(2).AddHours(21), added[1].StartTime);
+            Assert.Equal(TimeSpan.FromMinutes(45), added[1].Duration);
+            Assert.Equal("Late Science", added[1].Title);
+            session.WaitFor(AppEvent.ReservationSyncComplete);
+        }
+    }
 }

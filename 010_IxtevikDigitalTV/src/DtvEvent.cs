@@ -73,13 +73,15 @@ namespace Ixtevik.DigitalTV
         RESERVATION_SYNC_START,
         /// <summary>Remote reservation sync ended</summary>
         RESERVATION_SYNC_COMPLETE,
-        /// <summary>Remote reservation sync failed (message)</summary>
+        /// <summary>Remote reservation sync failed (ICommandErrorCode)</summary>
         RESERVATION_SYNC_ERROR,
+        /// <summary>The remote reservation service handed over reservations (one ReservationInfo each)</summary>
+        SYNC_RESERVATION_ADD,
         /// <summary>Setting sync started</summary>
         SETTING_SYNC_START,
         /// <summary>Setting sync ended</summary>
         SETTING_SYNC_COMPLETE,
-        /// <summary>Setting sync failed (message)</summary>
+        /// <summary>Setting sync failed (ICommandErrorCode)</summary>
         SETTING_SYNC_ERROR,
     }
 

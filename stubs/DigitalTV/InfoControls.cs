@@ -1,6 +1,6 @@
 // Stand-in for the receiver's database controls: channel and programme lists, reservations,
-// contents, receiver messages, remote reservation sync and the system control, all over the state
-// of the simulated receiver.
+// contents, receiver messages, remote reservation sync (with a stand-in for the remote reservation
+// service) and the system control, all over the state of the simulated receiver.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -544,13 +544,16 @@ namespace Ixtevik.DigitalTV.Stub
     }
 
     /// <summary>
-    /// There is no remote reservation server here: a sync that is enabled ends in
-    /// RESERVATION_SYNC_ERROR or SETTING_SYNC_ERROR
+    /// Stand-in for the remote reservation service (a server that can't be had): the data file's RemoteService
+    /// names its account and the reservations made there. A sync signs in with the setting's account; a reservation
+    /// sync then hands over the reservations not handed over yet (SYNC_RESERVATION_ADD). Without RemoteService no
+    /// server is found. A refusal is the sync's error event with its ICommandErrorCode.
     /// </summary>
     internal sealed class CommandControl : ICommandControl
     {
         private readonly Receiver receiver;
         private DateTime lastSync = DateTime.MinValue;
+        private readonly HashSet<CatalogueRemoteReservation> handedOver = new HashSet<CatalogueRemoteReservation>();
 
         public CommandControl(Receiver receiver)
         {
@@ -561,18 +564,35 @@ namespace Ixtevik.DigitalTV.Stub
         {
             lock (receiver.Sync)
             {
-                ICommandParameter parameter = receiver.Config.ICommandParameter;
-                if (!parameter.Enable)
-                {
-                    throw new InvalidOperationException("Remote reservation is disabled.");
-                }
+                ICommandParameter parameter = EnabledParameter();
                 if (!isForce && DateTime.Now < GetNextSyncTime())
                 {
                     return;
                 }
                 lastSync = DateTime.Now;
                 receiver.Raise(DtvEvent.RESERVATION_SYNC_START);
-                receiver.Raise(DtvEvent.RESERVATION_SYNC_ERROR, "Server not found.");
+                ICommandErrorCode? refused = SignIn(parameter);
+                if (refused.HasValue)
+                {
+                    receiver.Raise(DtvEvent.RESERVATION_SYNC_ERROR, refused.Value);
+                    return;
+                }
+                // A programme reservation waits until the receiver knows the programme (after a scan)
+                List<object> added = new List<object>();
+                foreach (CatalogueRemoteReservation remote in receiver.Data.RemoteReservations.Except(handedOver).ToList())
+                {
+                    ReservationInfo reservation = ToReservation(remote);
+                    if (reservation != null)
+                    {
+                        handedOver.Add(remote);
+                        added.Add(reservation);
+                    }
+                }
+                if (added.Count > 0)
+                {
+                    receiver.Raise(DtvEvent.SYNC_RESERVATION_ADD, added.ToArray());
+                }
+                receiver.Raise(DtvEvent.RESERVATION_SYNC_COMPLETE);
             }
         }
 
@@ -580,31 +600,92 @@ namespace Ixtevik.DigitalTV.Stub
         {
             lock (receiver.Sync)
             {
-                if (!receiver.Config.ICommandParameter.Enable)
-                {
-                    throw new InvalidOperationException("Remote reservation is disabled.");
-                }
+                ICommandErrorCode? refused = SignIn(EnabledParameter());
                 receiver.Raise(DtvEvent.SETTING_SYNC_START);
-                receiver.Raise(DtvEvent.SETTING_SYNC_ERROR, "Server not found.");
+                if (refused.HasValue)
+                {
+                    receiver.Raise(DtvEvent.SETTING_SYNC_ERROR, refused.Value);
+                }
+                else
+                {
+                    receiver.Raise(DtvEvent.SETTING_SYNC_COMPLETE);
+                }
             }
         }
 
+        private ICommandParameter EnabledParameter()
+        {
+            receiver.RefuseInSlaveMode();
+            ICommandParameter parameter = receiver.Config.ICommandParameter;
+            if (!parameter.Enable)
+            {
+                throw new InvalidOperationException("Remote reservation is disabled.");
+            }
+            return parameter;
+        }
+
         /// <summary>
-        /// Interval mode: the last sync plus the interval; time set mode: the next listed time of day
+        /// Why the service refuses the setting's account (null: signed in)
+        /// </summary>
+        private ICommandErrorCode? SignIn(ICommandParameter parameter)
+        {
+            if (string.IsNullOrEmpty(receiver.Data.RemoteUserName))
+            {
+                return ICommandErrorCode.ConnectFailed;
+            }
+            if (parameter.UserName != receiver.Data.RemoteUserName || parameter.Password != receiver.Data.RemotePassword)
+            {
+                return ICommandErrorCode.AuthenticateFailed;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The service's reservation as the receiver hands it on: a programme reservation of the stored programme
+        /// (null while there is none), or a timer reservation of the channel, dated from today
+        /// </summary>
+        private ReservationInfo ToReservation(CatalogueRemoteReservation remote)
+        {
+            uint channelServiceId = ReceiverData.ChannelServiceIdOf(remote.BroadcastTypes, remote.ServiceId);
+            RecordParameter record = new RecordParameter { RecordType = RecordType.DateTime, TargetId = channelServiceId, ICommandReservationId = receiver.Data.RemoteReservations.IndexOf(remote) + 1, ICommandRecordingQualityIndex = -1 };
+            ReservationInfo reservation = new ReservationInfo { ReservationType = ReservationType.Record, RepeatType = RepeatType.DateTime, RecordParameter = record,
+                StartTime = DateTime.Today.AddDays(remote.Day).Add(remote.Start), Duration = remote.Duration, Title = remote.Title };
+            if (remote.EventId.HasValue)
+            {
+                ProgramInfo program = receiver.Programs.Values.FirstOrDefault(p => p.ChannelServiceId == channelServiceId && p.EventId == remote.EventId.Value);
+                if (program == null)
+                {
+                    return null;
+                }
+                record.RecordType = RecordType.Event;
+                record.TargetId = program.ProgramId;
+                reservation.StartTime = program.StartTime;
+                reservation.Duration = program.Duration;
+                reservation.Title = program.EventName;
+            }
+            return reservation;
+        }
+
+        /// <summary>
+        /// Now before the first sync; then in interval mode the last sync plus the interval, in time set mode the
+        /// first listed time of day after the last sync
         /// </summary>
         public DateTime GetNextSyncTime()
         {
             lock (receiver.Sync)
             {
                 ICommandParameter parameter = receiver.Config.ICommandParameter;
-                DateTime now = DateTime.Now;
+                if (lastSync == DateTime.MinValue)
+                {
+                    return DateTime.Now;
+                }
                 if (parameter.AccessMode == ICommandAccessMode.TimeSet && parameter.TimeSetTimeList.Count > 0)
                 {
                     return parameter.TimeSetTimeList
-                        .Select(t => now.Date + t > now ? now.Date + t : now.Date.AddDays(1) + t)
+                        .Select(t => lastSync.Date + t > lastSync ? lastSync.Date + t : lastSync.Date.AddDays(1) + t)
                         .Min();
                 }
-                return lastSync == DateTime.MinValue ? now : lastSync + parameter.IntervalSpan;
+                return lastSync + parameter.IntervalSpan;
             }
         }
     }

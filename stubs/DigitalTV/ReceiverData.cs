@@ -1,6 +1,6 @@
 // Stand-in for the receiver hardware's broadcast: reads the channels, programmes, devices (with
-// their cards), recording partitions with their recordings, bulletin boards and mails of the simulated receiver
-// from its data file (receiver.xml beside
+// their cards), recording partitions with their recordings, bulletin boards and mails of the simulated receiver,
+// and the account and reservations of the remote reservation service it syncs with, from its data file (receiver.xml beside
 // Ixtevik.DigitalTV.dll, or the file the DigitalTvDataFile appSettings key or the
 // IXTEVIK_DTV_DATA environment variable names).
 using System;
@@ -65,6 +65,21 @@ namespace Ixtevik.DigitalTV.Stub
         public List<string> Contents;
     }
 
+    /// <summary>
+    /// A reservation made on the remote reservation service: a programme (EventId) or a time of a channel,
+    /// its date Day days after the day it is handed over
+    /// </summary>
+    internal class CatalogueRemoteReservation
+    {
+        public BroadcastTypes BroadcastTypes;
+        public ushort ServiceId;
+        public ushort? EventId;
+        public int Day;
+        public TimeSpan Start;
+        public TimeSpan Duration;
+        public string Title;
+    }
+
     internal class ReceiverData
     {
         public const string SettingKey = "DigitalTvDataFile";
@@ -76,6 +91,10 @@ namespace Ixtevik.DigitalTV.Stub
         public readonly List<CataloguePartition> Partitions = new List<CataloguePartition>();
         public readonly List<BoardInfo> BulletinBoards = new List<BoardInfo>();
         public readonly List<string> Mails = new List<string>();
+        /// <summary>The remote reservation service's account (no user name: there is no service)</summary>
+        public string RemoteUserName;
+        public string RemotePassword;
+        public readonly List<CatalogueRemoteReservation> RemoteReservations = new List<CatalogueRemoteReservation>();
 
         /// <summary>
         /// The data file: the environment variable wins over the appSettings key, which wins over
@@ -181,6 +200,21 @@ namespace Ixtevik.DigitalTV.Stub
             }
             data.BulletinBoards.AddRange(root.Elements("Board").Select(e => new BoardInfo { Title = (string)e.Attribute("Title") ?? string.Empty, Message = (string)e.Attribute("Text") }));
             data.Mails.AddRange(root.Elements("Mail").Select(e => (string)e.Attribute("Text")));
+            foreach (XElement service in root.Elements("RemoteService"))
+            {
+                data.RemoteUserName = (string)service.Attribute("UserName") ?? string.Empty;
+                data.RemotePassword = (string)service.Attribute("Password") ?? string.Empty;
+                data.RemoteReservations.AddRange(service.Elements("Reservation").Select(e => new CatalogueRemoteReservation
+                {
+                    BroadcastTypes = ParseBroadcastTypes((string)e.Attribute("BroadcastType")),
+                    ServiceId = (ushort)(int)e.Attribute("ServiceId"),
+                    EventId = (ushort?)(int?)e.Attribute("EventId"),
+                    Day = (int?)e.Attribute("Day") ?? 0,
+                    Start = TimeSpan.Parse((string)e.Attribute("Start") ?? "0:00", CultureInfo.InvariantCulture),
+                    Duration = TimeSpan.FromMinutes((int?)e.Attribute("Duration") ?? 0),
+                    Title = (string)e.Attribute("Title") ?? string.Empty,
+                }));
+            }
             return data;
         }
 

@@ -102,10 +102,11 @@ namespace Ixtevik.DigitalTV
             return Receiver.MailControl;
         }
 
-        /// <exception cref="InvalidOperationException">"Not supported by slave mode."</exception>
+        /// <summary>
+        /// Given in slave mode too (the model asks for it whenever remote reservation is offered); its syncs refuse there
+        /// </summary>
         public ICommandControl GetICommandControl()
         {
-            Receiver.RefuseInSlaveMode();
             return Receiver.CommandControl;
         }
 
