@@ -38,6 +38,20 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>openWindows_ と noCloseWindows_ の排他制御用</summary>
         private readonly object windowLock_ = new object();
 
+        /// <summary>一覧のウィンドウが表示するウィンドウ種別と、そのモード</summary>
+        private static readonly Dictionary<WindowType, ManageWindowMode> manageWindowModes_ = new Dictionary<WindowType, ManageWindowMode>()
+        {
+            { WindowType.RecList, ManageWindowMode.RecordContentList },
+            { WindowType.Reservation, ManageWindowMode.ReservationList },
+            { WindowType.Search, ManageWindowMode.SearchResultList },
+        };
+
+        /// <summary>一覧のウィンドウ(録画一覧・予約一覧・検索結果一覧をモードで切り替える一つのウィンドウ)のビューモデル</summary>
+        private readonly ManageWindowViewModel manageWindowVM_;
+
+        /// <summary>番組表(番組予約のポップアップ)のウィンドウのビューモデル</summary>
+        private readonly PopupWindowViewModel popupWindowVM_;
+
         /// <summary>破棄判定</summary>
         private bool isDisposed_;
 
@@ -52,6 +66,8 @@ namespace Ixtevik.DTV_X.ViewModel
             programWrapper_ = new ProgramWrapper(vm, cognitive_);
             reservationWrapper_ = new ReservationWrapper(vm, cognitive_);
             contentManageWrapper_ = new ContentManageWrapper(vm);
+            manageWindowVM_ = new ManageWindowViewModel(vm.PortNumber);
+            popupWindowVM_ = new PopupWindowViewModel(vm.PortNumber) { PopupType = PopupWindowType.ProgramReservation };
         }
 
         #region IDtvControl
@@ -165,12 +181,43 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Error(param, Category);
                 return false;
             }
+            List<WindowType> replaced = new List<WindowType>();
             lock (windowLock_)
             {
+                ManageWindowMode mode;
+                if (manageWindowModes_.TryGetValue(type, out mode))
+                {
+                    // 一覧のウィンドウは一度に一つのモードを表示する: 表示中の他のモードを閉じてから切り替える
+                    replaced.AddRange(openWindows_.Where(t => t != type && manageWindowModes_.ContainsKey(t)));
+                    if (replaced.Any(t => noCloseWindows_.Contains(t)))
+                    {
+                        param = "[ERROR] ShowWindow, can not change the window mode now: " + string.Join(", ", replaced);
+                        return false;
+                    }
+                    openWindows_.ExceptWith(replaced);
+                    manageWindowVM_.WindowMode = mode;
+                }
                 openWindows_.Add(type);
+            }
+            foreach (WindowType target in replaced)
+            {
+                Raise(IsVisibleChanged, new List<object>() { target, false, false });
             }
             Raise(IsVisibleChanged, new List<object>() { type, true, activate });
             return true;
+        }
+
+        /// <summary>
+        /// ウィンドウ種別のウィンドウのビューモデル(ビューは IsVisibleChanged に合わせて、これを DataContext にしたウィンドウを
+        /// 表示し、閉じる)。共通ブラウザ(視聴ウィンドウが持つ)と Subwindow_All は null
+        /// </summary>
+        public BrowserWindowViewModelBase GetWindowViewModel(WindowType type)
+        {
+            if (manageWindowModes_.ContainsKey(type))
+            {
+                return manageWindowVM_;
+            }
+            return (type == WindowType.Program) ? popupWindowVM_ : null;
         }
 
         /// <summary>

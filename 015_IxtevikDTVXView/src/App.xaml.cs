@@ -145,6 +145,8 @@ namespace Ixtevik.DTV_X.View
 			}
 			m_serverWaitTimer.Stop();
 			m_serverWaitTimer = null;
+			// 一覧と番組表のブラウザウィンドウは、ウィンドウ制御の表示・非表示に合わせて出す
+			BrowserWindow.FollowWindowControl((DtvControlWrapper)DTVAccess.DtvControl);
 
 			RealViewerType = ViewerType.MouseViewer;
 			MainWindow mainWindow = new MainWindow(m_viewModel);

@@ -174,6 +174,12 @@ namespace Ixtevik.DTV_X.View
             {
                 this.LoadUrl();
             }
+            else if (e.PropertyName == "WindowTitle")
+            {
+                // 一覧のウィンドウはモードを切り替えるとタイトルが変わる
+                string title = ((BrowserWindowViewModelBase)sender).WindowTitle;
+                this.Dispatcher.BeginInvoke((Action)(() => this.Title = title));
+            }
         }
 
         private void browser_IsBrowserInitializedChanged(object sender, DependencyPropertyChangedEventArgs e)
