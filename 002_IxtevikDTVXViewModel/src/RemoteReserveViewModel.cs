@@ -101,8 +101,8 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 LayerManager layerManager = LayerManager.GetInstance();
                 ICommandParameter parameter;
-                // 接続しない設定の間は同期しない
-                if (!layerManager.IsSdkInitialized || !PixResult.IsSuccess(layerManager.IAppSetting.GetICommandParameter(out parameter))
+                // 接続しない設定の間と、スレーブ (編集プログラムなど) では同期しない
+                if (!layerManager.IsSdkInitialized || layerManager.IsSlave || !PixResult.IsSuccess(layerManager.IAppSetting.GetICommandParameter(out parameter))
                     || parameter == null || !parameter.Enable)
                 {
                     return AppConst.kProcFailed;
