@@ -25,6 +25,9 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>終了時に録画情報管理ツールを起動するか</summary>
         private bool m_isLaunchRecordManageToolAtExit = false;
 
+        /// <summary>GoToTaskTray がタスクトレイに入るよう View に知らせている間 true</summary>
+        private bool m_isGoingToTaskTray;
+
         #region SDK の起動・停止
 
         /// <summary>
@@ -222,11 +225,22 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
-        /// 閉じる要求 (閉じるボタン): 終了してよければアプリを終える
+        /// 閉じる要求 (閉じるボタン): 編集アプリは終了してよければ終える。
+        /// テレビアプリはタスクトレイに入る (ウィンドウは View が隠す): 視聴・再生を止め、しばらく後に SDK を止める
         /// </summary>
         private void MainWindowViewModel_RequestClose(object sender, EventArgs e)
         {
-            AppTrace.Debug("Enter MainWindowViewModel_RequestClose", CATEGORY);
+            AppTrace.Debug("Enter MainWindowViewModel_RequestClose: m_isGoingToTaskTray=" + m_isGoingToTaskTray, CATEGORY);
+            if (m_applicationMode != ApplicationMode.EditApplicationMode)
+            {
+                // GoToTaskTray から閉じられたときは、その中で止める
+                if (!m_isGoingToTaskTray)
+                {
+                    SuspendViewing();
+                    OnCloseWindow();
+                }
+                return;
+            }
             if (!CanFinishApplication(false))
             {
                 AppTrace.Debug("MainWindowViewModel_RequestClose: blocked, BlockReasonMessageID=" + BlockReasonMessageID, CATEGORY);
@@ -293,6 +307,31 @@ namespace Ixtevik.DTV_X.ViewModel
         public void GoToTaskTray(bool isSdkInactivate = true)
         {
             AppTrace.Debug("Enter GoToTaskTray: isSdkInactivate=" + isSdkInactivate, CATEGORY);
+            SuspendViewing();
+            ShowWindowChangedEventArgs args = new ShowWindowChangedEventArgs();
+            args.WindowMode = ShowWindowChangedEventArgs.ShowWindowMode.TaskTray;
+            // View はウィンドウを閉じる (CloseCommand): その閉じる要求では止めない
+            m_isGoingToTaskTray = true;
+            try
+            {
+                OnShowWindowChanged(args);
+            }
+            finally
+            {
+                m_isGoingToTaskTray = false;
+            }
+            if (isSdkInactivate)
+            {
+                SDKInactivateStart(true);
+            }
+            AppTrace.Debug("Exit GoToTaskTray", CATEGORY);
+        }
+
+        /// <summary>
+        /// タブの視聴を止め、再生を中断する (タスクトレイに入るとき)
+        /// </summary>
+        private void SuspendViewing()
+        {
             lock (s_syncModel)
             {
                 foreach (TabViewModel tab in TabViewModels)
@@ -308,14 +347,6 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                 }
             }
-            ShowWindowChangedEventArgs args = new ShowWindowChangedEventArgs();
-            args.WindowMode = ShowWindowChangedEventArgs.ShowWindowMode.TaskTray;
-            OnShowWindowChanged(args);
-            if (isSdkInactivate)
-            {
-                SDKInactivateStart(true);
-            }
-            AppTrace.Debug("Exit GoToTaskTray", CATEGORY);
         }
 
         #endregion

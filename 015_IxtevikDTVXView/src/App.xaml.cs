@@ -121,6 +121,7 @@ namespace Ixtevik.DTV_X.View
 			m_initialWindow.Width = 0;
 			m_initialWindow.Height = 0;
 			m_viewModel.PropertyChanged += m_initialWindow.mainWindowViewModel_PropertyChanged;
+			m_initialWindow.CaptureDeviceChanged += InitialWindow_CaptureDeviceChanged;
 			m_initialWindow.Show();
 			m_initialWindow.Hide();
 
@@ -146,11 +147,14 @@ namespace Ixtevik.DTV_X.View
 			m_serverWaitTimer.Stop();
 			m_serverWaitTimer = null;
 
-			RealViewerType = ViewerType.MouseViewer;
-			MainWindow mainWindow = new MainWindow(m_viewModel);
-			MainWindow = mainWindow;
+			// 利用者が前に選んだ画面 (マウス用またはリモコン用) で始める
+			MainWindowViewModel.WindowMode windowMode;
+			m_viewModel.GetWindowMode(out windowMode);
+			BaseViewer viewer = windowMode == MainWindowViewModel.WindowMode.REMOCON_MODE
+				? (BaseViewer)new RemoconWindow.RemoconWindow(m_viewModel) : new MainWindow(m_viewModel);
+			MainWindow = viewer;
 			// 映像を出すウィンドウは、視聴を始める前に ViewModel に渡しておく
-			mainWindow.CreateVideoScreen();
+			viewer.CreateVideoScreen();
 
 			// SDK の初期化: 完了の通知で ViewModel が画面を出す (ShowWindowChanged)
 			InitParameter parameter = LayerManager.GetInstance().GetInitParameterForApplication();
@@ -321,6 +325,16 @@ namespace Ixtevik.DTV_X.View
 			}
 			EulaPreferView eula = new EulaPreferView();
 			return eula.ShowDialog() == true;
+		}
+
+		/// <summary>
+		/// キャプチャデバイスがつながった・外れた: ViewModel がオフラインかを確かめ直して知らせる
+		/// (IsOfflineMode の設定は値を読まず、変更を知らせるだけ)
+		/// </summary>
+		private void InitialWindow_CaptureDeviceChanged(object sender, EventArgs e)
+		{
+			AppTrace.Info("CaptureDeviceChanged", CATEGORY);
+			m_viewModel.IsOfflineMode = !LayerManager.GetInstance().HasDetectedDevice;
 		}
 
 		#endregion

@@ -375,14 +375,21 @@ namespace Ixtevik.DTV_X.View
 			}
 		}
 
-		/// <summary>映像保護エラーで止めた視聴を、画面が出たら直近のチャンネルで始め直す</summary>
+		/// <summary>映像保護エラーで止めた視聴を、画面が出たらそのチャンネルで始め直す (止めた視聴がなければ何もしない)</summary>
 		protected void RecoverFromVideoProtectionError(MainWindowViewModel vm)
 		{
-			if (vm == null || vm.IsOfflineMode || vm.IsPlaying())
+			if (vm == null || vm.TabViewModel == null || vm.TabViewModel.ViewRecPlayViewModel == null)
 			{
 				return;
 			}
-			vm.StartPreviewLastChannel();
+			ViewRecPlayViewModel viewRecPlay = vm.TabViewModel.ViewRecPlayViewModel;
+			uint channelServiceId = viewRecPlay.SelectedChannelInVideoProtectionError;
+			if (channelServiceId == uint.MaxValue || vm.IsOfflineMode || vm.IsPlaying())
+			{
+				return;
+			}
+			viewRecPlay.SelectedChannelInVideoProtectionError = uint.MaxValue;
+			vm.StartPreview(channelServiceId, HowToSkipChannelAtServiceSuspend.NotSkipChannel);
 		}
 
 		#endregion
@@ -474,12 +481,26 @@ namespace Ixtevik.DTV_X.View
 		{
 			if (m_subscribedViewModel != null)
 			{
-				m_subscribedViewModel.ShowWindowChanged -= Window_ShowWindowChanged;
+				m_subscribedViewModel.ShowWindowChanged -= ViewModel_ShowWindowChanged;
 			}
 			m_subscribedViewModel = e.NewValue as MainWindowViewModel;
 			if (m_subscribedViewModel != null)
 			{
-				m_subscribedViewModel.ShowWindowChanged += Window_ShowWindowChanged;
+				m_subscribedViewModel.ShowWindowChanged += ViewModel_ShowWindowChanged;
+			}
+		}
+
+		/// <summary>画面切替要求は今の画面だけが受ける (切り替えて隠れている画面は受けない)</summary>
+		private void ViewModel_ShowWindowChanged(object sender, ShowWindowChangedEventArgs e)
+		{
+			if (!CheckAccess())
+			{
+				Dispatcher.Invoke(new Action<object, ShowWindowChangedEventArgs>(ViewModel_ShowWindowChanged), sender, e);
+				return;
+			}
+			if (CurrentApp != null && CurrentApp.CurrentViewer == this)
+			{
+				Window_ShowWindowChanged(sender, e);
 			}
 		}
 

@@ -238,6 +238,9 @@ namespace Ixtevik.DTV_X.View
 			IntPtr hwnd = (new WindowInteropHelper(this)).Handle;
 			// Registration happens here because the handle is valid only after Loaded.
 			RegisterCaptureDeviceNotification(hwnd);
+			// ディスプレイの表示状態の変化 (WM_POWERBROADCAST) を受ける
+			Guid displayState = Win32API.GUID_CONSOLE_DISPLAY_STATE;
+			Win32API.RegisterPowerSettingNotification(hwnd, ref displayState, (int)Win32API.DEVICE_NOTIFY.DEVICE_NOTIFY_WINDOW_HANDLE);
 			HwndSource source = HwndSource.FromHwnd(hwnd);
 			source.AddHook(new HwndSourceHook(WndProc));
 		}

@@ -29,6 +29,8 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
 			InitializeComponent();
 			m_gridRoot = grdRoot;
 			DataContext = vm;
+			// 出ている間は ViewModel も表示中 (隠れるとタスクトレイ)
+			m_IsVisibleChangedHandlingMethod = (sender, e) => vm.IsVisible = (bool)e.NewValue;
 
 			m_controller = new PanelTransitionController();
 			m_controller.MainWindowViewModel = vm;
@@ -104,7 +106,8 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
 			switch (e.WindowMode)
 			{
 				case ShowWindowChangedEventArgs.ShowWindowMode.SwitchPreviewMode:
-					CurrentApp.SwitchViewerType(App.ViewerType.MouseViewer);
+					// マウス用画面と同じく、コマンドで切り替える (選んだ画面の種類も残る)
+					STVXCommands.SwitchViewerTypeCommand.Execute(null, this);
 					return;
 				case ShowWindowChangedEventArgs.ShowWindowMode.FirstPrefer:
 					ShowFirstPreferWindow();
