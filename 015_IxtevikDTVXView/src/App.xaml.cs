@@ -374,7 +374,8 @@ namespace Ixtevik.DTV_X.View
 		}
 
 		/// <summary>
-		/// トレイアイコンのダブルクリックで画面を出す
+		/// トレイアイコンのダブルクリックで画面を出す: タスクトレイにいれば、最後に見たチャンネルの視聴で出す
+		/// (止めた SDK は起動し直し、ViewModel が画面を出す: ShowWindowChanged)
 		/// </summary>
 		private void TrayIcon_DoubleClick(object sender, EventArgs e)
 		{
@@ -383,9 +384,13 @@ namespace Ixtevik.DTV_X.View
 			{
 				return;
 			}
-			m_viewModel.IsVisible = true;
-			viewer.ShowPanelView(viewer.GetCurrentPanelType());
-			viewer.Activate();
+			if (viewer.IsVisible)
+			{
+				viewer.Activate();
+				return;
+			}
+			int result = m_viewModel.StartApplicationPreviewMode(true, true, false);
+			AppTrace.Info("StartApplicationPreviewMode: " + result, CATEGORY);
 		}
 
 		#endregion
