@@ -121,6 +121,7 @@ namespace Ixtevik.DTV_X.View
 			m_initialWindow.Width = 0;
 			m_initialWindow.Height = 0;
 			m_viewModel.PropertyChanged += m_initialWindow.mainWindowViewModel_PropertyChanged;
+			m_initialWindow.CaptureDeviceChanged += InitialWindow_CaptureDeviceChanged;
 			m_initialWindow.Show();
 			m_initialWindow.Hide();
 
@@ -148,11 +149,14 @@ namespace Ixtevik.DTV_X.View
 			// 一覧と番組表のブラウザウィンドウは、ウィンドウ制御の表示・非表示に合わせて出す
 			BrowserWindow.FollowWindowControl((DtvControlWrapper)DTVAccess.DtvControl);
 
-			RealViewerType = ViewerType.MouseViewer;
-			MainWindow mainWindow = new MainWindow(m_viewModel);
-			MainWindow = mainWindow;
+			// 利用者が前に選んだ画面 (マウス用またはリモコン用) で始める
+			MainWindowViewModel.WindowMode windowMode;
+			m_viewModel.GetWindowMode(out windowMode);
+			BaseViewer viewer = windowMode == MainWindowViewModel.WindowMode.REMOCON_MODE
+				? (BaseViewer)new RemoconWindow.RemoconWindow(m_viewModel) : new MainWindow(m_viewModel);
+			MainWindow = viewer;
 			// 映像を出すウィンドウは、視聴を始める前に ViewModel に渡しておく
-			mainWindow.CreateVideoScreen();
+			viewer.CreateVideoScreen();
 
 			// SDK の初期化: 完了の通知で ViewModel が画面を出す (ShowWindowChanged)
 			InitParameter parameter = LayerManager.GetInstance().GetInitParameterForApplication();
@@ -325,6 +329,16 @@ namespace Ixtevik.DTV_X.View
 			return eula.ShowDialog() == true;
 		}
 
+		/// <summary>
+		/// キャプチャデバイスがつながった・外れた: ViewModel がオフラインかを確かめ直して知らせる
+		/// (IsOfflineMode の設定は値を読まず、変更を知らせるだけ)
+		/// </summary>
+		private void InitialWindow_CaptureDeviceChanged(object sender, EventArgs e)
+		{
+			AppTrace.Info("CaptureDeviceChanged", CATEGORY);
+			m_viewModel.IsOfflineMode = !LayerManager.GetInstance().HasDetectedDevice;
+		}
+
 		#endregion
 
 		#region タスクトレイ
@@ -362,7 +376,8 @@ namespace Ixtevik.DTV_X.View
 		}
 
 		/// <summary>
-		/// トレイアイコンのダブルクリックで画面を出す
+		/// トレイアイコンのダブルクリックで画面を出す: タスクトレイにいれば、最後に見たチャンネルの視聴で出す
+		/// (止めた SDK は起動し直し、ViewModel が画面を出す: ShowWindowChanged)
 		/// </summary>
 		private void TrayIcon_DoubleClick(object sender, EventArgs e)
 		{
@@ -371,9 +386,13 @@ namespace Ixtevik.DTV_X.View
 			{
 				return;
 			}
-			m_viewModel.IsVisible = true;
-			viewer.ShowPanelView(viewer.GetCurrentPanelType());
-			viewer.Activate();
+			if (viewer.IsVisible)
+			{
+				viewer.Activate();
+				return;
+			}
+			int result = m_viewModel.StartApplicationPreviewMode(true, true, false);
+			AppTrace.Info("StartApplicationPreviewMode: " + result, CATEGORY);
 		}
 
 		#endregion
