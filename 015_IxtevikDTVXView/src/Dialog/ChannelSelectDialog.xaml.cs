@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Ixtevik.DigitalTV;
 using Ixtevik.DTV_X.Model;
+using Ixtevik.DTV_X.View.RemoconKeyboard;
 using Ixtevik.DTV_X.ViewModel;
 using Ixtevik.Tracer;
 
@@ -53,12 +54,13 @@ namespace Ixtevik.DTV_X.View.Dialog
         public int CustomWaitTime { get; set; }
 
         /// <summary>
-        /// メインウインドウが受けたキーのメッセージを処理する (数字、決定、取り消し)
+        /// メインウインドウが受けたキーのメッセージを処理する (数字、決定、取り消し)。
+        /// キーボードのキーを押したメッセージと、リモコンのキーを押したメッセージ (RcKbdManager.CustomMessageId、lParam が 0) を受ける
         /// </summary>
         public void ForwardWindowMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
             handled = false;
-            if (msg != WM_KEYDOWN)
+            if (msg != WM_KEYDOWN && !(msg == RcKbdManager.CustomMessageId && lParam == IntPtr.Zero))
             {
                 return;
             }

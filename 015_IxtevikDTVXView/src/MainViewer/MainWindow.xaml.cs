@@ -98,6 +98,7 @@ namespace Ixtevik.DTV_X.View.MainViewer
 			ViewerBrowser.Show();
 
 			vm.BrowserResizeRequest += new EventHandler(MainWindowVM_BrowserResizeRequest);
+			vm.ShowViewRequest += MainWindowVM_ShowViewRequest;
 		}
 
 		#region プロパティ
@@ -864,6 +865,24 @@ namespace Ixtevik.DTV_X.View.MainViewer
 			CloseViewerBrowser();
 		}
 
+		/// <summary>
+		/// ViewModel のサブウィンドウ表示要求: サブウィンドウの ViewModel ならアプリ小窓を出す
+		/// </summary>
+		private void MainWindowVM_ShowViewRequest(object sender, ShowViewRequestEventArgs e)
+		{
+			if (this.CheckAccess() == false)
+			{
+				this.Dispatcher.Invoke(new ShowViewRequestEventHandler(MainWindowVM_ShowViewRequest), sender, e);
+				return;
+			}
+			if (e.ViewModel is SubWindowViewModel)
+			{
+				SubWindow.SubWindow subWindow = CreateSubWindow();
+				subWindow.Show();
+				subWindow.Activate();
+			}
+		}
+
 		private void MainWindowVM_BrowserResizeRequest(object sender, EventArgs e)
 		{
 			if (ViewerBrowser != null)
@@ -875,6 +894,24 @@ namespace Ixtevik.DTV_X.View.MainViewer
 		void Window_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			CanMinimize = IsSizeGreaterThanMinimum();
+		}
+
+		/// <summary>
+		/// メニューボタン・番組一覧ボタン: 押されたらメニューウィンドウをそのパネルで出し、戻されたら閉じる
+		/// (メニューウィンドウは閉じるときに両方のボタンを戻す)
+		/// </summary>
+		private void ToggleMenuWindow(ToggleButton button, ToggleButton otherButton, MenuPanelType panel)
+		{
+			if (button.IsChecked != true)
+			{
+				FindExistingWindow<MenuWindow.MenuWindow>()?.Close();
+				return;
+			}
+			otherButton.IsChecked = false;
+			MenuWindow.MenuWindow menuWindow = CreateMenuWindow();
+			menuWindow.CurrentPanel = panel;
+			menuWindow.Show();
+			menuWindow.Activate();
 		}
 
 		/// <summary>メニューウィンドウ生成</summary>
@@ -999,6 +1036,15 @@ namespace Ixtevik.DTV_X.View.MainViewer
 			(this.ctlMenuControl.FindName(@"btnMenu") as ButtonBase).Click += (object sdr, RoutedEventArgs args) =>
 			{
 				MainWindowHandler.Enter((this.DataContext as MainWindowViewModel).TabViewModel, args);
+			};
+
+			this.ctlMenuControl.btnMenu.Click += (object sdr, RoutedEventArgs args) =>
+			{
+				ToggleMenuWindow(this.ctlMenuControl.btnMenu, this.ctlMenuControl.btnSubProgramList, MenuPanelType.Menu);
+			};
+			this.ctlMenuControl.btnSubProgramList.Click += (object sdr, RoutedEventArgs args) =>
+			{
+				ToggleMenuWindow(this.ctlMenuControl.btnSubProgramList, this.ctlMenuControl.btnMenu, MenuPanelType.CompetitiveProgramList);
 			};
 		}
 

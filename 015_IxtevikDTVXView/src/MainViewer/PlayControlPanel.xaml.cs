@@ -6,7 +6,7 @@ using Ixtevik.DTV_X.ViewModel;
 namespace Ixtevik.DTV_X.View.MainViewer
 {
 	/// <summary>
-	/// マウス用画面の操作ボタン (再生・録画・チャンネル・音量)
+	/// マウス用画面の操作ボタン (再生・早送り・早戻し・録画・チャンネル・音量)
 	/// </summary>
 	public partial class PlayControlPanel : UserControl
 	{

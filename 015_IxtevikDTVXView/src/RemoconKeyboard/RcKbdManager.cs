@@ -10,7 +10,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 	/// <summary>
 	/// リモコン・キーボードのキーのウィンドウメッセージを、リモコン用画面の入力 (STVCommand のルーティングイベント) にする。
 	/// 視聴画面 (BaseViewer) から渡されたメッセージは、今のパネル (CurrentElement) にイベントを出す。
-	/// 他のウィンドウ (ダイアログなど) から渡されたメッセージは受け付けるだけで、呼び出し元が視聴画面に送り直す
+	/// 他のウィンドウ (メニュー・ダイアログなど) から渡されたメッセージは、そのウィンドウにイベントを出す (視聴画面にも要るキーは呼び出し元が送り直す)
 	/// </summary>
 	public class RcKbdManager
 	{
@@ -62,6 +62,37 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 			{ 0xB1, STVCommand.SkipBackwardCommandInput },	// VK_MEDIA_PREV_TRACK
 			{ 0xB2, STVCommand.StopCommandInput },			// VK_MEDIA_STOP
 			{ 0xB3, STVCommand.PauseCommandInput },			// VK_MEDIA_PLAY_PAUSE
+			{ 0x24, STVCommand.HeadCommandInput },			// VK_HOME
+			{ 0x23, STVCommand.TailCommandInput },			// VK_END
+			{ 0xBC, STVCommand.BackChapterCommandInput },	// VK_OEM_COMMA
+			{ 0xBE, STVCommand.NextChapterCommandInput },	// VK_OEM_PERIOD
+			{ 0x2E, STVCommand.ClearCommandInput },			// VK_DELETE
+			{ 0xFB, STVCommand.ZoomCommandInput },			// VK_ZOOM
+			// キーボードの F キー (F10 はシステムが使う)
+			{ 0x70, STVCommand.KbdChannelInfoCommandInput },		// VK_F1
+			{ 0x71, STVCommand.KbdProgramScheduleCommandInput },	// VK_F2
+			{ 0x72, STVCommand.KbdReservationListCommandInput },	// VK_F3
+			{ 0x73, STVCommand.KbdRecordedListCommandInput },		// VK_F4
+			{ 0x74, STVCommand.BlueCommandInput },			// VK_F5
+			{ 0x75, STVCommand.RedCommandInput },			// VK_F6
+			{ 0x76, STVCommand.GreenCommandInput },			// VK_F7
+			{ 0x77, STVCommand.YellowCommandInput },		// VK_F8
+			{ 0x78, STVCommand.KbdMenuCommandInput },		// VK_F9
+			{ 0x7A, STVCommand.SwitchViewerCommandInput },	// VK_F11
+			{ 0x7B, STVCommand.ThreeDigitsCommandInput },	// VK_F12
+			// リモコンだけにあるキー (F13～F24)
+			{ 0x7C, STVCommand.Num10CommandInput },			// VK_F13
+			{ 0x7D, STVCommand.Num11CommandInput },			// VK_F14
+			{ 0x7E, STVCommand.Num12CommandInput },			// VK_F15
+			{ 0x7F, STVCommand.RecordedListCommandInput },	// VK_F16
+			{ 0x80, STVCommand.ReservationListCommandInput },	// VK_F17
+			{ 0x81, STVCommand.ProgramScheduleCommandInput },	// VK_F18
+			{ 0x82, STVCommand.MenuCommandInput },			// VK_F19
+			{ 0x83, STVCommand.ChannelInfoCommandInput },	// VK_F20
+			{ 0x84, STVCommand.MoreCommandInput },			// VK_F21
+			{ 0x85, STVCommand.SubAudioCommandInput },		// VK_F22
+			{ 0x86, STVCommand.DisplayCommandInput },		// VK_F23
+			{ 0x87, STVCommand.ClosedCaptioningCommandInput },	// VK_F24
 		};
 
 		/// <summary>キーを離したときのイベント</summary>
@@ -94,6 +125,13 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 			{ 0x67, STVCommand.Num7KeyupCommandInput },
 			{ 0x68, STVCommand.Num8KeyupCommandInput },
 			{ 0x69, STVCommand.Num9KeyupCommandInput },
+			{ 0x74, STVCommand.BlueKeyupCommandInput },
+			{ 0x75, STVCommand.RedKeyupCommandInput },
+			{ 0x76, STVCommand.GreenKeyupCommandInput },
+			{ 0x77, STVCommand.YellowKeyupCommandInput },
+			{ 0x7C, STVCommand.Num10KeyupCommandInput },
+			{ 0x7D, STVCommand.Num11KeyupCommandInput },
+			{ 0x7E, STVCommand.Num12KeyupCommandInput },
 		};
 
 		/// <summary>WM_APPCOMMAND のコマンド (APPCOMMAND_*) のイベント</summary>
@@ -137,7 +175,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 		public IInputElement CurrentElement { get; set; }
 
 		/// <summary>
-		/// リモコン・キーボードのキーのメッセージなら S_OK (視聴画面からなら、今のパネルにイベントを出す)。それ以外は S_MESSAGE_IS_NOT_PROCESSED
+		/// リモコン・キーボードのキーのメッセージなら、イベントを出して S_OK。それ以外は S_MESSAGE_IS_NOT_PROCESSED
 		/// </summary>
 		public int ProcessMessage(int msg, IntPtr wParam, IntPtr lParam, Window window)
 		{
@@ -146,12 +184,7 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 			{
 				return RemoconResult.S_MESSAGE_IS_NOT_PROCESSED;
 			}
-			if (!(window is BaseViewer))
-			{
-				return RemoconResult.S_OK;
-			}
-
-			IInputElement target = CurrentElement ?? window;
+			IInputElement target = (window is BaseViewer) ? (CurrentElement ?? window) : window;
 			target.RaiseEvent(new RoutedEventArgs(routedEvent, target));
 			return RemoconResult.S_OK;
 		}
@@ -160,6 +193,11 @@ namespace Ixtevik.DTV_X.View.RemoconKeyboard
 		{
 			RoutedEvent routedEvent;
 			int key = (int)wParam.ToInt64();
+			if (msg == Win32API.WM_SYSKEYDOWN && key == Win32API.VK_F4)
+			{
+				// Alt+F4 はウィンドウを閉じるキーのまま
+				return null;
+			}
 			if (msg == Win32API.WM_KEYDOWN || msg == Win32API.WM_SYSKEYDOWN)
 			{
 				return s_keyDownEvents.TryGetValue(key, out routedEvent) ? routedEvent : null;

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Input;
 using wForms = System.Windows.Forms;
+using Ixtevik.DTV_X.View.Dialog;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
 using Ixtevik.DTV_X.ViewModel;
 using Ixtevik.Tracer;
@@ -54,7 +55,9 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
 			Activate();
 			if (type != m_controller.CurrentPanelType)
 			{
-				m_controller.Transit(type, null);
+				// 詳細パネルには視聴中の番組を渡す
+				ContentMetadata watching = (type == PanelType.DetailInfo) ? m_controller.MainWindowViewModel.TabViewModel.ContentMetadata : null;
+				m_controller.Transit(type, watching);
 			}
 		}
 
@@ -163,10 +166,14 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
 			}
 		}
 
-		/// <summary>リモコン・キーボードのキーは今のパネルへ</summary>
+		/// <summary>リモコン・キーボードのキーは、3桁入力のチャンネル選択ダイアログが出ていればそこへ、ほかは今のパネルへ</summary>
 		protected override IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
 		{
-			handled = RcKbdManager.GetInstance().ProcessMessage(msg, wParam, lParam, this) == RemoconResult.S_OK;
+			DialogManager.GetInstance().ForwardWindowMessageToChannelSelectDialog(hwnd, msg, wParam, lParam, ref handled);
+			if (!handled)
+			{
+				handled = RcKbdManager.GetInstance().ProcessMessage(msg, wParam, lParam, this) == RemoconResult.S_OK;
+			}
 			return IntPtr.Zero;
 		}
 

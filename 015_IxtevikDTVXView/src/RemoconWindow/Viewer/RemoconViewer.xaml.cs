@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.Integration;
+using Ixtevik.DTV_X.View.Dialog;
 using Ixtevik.DTV_X.View.RemoconKeyboard;
 using Ixtevik.DTV_X.ViewModel;
 
@@ -61,6 +62,35 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.Viewer
 			AddKeyHandler(STVCommand.DisplayCommandInput, MainWindowHandler.Display);
 			AddKeyHandler(STVCommand.ClosedCaptioningCommandInput, MainWindowHandler.ClosedCaptioning);
 			AddKeyHandler(STVCommand.ZoomCommandInput, MainWindowHandler.Zoom);
+			AddKeyHandler(STVCommand.Num0CommandInput, MainWindowHandler.Num0);
+			AddKeyHandler(STVCommand.Num0KeyupCommandInput, MainWindowHandler.Num0Keyup);
+			AddKeyHandler(STVCommand.Num1CommandInput, MainWindowHandler.Num1);
+			AddKeyHandler(STVCommand.Num1KeyupCommandInput, MainWindowHandler.Num1Keyup);
+			AddKeyHandler(STVCommand.Num2CommandInput, MainWindowHandler.Num2);
+			AddKeyHandler(STVCommand.Num2KeyupCommandInput, MainWindowHandler.Num2Keyup);
+			AddKeyHandler(STVCommand.Num3CommandInput, MainWindowHandler.Num3);
+			AddKeyHandler(STVCommand.Num3KeyupCommandInput, MainWindowHandler.Num3Keyup);
+			AddKeyHandler(STVCommand.Num4CommandInput, MainWindowHandler.Num4);
+			AddKeyHandler(STVCommand.Num4KeyupCommandInput, MainWindowHandler.Num4Keyup);
+			AddKeyHandler(STVCommand.Num5CommandInput, MainWindowHandler.Num5);
+			AddKeyHandler(STVCommand.Num5KeyupCommandInput, MainWindowHandler.Num5Keyup);
+			AddKeyHandler(STVCommand.Num6CommandInput, MainWindowHandler.Num6);
+			AddKeyHandler(STVCommand.Num6KeyupCommandInput, MainWindowHandler.Num6Keyup);
+			AddKeyHandler(STVCommand.Num7CommandInput, MainWindowHandler.Num7);
+			AddKeyHandler(STVCommand.Num7KeyupCommandInput, MainWindowHandler.Num7Keyup);
+			AddKeyHandler(STVCommand.Num8CommandInput, MainWindowHandler.Num8);
+			AddKeyHandler(STVCommand.Num8KeyupCommandInput, MainWindowHandler.Num8Keyup);
+			AddKeyHandler(STVCommand.Num9CommandInput, MainWindowHandler.Num9);
+			AddKeyHandler(STVCommand.Num9KeyupCommandInput, MainWindowHandler.Num9Keyup);
+			AddKeyHandler(STVCommand.Num10CommandInput, MainWindowHandler.Num10);
+			AddKeyHandler(STVCommand.Num10KeyupCommandInput, MainWindowHandler.Num10Keyup);
+			AddKeyHandler(STVCommand.Num11CommandInput, MainWindowHandler.Num11);
+			AddKeyHandler(STVCommand.Num11KeyupCommandInput, MainWindowHandler.Num11Keyup);
+			AddKeyHandler(STVCommand.Num12CommandInput, MainWindowHandler.Num12);
+			AddKeyHandler(STVCommand.Num12KeyupCommandInput, MainWindowHandler.Num12Keyup);
+
+			// 3桁入力のキー: チャンネル番号を入れるダイアログを出す (数字はリモコン用画面からダイアログに送る)
+			AddHandler(STVCommand.ThreeDigitsCommandInput, new RoutedEventHandler((s, e) => { DialogManager.GetInstance().ShowChannelSelectDialog(); e.Handled = true; }));
 
 			AddHandler(STVCommand.VolumeUpCommandInput, new RoutedEventHandler((s, e) => { VolumeHandler.VolumeUp(MainWindowViewModel); e.Handled = true; }));
 			AddHandler(STVCommand.VolumeDownCommandInput, new RoutedEventHandler((s, e) => { VolumeHandler.VolumeDown(MainWindowViewModel); e.Handled = true; }));
