@@ -1033,11 +1033,7 @@ namespace Ixtevik.DTV_X.View.MainViewer
 				this.FinishWindowDragging();
 			};
 
-			(this.ctlMenuControl.FindName(@"btnMenu") as ButtonBase).Click += (object sdr, RoutedEventArgs args) =>
-			{
-				MainWindowHandler.Enter((this.DataContext as MainWindowViewModel).TabViewModel, args);
-			};
-
+			// メニューウィンドウの開閉はデータ放送の決定キー (下、受け付けられると Handled になる) より先に
 			this.ctlMenuControl.btnMenu.Click += (object sdr, RoutedEventArgs args) =>
 			{
 				ToggleMenuWindow(this.ctlMenuControl.btnMenu, this.ctlMenuControl.btnSubProgramList, MenuPanelType.Menu);
@@ -1045,6 +1041,11 @@ namespace Ixtevik.DTV_X.View.MainViewer
 			this.ctlMenuControl.btnSubProgramList.Click += (object sdr, RoutedEventArgs args) =>
 			{
 				ToggleMenuWindow(this.ctlMenuControl.btnSubProgramList, this.ctlMenuControl.btnMenu, MenuPanelType.CompetitiveProgramList);
+			};
+
+			(this.ctlMenuControl.FindName(@"btnMenu") as ButtonBase).Click += (object sdr, RoutedEventArgs args) =>
+			{
+				MainWindowHandler.Enter((this.DataContext as MainWindowViewModel).TabViewModel, args);
 			};
 		}
 
