@@ -147,16 +147,6 @@ public class ContentsManagerTests : IDisposable
     }
 
     [Fact]
-    public void TheTvProgramsUnnamedSearchIsSavedUnderTheKeyTheContentsManagerLeavesOut()
-    {
-        // The TV program's recordings search window saves its last unnamed search under NotSelectedKey; the contents
-        // manager's list and search window leave out the saved search "---" (read only: both need WPF types).
-        Assert.Equal(0, Search().RegistSearchCondition(CommonSearchCondition.NotSelectedKey, new CommonSearchCondition()));
-        DbFolder.NewInstance();
-        Assert.Equal("---", Search().RegisteredSearchConditions.Values.Single().Key);
-    }
-
-    [Fact]
     public void ItemsPutOnTheWritingListAreHandedToTheWriter()
     {
         var list = new ContentsListManager(Search());

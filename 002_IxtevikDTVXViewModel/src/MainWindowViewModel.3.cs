@@ -852,7 +852,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     else
                     {
                         // ダイジェスト再生検出
-                        err = Model.LayerManager.GetInstance().IDetect.DetectDigestInterval(contentId, (byte)DigestConstraint.DiscardCmScene, (uint)digestTime.TotalSeconds, out intervalsListModel);
+                        err = Model.LayerManager.GetInstance().IDetect.DetectDigestInterval(contentId, (byte)DigestConstraint.DiscardCmScene, digestTime, out intervalsListModel);
                         // The same dialog and ExtractFailed result are used when digest detection
                         // reports ExtractFailed.
                         if (err == (int)AppResult.ExtractFailed)

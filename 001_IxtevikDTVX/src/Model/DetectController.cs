@@ -37,9 +37,10 @@ namespace Ixtevik.DTV_X.Model
 			return Detect("DetectCmInterval", contentId, c => c.DetectCmInterval(contentId), out intervalsListModel);
 		}
 
-		public int DetectDigestInterval(uint contentId, byte constraint, uint digestTime, out IntervalsListModel intervalsListModel)
+		public int DetectDigestInterval(uint contentId, byte constraint, TimeSpan digestTime, out IntervalsListModel intervalsListModel)
 		{
-			return Detect("DetectDigestInterval", contentId, c => c.DetectDigestInterval(contentId, constraint, digestTime), out intervalsListModel);
+			// SDK のダイジェストの長さはミリ秒
+			return Detect("DetectDigestInterval", contentId, c => c.DetectDigestInterval(contentId, constraint, (uint)digestTime.TotalMilliseconds), out intervalsListModel);
 		}
 	}
 }

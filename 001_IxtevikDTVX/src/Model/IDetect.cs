@@ -6,6 +6,6 @@ namespace Ixtevik.DTV_X.Model
 	public interface IDetect
 	{
 		int DetectCmInterval(uint contentId, out IntervalsListModel intervalsListModel);
-		int DetectDigestInterval(uint contentId, byte constraint, uint digestTime, out IntervalsListModel intervalsListModel);
+		int DetectDigestInterval(uint contentId, byte constraint, System.TimeSpan digestTime, out IntervalsListModel intervalsListModel);
 	}
 }
