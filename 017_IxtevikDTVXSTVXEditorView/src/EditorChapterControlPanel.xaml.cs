@@ -47,14 +47,13 @@ namespace Ixtevik.DTV_X.STVXEditor.View
 
         private void MoveGop(bool isForward)
         {
-            IntervalsListViewModel intervals = Intervals;
             IntervalMetadata target = Target;
-            if (intervals == null || target == null)
+            if (target == null)
             {
                 return;
             }
-            int result = intervals.MoveGopIntervalStartPosition(target, isForward);
-            AppTrace.Debug("MoveGopIntervalStartPosition: forward=" + isForward + ", result=" + result, CATEGORY);
+            int result = isForward ? target.GopForwardStartPosition() : target.GopBackStartPosition();
+            AppTrace.Debug("MoveGop: forward=" + isForward + ", result=" + result, CATEGORY);
         }
 
         private void btnGopBack_Click(object sender, RoutedEventArgs e)
