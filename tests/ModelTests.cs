@@ -300,6 +300,11 @@ public class ModelTests
             uint contentId;
             recorder.IRecord.GetContentId(out contentId);
             Thread.Sleep(5000);
+            // a recording in progress with no saved chapters plays as one interval over what is recorded so far
+            int made;
+            var soFar = new IntervalsListModel(contentId, true, out made);
+            Assert.Equal(PixResult.RESULT_INFO_IGNORED_DATA, made);
+            Assert.True(soFar.IntervalList.EndPosition >= 2000);
             Assert.Equal(PixResult.EDTV_SUCCESS, recorder.IRecord.StopRecord());
             lm.DeleteViewRecPlayer(recorder.DeviceID, true);
 
@@ -334,10 +339,10 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Stop());
             Assert.False(Flag(contentId, Record.IsPlaying));
 
-            // chapters: a second chapter in the middle of the recording
-            int made;
+            // chapters: none saved yet, so one interval over the recording; a second chapter in the middle of it
             var chapters = new IntervalsListModel(contentId, false, out made);
-            Assert.Equal(PixResult.EDTV_SUCCESS, made);
+            Assert.Equal(PixResult.RESULT_INFO_IGNORED_DATA, made);
+            Assert.Equal(1u, chapters.IntervalList.Count);
             chapters.IntervalList.Divide(0, duration / 2);
             chapters.IntervalList.EnableChapter(1, true);
             Assert.Equal(PixResult.EDTV_SUCCESS, trick.Play(contentId, false, chapters));

@@ -12,10 +12,10 @@ namespace Ixtevik.DTV_X.Model
 	public class IntervalsListModel
 	{
 		/// <summary>
-		/// 保存されている区間一覧を読む。無ければコンテンツ全体を１区間とする。
+		/// 保存されている区間一覧を読む (EDTV_SUCCESS)。無ければコンテンツ全体を１区間とする (RESULT_INFO_IGNORED_DATA)。
 		/// </summary>
 		/// <param name="contentId">コンテンツID</param>
-		/// <param name="isRecording">録画中なら true (保存されている一覧だけを使う)</param>
+		/// <param name="isRecording">録画中なら true (録画済みの所までを１区間とする)</param>
 		/// <param name="result">PixResult</param>
 		public IntervalsListModel(uint contentId, bool isRecording, out int result)
 		{
@@ -29,17 +29,17 @@ namespace Ixtevik.DTV_X.Model
 				return;
 			}
 
-			result = AppConst.kProcNoData;
-			if (isRecording)
-			{
-				return;
-			}
 			ContentInfo metadata = null;
 			result = SdkInvoker.Invoke(LayerManager.GetInstance().SdkRoot, "GetContentInfo", r => r.GetIContentControl().GetContentInfo(contentId), out metadata);
 			if (PixResult.IsSuccess(result))
 			{
-				// The whole recording is one interval; IntervalList refuses one shorter than its minimum.
-				result = SdkInvoker.Invoke("IntervalList", () => new IntervalList((uint)metadata.Duration.TotalMilliseconds), out m_intervalList);
+				// The whole recording (so far, while it is recorded) is one interval; IntervalList refuses one shorter than its minimum.
+				TimeSpan length = isRecording ? DateTime.Now - metadata.StartTime : metadata.Duration;
+				result = SdkInvoker.Invoke("IntervalList", () => new IntervalList((uint)length.TotalMilliseconds), out m_intervalList);
+			}
+			if (PixResult.IsSuccess(result))
+			{
+				result = PixResult.RESULT_INFO_IGNORED_DATA;
 			}
 		}
 
