@@ -103,6 +103,9 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.Viewer
 			AddTransitHandler(STVCommand.KbdReservationListCommandInput, PanelType.ReservationList);
 			AddTransitHandler(STVCommand.ProgramScheduleCommandInput, PanelType.ProgramList);
 			AddTransitHandler(STVCommand.KbdProgramScheduleCommandInput, PanelType.ProgramList);
+
+			// 視聴のキー: リモコン用画面の切替コマンドでマウス用画面に移る (マウス用を選んだ画面として残す)
+			AddHandler(STVCommand.SwitchViewerCommandInput, new RoutedEventHandler((s, e) => { STVXCommands.SwitchViewerTypeCommand.Execute(null, this); e.Handled = true; }));
 		}
 
 		private TabViewModel TabViewModel
