@@ -273,20 +273,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
             switch (nextPanel)
             {
                 case PanelType.MainViewer:
-                    MainWindowViewModel.WindowMode windowMode;
-                    this.MainWindowViewModel.GetWindowMode(out windowMode);
-                    // In mouse mode the app switches viewer type. The previous panel is already
-                    // hidden by then, and the history is not pushed.
-                    if (windowMode == MainWindowViewModel.WindowMode.MOUSE_MODE)
-                    {
-                        // マウスモードの場合は、マウスビューに遷移させる
-                        (Application.Current as App).SwitchViewerType(App.ViewerType.MouseViewer);
-                        return true;
-                    }
-                    else
-                    {
-                        InitializeMainView(sender);
-                    }
+                    InitializeMainView(sender);
                     break;
                 case PanelType.DetailInfo:
                     // DetailInfo requires ContentMetadata, and a null or wrong-typed param throws.
@@ -326,6 +313,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
 			// Listeners read CurrentPanel, so the push must come before the notification or they
 			// would see the old panel.
 			OnCurrentPanelChanged();
+			SwitchToMouseViewerInMouseMode(nextPanel);
 
 			return true;
 		}
@@ -368,25 +356,28 @@ namespace Ixtevik.DTV_X.View.RemoconWindow
             IViewPanel nextPanelControl = m_panels[nextPanel];
             TransitVideoScreen(sender, nextPanelControl);
 
-            MainWindowViewModel.WindowMode windowMode;
-            this.MainWindowViewModel.GetWindowMode(out windowMode);
-
-            // This is checked after the video screen has moved to the viewer panel, but the viewer
-            // is then not shown and input is not redirected.
-            if (windowMode == MainWindowViewModel.WindowMode.MOUSE_MODE && nextPanel == PanelType.MainViewer)
-            {
-                // マウスモードの場合は、マウスビューに遷移させる
-                (Application.Current as App).SwitchViewerType(App.ViewerType.MouseViewer);
-                return;
-            }
-
             nextPanelControl.Show();
 			
 			// 依存関係があるので順番には注意
 			OnCurrentPanelChanged();
             //カレントパネルに入力イベントを向ける
             RcKbdManager.GetInstance().CurrentElement = nextPanelControl as IInputElement;
+            SwitchToMouseViewerInMouseMode(nextPanel);
 		}
+
+        /// <summary>
+        /// マウスモードで視聴パネルに移ったら、マウスビューに遷移させる (視聴パネルは出して今のパネルにしてある)
+        /// </summary>
+        private void SwitchToMouseViewerInMouseMode(PanelType nextPanel)
+        {
+            MainWindowViewModel.WindowMode windowMode;
+            this.MainWindowViewModel.GetWindowMode(out windowMode);
+            if (windowMode == MainWindowViewModel.WindowMode.MOUSE_MODE && nextPanel == PanelType.MainViewer)
+            {
+                // マウスモードの場合は、マウスビューに遷移させる
+                (Application.Current as App).SwitchViewerType(App.ViewerType.MouseViewer);
+            }
+        }
 
 		/// <summary>
 		/// パネルの複数を選択モードのリセットをする
