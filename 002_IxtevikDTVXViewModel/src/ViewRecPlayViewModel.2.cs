@@ -222,6 +222,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 // [左上チャンネル表示切替] ▼
                 m_tabViewModel.ScreenViewModel.IsScreenVisible = false;
                 // [左上チャンネル表示切替] ▲
+                // 選局したら、映像保護エラーで退避したチャンネルは忘れる (画面を出し直しても、そのチャンネルには戻さない)
+                m_selectedChannelInVideoProtectionError = uint.MaxValue;
                 int errSelectDirectChannel = viewRecPlayer.ITuner.SelectDirectChannel(channelServiceId);
                 if (errSelectDirectChannel != (int)PixResult.EDTV_SUCCESS)
                 {
