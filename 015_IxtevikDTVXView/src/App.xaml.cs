@@ -388,6 +388,11 @@ namespace Ixtevik.DTV_X.View
 			}
 			if (viewer.IsVisible)
 			{
+				// 最小化されていれば、最小化の前の状態 (ViewModel に残る通常・最大化) に戻す
+				if (viewer.WindowState == WindowState.Minimized)
+				{
+					viewer.WindowState = m_viewModel.WindowState == WindowState.Maximized ? WindowState.Maximized : WindowState.Normal;
+				}
 				viewer.Activate();
 				return;
 			}
