@@ -49,8 +49,8 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>一覧のウィンドウ(録画一覧・予約一覧・検索結果一覧をモードで切り替える一つのウィンドウ)のビューモデル</summary>
         private readonly ManageWindowViewModel manageWindowVM_;
 
-        /// <summary>番組表(番組予約のポップアップ)のウィンドウのビューモデル</summary>
-        private readonly PopupWindowViewModel popupWindowVM_;
+        /// <summary>番組表のウィンドウのビューモデル</summary>
+        private readonly EpgWindowViewModel epgWindowVM_;
 
         /// <summary>破棄判定</summary>
         private bool isDisposed_;
@@ -67,7 +67,7 @@ namespace Ixtevik.DTV_X.ViewModel
             reservationWrapper_ = new ReservationWrapper(vm, cognitive_);
             contentManageWrapper_ = new ContentManageWrapper(vm);
             manageWindowVM_ = new ManageWindowViewModel(vm.PortNumber);
-            popupWindowVM_ = new PopupWindowViewModel(vm.PortNumber) { PopupType = PopupWindowType.ProgramReservation };
+            epgWindowVM_ = new EpgWindowViewModel(vm.PortNumber);
         }
 
         #region IDtvControl
@@ -217,7 +217,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 return manageWindowVM_;
             }
-            return (type == WindowType.Program) ? popupWindowVM_ : null;
+            return (type == WindowType.Program) ? epgWindowVM_ : null;
         }
 
         /// <summary>
