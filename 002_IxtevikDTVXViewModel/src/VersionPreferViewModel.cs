@@ -1,3 +1,5 @@
+using Ixtevik.DTV_X.Model;
+
 namespace Ixtevik.DTV_X.ViewModel
 {
     /// <summary>
@@ -25,6 +27,18 @@ namespace Ixtevik.DTV_X.ViewModel
         public override string DisplayName
         {
             get { return _displayName; }
+        }
+
+        /// <summary>ドライバのバージョン (読めなければ空)</summary>
+        public string DriverVersion
+        {
+            get { return ConfigManager.GetDriverVersion(); }
+        }
+
+        /// <summary>アプリケーションのバージョン</summary>
+        public string AppVersion
+        {
+            get { return ConfigManager.GetAppVersion(); }
         }
     }
 }
