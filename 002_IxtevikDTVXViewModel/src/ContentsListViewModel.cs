@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using Ixtevik.DigitalTV;
 using Ixtevik.DTV_X.DB;
@@ -249,23 +250,31 @@ namespace Ixtevik.DTV_X.ViewModel
         }
 
         /// <summary>
-        /// サムネイルを作れる録画について、モデルのサムネイル作成を始める
+        /// 受信機が録画ごとに作ったサムネイルの画像を読み、Thumbnail に入れる (キーはユーザマーク番号: 録画の一枚は 0)。
+        /// まだ無い録画はそのまま (作成は抽出のあとに ViewRecPlayViewModel.StartThumbnailCreate が始める)
         /// </summary>
         public int GetThumbnail(List<ContentMetadata> contentMetadatas)
         {
             int result = PixResult.EDTV_SUCCESS;
-            IThumbnail thumbnail = LayerManager.GetInstance().IThumbnail;
-            foreach (ContentMetadata metadata in contentMetadatas ?? new List<ContentMetadata>())
+            foreach (ContentMetadata metadata in (contentMetadatas ?? new List<ContentMetadata>()).Where(c => c.Thumbnail == null).ToList())
             {
-                bool isCreatable;
-                result = thumbnail.IsCreatable(metadata.ContentId, out isCreatable);
-                if (PixResult.IsSuccess(result) && isCreatable)
+                Model.RecordInfo recordInfo;
+                List<PartitionInfo> partitions;
+                lock (MainWindowViewModel.s_syncModel)
                 {
-                    result = thumbnail.StartCreate(metadata.ContentId);
+                    if (!LayerManager.GetInstance().IsSdkInitialized)
+                    {
+                        return AppConst.kProcFailed;
+                    }
+                    result = LayerManager.GetInstance().IContent.GetRecordDetailInfo(metadata.ContentId, out recordInfo);
+                    partitions = LayerManager.GetInstance().IAppSetting.PartitionList;
                 }
-                if (!PixResult.IsSuccess(result))
+                ContentInfo info = PixResult.IsSuccess(result) ? recordInfo.Metadata : null;
+                PartitionInfo partition = info == null || partitions == null ? null : partitions.FirstOrDefault(p => p.PartitionId == info.PartitionId);
+                string path = partition == null || string.IsNullOrEmpty(info.ThumbnailFileName) ? null : Path.Combine(partition.Path, info.ThumbnailFileName);
+                if (path != null && File.Exists(path))
                 {
-                    AppTrace.Debug("GetThumbnail: contentId = " + metadata.ContentId + ", result = " + result, CATEGORY);
+                    metadata.Thumbnail = new Dictionary<uint, Stream> { { 0, new MemoryStream(File.ReadAllBytes(path)) } };
                 }
             }
             return result;

@@ -273,11 +273,15 @@ internal static unsafe class NativeMethods {
 	    if( !CheckContent( contentId, out contentError ) ) {
 		return false;
 	    }
+	    Receiver receiver = Receiver.Current;
 	    lock( sync ) {
 		thumbnailStates[contentId] = Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_CREATING;
 		StartWork( contentId + 0x80000000u, () => {
+		    // The picture is written when the work ends (Receiver.WriteThumbnail)
+		    bool written = receiver.WriteThumbnail( contentId );
 		    lock( sync ) {
-			thumbnailStates[contentId] = Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_CREATED;
+			thumbnailStates[contentId] = written ? Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_CREATED
+			    : Ixtevik_DigitalTV_Type__ThumbnailState.Ixtevik_DigitalTV_Type__ThumbnailState__TS_NOT_CREATING;
 		    }
 		} );
 	    }

@@ -2,10 +2,12 @@
 // interfaces: one simulated receiver per SdkRoot. It keeps devices, channels, programmes,
 // reservations (also in a file: ReservationFile.cs), contents, partitions and settings in memory, takes what it receives and holds
 // (devices, partitions and their recordings) from its data file (ReceiverData) and raises the SDK events, in order, on its own event thread.
+// The only files it writes for a content are the blank thumbnails it makes (WriteThumbnail), in the content's partition folder.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Ixtevik.DigitalTV.Type;
@@ -409,6 +411,47 @@ namespace Ixtevik.DigitalTV.Stub
                 }
                 return content;
             }
+        }
+
+        /// <summary>
+        /// Ends a thumbnail creation: a blank picture (a 160x90 bitmap) beside the content, in its partition's folder,
+        /// named in the content's information (false when the content or its folder is gone)
+        /// </summary>
+        public bool WriteThumbnail(uint contentId)
+        {
+            const int Width = 160, Height = 90, Header = 54, Pixels = Width * 3 * Height;
+            lock (Sync)
+            {
+                ContentInfo content;
+                PartitionInfo partition;
+                if (disposed || !Contents.TryGetValue(contentId, out content) || content.DeleteState != DeleteState.Existing
+                    || !Partitions.TryGetValue(content.PartitionId, out partition))
+                {
+                    return false;
+                }
+                string name = "thumbnail" + contentId + ".bmp";
+                try
+                {
+                    using (BinaryWriter file = new BinaryWriter(File.Create(Path.Combine(partition.Path, name))))
+                    {
+                        file.Write(new[] { (byte)'B', (byte)'M' });
+                        // file size, reserved, offset of the pixels; info header size, width, height, planes, bits, no compression, pixel bytes
+                        foreach (int value in new[] { Header + Pixels, 0, Header, 40, Width, Height, 1 | (24 << 16), 0, Pixels, 0, 0, 0, 0 })
+                        {
+                            file.Write(value);
+                        }
+                        file.Write(new byte[Pixels]);
+                    }
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    return false;
+                }
+                content.ThumbnailFileName = name;
+                content.ThumbnailSize = Header + Pixels;
+            }
+            Raise(DtvEvent.CONTENT_UPDATE, contentId);
+            return true;
         }
 
         public uint AddReservation(ReservationInfo reservation)
