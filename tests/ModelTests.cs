@@ -82,6 +82,7 @@ public sealed class ModelSession : IDisposable
         Stop();
         File.Delete(file);
         File.Delete(Path.ChangeExtension(file, ".reservations.xml"));
+        File.Delete(Path.ChangeExtension(file, ".remote.xml"));
     }
 
     /// <summary>
@@ -615,14 +616,15 @@ public class ModelTests
     }
 
     [Fact]
-    public void TheRemoteServiceTakesItsAccountOnlyAndASyncHandsOverItsReservations()
+    public void TheRemoteServiceTakesItsAccountOnlyAndASyncHandsOverItsReservationsOnceAcrossStarts()
     {
         const string service = @"
   <RemoteService UserName='viewer' Password='secret'>
     <Reservation BroadcastType='TR' ServiceId='1024' EventId='2' />
     <Reservation BroadcastType='TR' ServiceId='1032' Day='2' Start='21:00' Duration='45' Title='Late Science' />
   </RemoteService>";
-        using (var session = new ModelSession(extra: service))
+        var session = new ModelSession(extra: service);
+        try
         {
             session.WaitFor(AppEvent.InitializeComplete);
             var channels = Scan(session, BroadcastTypes.TR, AreaCode.Tokyo);
@@ -635,7 +637,7 @@ public class ModelTests
             Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IAppSetting.SetICommandParameter(account));
             Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IRemoteReserve.StartSettingSync());
             session.WaitFor(AppEvent.SettingSyncComplete);
-            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IRemoteReserve.StartSync(true));
+            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IRemoteReserve.StartSync(false));
 
             var added = session.WaitFor(AppEvent.SyncReservationAdd).Args.Cast<ReservationInfo>().ToList();
             Assert.Equal(2, added.Count);
@@ -647,6 +649,19 @@ public class ModelTests
             Assert.Equal(TimeSpan.FromMinutes(45), added[1].Duration);
             Assert.Equal("Late Science", added[1].Title);
             session.WaitFor(AppEvent.ReservationSyncComplete);
+        }
+        finally
+        {
+            session.Stop();
+        }
+
+        // A new start over the same data file: the minute poll syncs without a login and hands over only the new one
+        string more = service.Replace("</RemoteService>", "<Reservation BroadcastType='TR' ServiceId='1024' Day='3' Start='06:00' Duration='15' Title='Early' /></RemoteService>");
+        using (var second = new ModelSession(extra: more, dataFile: session.DataFile))
+        {
+            second.WaitFor(AppEvent.InitializeComplete);
+            Assert.Equal(PixResult.EDTV_SUCCESS, second.Model.IRemoteReserve.StartSync(false));
+            Assert.Equal("Early", Assert.Single(second.WaitFor(AppEvent.SyncReservationAdd).Args.Cast<ReservationInfo>()).Title);
         }
     }
 }

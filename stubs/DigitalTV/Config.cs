@@ -1,5 +1,6 @@
 // Stand-in for the receiver's settings store (IConfig): keeps the values in memory for the life of
-// the SdkRoot; partitions are the data file's partition folders, registered from the start, or when
+// the SdkRoot (the remote reservation setting also in the remote service's file: CommandControl);
+// partitions are the data file's partition folders, registered from the start, or when
 // it names none, the ready fixed drives of this machine.
 using System;
 using System.Collections.Generic;
@@ -48,9 +49,11 @@ namespace Ixtevik.DigitalTV.Stub
 
         internal bool DownloadPermission { get; private set; }
 
+        /// <summary>The remote service's setting; the service's file keeps it (CommandControl)</summary>
         internal ICommandParameter ICommandParameter
         {
             get { return iCommandParameter; }
+            set { iCommandParameter = value; }
         }
 
         public bool HavePassword()
@@ -507,6 +510,7 @@ namespace Ixtevik.DigitalTV.Stub
             {
                 receiver.RefuseInSlaveMode();
                 iCommandParameter = parameter;
+                receiver.CommandControl.SaveState();
             }
         }
 

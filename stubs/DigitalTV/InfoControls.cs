@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Ixtevik.DigitalTV.Type;
 
 namespace Ixtevik.DigitalTV.Stub
@@ -15,7 +16,7 @@ namespace Ixtevik.DigitalTV.Stub
         private static readonly string[] GenreNames =
         {
             "News", "Sports", "Information", "Drama", "Music", "Variety", "Movies", "Animation",
-            "Documentary", "Theater", "Hobby", "Welfare", "Reserved", "Reserved", "Extension", "Other",
+            "Documentary", "Theater", "Hobby", "Welfare", "Reserved 1", "Reserved 2", "Extension", "Other",
         };
 
         private readonly Receiver receiver;
@@ -79,7 +80,7 @@ namespace Ixtevik.DigitalTV.Stub
         }
 
         /// <summary>
-        /// The sixteen genres of the content descriptor; their subgenres are numbered
+        /// The sixteen genres of the content descriptor, each name once (the search windows key on it); their subgenres are numbered
         /// </summary>
         public void GetGenreList(out string[] genreNames, out string[][] subgenreNames)
         {
@@ -547,17 +548,64 @@ namespace Ixtevik.DigitalTV.Stub
     /// Stand-in for the remote reservation service (a server that can't be had): the data file's RemoteService
     /// names its account and the reservations made there. A sync signs in with the setting's account; a reservation
     /// sync then hands over the reservations not handed over yet (SYNC_RESERVATION_ADD). Without RemoteService no
-    /// server is found. A refusal is the sync's error event with its ICommandErrorCode.
+    /// server is found. A refusal is the sync's error event with its ICommandErrorCode. The service and the
+    /// receiver outlive a process: the setting's account (IConfig.SetICommandParameter), the last sync and the
+    /// reservations handed over are kept in a file beside the data file (receiver.xml: receiver.remote.xml), read when
+    /// the receiver starts and written on each change, as the reservations are (ReservationFile.cs).
     /// </summary>
     internal sealed class CommandControl : ICommandControl
     {
         private readonly Receiver receiver;
+        private readonly string stateFile = Path.ChangeExtension(ReceiverData.FilePath, ".remote.xml");
         private DateTime lastSync = DateTime.MinValue;
-        private readonly HashSet<CatalogueRemoteReservation> handedOver = new HashSet<CatalogueRemoteReservation>();
+        /// <summary>The service's reservations handed over, by their ICommandReservationId</summary>
+        private readonly HashSet<long> handedOver = new HashSet<long>();
 
         public CommandControl(Receiver receiver)
         {
             this.receiver = receiver;
+            if (File.Exists(stateFile))
+            {
+                XElement kept = XDocument.Load(stateFile).Root;
+                ICommandParameter parameter = new ICommandParameter
+                {
+                    Enable = (bool)kept.Attribute("Enable"),
+                    AccessMode = (ICommandAccessMode)Enum.Parse(typeof(ICommandAccessMode), (string)kept.Attribute("AccessMode")),
+                    UserName = (string)kept.Attribute("UserName"),
+                    Password = (string)kept.Attribute("Password"),
+                    ClientId = (long)kept.Attribute("ClientId"),
+                    ClientName = (string)kept.Attribute("ClientName"),
+                    ClientType = (string)kept.Attribute("ClientType"),
+                    IntervalSpan = (TimeSpan)kept.Attribute("Interval"),
+                };
+                foreach (XElement time in kept.Elements("Time"))
+                {
+                    parameter.TimeSetTimeList.Add((TimeSpan)time);
+                }
+                receiver.Config.ICommandParameter = parameter;
+                lastSync = (DateTime)kept.Attribute("LastSync");
+                handedOver.UnionWith(kept.Elements("HandedOver").Select(e => (long)e));
+            }
+        }
+
+        /// <summary>
+        /// Writes the setting's account, the last sync and the reservations handed over to the service's file
+        /// </summary>
+        internal void SaveState()
+        {
+            ICommandParameter p = receiver.Config.ICommandParameter;
+            new XElement("RemoteService",
+                new XAttribute("Enable", p.Enable),
+                new XAttribute("AccessMode", p.AccessMode),
+                new XAttribute("UserName", p.UserName ?? string.Empty),
+                new XAttribute("Password", p.Password ?? string.Empty),
+                new XAttribute("ClientId", p.ClientId),
+                new XAttribute("ClientName", p.ClientName ?? string.Empty),
+                new XAttribute("ClientType", p.ClientType ?? string.Empty),
+                new XAttribute("Interval", p.IntervalSpan),
+                new XAttribute("LastSync", lastSync),
+                p.TimeSetTimeList.Select(t => new XElement("Time", t)),
+                handedOver.Select(id => new XElement("HandedOver", id))).Save(stateFile);
         }
 
         public void StartSync(bool isForce)
@@ -565,7 +613,8 @@ namespace Ixtevik.DigitalTV.Stub
             lock (receiver.Sync)
             {
                 ICommandParameter parameter = EnabledParameter();
-                if (!isForce && DateTime.Now < GetNextSyncTime())
+                // The next sync time is read first, so the "now" it gives before the first sync has come
+                if (!isForce && GetNextSyncTime() > DateTime.Now)
                 {
                     return;
                 }
@@ -574,20 +623,20 @@ namespace Ixtevik.DigitalTV.Stub
                 ICommandErrorCode? refused = SignIn(parameter);
                 if (refused.HasValue)
                 {
+                    SaveState();
                     receiver.Raise(DtvEvent.RESERVATION_SYNC_ERROR, refused.Value);
                     return;
                 }
                 // A programme reservation waits until the receiver knows the programme (after a scan)
                 List<object> added = new List<object>();
-                foreach (CatalogueRemoteReservation remote in receiver.Data.RemoteReservations.Except(handedOver).ToList())
+                foreach (ReservationInfo reservation in receiver.Data.RemoteReservations.Select(ToReservation).ToList())
                 {
-                    ReservationInfo reservation = ToReservation(remote);
-                    if (reservation != null)
+                    if (reservation != null && handedOver.Add(reservation.RecordParameter.ICommandReservationId))
                     {
-                        handedOver.Add(remote);
                         added.Add(reservation);
                     }
                 }
+                SaveState();
                 if (added.Count > 0)
                 {
                     receiver.Raise(DtvEvent.SYNC_RESERVATION_ADD, added.ToArray());
