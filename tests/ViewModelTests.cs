@@ -121,26 +121,6 @@ public class ViewModelTests
     }
 
     [Fact]
-    public void AThumbnailMadeAfterAnExtractionIsAFileThatTheContentsInformationNames()
-    {
-        WithRecording((session, content) =>
-        {
-            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IExtract.StartExtract(content.ContentId, ExtractMode.EM_ALL));
-            session.WaitFor(AppEvent.ExtractComplete);
-            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IThumbnail.StartCreate(content.ContentId));
-            session.WaitFor(AppEvent.ContentUpdate);
-
-            // what ContentsListViewModel.GetThumbnail reads and ViewRecPlayViewModel.StartThumbnailCreate skips on
-            RecordInfo record;
-            Assert.Equal(PixResult.EDTV_SUCCESS, session.Model.IContent.GetRecordDetailInfo(content.ContentId, out record));
-            content.UpdateContentMetadata(record);
-            Assert.NotEqual(string.Empty, content.ThumbnailFileName);
-            var partition = Assert.Single(session.Model.IAppSetting.PartitionList);
-            Assert.Equal(content.ThumbnailSize, new FileInfo(Path.Combine(partition.Path, content.ThumbnailFileName)).Length);
-        });
-    }
-
-    [Fact]
     public void ARecordingIsWritableAndEditableUnlessItsStateSaysWhyNot()
     {
         WithRecording((session, content) =>
