@@ -211,12 +211,19 @@ namespace Ixtevik.DTV_X.Model
                 // has finished when the constructor returns.
                 ThreadPool.QueueUserWorkItem(_ =>
                 {
-                    SetAntenna();
-
-                    // サービス情報ファイルを出力
-                    if (AppConfig.IsPelvitiaDest)
+                    try
                     {
-                        WriteTVServiceInfo();
+                        SetAntenna();
+
+                        // サービス情報ファイルを出力
+                        if (AppConfig.IsPelvitiaDest)
+                        {
+                            WriteTVServiceInfo();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        AppTrace.Error("AppSettingController: " + ex.ToString(), AppTrace.MODEL_SETTING);
                     }
                 });
 
@@ -2095,12 +2102,12 @@ namespace Ixtevik.DTV_X.Model
             {
                 AppTrace.Debug("プライマリパーティション設定", AppTrace.MODEL_SETTING);
 
-                // If value is null, SelectRecordPartition returns after logging, and the read-back
-                // of value.Path below throws NullReferenceException. Likewise, if the read-back
-                // returns null, PrimaryPartition.Path throws.
+                // If value is null, SelectRecordPartition returns after logging. A null value or a
+                // null read-back is reported as a failure.
                 SelectRecordPartition(PartitionPriority.Primary, value);
 
-                if (PrimaryPartition.Path == value.Path)
+                PartitionInfo selected = PrimaryPartition;
+                if (value != null && selected != null && selected.Path == value.Path)
                 {
                     AppTrace.Debug("プライマリパーティション設定成功", AppTrace.MODEL_SETTING);
                 }
@@ -2136,11 +2143,12 @@ namespace Ixtevik.DTV_X.Model
             {
                 AppTrace.Debug("セカンダリパーティション設定", AppTrace.MODEL_SETTING);
 
-                // Same read-back as PrimaryPartition, so a null value or a null result also throws
-                // here.
+                // Same read-back as PrimaryPartition, so a null value or a null result is also
+                // reported as a failure here.
                 SelectRecordPartition(PartitionPriority.Secondary, value);
 
-                if (SecondaryPartition.Path == value.Path)
+                PartitionInfo selected = SecondaryPartition;
+                if (value != null && selected != null && selected.Path == value.Path)
                 {
                     AppTrace.Debug("セカンダリパーティション設定成功", AppTrace.MODEL_SETTING);
                 }
@@ -4336,6 +4344,7 @@ namespace Ixtevik.DTV_X.Model
                     // カード未挿入状態なのでDBの値を採用する
                     enable = Attenuator;
                     isSuccess = true;
+                    break;
                 }
             }
 
