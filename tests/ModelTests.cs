@@ -434,16 +434,21 @@ public class ModelTests
         using (var session = Start())
         {
             var lm = session.Model;
+            IThumbnail thumbnail = lm.IThumbnail;
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.Inactivate());
             Assert.False(lm.IsSdkInitialized);
             Assert.Null(lm.SdkRoot);
             Assert.Null(lm.IProgram);
+            // The thumbnail controller goes with the editor SDK it was made over, and comes back new.
+            Assert.Null(lm.IThumbnail);
             Assert.Equal(AppResult.STATE_NOT_ACTIVATED, lm.Inactivate());
 
             Assert.Equal(PixResult.EDTV_SUCCESS, lm.Activate(new InitParameter()));
             session.WaitFor(AppEvent.InitializeComplete);
             Assert.True(lm.IsSdkInitialized);
             Assert.NotNull(lm.IProgram);
+            Assert.NotNull(lm.IThumbnail);
+            Assert.NotSame(thumbnail, lm.IThumbnail);
             Assert.Equal(PixResult.EDTV_ALREADY_INITIALIZED, lm.Activate(new InitParameter()));
 
             lm.Dispose();

@@ -469,6 +469,12 @@ namespace Ixtevik.DTV_X.Model
 					this.m_detect = null;
 				}
 
+				if (this.m_thumbnail != null)
+				{
+					this.m_thumbnail.Dispose();
+					this.m_thumbnail = null;
+				}
+
 				if (this.m_smartSpeaker != null)
 				{
 					this.m_smartSpeaker.Dispose();
@@ -1112,6 +1118,10 @@ namespace Ixtevik.DTV_X.Model
 				if (PixResult.IsSuccess(result) == false)
 				{
 					AppTrace.Debug("SdkInitialize : 編集SDK初期化失敗: result = " + result, "[M:boot]");
+					m_sdkRoot.Dispose();
+					m_sdkRoot = null;
+					m_isInitializing = false;
+					m_eventCanNotifyEvent.Set();
 					return result;
 				}
 			}
@@ -2000,7 +2010,10 @@ namespace Ixtevik.DTV_X.Model
 				}
 			}
 
-			this.IAppSetting.ResetLnbPowerSupportedFlag();
+			if (this.IAppSetting != null)
+			{
+				this.IAppSetting.ResetLnbPowerSupportedFlag();
+			}
 			if (this.ISmartSpeaker != null && m_isSlave == false)
 			{
 				this.ISmartSpeaker.NotifyDeviceChanged();
