@@ -146,9 +146,10 @@ namespace Ixtevik.DTV_X.ViewModel
                 this._isEnable = true;
             }
 
-            // Only IsCognitiveEnable is raised; a view bound to IsShowRecommend does not refresh
+            // Both properties are raised, so views bound to either one refresh
             // from this call.
             this.OnPropertyChanged("IsCognitiveEnable");
+            this.OnPropertyChanged("IsShowRecommend");
 
             return (Int32)Result.SUCCESS;
         }
