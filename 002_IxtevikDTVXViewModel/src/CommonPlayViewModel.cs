@@ -1297,8 +1297,12 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
 
                     ReadOnlyCollection<VideoComponent> videoComponents = currentProgramInfo.VideoComponents;
-                    // If the program info has no video components, this throws. Callers get no
-                    // empty list in that case.
+                    // If the program info has no video components, callers get an empty list.
+                    if (videoComponents == null)
+                    {
+                        AppTrace.Debug("VideoComponentTags: currentProgramInfo.VideoComponents == null", "[VM:CommonPlay]");
+                        return videoComponentTags;
+                    }
                     foreach (VideoComponent videoComponent in videoComponents)
                     {
                         videoComponentTags.Add(videoComponent.ComponentTag);
@@ -1441,8 +1445,12 @@ namespace Ixtevik.DTV_X.ViewModel
                     return;
                 }
 
-                // This dereferences IOutput, which is null when no player exists.
-                this.IOutput.EnableVideoDecode(enable);
+                // IOutput is null when no player exists, and then nothing is done.
+                IOutput output = this.IOutput;
+                if (output != null)
+                {
+                    output.EnableVideoDecode(enable);
+                }
             }
             AppTrace.Debug("EnableVideoDecode Exit", "[VM:CommonPlay]");
         }
