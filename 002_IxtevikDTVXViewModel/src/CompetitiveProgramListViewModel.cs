@@ -175,8 +175,8 @@ namespace Ixtevik.DTV_X.ViewModel
 			
 			lock ( ( ( System.Collections.ICollection ) prgDatas ).SyncRoot )
 			{
-				// SingleOrDefault throws if more than one row is marked previewing.
-				return prgDatas.SingleOrDefault( arg => arg.Previewing ) ;
+				// The first row marked previewing is returned when more than one is marked.
+				return prgDatas.FirstOrDefault( arg => arg.Previewing ) ;
 			}
 		}
 
@@ -379,9 +379,15 @@ namespace Ixtevik.DTV_X.ViewModel
 			Timer timer = m_timer ;
 			if ( timer != null )
 			{
-				// Change is called on the field, not on the local that passed the null check, so a
-				// dispose between the check and the call can make this throw.
-				m_timer.Change( timespan , Timeout.Infinite );
+				// Change is called on the local that passed the null check.
+				try
+				{
+					timer.Change( timespan , Timeout.Infinite );
+				}
+				catch ( ObjectDisposedException )
+				{
+					// Dispose ran after the null check.
+				}
 			}
 			
 			AppTrace.Info( $"{timespan:#,0}[ms] 後に裏番組表を更新" , LOG_CATEGORY ) ;
@@ -706,7 +712,14 @@ namespace Ixtevik.DTV_X.ViewModel
 				Timer timer = m_timer ;
 				if ( timer != null )
 				{
-					m_timer.Change( 2000 , Timeout.Infinite );
+					try
+					{
+						timer.Change( 2000 , Timeout.Infinite );
+					}
+					catch ( ObjectDisposedException )
+					{
+						// Dispose ran after the null check.
+					}
 				}
 
 				AppTrace.Info( "視聴中の番組情報を取得する為に 2[s] 後に裏番組表を更新" , LOG_CATEGORY ) ;
@@ -1051,7 +1064,14 @@ namespace Ixtevik.DTV_X.ViewModel
 					Timer timer = m_timer ;
 					if ( timer != null )
 					{
-						m_timer.Change( 2000 , Timeout.Infinite );
+						try
+						{
+							timer.Change( 2000 , Timeout.Infinite );
+						}
+						catch ( ObjectDisposedException )
+						{
+							// Dispose ran after the null check.
+						}
 					}
 
 					AppTrace.Info( "視聴中の番組情報を取得する為に 2[s] 後に裏番組表を更新" , LOG_CATEGORY ) ;
