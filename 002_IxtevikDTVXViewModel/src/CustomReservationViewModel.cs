@@ -323,9 +323,9 @@ namespace Ixtevik.DTV_X.ViewModel
                         return false;
                     }
 
-                    // uint.MaxValue means that no reservation blocks switching; any other ID means
-                    // switching is blocked.
-                    if (LayerManager.GetInstance().IReserve.BlockingSwitchReservationId == uint.MaxValue)
+                    // uint.MaxValue means that no reservation blocks switching; the flag reads true
+                    // only when this reservation's ID is the blocking one.
+                    if (LayerManager.GetInstance().IReserve.BlockingSwitchReservationId != m_reservationId || m_reservationId == uint.MaxValue)
                     {
                         return false;
                     }
