@@ -66,9 +66,13 @@ namespace Ixtevik.DTV_X.Common.Thread
 
             if (null != this.taskInfo_)
             {
-                // This is an AutoResetEvent, so a Set releases one waiter and then resets. A later
-                // untimed WaitOne after completion blocks.
+                // This is an AutoResetEvent, so a Set releases one waiter and then resets. It is set
+                // again after a successful wait so later waits after completion return at once.
                 ret = this.taskInfo_.Event.WaitOne();
+                if (ret)
+                {
+                    this.taskInfo_.Event.Set();
+                }
             }
 
             return ret;
@@ -81,6 +85,10 @@ namespace Ixtevik.DTV_X.Common.Thread
             if (null != this.taskInfo_)
             {
                 ret = this.taskInfo_.Event.WaitOne(millisecondsTimeout);
+                if (ret)
+                {
+                    this.taskInfo_.Event.Set();
+                }
             }
             
             return ret;
