@@ -215,9 +215,9 @@ namespace Ixtevik.DTV_X.ViewModel
                 return 1;
             }
 
-            // Waits until the thread reports alive, so a StopTask issued right after StartTask
+            // Waits until the thread has left the unstarted state, so a StopTask issued right after StartTask
             // reaches the live-thread path instead of the 16 (no running task) path.
-            while (this.m_taskThread.IsAlive == false)
+            while ((this.m_taskThread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
             {
                 Thread.Sleep(1);
             }
@@ -577,10 +577,11 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                 }
             }
-            // The hold is lifted here only when some item failed. Otherwise it stays set when this
-            // method returns.
-            if (0 < m_errorCount)
+            // The hold is lifted here when some item failed or the run was aborted. Otherwise it
+            // stays set when this method returns.
+            if (0 < m_errorCount || TaskCompleteErrorCode.TaskCompleted != m_TaskCompleteErrorCode)
             {
+                contentsListViewModel.CancellationInhibitTrigger = uint.MaxValue;
                 contentsListViewModel.InhibitNotifyContentListChanged = false;
             }
 
