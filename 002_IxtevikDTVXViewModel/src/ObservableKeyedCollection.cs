@@ -212,6 +212,14 @@ namespace Ixtevik.DTV_X.ViewModel
             if (key != null && m_dict != null)
             {
                 m_dict.Remove(key);
+                for (int i = 0; i < this.Items.Count; i++)
+                {
+                    if (i != index && m_comparer.Equals(GetKeyForItem(this.Items[i]), key))
+                    {
+                        m_dict[key] = this.Items[i];
+                        break;
+                    }
+                }
             }
 
             base.RemoveItem(index);
