@@ -452,9 +452,8 @@ namespace Ixtevik.DTV_X.ViewModel
                 iCommandParameter.ClientType = CLIENT_TYPE;
                 iCommandParameter.ClientName = this.ClientName;
 
-                // The result of the write is ignored. The method returns the result of the earlier
-                // read.
-                AppSetting.SetICommandParameter(iCommandParameter);
+                // The method returns the result of the write.
+                result = AppSetting.SetICommandParameter(iCommandParameter);
             }
             catch (Exception exception)
             {
@@ -525,11 +524,8 @@ namespace Ixtevik.DTV_X.ViewModel
 
             // The progress dialog is closed before the result box, so the message is not hidden
             // behind the modal window.
-            if (this.RequestToCloseDialog != null)
-            {
-                this.RequestToCloseDialog();
-            }
             isConnecting = false;
+            this.RequestToCloseDialog?.Invoke();
             // 接続成功メッセージを表示する
             ShowOKMessage(MSG13_54);
 
@@ -544,11 +540,8 @@ namespace Ixtevik.DTV_X.ViewModel
         private void EventDispatcher_SettingSyncError(object sender, ReadOnlyCollection<object> args)
         {
             AppTrace.Debug("Enter EventDispatcher_SettingSyncError", TRACE_NAME);
-            if (this.RequestToCloseDialog != null)
-            {
-                this.RequestToCloseDialog();
-            }
             isConnecting = false;
+            this.RequestToCloseDialog?.Invoke();
             // Assumes the first argument is always an ICommandErrorCode. An empty list or another
             // type throws here.
             ICommandErrorCode errorCode = (ICommandErrorCode)args[0];
@@ -623,17 +616,16 @@ namespace Ixtevik.DTV_X.ViewModel
             });
 
             // 接続中表示ウィンドウを閉じる要求を受取る準備
-            if (!isConnecting)
-            {
-                AppTrace.Debug("ShowProgressWindow: this.isConnecting == false", TRACE_NAME);
-                return;
-            }
-
+            // The handler is subscribed before the connecting check, and is always removed
+            // in finally so later syncs cannot close a dead window.
+            this.RequestToCloseDialog += requestToCloseHandler;
             try
             {
-                // The handler is subscribed only while the dialog is modal, and is always removed
-                // in finally so later syncs cannot close a dead window.
-                this.RequestToCloseDialog += requestToCloseHandler;
+                if (!isConnecting)
+                {
+                    AppTrace.Debug("ShowProgressWindow: this.isConnecting == false", TRACE_NAME);
+                    return;
+                }
                 window.ShowDialog();
             }
             finally
