@@ -134,9 +134,9 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug("StartTask: Thread.Start失敗: " + ex.Message, "[VM:RemoteReserve]");
                 return 1;
             }
-            // Wait until the thread is running, so that a StopTask call made right after this
-            // returns sees IsAlive as true and signals it instead of taking the 16 path.
-            while (! (this.m_taskThread.IsAlive))
+            // Wait until the thread has left the unstarted state, so that a StopTask call made right
+            // after this returns sees IsAlive as true while it runs and signals it instead of taking the 16 path.
+            while ((this.m_taskThread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
             {
                 Thread.Sleep(1);
             }
