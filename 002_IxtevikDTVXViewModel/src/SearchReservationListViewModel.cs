@@ -736,6 +736,8 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <param name="registeredSearchConditions">登録済み検索条件</param>
         public void CreateUserCustomItemsList(Dictionary<string, CommonSearchCondition> registeredSearchConditions)
         {
+            m_usercustomItems.Clear();
+
             // ユーザカスタム条件
             if (registeredSearchConditions == null || registeredSearchConditions.Count == 0)
             {
@@ -767,6 +769,8 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <param name="autoRecordReserveConditions">オートレコード予約条件</param>
         public void CreateAutoRsvConditionItemsList(List<AutoRecordReserveCondition> autoRecordReserveConditions)
         {
+            m_autoRsvItems.Clear();
+
             if (autoRecordReserveConditions == null || autoRecordReserveConditions.Count == 0)
             {
                 return;
