@@ -238,12 +238,13 @@ namespace Ixtevik.Install.Install
                 Directory.CreateDirectory(tempPath);
             }
 
-            // TickCount names the per-run folder; runs in the same tick would reuse it.
-            tempPath = tempPath + "\\" + Environment.TickCount + "\\";
-            if (!Directory.Exists(tempPath))
+            // A random name marks the per-run folder; an existing folder is never reused.
+            tempPath = tempPath + "\\" + Guid.NewGuid().ToString("N") + "\\";
+            if (Directory.Exists(tempPath))
             {
-                Directory.CreateDirectory(tempPath);
+                return null;
             }
+            Directory.CreateDirectory(tempPath);
 
             try
             {
