@@ -54,6 +54,14 @@ public class InstallerTests
         Assert.Empty(BoardUtility.GetRecognizedBoard(ProductSettings.SupportedBoards));
     }
 
+    // The driver step of the Install job for a board whose package needs Windows 10, which this host
+    // is not: the step fails, so the installer shows its error status.
+    [Fact]
+    public void TheDriverStepForABoardWithoutAPackageForThisSystemFails()
+    {
+        Assert.False(new DigtalDriverInstaller(BoardType.XIT_BRD110W).Install());
+    }
+
     // The application step of the Install job: the version registered in HKLM against the bundled one
     // decides between install, update (after confirmation), skip and abort. No setup.exe lies beside the
     // test host, so a step that reaches setup fails with the error status.

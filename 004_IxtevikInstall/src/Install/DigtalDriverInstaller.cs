@@ -86,8 +86,8 @@ namespace Ixtevik.Install.Install
                     case BoardType.XIT_BRD100W:
                     case BoardType.PIX_DT460:
                         return System.IO.Path.Combine(System.IO.Path.Combine(drmPath, BUS_PCIE), System.IO.Path.Combine(driverKind, osKind));
-                    // This board has only a Windows 10 package; returning null leaves GetSetupPath
-                    // combining a null relative path, so Setup is expected to fail at the
+                    // This board has only a Windows 10 package; returning null makes GetSetupPath
+                    // return null, so Setup is expected to fail at the
                     // File.Exists check.
                     case BoardType.XIT_BRD110W:
                         if (!OSChecker.IsWin10OrOver())
@@ -312,6 +312,10 @@ namespace Ixtevik.Install.Install
         /// <returns>Setup path.</returns>
         private string GetSetupPath(string relatedPath)
         {
+            if (relatedPath == null)
+            {
+                return null;
+            }
             // In case, fix path with slash.
             string absoluteMyPath = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\";
             System.IO.FileInfo info = new System.IO.FileInfo(absoluteMyPath);
@@ -431,13 +435,13 @@ namespace Ixtevik.Install.Install
                 Directory.CreateDirectory(tempPath);
             }
 
-            // A per-run subfolder named by Environment.TickCount keeps runs apart; two calls
-            // within the same tick would share and overwrite one folder.
-            tempPath = tempPath + "\\" + Environment.TickCount + "\\";
-            if (!Directory.Exists(tempPath))
+            // A random name marks the per-run folder; an existing folder is never reused.
+            tempPath = tempPath + "\\" + Guid.NewGuid().ToString("N") + "\\";
+            if (Directory.Exists(tempPath))
             {
-                Directory.CreateDirectory(tempPath);
+                return null;
             }
+            Directory.CreateDirectory(tempPath);
 
             try
             {
