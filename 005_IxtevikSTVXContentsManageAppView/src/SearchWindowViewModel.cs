@@ -890,11 +890,19 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
                 condition.KeyWords.AddRange(m_searchKeyword.Split(new char[2] { ' ', '　' }));
             }
 
-            // Requires a selected station. This is null when the broadcast type has no active
-            // stations.
-            CommonSearchCondition.BroadCastStation broadCastStation = SelectedBroadcastStation.BroadcastStation;
-            condition.BroadcastStaionEx.ServiceId = broadCastStation.ServiceId;
-            condition.BroadcastStaionEx.ServiceName = broadCastStation.ServiceName;
+            // The selected station is null when the broadcast type has no active stations. In
+            // that case ServiceId 0 with an empty name, meaning all stations, is written.
+            if (SelectedBroadcastStation != null)
+            {
+                CommonSearchCondition.BroadCastStation broadCastStation = SelectedBroadcastStation.BroadcastStation;
+                condition.BroadcastStaionEx.ServiceId = broadCastStation.ServiceId;
+                condition.BroadcastStaionEx.ServiceName = broadCastStation.ServiceName;
+            }
+            else
+            {
+                condition.BroadcastStaionEx.ServiceId = 0;
+                condition.BroadcastStaionEx.ServiceName = string.Empty;
+            }
 
             condition.Broadcasttype = SelectedBroadcastType;
             condition.Genre.GenreCode = SelectedMainGenre.MainGenreCode;
