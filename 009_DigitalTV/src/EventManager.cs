@@ -106,7 +106,9 @@ unsafe partial class EventManager : IDisposable {
 		Debug.LogError( @"BEGIN " + opts, "EditorEvent" );
 
 		// Added Multi-Thread.
-		this.editorEvent__.BeginInvoke( this, Args, null, null );
+		foreach( EventHandler<EditorEventArgs> handler in this.editorEvent__.GetInvocationList() ) {
+		    handler.BeginInvoke( this, Args, null, null );
+		}
 
 		Debug.LogError( @"AFTER " + opts, "EditorEvent" );
 		
