@@ -74,20 +74,36 @@ internal partial class EventManager : IDisposable
 	/// </summary>
 	public void Raise(object sender, Notification notification)
 	{
-		if (!denied)
+		try
 		{
-			// A timeout of -1 waits indefinitely. Subscribers added or removed during delivery
-			// wait for the writer lock.
-			handlerLock.AcquireReaderLock(-1);
-			notificationHandler(this, notification);
-			if (handlerLock.IsReaderLockHeld)
+			if (!denied)
 			{
-				handlerLock.ReleaseReaderLock();
+				// A timeout of -1 waits indefinitely. Subscribers added or removed during delivery
+				// wait for the writer lock.
+				handlerLock.AcquireReaderLock(-1);
+				try
+				{
+					DeletedHandler handler = notificationHandler;
+					if (handler != null)
+					{
+						handler(this, notification);
+					}
+				}
+				finally
+				{
+					if (handlerLock.IsReaderLockHeld)
+					{
+						handlerLock.ReleaseReaderLock();
+					}
+				}
 			}
 		}
-		if (notification != null)
+		finally
 		{
-			notification.Dispose();
+			if (notification != null)
+			{
+				notification.Dispose();
+			}
 		}
 	}
 
@@ -162,7 +178,10 @@ internal partial class EventManager : IDisposable
 			Ixtevik.Tracer.DtvTrace.Debug("BEGIN " + text, "DtvEvent");
 			// The handler runs asynchronously on a pool thread, so the native callback thread is
 			// never blocked by application code.
-			eventHandler.BeginInvoke(this, e, null, null);
+			foreach (EventHandler<DtvEventArgs> handler in eventHandler.GetInvocationList())
+			{
+				handler.BeginInvoke(this, e, null, null);
+			}
 			Ixtevik.Tracer.DtvTrace.Debug("AFTER " + text, "DtvEvent");
 			result = true;
 		}
