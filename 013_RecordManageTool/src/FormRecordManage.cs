@@ -1184,7 +1184,7 @@ public partial class FormRecordManage : System.Windows.Forms.Form
 			{
 				MessageBox.Show(GetMessageFromErrorCode(ErrorCode.DeletionFailure));
 			}
-			else if (AppConfig.IsWirelessTuner && IPCheck.GetInstance().HasWirelessUnitConnected())
+			else if (AppConfig.IsWirelessTuner && !IPCheck.GetInstance().HasWirelessUnitConnected())
 			{
 				MessageBox.Show(GetMessageFromErrorCode(ErrorCode.WirelessUnitError));
 			}
