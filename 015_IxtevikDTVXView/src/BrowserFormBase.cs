@@ -87,8 +87,8 @@ namespace Ixtevik.DTV_X.View
             browser_.MenuHandler = new BrowserContextMenu();
             browser_.BrowserSettings.ApplicationCache = CefSharp.CefState.Disabled;
             browser_.BrowserSettings.FileAccessFromFileUrls = CefSharp.CefState.Enabled;
-            browser_.BrowserSettings.UniversalAccessFromFileUrls = CefSharp.CefState.Enabled;
-            browser_.BrowserSettings.WebSecurity = CefSharp.CefState.Disabled;
+            browser_.BrowserSettings.UniversalAccessFromFileUrls = CefSharp.CefState.Disabled;
+            browser_.BrowserSettings.WebSecurity = CefSharp.CefState.Enabled;
 
             browser_.IsBrowserInitializedChanged += new EventHandler<CefSharp.IsBrowserInitializedChangedEventArgs>(browser_IsBrowserInitializedChanged);
             browser_.FrameLoadEnd += new EventHandler<CefSharp.FrameLoadEndEventArgs>(browser_FrameLoadEnd);
