@@ -341,19 +341,19 @@ namespace Ixtevik.DTV_X.View.CustomPopup
                     // work area, converted to device-independent units, is dropped for that axis
                     // only. For example, with the left edge at 0, an offset of 5 and a delta of
                     // -10, X stays put while Y can still move.
-                    if (CurrentBalloon.HorizontalOffset + mouseDifX < UnitConverter.PointToDeviceIndependentUnits(workingArea.Left, System.Windows.Controls.Orientation.Horizontal) ||
-                        CurrentBalloon.HorizontalOffset + mouseDifX > UnitConverter.PointToDeviceIndependentUnits(workingArea.Right, System.Windows.Controls.Orientation.Horizontal) - CurrentBalloon.Child.RenderSize.Width)
+                    if (popup.HorizontalOffset + mouseDifX < UnitConverter.PointToDeviceIndependentUnits(workingArea.Left, System.Windows.Controls.Orientation.Horizontal) ||
+                        popup.HorizontalOffset + mouseDifX > UnitConverter.PointToDeviceIndependentUnits(workingArea.Right, System.Windows.Controls.Orientation.Horizontal) - popup.Child.RenderSize.Width)
                         mouseDifX = 0.0;
-                    if (CurrentBalloon.VerticalOffset + mouseDifY < UnitConverter.PointToDeviceIndependentUnits(workingArea.Top, System.Windows.Controls.Orientation.Vertical) ||
-                        CurrentBalloon.VerticalOffset + mouseDifY > UnitConverter.PointToDeviceIndependentUnits(workingArea.Bottom, System.Windows.Controls.Orientation.Vertical) - CurrentBalloon.Child.RenderSize.Height)
+                    if (popup.VerticalOffset + mouseDifY < UnitConverter.PointToDeviceIndependentUnits(workingArea.Top, System.Windows.Controls.Orientation.Vertical) ||
+                        popup.VerticalOffset + mouseDifY > UnitConverter.PointToDeviceIndependentUnits(workingArea.Bottom, System.Windows.Controls.Orientation.Vertical) - popup.Child.RenderSize.Height)
                         mouseDifY = 0.0;
 
-                    CurrentBalloon.HorizontalOffset += mouseDifX;
-                    CurrentBalloon.VerticalOffset += mouseDifY;
+                    popup.HorizontalOffset += mouseDifX;
+                    popup.VerticalOffset += mouseDifY;
                 }
             };
-            // CurrentBalloon is set before the popup opens, so the drag handlers and the
-            // properties above see the new balloon.
+            // CurrentBalloon is set before the popup opens, so the properties above see the new
+            // balloon.
             CurrentBalloon = popup;
             // Attaching the controller lets showing, update and closing handlers reach it through
             // GetParentControl.
