@@ -250,9 +250,8 @@ namespace Ixtevik.DTV_X.View.CustomPopup
         public string RemainCheckText
         {
             get { return (string)GetValue(RemainCheckTextProperty); }
-            // An empty value only hides the checkbox and leaves the old dependency-property value
-            // in place. The checkbox Content is bound to that value, so it still holds the
-            // previous text.
+            // An empty value hides the checkbox and clears the dependency-property value. The
+            // checkbox Content is bound to that value, so it becomes empty too.
             set
             {
                 if (!String.IsNullOrEmpty(value))
@@ -262,6 +261,7 @@ namespace Ixtevik.DTV_X.View.CustomPopup
                 }
                 else
                 {
+                    SetValue(RemainCheckTextProperty, "");
                     this.remainCheck.Visibility = Visibility.Hidden;
                 }
             }
