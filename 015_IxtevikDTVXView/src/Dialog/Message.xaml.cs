@@ -132,12 +132,16 @@ namespace Ixtevik.DTV_X.View.Dialog
             }
             this.closeTiemr.Stop();
             this.closeTiemr = null;
-            if (null != dialogViewModel)
+            if (null != dialogViewModel && dialogViewModel.CloseCommand != null)
             {
-                // With a view model, closing goes through its command, which is expected to set
-                // IsShowDialog to false and come back here to close. Without one, the window
-                // closes itself.
-                dialogViewModel.CloseCommand.Execute(null);
+                // With a view model that has a close command, closing goes through that command,
+                // which is expected to set IsShowDialog to false and come back here to close.
+                // Otherwise, the window closes itself.
+                if (!isCloseCommandSent)
+                {
+                    isCloseCommandSent = true;
+                    dialogViewModel.CloseCommand.Execute(null);
+                }
             }
             else
             {
