@@ -174,6 +174,10 @@ namespace Ixtevik.DTV_X.View
 						break;
 					case Win32API.WM_POWERBROADCAST:
 						AppTrace.Debug(string.Format("[INFO] Received WM_POWERBROADCAST"), "[V:InitialWindow]");
+						if (lParam == IntPtr.Zero)
+						{
+							break;
+						}
 						Win32API.POWERBROADCAST_SETTING powerSetting = ((Win32API.POWERBROADCAST_SETTING)Marshal.PtrToStructure(lParam, typeof(Win32API.POWERBROADCAST_SETTING)));
 						// Only 4-byte payloads are read. For the console display state, 0 means
 						// the display turned off, and the app then goes to the task tray.
