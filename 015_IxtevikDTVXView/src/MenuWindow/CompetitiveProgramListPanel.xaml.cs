@@ -322,7 +322,7 @@ namespace Ixtevik.DTV_X.View.MenuWindow
                 var item = listBox.Items.SourceCollection.Cast<CompetitiveProgramData>().FirstOrDefault(arg => arg.ChannelServiceId == removedId);
                 // If the same channel still passes the filter it is reselected. Otherwise the
                 // visible entry with the head service ID and the same broadcasting type is used.
-                if (listBox.Items.PassesFilter(item) == false) {
+                if (item != null && listBox.Items.PassesFilter(item) == false) {
                     // 代替アイテムを選択する
                     var headBroadcast = item.BroadCastingType;
                     var headId = item.HeadSerrviceID;
