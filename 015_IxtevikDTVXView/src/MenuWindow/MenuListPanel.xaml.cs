@@ -19,6 +19,8 @@ namespace Ixtevik.DTV_X.View.MenuWindow
     {
         public event System.Windows.Input.MouseEventHandler MenuCapturedMouseMove;
 
+        private bool menuClickHandlersAdded;
+
         public MenuListPanel()
         {
             InitializeComponent();
@@ -40,6 +42,13 @@ namespace Ixtevik.DTV_X.View.MenuWindow
             // another subscription.
             viewer.PropertyChanged += BaseViewer_PropertyChanged;
             SetMenuFocus();
+
+            if (this.menuClickHandlersAdded)
+            {
+                this.mitmTopMost.Header = (Application.Current as App).CurrentViewer.Topmost ? "最前面解除" : "常に最前面表示";
+                return;
+            }
+            this.menuClickHandlersAdded = true;
 
             // mainWin is captured once at load. The handlers below keep using it even if
             // CurrentViewer later becomes another viewer, and it is null if the viewer is not a
