@@ -543,7 +543,7 @@ namespace Ixtevik.DTV_X.View.MenuWindow
 		private void ctlMenuControl_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			// A window the user has moved freely keeps its place when the menu control resizes.
-			if (this.GetCurrentState() != State.Free)
+			if (m_state != State.Free)
 			{
 				this.RelocateWindow();
 			}
