@@ -1618,8 +1618,9 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
 
                 // Both ends are inclusive. Example: previous index 7 and click at 3 selects rows 3
                 // through 7.
-                int begin = Math.Min(focusedIndex, m_previousFocusedIndex);
-                int end = Math.Max(focusedIndex, m_previousFocusedIndex);
+                int anchorIndex = (m_previousFocusedIndex < 0) ? focusedIndex : m_previousFocusedIndex;
+                int begin = Math.Min(focusedIndex, anchorIndex);
+                int end = Math.Max(focusedIndex, anchorIndex);
                 for (int i = begin; i <= end; i++)
                 {
                     SelectedItem(i, true);
@@ -1770,7 +1771,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ContentsList
             // With item-based scrolling, the offset is the first visible row. Example: offset 10
             // and viewport 6 check rows 10 to 15.
             int from = (int)m_scrollViewer.VerticalOffset;
-            int to = (int)(m_scrollViewer.ViewportHeight + m_scrollViewer.VerticalOffset);
+            int to = Math.Min((int)(m_scrollViewer.ViewportHeight + m_scrollViewer.VerticalOffset), lbRecordList.Items.Count);
             for (int i = from; i < to; i++)
             {
                 ContentMetadata candidate = lbRecordList.Items[i] as ContentMetadata;
