@@ -947,8 +947,8 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                 ComboBoxItem selectableItem = new ComboBoxItem();
                 if (updateFlag == SearchCondtionUpdate.AutoRsvListUpdate)
                 {
-                    // A null SelectedItem leaves selectableItem null, and reading its Tag in the
-                    // loop then throws.
+                    // A null SelectedItem leaves selectableItem null, and the loop then matches
+                    // no item.
                     selectableItem = cbSearchCondition.SelectedItem as ComboBoxItem;
                 }
 
@@ -1006,7 +1006,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                     {
                         // おまかせ予約を登録したらリストが更新されると選択状態が「-1」になるので、
                         // 切り替える事で表示を反映する。。
-                        if ((selectableItem.Tag != null) && (item.Id == (ushort)selectableItem.Tag))
+                        if ((selectableItem != null) && (selectableItem.Tag != null) && (item.Id == (ushort)selectableItem.Tag))
                         {
                             selectableItem = cbi;
                         }
