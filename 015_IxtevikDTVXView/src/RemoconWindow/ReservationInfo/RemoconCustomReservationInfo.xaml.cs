@@ -378,7 +378,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
             if (item != null)
             {
                 // Each drop-down is checked separately, and |= keeps Handled set if any of them
-                // was open. cbIsDetachable is not in this list.
+                // was open. cbIsDetachable is in this list as well.
                 e.Handled |= CloseComboBox(this.cbBroadcast);
                 e.Handled |= CloseComboBox(this.cbChannel);
                 e.Handled |= CloseComboBox(this.cbDay);
@@ -390,6 +390,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationInfo
                 e.Handled |= CloseComboBox(this.cbPrgRsvCvt);
                 e.Handled |= CloseComboBox(this.cbQuality);
                 e.Handled |= CloseComboBox(this.cbRepeat);
+                e.Handled |= CloseComboBox(this.cbIsDetachable);
                 // The back key only closes an open list. The panel is left only when no list was
                 // open.
                 if (e.Handled)
