@@ -970,7 +970,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
                 // 今あるリストをクリアする
                 cbSearchCondition.Items.Clear();
 
-                CreatePresetSearchConditionItems(cbSearchCondition, updateFlag, ref tempItem);
+                CreatePresetSearchConditionItems(cbSearchCondition, tempItem == null ? SearchCondtionUpdate.Load : updateFlag, ref tempItem);
 
                 // 選択していた項目が見つからない時は 予約一覧にしておく
                 int getIndex = cbSearchCondition.Items.IndexOf(tempItem);
@@ -1259,8 +1259,9 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
                 double verticalScrollPercent = scrollInterface.VerticalScrollPercent;
                 AppTrace.Info("ListBoxItem_PreviewMouseLeftButtonDown - VerticalScrollPercent:" + verticalScrollPercent.ToString(), "[V:ContentsList]");
 
-                int start = Math.Min(index, m_previousFocusedIndex);
-                int end = Math.Max(index, m_previousFocusedIndex);
+                int anchorIndex = (m_previousFocusedIndex < 0) ? index : m_previousFocusedIndex;
+                int start = Math.Min(index, anchorIndex);
+                int end = Math.Max(index, anchorIndex);
                 for (int i = start; i <= end; i++)
                 {
                     SelectedItem(i, true);
@@ -1405,7 +1406,7 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ReservationList
             // are counted in items, not pixels; the loop therefore walks item indexes. For
             // example, offset 12 and viewport 8 check items 12 to 19 and return 0 to 7.
             int start = (int)m_scrollViewer.VerticalOffset;
-            int last = (int)(m_scrollViewer.ViewportHeight + m_scrollViewer.VerticalOffset);
+            int last = Math.Min((int)(m_scrollViewer.ViewportHeight + m_scrollViewer.VerticalOffset), lbRecordList.Items.Count);
             for (int i = start; i < last; i++)
             {
                 ContentMetadata c = lbRecordList.Items[i] as ContentMetadata;
