@@ -106,7 +106,7 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
                 this.Height = (double)402;
                 this.Width = (double)756;
             }
-            if (viewer.IsHigherWin8())
+            if (viewer != null && viewer.IsHigherWin8())
             {
                 // On Windows 8 or later the row and the protection label are each moved 4 px
                 // right.
