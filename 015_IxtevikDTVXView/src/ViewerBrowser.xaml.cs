@@ -143,6 +143,8 @@ namespace Ixtevik.DTV_X.View
 
             // DPIスケーリング率を取得する。
             PresentationSource source = PresentationSource.FromVisual(this);
+            if (source == null || source.CompositionTarget == null)
+                return;
             const int DPI = 96;
             Point p = new Point(0, 0);
             Point pOwner = this.OwnerViewer.PointToScreen(p);
