@@ -60,7 +60,7 @@ namespace Ixtevik.Install.Platform
 		static private Nullable<bool> isXP = null;
 
 		[DllImport("kernel32.dll", EntryPoint = "IsWow64Process",
-			CallingConvention = CallingConvention.Cdecl)]
+			CallingConvention = CallingConvention.StdCall)]
 		public static extern bool IsWow64Process(
 			IntPtr hProcess,
 			out bool Wow64Process);
@@ -282,6 +282,11 @@ namespace Ixtevik.Install.Platform
 			if (osi.Version.Major < targetOS.Version.Major)
 			{
 				return false;
+			}
+
+			if (osi.Version.Major > targetOS.Version.Major)
+			{
+				return true;
 			}
 
 			if (osi.Version.Minor < targetOS.Version.Minor)
