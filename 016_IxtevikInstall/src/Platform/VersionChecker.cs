@@ -25,6 +25,7 @@ namespace Ixtevik.Install.Platform
 		/// </summary>
 		private static ProductVersion appVersion = null;
 		private static ProductVersion digitalDriverVersion = null;
+		private static Nullable<BoardType> digitalDriverBoardType = null;
 
 #region インストール対象のバージョン取得
 
@@ -61,7 +62,7 @@ namespace Ixtevik.Install.Platform
 		/// <returns>ドライバーのバージョン。取得できなければnull。</returns>
 		public static ProductVersion GetDigitalDriverVersion(BoardType bType)
 		{
-			if (digitalDriverVersion == null)
+			if (digitalDriverVersion == null || digitalDriverBoardType != bType)
 			{
 				string driverFileName = DIGITAL_DRIVER_FILE;
 				// DT460 uses the PCIe driver file, DT295 and DT295W the USB one, and every other
@@ -83,6 +84,7 @@ namespace Ixtevik.Install.Platform
 						break;
 				}
 				digitalDriverVersion = GetDriverVersion(driverFileName);
+				digitalDriverBoardType = bType;
 			}
 			return digitalDriverVersion;
 		}
