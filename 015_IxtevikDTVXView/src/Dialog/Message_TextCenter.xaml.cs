@@ -154,6 +154,7 @@ namespace Ixtevik.DTV_X.View.Dialog
             {
                 // With a view model, closing goes through CloseCommand, and the window itself
                 // closes when IsShowDialog becomes false.
+                this.isCloseCommandSent = true;
                 this.dialogViewModel.CloseCommand.Execute(null);
             }
             else
