@@ -174,21 +174,21 @@ namespace Ixtevik.DTV_X.View.CustomPopup
                     // The working area is converted to DIPs before comparison because the popup
                     // offsets are in DIPs; the right and bottom limits subtract the rendered size
                     // so the whole notice stays inside.
-                    if (((Popup)m_invalidMessage.Parent).HorizontalOffset + marginWidth < UnitConverter.PointToDeviceIndependentUnits(workingArea.Left, Orientation.Horizontal)
-                        || ((Popup)m_invalidMessage.Parent).HorizontalOffset + marginWidth > UnitConverter.PointToDeviceIndependentUnits(workingArea.Right, Orientation.Horizontal) - ((Popup)m_invalidMessage.Parent).Child.RenderSize.Width)
+                    if (popup.HorizontalOffset + marginWidth < UnitConverter.PointToDeviceIndependentUnits(workingArea.Left, Orientation.Horizontal)
+                        || popup.HorizontalOffset + marginWidth > UnitConverter.PointToDeviceIndependentUnits(workingArea.Right, Orientation.Horizontal) - popup.Child.RenderSize.Width)
                     {
                         // DIP単位で ワーキングエリアの左右にいかないように移動 ここでは移動しない
                         marginWidth = 0;
                     }
-                    if (((Popup)m_invalidMessage.Parent).VerticalOffset + marginHeight < UnitConverter.PointToDeviceIndependentUnits(workingArea.Top, Orientation.Vertical)
-                        || ((Popup)m_invalidMessage.Parent).VerticalOffset + marginHeight > UnitConverter.PointToDeviceIndependentUnits(workingArea.Bottom, Orientation.Vertical) - ((Popup)m_invalidMessage.Parent).Child.RenderSize.Height)
+                    if (popup.VerticalOffset + marginHeight < UnitConverter.PointToDeviceIndependentUnits(workingArea.Top, Orientation.Vertical)
+                        || popup.VerticalOffset + marginHeight > UnitConverter.PointToDeviceIndependentUnits(workingArea.Bottom, Orientation.Vertical) - popup.Child.RenderSize.Height)
                     {
                         // DIP単位で ワーキングエリアの上下にいかないように移動　ここでは移動しない
                         marginHeight = 0;
                     }
 
-                    ((Popup)m_invalidMessage.Parent).HorizontalOffset += marginWidth;
-                    ((Popup)m_invalidMessage.Parent).VerticalOffset += marginHeight;
+                    popup.HorizontalOffset += marginWidth;
+                    popup.VerticalOffset += marginHeight;
                 }
             };
 
