@@ -57,6 +57,8 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             AppTrace.Debug("Enter CreateUserCustomItemsList", "[VM:SearchProgramListHelper]");
 
+            m_usercustomItems.Clear();
+
             if (registeredSearchConditions == null || registeredSearchConditions.Count == 0)
             {
                 AppTrace.Debug("Exit CreateUserCustomItemsList : 検索条件リストなし", "[VM:SearchProgramListHelper]");
@@ -79,8 +81,6 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug($"CreateUserCustomItemsList : searchConditionName = {key}, isAutoRsvRegisted = {isAutoRsvRegisted}", "[VM:SearchProgramListHelper]");
 
                 ConditionItem item = new ConditionItem((byte)MenuType.ID_REGISTER, id, 0, key, true, isAutoRsvRegisted);
-                // Items are added to the existing collection without clearing it, so calling this
-                // twice on the same helper repeats ids and Add throws.
                 m_usercustomItems.Add(MakeId((byte)MenuType.ID_REGISTER, id, 0), item);
                 id++;
             }
