@@ -7,7 +7,7 @@ internal delegate void NotificationHandler( Object sender, NativeEventArgs e );
 
 unsafe partial class EventManager {
 	~EventManager() {
-	    Dispose3( false );
+	    Dispose( false );
 	}
 
 	/// <summary>

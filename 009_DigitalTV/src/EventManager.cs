@@ -137,7 +137,7 @@ unsafe partial class EventManager : IDisposable {
 	/// Both branches call _InternalLocalFinalize, so the same cleanup runs from Dispose and from
 	/// finalisation.
 	/// </summary>
-	protected virtual void Dispose3( bool disposing ) {
+	protected virtual void Dispose( bool disposing ) {
 	    if( true == disposing ) {
 		_InternalLocalFinalize();
 	    } else {
@@ -146,7 +146,7 @@ unsafe partial class EventManager : IDisposable {
 	}
 
 	public void Dispose() {
-	    Dispose3( true );
+	    Dispose( true );
 	    GC.SuppressFinalize( this );	// If call from Dispose(bool), MUST Suppress.
 	}
 

@@ -2,7 +2,7 @@ using System;
 
 internal sealed unsafe partial class NativeEventArgs {
 	~NativeEventArgs() {
-	    Dispose2( false );
+	    Dispose( false );
 	}
 
 	/// <summary>

@@ -24,7 +24,7 @@ internal sealed unsafe partial class NativeEventArgs : EventArgs, IDisposable {
 	/// Both branches end in _InternalLocalFinalize, so native cleanup runs whether disposal is
 	/// explicit or comes from finalisation.
 	/// </summary>
-	protected void Dispose2( bool disposing ) {
+	protected void Dispose( bool disposing ) {
 	    if( true == disposing ) {
 		Free();
 	    } else {
@@ -33,7 +33,7 @@ internal sealed unsafe partial class NativeEventArgs : EventArgs, IDisposable {
 	}
 
 	public void Dispose() {
-	    Dispose2( true );
+	    Dispose( true );
 	    GC.SuppressFinalize( this );
 	}
 

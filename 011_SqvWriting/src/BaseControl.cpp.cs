@@ -66,7 +66,7 @@ internal abstract class BaseControl : IDisposable
 	/// Both paths drop the controller pointer. Only the explicit Dispose path also marks the
 	/// control released and detaches the event manager.
 	/// </summary>
-	protected virtual unsafe void Dispose3([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		if (disposing)
 		{
@@ -80,7 +80,7 @@ internal abstract class BaseControl : IDisposable
 
 	public void Dispose()
 	{
-		Dispose3(true);
+		Dispose(true);
 		GC.SuppressFinalize(this);
 	}
 }

@@ -17,7 +17,7 @@ internal partial class ContentControl : BaseControl, IContentControl2
 	/// <summary>
 	/// Destroy only traces. The finally block still clears the base state if tracing throws.
 	/// </summary>
-	protected override void Dispose3([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		if (disposing)
 		{
@@ -28,10 +28,10 @@ internal partial class ContentControl : BaseControl, IContentControl2
 			}
 			finally
 			{
-				base.Dispose3(true);
+				base.Dispose(true);
 			}
 		}
-		base.Dispose3(false);
+		base.Dispose(false);
 	}
 
 	public unsafe ContentControl(ArthurController* arthurController) : base(arthurController)

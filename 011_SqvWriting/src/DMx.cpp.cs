@@ -21,7 +21,7 @@ internal class NativeResource : ResourceBase, IDisposable
 	/// The session block is freed on both paths. Only explicit disposal also disposes the holder,
 	/// and it does so even if the free throws.
 	/// </summary>
-	protected virtual void Dispose5([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		if (disposing)
 		{
@@ -40,7 +40,7 @@ internal class NativeResource : ResourceBase, IDisposable
 
 	public void Dispose()
 	{
-		Dispose5(true);
+		Dispose(true);
 		GC.SuppressFinalize(this);
 	}
 }

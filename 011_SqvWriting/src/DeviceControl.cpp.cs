@@ -57,7 +57,7 @@ internal partial class DeviceControl : BaseControl, IDeviceControl
 	/// The derived teardown in e() runs first. The finally block ensures the base state is cleared
 	/// even if it throws.
 	/// </summary>
-	protected override void Dispose3([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		if (disposing)
 		{
@@ -68,9 +68,9 @@ internal partial class DeviceControl : BaseControl, IDeviceControl
 			}
 			finally
 			{
-				base.Dispose3(true);
+				base.Dispose(true);
 			}
 		}
-		base.Dispose3(false);
+		base.Dispose(false);
 	}
 }

@@ -207,7 +207,7 @@ internal partial class EventManager : IDisposable
 		}
 	}
 
-	protected virtual void Dispose2([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		if (disposing)
 		{
@@ -219,7 +219,7 @@ internal partial class EventManager : IDisposable
 
 	public void Dispose()
 	{
-		Dispose2(true);
+		Dispose(true);
 		GC.SuppressFinalize(this);
 	}
 }

@@ -125,7 +125,7 @@ internal class MonitorLock : IDisposable
 		Release();
 	}
 
-	protected virtual void Dispose4([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		if (disposing)
 		{
@@ -135,7 +135,7 @@ internal class MonitorLock : IDisposable
 
 	public void Dispose()
 	{
-		Dispose4(true);
+		Dispose(true);
 		GC.SuppressFinalize(this);
 	}
 
