@@ -405,7 +405,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 return;
             }
             // This value is read but not used below.
-            bool isOenotProvCharDisplayStart = (CaptionMode)getSuperValue[0] != CaptionMode.Disable;
+            bool isTextSuperOnAtStart = (CaptionMode)getSuperValue[0] != CaptionMode.Disable;
 
             // 取得したDB値に合わせて、
             // 文字スーパー、字幕の表示切替状態を起動時の表示モードに戻す

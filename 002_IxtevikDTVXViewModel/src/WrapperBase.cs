@@ -19,7 +19,7 @@ namespace Ixtevik.DTV_X.ViewModel
         /// <summary>
         /// イベント
         /// </summary>
-        private DtvEventHandler ew;
+        private DtvEventHandler searchConditionUpdate;
 
         /// <summary>
         /// 破棄判定
@@ -61,7 +61,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Add accessor. The handler is added without a lock, so a subscription made on one
                 // thread is not lost when another thread subscribes or unsubscribes at the same
                 // time.
-                DtvEventHandler WorkHandler = ew;
+                DtvEventHandler WorkHandler = searchConditionUpdate;
                 DtvEventHandler ExchangeHandler;
                 // Retry while another thread changed the field between the read and the swap. Each
                 // retry rebuilds the combined delegate from the newer value, so no other
@@ -77,14 +77,14 @@ namespace Ixtevik.DTV_X.ViewModel
                     // The swap writes the combined delegate only if the field has not changed
                     // since it was read. It returns whatever the field held at the moment of the
                     // swap.
-                    WorkHandler = System.Threading.Interlocked.CompareExchange(ref ew, SetHandler, ExchangeHandler);
+                    WorkHandler = System.Threading.Interlocked.CompareExchange(ref searchConditionUpdate, SetHandler, ExchangeHandler);
                 } while (WorkHandler != ExchangeHandler);
             }
             // Remove accessor, using the same compare-and-retry loop as add so that concurrent
             // changes are kept.
             remove
             {
-                DtvEventHandler WorkHandler = ew;
+                DtvEventHandler WorkHandler = searchConditionUpdate;
                 DtvEventHandler ExchangeHandler;
                 do
                 {
@@ -95,7 +95,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     DtvEventHandler SetHandler = (DtvEventHandler)Delegate.Remove(ExchangeHandler, value);
                     // The swap succeeds only when the field still matches the delegate the removal
                     // was computed from. Otherwise the loop runs again against the newer value.
-                    WorkHandler = System.Threading.Interlocked.CompareExchange(ref ew, SetHandler, ExchangeHandler);
+                    WorkHandler = System.Threading.Interlocked.CompareExchange(ref searchConditionUpdate, SetHandler, ExchangeHandler);
                 } while (WorkHandler != ExchangeHandler);
             }
         }
@@ -203,11 +203,11 @@ namespace Ixtevik.DTV_X.ViewModel
             list.Add(new SearchConditionUpdateInfo(updateType, conditionType, key, newKey));
             // With no subscribers the field is null, so the notification is skipped and the update
             // info built above is discarded.
-            if (ew != null)
+            if (searchConditionUpdate != null)
             {
                 // This object is the sender. Listeners get the list through a read-only wrapper,
                 // so they cannot add or remove entries through the argument.
-                ew(this, new ReadOnlyCollection<object>(list));
+                searchConditionUpdate(this, new ReadOnlyCollection<object>(list));
             }
         }
 

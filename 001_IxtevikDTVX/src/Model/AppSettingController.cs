@@ -3710,10 +3710,9 @@ namespace Ixtevik.DTV_X.Model
                     // Devices are grouped by UniqueId so each physical device is configured once,
                     // using its first DeviceInfo entry.
                     IEnumerable<string> integrateDeviceList = deviceInfoList.Select(arg => arg.UniqueId).Distinct();
-                    foreach (var unk in integrateDeviceList)
+                    foreach (var uniqueId in integrateDeviceList)
                     {
-                        string id = unk;
-                        DeviceInfo info = deviceInfoList.Where(arg => arg.UniqueId == id).First();
+                        DeviceInfo info = deviceInfoList.Where(arg => arg.UniqueId == uniqueId).First();
                         // First-boot defaults are LNA on and attenuator off for all three waves.
                         SetLna(info, BroadcastTypes.TR, true);
                         SetLna(info, BroadcastTypes.BS, true);
@@ -3932,12 +3931,11 @@ namespace Ixtevik.DTV_X.Model
                 // 同一デバイスが重複している場合には、
                 // UniqueIdでまとめて代表の値を設定する。
                 IEnumerable<string> integrateDeviceList = retDevInfos.Select(arg => arg.UniqueId).Distinct();
-                foreach (var unk in integrateDeviceList)
+                foreach (var uniqueId in integrateDeviceList)
                 {
-                    string id = unk;
                     // The first DeviceInfo with each UniqueId stands in for duplicate entries of
                     // the same device.
-                    DeviceInfo info = retDevInfos.Where(arg => arg.UniqueId == id).First();
+                    DeviceInfo info = retDevInfos.Where(arg => arg.UniqueId == uniqueId).First();
                     // The stored attenuator value is applied to all three waves.
                     bool attenuator = Attenuator;
 

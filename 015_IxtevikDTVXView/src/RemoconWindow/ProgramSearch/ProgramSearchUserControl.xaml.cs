@@ -1193,9 +1193,9 @@ namespace Ixtevik.DTV_X.View.RemoconWindow.ProgramSearch
                 // because a new search or a restart creates new ContentMetadata objects.
                 metadata = lbRecordList.Items.Cast<ContentMetadata>()
                     .Select(data => new { data, broadcast = preData.BroadcastingType })
-                    .Select(a => new { eventId = preData.EventId, aej = a })
-                    .Where(a => (a.aej.data.EventId == a.eventId && a.aej.data.BroadcastingType == a.aej.broadcast))
-                    .Select(a => a.aej.data)
+                    .Select(a => new { eventId = preData.EventId, item = a })
+                    .Where(a => (a.item.data.EventId == a.eventId && a.item.data.BroadcastingType == a.item.broadcast))
+                    .Select(a => a.item.data)
                     .FirstOrDefault();
             }
 
