@@ -49,7 +49,7 @@ public class SearchTests
     static string[] Found(SearchProgramListViewModel search, CommonSearchCondition condition)
     {
         List<ContentMetadata> found;
-        Assert.Equal((int)ResultCode.SUCCESS, search.GetSearchResult(condition, out found));
+        Assert.Equal(ResultCode.SUCCESS, search.GetSearchResult(condition, out found));
         return found.Select(c => c.EventName).OrderBy(t => t).ToArray();
     }
 
@@ -64,7 +64,7 @@ public class SearchTests
     {
         WithSearch(2, search =>
         {
-            Assert.Equal((int)ErrorCode.ERR_SUCCESS, search.RegistSearchCondition("evening drama", Condition("drama", 6, CommonSearchCondition.TimeZone.Night)));
+            Assert.Equal(ErrorCode.ERR_SUCCESS, search.RegistSearchCondition("evening drama", Condition("drama", 6, CommonSearchCondition.TimeZone.Night)));
             Assert.Equal(new[] { "Drama" }, Found(search, search.GetRegisteredSearchCondition("evening drama")));
 
             Assert.Equal(new[] { "Drama", "Morning Drama" }, Found(search, Condition("DRAMA")));
@@ -92,13 +92,13 @@ public class SearchTests
         {
             Assert.Equal(new[] { "Drama", "Morning Drama", "News" }, Found(search, Condition("")));
             uint count;
-            Assert.Equal((int)ResultCode.SUCCESS, search.GetSearchCount(Condition(""), out count));
+            Assert.Equal(ResultCode.SUCCESS, search.GetSearchCount(Condition(""), out count));
             Assert.Equal(4u, count);
 
             List<ContentMetadata> found;
-            Assert.Equal((int)ResultCode.SUCCESS, search.GetSearchResult(null, out found));
+            Assert.Equal(ResultCode.SUCCESS, search.GetSearchResult(null, out found));
             Assert.Empty(found);
-            Assert.Equal((int)ResultCode.InvalidParameter, search.GetSearchCount(null, out count));
+            Assert.Equal(ResultCode.InvalidParameter, search.GetSearchCount(null, out count));
         });
     }
 

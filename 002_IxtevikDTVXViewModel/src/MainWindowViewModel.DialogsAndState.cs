@@ -978,7 +978,7 @@ namespace Ixtevik.DTV_X.ViewModel
             //録画一覧ウィンドウに含まれる最前面フラグを受け取る
             var result = DBManager.GetInstance().GetValue(DBInfo.ViewModelSettingInfo, 0, Record.IsTopmost, ref fileList);
             // The flag is taken only on an exact E_OK; any other code leaves isTopmost false.
-            if (result == (int)PixResult.EDTV_SUCCESS)
+            if (result == PixResult.EDTV_SUCCESS)
             {
                 isTopmost = (bool)fileList[0];
             }
@@ -997,7 +997,7 @@ namespace Ixtevik.DTV_X.ViewModel
             var result = GetTopmostDB(out isTopmost);
             // Topmost keeps its current value when the read fails, rather than falling back to
             // false.
-            if (result == (int)PixResult.EDTV_SUCCESS)
+            if (result == PixResult.EDTV_SUCCESS)
             {
                 //Topmostを更新する
                 Topmost = isTopmost;

@@ -665,7 +665,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (iExtract == null)
                 {
                     Ixtevik.Tracer.AppTrace.Error("StartAutoChatper: iExtract が null", CATEGORY);
-                    return (int)AppConst.kProcFailed;
+                    return AppConst.kProcFailed;
                 }
 
                 //特徴量抽出の状態を取得
@@ -690,13 +690,13 @@ namespace Ixtevik.DTV_X.ViewModel
                     if (Model.PixResult.IsSuccess(err) == false)
                     {
                         Ixtevik.Tracer.AppTrace.Error("StartAutoChatper: StartExtract retreive  an invalid value", CATEGORY);
-                        return (int)AppConst.kProcFailed;
+                        return AppConst.kProcFailed;
                     }
                 }
             }
 
             Ixtevik.Tracer.AppTrace.Debug("Exit StartAutoChatper", CATEGORY);
-            return (int)PixResult.EDTV_SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>
@@ -713,24 +713,24 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (dialogViewModel == null)
                 {
                     Ixtevik.Tracer.AppTrace.Error("AbortAutoChapter: YesNoDialog is null", "[VM:Event]");
-                    return (int)AppConst.kProcFailed;
+                    return AppConst.kProcFailed;
                 }
 
                 dialogViewModel.SetDefaultButton(DefaultButton.No);
                 var result = dialogViewModel.ShowMessageSync();
                 if (result == null || result.IsOKCancel == false)
                 {
-                    return (int)ErrorCode.ERR_OPERATION_CANCEL;
+                    return ErrorCode.ERR_OPERATION_CANCEL;
                 }
             }
             if (!Model.PixResult.IsSuccess(this.AbortExtract(m_contentIdForEdit)))
             {
                 Ixtevik.Tracer.AppTrace.Error("AbortAutoChapter: AbortExtract failed", CATEGORY);
-                return (int)AppConst.kProcFailed;
+                return AppConst.kProcFailed;
             }
 
             Ixtevik.Tracer.AppTrace.Debug("Exit AbortAutoChapter", CATEGORY);
-            return (int)PixResult.EDTV_SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         public int AbortExtract(uint contentId)
@@ -740,14 +740,14 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (Model.LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     Ixtevik.Tracer.AppTrace.Error("AbortExtract:SDK isn't initialized", CATEGORY);
-                    return (int)AppConst.kProcFailed;
+                    return AppConst.kProcFailed;
                 }
 
                 var iExtract = Model.LayerManager.GetInstance().IExtract;
                 if (iExtract == null)
                 {
                     Ixtevik.Tracer.AppTrace.Error("AbortExtract: iExtract is null", CATEGORY);
-                    return (int)AppConst.kProcFailed;
+                    return AppConst.kProcFailed;
                 }
 
                 int err = iExtract.AbortExtract(contentId);
@@ -773,11 +773,11 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 Ixtevik.Tracer.AppTrace.Error("intervalsListModel が null", CATEGORY);
                 intervalsListViewModel = null;
-                return (int)AppConst.kProcFailed;
+                return AppConst.kProcFailed;
             }
             intervalsListViewModel = new IntervalsListViewModel(intervalsListModel, this.TabViewModel.FilePlayViewModel);
             Ixtevik.Tracer.AppTrace.Debug("Exit DetectCMInterval", CATEGORY);
-            return (int)PixResult.EDTV_SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
 
@@ -797,7 +797,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (LayerManager.GetInstance().IsSdkInitialized == false)
                 {
                     Ixtevik.Tracer.AppTrace.Debug("DetectInterval:SDK isn't initialized", CATEGORY);
-                    return (int)AppResult.STATE_NOT_ACTIVATED;
+                    return AppResult.STATE_NOT_ACTIVATED;
                 }
 
                 // リスト情報を取得
@@ -823,7 +823,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     else
                     {
                         Ixtevik.Tracer.AppTrace.Debug("DetectInterval:特徴量抽出済み状態ではない:AppExtractionState=" + recordInfo.AppExtractionState, CATEGORY);
-                        return (int)AppResult.ExtractNotExecuted;
+                        return AppResult.ExtractNotExecuted;
                     }
                 }
 
@@ -855,7 +855,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         err = Model.LayerManager.GetInstance().IDetect.DetectDigestInterval(contentId, (byte)DigestConstraint.DiscardCmScene, digestTime, out intervalsListModel);
                         // The same dialog and ExtractFailed result are used when digest detection
                         // reports ExtractFailed.
-                        if (err == (int)AppResult.ExtractFailed)
+                        if (err == AppResult.ExtractFailed)
                         {
                             Ixtevik.Tracer.AppTrace.Debug("DetectInterval:errDetectDigestInterval=" + err, CATEGORY);
                             showDialog = true;
@@ -874,17 +874,17 @@ namespace Ixtevik.DTV_X.ViewModel
                             dialogViewModel.ShowMessageAsync();
                         }
                         Ixtevik.Tracer.AppTrace.Debug("DetectInterval:less than 60sec", CATEGORY);
-                        return (int)AppResult.ExtractFailed;
+                        return AppResult.ExtractFailed;
                     }
                 }
                 else
                 {
-                    return (int)PixResult.EDTV_ERR_INVALID_ARGUMENT;
+                    return PixResult.EDTV_ERR_INVALID_ARGUMENT;
                 }
             }
 
             Ixtevik.Tracer.AppTrace.Debug("Exit DetectInterval", CATEGORY);
-            return (int)PixResult.EDTV_SUCCESS;
+            return PixResult.EDTV_SUCCESS;
         }
 
         /// <summary>

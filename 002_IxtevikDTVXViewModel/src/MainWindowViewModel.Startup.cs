@@ -247,7 +247,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
 
-                int resultInitialize = (int)PixResult.EDTV_SUCCESS;
+                int resultInitialize = PixResult.EDTV_SUCCESS;
 
                 bool IsLaunchedWithoutSDK = false;  //SDKなしで起動したか
 
@@ -347,7 +347,7 @@ namespace Ixtevik.DTV_X.ViewModel
         public int StartApplication(bool isFirst)
         {
             AppTrace.Debug($"Enter StartApplication: isFirst={isFirst}", CATEGORY);
-            int result = (int)PixResult.EDTV_SUCCESS;
+            int result = PixResult.EDTV_SUCCESS;
 
             if (isFirst)
             {
@@ -507,7 +507,7 @@ namespace Ixtevik.DTV_X.ViewModel
             {
                 // Only WRITER_CONTENTS_UPDATING shows a message; other failures are just passed
                 // back.
-                if (resultStart == (int)PixResult.WRITER_CONTENTS_UPDATING)
+                if (resultStart == PixResult.WRITER_CONTENTS_UPDATING)
                 {
                     DialogViewModel dialogViewModel = CreateDialog(MessageID.MSG09_42, DialogType.Close, null);// アプリケーションを更新中です。しばらく経ってから操作してください
                     if (dialogViewModel != null)
@@ -582,12 +582,12 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowPreviewMode(broadcastingType, serviceId, isFullscreen);
                 ShowConfirmPxDMSConfigDialog();
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 // These stored values are read by the Preview_SpecifiedChannel case in
                 // StartApplication.
@@ -614,14 +614,14 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationPreferMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowChangedEventArgs args = new ShowWindowChangedEventArgs();
                 args.WindowMode = ShowWindowChangedEventArgs.ShowWindowMode.Prefer;
                 args.StartupPreferWorkspace = space;
                 OnShowWindowChanged(args);
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.Prefer;
                 m_preferWorkspace = space;
@@ -650,12 +650,12 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationFilePlayMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowFilePlayMode(contentId, resumePlay, type);
                 ShowConfirmPxDMSConfigDialog();
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.FilePlay;
                 m_startFilePlayParameter.ContentId = contentId;
@@ -678,12 +678,12 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationHomeOfflineMode - SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowHomeAndMain();
                 ShowConfirmPxDMSConfigDialog();
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.Home;
             }
@@ -710,12 +710,12 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationContentsListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowContentsList();
                 ShowConfirmPxDMSConfigDialog();
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.RecList;
             }
@@ -735,12 +735,12 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationiEPGReservation_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowIEPGReservation(path);
                 ShowConfirmPxDMSConfigDialog();
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.IEPG;
                 m_iEPGReservationParameter.Path = path;
@@ -763,12 +763,12 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug("StartApplicationProgramListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowProgramList();
                 ShowConfirmPxDMSConfigDialog();
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.EPG;
             }
@@ -787,12 +787,12 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationReserveListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowReservationList();
                 ShowConfirmPxDMSConfigDialog();
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.RsvList;
             }
@@ -812,12 +812,12 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug($"StartApplicationReserveListMode_SDKActive_result : " + result.ToString(), CATEGORY);
 
             // 起動モードによって、Activateの成否により表示画面を変える
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 ShowWindowSearchList();
                 ShowConfirmPxDMSConfigDialog();
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.SearchList;
             }
@@ -832,7 +832,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug($"StartApplicationToStartDMSRecord_SDKActive_result: {result}", CATEGORY);
 
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowToStartDMSRecord(broadcastingType, serviceId);
                 // The DMS config dialog is only offered when the record window opened without
@@ -842,14 +842,14 @@ namespace Ixtevik.DTV_X.ViewModel
                     ShowConfirmPxDMSConfigDialog();
                 }
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.StartDMSRec;
                 m_startPreviewParameter.BroadcastingType = broadcastingType;
                 m_startPreviewParameter.ServiceId = serviceId;
                 // A deferred DMS record start reports SUCCESS even for NO_EPGINFO, because the
                 // real start only comes later from StartApplication.
-                result = (int)PixResult.EDTV_SUCCESS;
+                result = PixResult.EDTV_SUCCESS;
             }
 
             AppTrace.Debug($"Exit StartApplicationToStartDMSRecord", CATEGORY);
@@ -864,11 +864,11 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug($"StartApplicationToStartLiveRecord_SDKActive_result: {result}", CATEGORY);
 
-            if (result == (int)PixResult.EDTV_ALREADY_INITIALIZED)
+            if (result == PixResult.EDTV_ALREADY_INITIALIZED)
             {
                 result = ShowWindowToStartLiveRecord(broadcastingType, serviceId, eventId);
             }
-            else if (PixResult.IsSuccess(result) || result == (int)PixResult.NO_EPGINFO)
+            else if (PixResult.IsSuccess(result) || result == PixResult.NO_EPGINFO)
             {
                 m_startMode = StartMode.StartLiveRec;
                 m_startLiveRecParameter.BroadcastingType = broadcastingType;
@@ -876,7 +876,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 m_startLiveRecParameter.EventId = eventId;
                 // As with DMS records, NO_EPGINFO is turned into SUCCESS when the start is
                 // deferred.
-                result = (int)PixResult.EDTV_SUCCESS;
+                result = PixResult.EDTV_SUCCESS;
             }
             AppTrace.Debug($"Exit StartApplicationToStartLiveRecord", CATEGORY);
             return result;
@@ -917,7 +917,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug("StopReservationRecord: targetTabViewModel == null", CATEGORY);
                 // No matching tab gives EPG_NO_PLAY_RESERVE, the "target does not exist" result
                 // listed above.
-                return (int)AppConst.kProcNoData;
+                return AppConst.kProcNoData;
             }
 
                 // StopRecord gets false. An error from it is passed back unchanged.

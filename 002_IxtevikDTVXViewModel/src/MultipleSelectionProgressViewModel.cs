@@ -151,7 +151,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 default:
                     AppTrace.Debug("StartTask: invalid taskType, taskType = " + m_taskType,
                         "[VM:MultipleSelection]");
-                    return (int)ErrorCode.ERR_INVALID_ARG;
+                    return ErrorCode.ERR_INVALID_ARG;
             }
 
             // An unknown task type yields NONE and is rejected before any dialog or thread is
@@ -160,7 +160,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (MessageID.NONE == progressMessageId)
             {
                 AppTrace.Debug("StartTask: progressMessageId = " + progressMessageId, "[VM:MultipleSelection]");
-                return (int)ErrorCode.ERR_INVALID_ARG;
+                return ErrorCode.ERR_INVALID_ARG;
             }
             // プログレス用ダイアログを表示する
             m_progressDialogViewModel = m_subWindowViewModel.MainWindowViewModel.CreateDialog(progressMessageId,
@@ -224,7 +224,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
             AppTrace.Debug("Exit StartTask", "[VM:MultipleSelection]");
 
-            return (int)ErrorCode.ERR_SUCCESS;
+            return ErrorCode.ERR_SUCCESS;
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         {
                             AppTrace.Debug("StopTask: Set失敗", "[VM:MultipleSelection]");
                         }
-                        return (int)ErrorCode.ERR_OPERATION_CANCEL;
+                        return ErrorCode.ERR_OPERATION_CANCEL;
                     }
                 }
                 else
@@ -300,7 +300,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             AppTrace.Debug("Exit StopTask", "[VM:MultipleSelection]");
-            return (int)ErrorCode.ERR_SUCCESS;
+            return ErrorCode.ERR_SUCCESS;
         }
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace Ixtevik.DTV_X.ViewModel
             this.m_taskThread = null;
 
             AppTrace.Debug("Exit StopTaskThread", "[VM:MultipleSelection]");
-            return (int)ErrorCode.ERR_SUCCESS;
+            return ErrorCode.ERR_SUCCESS;
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
                 // コンテンツIDが指定されたコンテンツは見つかりませんでした.
                 if (false == PixResult.IsSuccess(errDeleteRecordContent) &&
-                    (int)ErrorCode.ERR_CONTENT_ID_NOT_FOUND != errDeleteRecordContent)
+                    ErrorCode.ERR_CONTENT_ID_NOT_FOUND != errDeleteRecordContent)
                 {
                     m_errorCount++;
                     AppTrace.Debug("DeleteContents: errDeleteRecordContent = " + errDeleteRecordContent +

@@ -541,7 +541,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // すでに最大数登録済みなら未登録エラーを返す
             if (count >= maxCount)
             {
-                return (int)ErrorCode.NotRegistYet;
+                return ErrorCode.NotRegistYet;
             }
 
             // IsRegisteredCondition leaves index at uint.MaxValue when the key is not found, so
@@ -568,7 +568,7 @@ namespace Ixtevik.DTV_X.ViewModel
             // the in-memory dictionary after a successful registration.
             SetSearchContentsConditionstoDB(registeredSearchConditions, type);
 
-            return (int) ErrorCode.ERR_SUCCESS;
+            return ErrorCode.ERR_SUCCESS;
         }
 
         /// <summary>
@@ -621,7 +621,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 SetSearchContentsConditionstoDB(registeredSearchConditions, type);
             }
 
-            return (int)ErrorCode.ERR_SUCCESS;
+            return ErrorCode.ERR_SUCCESS;
         }
 
         /// <summary>

@@ -212,7 +212,7 @@ namespace Ixtevik.DTV_X.ViewModel
             m_programListViewModel.ShowSearchResultList(metadataList);
 
             // Always reports success, even when the search itself failed and returned nothing.
-            return (int)ResultCode.SUCCESS;
+            return ResultCode.SUCCESS;
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 metadataList = new List<ContentMetadata>();
             }
 
-            return (int)ResultCode.SUCCESS;
+            return ResultCode.SUCCESS;
         }
 
         /// <summary>
@@ -262,12 +262,12 @@ namespace Ixtevik.DTV_X.ViewModel
             // treat it as an empty result.
             if (searchCondition == null)
             {
-                return (int)ResultCode.InvalidParameter;
+                return ResultCode.InvalidParameter;
             }
 
             count = this.GetSearchResultCount(searchCondition);
 
-            return (int)ResultCode.SUCCESS;
+            return ResultCode.SUCCESS;
         }
 
         /// <summary>
@@ -766,7 +766,7 @@ namespace Ixtevik.DTV_X.ViewModel
             if (registeredSearchConditions == null || registeredSearchConditions.Count == 0 || type != SearchType.ProgramList)
             {
                 AppTrace.Debug("Exit DeleteRegisteredSearchCondition : registeredSearchConditions or SearchType が不正 ", "[VM:SearchProgramList]");
-                return (int)ResultCode.Fail;
+                return ResultCode.Fail;
             }
 
             // 既に登録済みの検索条件を探す
@@ -796,10 +796,10 @@ namespace Ixtevik.DTV_X.ViewModel
             else
             {
                 AppTrace.Debug("Exit DeleteRegisteredSearchCondition : Key値が不正 ", "[VM:SearchProgramList]");
-                return (int)ResultCode.Fail;
+                return ResultCode.Fail;
             }
 
-            return (int)ResultCode.SUCCESS;
+            return ResultCode.SUCCESS;
         }
 
         #region プライベートメソッド

@@ -36,7 +36,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // returned, so a later preview restart does not try to release a device that
                     // no longer exists.
                     m_mediaPlayer = null;
-                    return (int)PixResult.EDTV_SUCCESS;
+                    return PixResult.EDTV_SUCCESS;
                 }
                 if (ViewRecPlayViewModelState == State.ViewRecPlayerNotCreatedState)
                 {
@@ -66,7 +66,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // fails.
                     ViewRecPlayViewModelState = State.ViewRecPlayerNotCreatedState;
                     int result = LayerManager.GetInstance().DeleteViewRecPlayer(m_mediaPlayer.DeviceID, false);
-                    if (result != (int)PixResult.EDTV_SUCCESS) {
+                    if (result != PixResult.EDTV_SUCCESS) {
                         AppTrace.Debug("DeleteViewRecPlayer: result = " + result, "[VM:PreviewRecord]");
                     }
                     m_mediaPlayer = null;
@@ -76,7 +76,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (ViewRecPlayViewModelState == State.PreviewState)
                 {                    
                     int errStopPreview = StopPreview();
-                    if (errStopPreview != (int)PixResult.EDTV_SUCCESS)
+                    if (errStopPreview != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errStopPreview=" + errStopPreview
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -93,7 +93,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 if (ViewRecPlayViewModelState == State.ViewRecPlayerCreatedState)
                 {
                     int errStopPreview = StopPreview();
-                    if (errStopPreview != (int)PixResult.EDTV_SUCCESS)
+                    if (errStopPreview != PixResult.EDTV_SUCCESS)
                     {
                         // continue
                         AppTrace.Debug("FinishPreviewRecord:(no problem)errStopPreview=" + errStopPreview
@@ -110,7 +110,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     if (errDeleteViewRecPlayer == 53)    // デバイス開放済みの場合は問題なし
                     {
                         AppTrace.Debug("FinishPreviewRecord:デバイス開放済み(問題なし), State=" + ViewRecPlayViewModelState, "[VM:PreviewRecord]");
-                    }else if (errDeleteViewRecPlayer != (int)PixResult.EDTV_SUCCESS)
+                    }else if (errDeleteViewRecPlayer != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errDeleteViewRecPlayer=" + errDeleteViewRecPlayer + ", State=" + ViewRecPlayViewModelState, "[VM:PreviewRecord]");
                         // On any other delete failure m_mediaPlayer is kept, even though the state
@@ -128,7 +128,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // failure returns at once with the state and player left as they are, so the
                     // caller can retry.
                     int errStopPreview = StopPreview();
-                    if (errStopPreview != (int)PixResult.EDTV_SUCCESS)
+                    if (errStopPreview != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errStopPreview=" + errStopPreview
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -139,7 +139,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // The recording branches stop the recording only. The player is not deleted
                     // and m_mediaPlayer stays set.
                     int errStopRecord = StopRecord(true); // 緊急録画停止
-                    if (errStopRecord != (int)PixResult.EDTV_SUCCESS)
+                    if (errStopRecord != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errStopRecord=" + errStopRecord
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -153,7 +153,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         ViewRecPlayViewModelState == State.PrepareBackgroundReserveRecordState)
                 {
                     int errStopRecord = StopRecord(true); // 緊急録画停止
-                    if (errStopRecord != (int)PixResult.EDTV_SUCCESS)
+                    if (errStopRecord != PixResult.EDTV_SUCCESS)
                     {
                         AppTrace.Debug("FinishPreviewRecord:errStopRecord=" + errStopRecord
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -163,7 +163,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
 
                 AppTrace.Debug("Exit FinishPreviewRecord, isDeleteDevice = " + isDeleteDevice + ", isFatalError = " + isFatalError, "[VM:PreviewRecord]");
-                return (int)PixResult.EDTV_SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -204,7 +204,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // A failed lookup is only logged. The metadata is still updated with the
                     // (possibly null) result, so the channel switch itself is never blocked by
                     // missing channel info.
-                    if (errGetChannelInfo != (int)PixResult.EDTV_SUCCESS || toBeSetChannelinfo == null)
+                    if (errGetChannelInfo != PixResult.EDTV_SUCCESS || toBeSetChannelinfo == null)
                     {
                         AppTrace.Debug("SelectDirectChannel:errGetChannelInfo=" + errGetChannelInfo
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -225,7 +225,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // 選局したら、映像保護エラーで退避したチャンネルは忘れる (画面を出し直しても、そのチャンネルには戻さない)
                 m_selectedChannelInVideoProtectionError = uint.MaxValue;
                 int errSelectDirectChannel = viewRecPlayer.ITuner.SelectDirectChannel(channelServiceId);
-                if (errSelectDirectChannel != (int)PixResult.EDTV_SUCCESS)
+                if (errSelectDirectChannel != PixResult.EDTV_SUCCESS)
                 {
                     // When isUpdateContentMetadata is false, OldChannelInfo stays null and nothing
                     // needs to be restored.
@@ -238,7 +238,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                         , "[VM:Preview]");
                     return errSelectDirectChannel;
                 }
-                return (int)PixResult.EDTV_SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -271,7 +271,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // A success code with a null channel also counts as failure. In that case the
                 // tuner's code, which may be success, is returned with channelInfo null, so
                 // callers have to check channelInfo as well.
-                if (errGetNextChannel != (int)PixResult.EDTV_SUCCESS || channelInfo == null)
+                if (errGetNextChannel != PixResult.EDTV_SUCCESS || channelInfo == null)
                 {
                     AppTrace.Debug("GetUpDownChannel:errGetNextChannel=" + errGetNextChannel
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -279,7 +279,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                         , "[VM:Preview]");
                     return errGetNextChannel;
                 }
-                return (int)PixResult.EDTV_SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
         }        
         // [テレポーテーション]
@@ -308,7 +308,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // Both a failed lookup and an unassigned remote key show a close-only message that
                 // closes itself after 5 seconds. The method waits for neither the dialog nor its
                 // timer.
-                if (errGetOneTouchChannel != (int)PixResult.EDTV_SUCCESS || channelInfo == null)
+                if (errGetOneTouchChannel != PixResult.EDTV_SUCCESS || channelInfo == null)
                 {
                     AppTrace.Debug("GetOneTouchChannel:errGetOneTouchChannel=" + errGetOneTouchChannel
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -324,7 +324,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                     return errGetOneTouchChannel;
                 }
-                return (int)PixResult.EDTV_SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
         }
         // [テレポーテーション]
@@ -350,7 +350,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                 , "[VM:Preview]");
 
                 int errGetChannelFromDigitalNumber = viewRecPlayer.ITuner.GetChannelFromDigitalNumber(digitalNumber, branchNumber, out channelInfo);
-                if (errGetChannelFromDigitalNumber != (int)PixResult.EDTV_SUCCESS || channelInfo == null)
+                if (errGetChannelFromDigitalNumber != PixResult.EDTV_SUCCESS || channelInfo == null)
                 {
                     AppTrace.Debug("GetChannelFromDigitalNumber:errGetChannelFromDigitalNumber=" + errGetChannelFromDigitalNumber
                                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -358,7 +358,7 @@ namespace Ixtevik.DTV_X.ViewModel
                                         , "[VM:Preview]");
                     return errGetChannelFromDigitalNumber;
                 }
-                return (int)PixResult.EDTV_SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -405,7 +405,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         break;
                 }
 
-                return (int)PixResult.EDTV_SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
@@ -459,7 +459,7 @@ namespace Ixtevik.DTV_X.ViewModel
             AppTrace.Debug("Enter SpecifiedEventUpdate", "[VM:Event]");
             ProgramInfo currentProgramInfo = null;
             ProgramInfo nextProgramInfo = null;
-            int iRet = (int)PixResult.EDTV_SUCCESS;
+            int iRet = PixResult.EDTV_SUCCESS;
 
             #region PROGRAM_INFO
             // The program info is read under the lock. The audio and video defaults below are
@@ -479,7 +479,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 AppTrace.Debug("SpecifiedEventUpdate: deviceID=" + m_mediaPlayer.DeviceID
                                     + ", State=" + ViewRecPlayViewModelState, "[VM:Event]");
                 iRet = m_mediaPlayer.IOutput.GetProgramInfo(out currentProgramInfo, out nextProgramInfo);
-                if (iRet != (int)PixResult.EDTV_SUCCESS || currentProgramInfo == null)
+                if (iRet != PixResult.EDTV_SUCCESS || currentProgramInfo == null)
                 {
                     AppTrace.Debug("SpecifiedEventUpdate:errGetProgramInfo=" + iRet
                         + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -521,7 +521,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 }
                 ChannelInfo newChannelInfo = null;
                 iRet = m_mediaPlayer.IOutput.GetChannelInfo(out newChannelInfo);
-                if (iRet != (int)PixResult.EDTV_SUCCESS || newChannelInfo == null)
+                if (iRet != PixResult.EDTV_SUCCESS || newChannelInfo == null)
                 {
                     AppTrace.Debug("SpecifiedEventUpdate:errGetChannelInfo=" + iRet
                             + ", deviceID=" + m_mediaPlayer.DeviceID
@@ -622,7 +622,7 @@ namespace Ixtevik.DTV_X.ViewModel
         {
             lock (MainWindowViewModel.s_syncModel)
             {
-                int retVal = (int)PixResult.EDTV_SUCCESS;
+                int retVal = PixResult.EDTV_SUCCESS;
                 if (!LayerManager.GetInstance().IsSdkInitialized)
                 {
                     AppTrace.Debug("SaveCaptionParameterTemporarily:SDK isn't initialized, state=" + ViewRecPlayViewModelState, "[VM:Preview]");
@@ -641,13 +641,13 @@ namespace Ixtevik.DTV_X.ViewModel
                 IOutput iOutput = (viewRecPlayer as Model.MediaPlayer).IOutput;
                 CaptionParameter captionParameter = null;
                 retVal = iOutput.GetSubtitle(out captionParameter);
-                if (retVal != (int)PixResult.EDTV_SUCCESS)
+                if (retVal != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SaveCaptionParameterTemporarily:GetSubtitle result = " + retVal, "[VM:Preview]");
                     return 1;
                 }
                 retVal = iOutput.GetTextSuper(out CaptionParameter textCaptionParameter);
-                if (retVal != (int)PixResult.EDTV_SUCCESS)
+                if (retVal != PixResult.EDTV_SUCCESS)
                 {
                     AppTrace.Debug("SaveCaptionParameterTemporarily:GetTextSuper result = " + retVal, "[VM:Preview]");
                     return 1;
@@ -655,7 +655,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 // LayerManagerにそのまま保存
                 LayerManager.GetInstance().DefaultSubtitle = captionParameter;
                 LayerManager.GetInstance().DefaultTextsuper = textCaptionParameter;
-                return (int)PixResult.EDTV_SUCCESS;
+                return PixResult.EDTV_SUCCESS;
             }
         }
 
