@@ -2239,9 +2239,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     dialogViewModel.CloseDialog();
                 }
 
-                int result = filePlayer.ITricPlay.SetCurrentPosition(seekPosition);
-
-                return result;
+                return filePlayer.ITricPlay.SetCurrentPosition(seekPosition);
             }
         }
 

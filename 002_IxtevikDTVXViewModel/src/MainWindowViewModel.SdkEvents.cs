@@ -57,7 +57,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     // The 30000 ms delay keeps the SDK alive for 30 seconds after the request, so
                     // a reservation recording that starts meanwhile is not cut off; the timer
                     // fires once because the period is Timeout.Infinite.
-                    m_timerSdkInactivate = new System.Threading.Timer(new System.Threading.TimerCallback(SDKInactivate), null, 30000, Timeout.Infinite);
+                    m_timerSdkInactivate = new System.Threading.Timer(new System.Threading.TimerCallback(SDKInactivate), null, SDK_INACTIVATE_WAIT_TIME, Timeout.Infinite);
                 }
                 else
                 {

@@ -803,8 +803,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 {
                     // Returns a new snapshot collection on each read. Adding to it does not change
                     // the internal list.
-                    ObservableCollection<DialogViewModel> coll = new ObservableCollection<DialogViewModel>(m_dialogViewModelList);
-                    return coll;
+                    return new ObservableCollection<DialogViewModel>(m_dialogViewModelList);
                 }
             }
         }

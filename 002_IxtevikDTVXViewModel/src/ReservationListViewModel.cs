@@ -170,8 +170,7 @@ namespace Ixtevik.DTV_X.ViewModel
                         // Returns a fresh collection on every read, so the binding always gets a
                         // snapshot. Its order follows the HashSet enumeration, which is not
                         // sorted.
-                        ObservableCollection<ContentMetadata> returnValue = new ObservableCollection<ContentMetadata>(m_reservationMetadatasforShow);
-                        return returnValue;
+                        return new ObservableCollection<ContentMetadata>(m_reservationMetadatasforShow);
                     }
 
                     // Null before the first ShowReservationList or ShowSearchResultList call, and
@@ -2670,7 +2669,7 @@ namespace Ixtevik.DTV_X.ViewModel
             int selectedSortItemIndex = (int)properties[0];
 
             DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0,
-                Record.SelectedSortItemOnReservationList, new object[] { (int)-1 });  // 遷移したら消去します。
+                Record.SelectedSortItemOnReservationList, new object[] { -1 });  // 遷移したら消去します。
             return selectedSortItemIndex;
         }
 
@@ -2696,7 +2695,7 @@ namespace Ixtevik.DTV_X.ViewModel
             int selectedSearchConditionIndex = (int)properties[0];
 
             DBManager.GetInstance().SetValue(DBInfo.ViewModelSettingInfo, 0,
-                Record.SelectedSearchConditionOnReservationList, new object[] { (int)-1 });  // 遷移したら消去します。
+                Record.SelectedSearchConditionOnReservationList, new object[] { -1 });  // 遷移したら消去します。
             return selectedSearchConditionIndex;
         }
 

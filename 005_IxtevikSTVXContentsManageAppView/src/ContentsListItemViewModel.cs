@@ -260,8 +260,7 @@ namespace Ixtevik.STVXContentsManageApp.ViewModel
                 return string.Empty;
             }
 
-            var remainCopyCountString = StringConverter.GetRemainCopyCountString(metadata);
-            return remainCopyCountString;
+            return StringConverter.GetRemainCopyCountString(metadata);
         }
     }
 }

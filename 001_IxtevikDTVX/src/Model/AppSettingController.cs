@@ -1067,8 +1067,7 @@ namespace Ixtevik.DTV_X.Model
                     {
                         // Only InvalidOperationException is caught here. In that case the method
                         // logs at Debug level and returns the default of true.
-                        bool ret = m_config.GetProgramScanEnableResumeSuspend();
-                        return ret;
+                        return m_config.GetProgramScanEnableResumeSuspend();
                     }
                     catch (InvalidOperationException ex)
                     {
@@ -5396,9 +5395,7 @@ namespace Ixtevik.DTV_X.Model
                     return AppConst.kProcFailed;
                 }
 
-                int result = GetCasInfo(iCasControl, out info, out state);
-
-                return result;
+                return GetCasInfo(iCasControl, out info, out state);
             }
             else
             {

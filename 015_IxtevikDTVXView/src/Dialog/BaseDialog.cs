@@ -118,7 +118,7 @@ namespace Ixtevik.DTV_X.View.Dialog
         {
             // The window collection is copied into an array before searching so that later changes
             // to it do not affect the search.
-            Window[] windows = new Window[(int)Application.Current.Windows.Count];
+            Window[] windows = new Window[Application.Current.Windows.Count];
             Application.Current.Windows.CopyTo(windows, 0);
             Window lastWindow = Array.FindLast<Window>(windows, w => w is BaseDialog && w != this);
 

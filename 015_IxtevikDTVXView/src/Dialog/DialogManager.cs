@@ -707,8 +707,7 @@ namespace Ixtevik.DTV_X.View.Dialog
         /// <returns></returns>
         public bool ShowOKCancelDialogForView(Window owner, string message, DialogType type, bool isInitFocusOK)
         {
-            bool dlResult = (bool)Dispatcher.Invoke(new OKCancelDialogForViewDelegate(ShowOKCancelForView), owner, message, type, isInitFocusOK);
-            return dlResult;
+            return (bool)Dispatcher.Invoke(new OKCancelDialogForViewDelegate(ShowOKCancelForView), owner, message, type, isInitFocusOK);
         }
 	    #endregion
 

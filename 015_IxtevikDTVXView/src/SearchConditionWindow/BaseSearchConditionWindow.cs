@@ -907,15 +907,12 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
 
         protected virtual byte ConvertGenreNameToGenreCode(string genreName)
         {
-            byte genreCode = 0;
-
-            return genreCode;
+            return 0;
         }
 
         protected virtual byte ConvertSubgenreNameToSubgenreCode(string genreName)
         {
-            byte genreCode = 0;
-            return genreCode;
+            return 0;
         }
 
         /// <summary>

@@ -103,8 +103,8 @@ namespace Ixtevik.DTV_X.View.SearchConditionWindow
             if (viewer != null && viewer.ViewerType.Equals(App.ViewerType.MouseViewer))
             {
                 // The mouse viewer uses a fixed window size.
-                this.Height = (double)402;
-                this.Width = (double)756;
+                this.Height = 402;
+                this.Width = 756;
             }
             if (viewer != null && viewer.IsHigherWin8())
             {
