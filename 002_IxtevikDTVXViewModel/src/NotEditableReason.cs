@@ -21,9 +21,7 @@ namespace Ixtevik.DTV_X.ViewModel
         ADTVContent,
         /// <summary>TunerlessMode, Detachable_Content モード以外</summary>
         TunerlessModeNotDetachable,
-        /// ▼ IDM #30840 未復旧対応
         /// <summary>ファイル未存在</summary>
         NotFoundContentFile,
-        /// ▲ IDM #30840 
     }
 }

@@ -29,7 +29,6 @@ namespace Ixtevik.DTV_X.ViewModel
         UsingDTCPIP,
         /// <summary>他要因の書込み中</summary>
         Writing,
-        // #3474 2016.01.07
         /// <summary>運用表示用ADTVコンテンツ</summary>
         ADTVContent,
         /// <summary>ムーブされたコンテンツ</summary>

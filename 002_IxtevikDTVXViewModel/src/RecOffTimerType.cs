@@ -1,7 +1,7 @@
 namespace Ixtevik.DTV_X.ViewModel
 {
     /// <summary>
-    /// 録画停止日時指定：バックグラウンド録画01 #33066
+    /// 録画停止日時指定：バックグラウンド録画01
     /// </summary>
     public enum RecOffTimerType
     {

@@ -239,7 +239,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         if (scanPreferViewModel.GetAllScanState() == ScanPreferViewModel.AllScanState.TR)
                         {
-                            // [SD_DTV_05] #13188 地デジ、BS、CS、広帯域CSの合計値をプログレス バーのMaximumに設定する。
+                            // [SD_DTV_05] 地デジ、BS、CS、広帯域CSの合計値をプログレス バーのMaximumに設定する。
                             ProgressMaximum = this.PROGRESS_RATE[BroadcastTypes.TR] +
                                 this.PROGRESS_RATE[BroadcastTypes.BS] +
                                 this.PROGRESS_RATE[BroadcastTypes.CS] +
@@ -251,7 +251,7 @@ namespace Ixtevik.DTV_X.ViewModel
                             case ScanPreferViewModel.AllScanState.NotScanning:
                                 break;
                             case ScanPreferViewModel.AllScanState.TR:
-                                // [SD_DTV_05] #13188 総数をプログレス バーのMaximumに設定する。
+                                // [SD_DTV_05] 総数をプログレス バーのMaximumに設定する。
                                 this.m_progress[BroadcastTypes.TR] = (int)(CurrentProgress * this.PROGRESS_RATE[BroadcastTypes.TR] / this.PROGRESS_MAX[BroadcastTypes.TR]);
                                 // The bar only moves forward; a smaller value from a late or
                                 // restarted event is ignored.

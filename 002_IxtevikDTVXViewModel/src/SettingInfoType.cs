@@ -21,11 +21,9 @@ namespace Ixtevik.DTV_X.ViewModel
         /// 書き込み中フラグ
         /// </summary>
         IsWriting,
-        // ↓↓2014/02/06 No.2 SDK課題No.37 17対応 追加
         /// <summary>
         /// トランスコード中フラグ
         /// </summary>
         IsTranscoding
-        // ↑↑2014/02/06 No.2 SDK課題No.37 17対応 追加
     }
 }

@@ -55,7 +55,6 @@ namespace Ixtevik.DTV_X.ViewModel
             /// <summary>
             /// 優先ウィンドウ。
             /// ウィンドウ処理は行わない
-            /// Phase 10 If-2000 で使用
             /// </summary>
             Prefer,
         };

@@ -299,13 +299,11 @@ namespace Ixtevik.DTV_X.ViewModel
                 dialogvm = m_tabViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG08_20);
                 dialogvm.CloseDialog();
             }
-            //▼追加処理(#7666)
             if (m_tabViewModel.MainWindowViewModel.CheckSameDialogCreated(MessageID.MSG08_22))
             {
                 dialogvm = m_tabViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG08_22);
                 dialogvm.CloseDialog();
             }
-            //▲追加処理(#7666)
             if (m_tabViewModel.MainWindowViewModel.CheckSameDialogCreated(MessageID.MSG08_23))
             {
                 dialogvm = m_tabViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG08_23);
@@ -316,34 +314,26 @@ namespace Ixtevik.DTV_X.ViewModel
                 dialogvm = m_tabViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG08_24);
                 dialogvm.CloseDialog();
             }
-            //▼追加処理(#3240)
             if (m_tabViewModel.MainWindowViewModel.CheckSameDialogCreated(MessageID.MSG08_29))
             {
                 dialogvm = m_tabViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG08_29);
                 dialogvm.CloseDialog();
             }
-            //▲追加処理(#3240)
-            //▼追加処理(#7715)
             if (m_tabViewModel.MainWindowViewModel.CheckSameDialogCreated(MessageID.MSG08_31))
             {
                 dialogvm = m_tabViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG08_31);
                 dialogvm.CloseDialog();
             }
-            //▲追加処理(#7715)
-            //▼追加処理(#7844)
             if (m_tabViewModel.MainWindowViewModel.CheckSameDialogCreated(MessageID.MSG08_32))
             {
                 dialogvm = m_tabViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG08_32);
                 dialogvm.CloseDialog();
             }
-            //▲追加処理(#7844)
-            //▼追加処理(#8105)
             if (m_tabViewModel.MainWindowViewModel.CheckSameDialogCreated(MessageID.MSG01_10))
             {
                 dialogvm = m_tabViewModel.MainWindowViewModel.GetDialogViewModelInstance(MessageID.MSG01_10);
                 dialogvm.CloseDialog();
             }
-            //▲追加処理(#8105)
         }
 
 
@@ -443,7 +433,7 @@ namespace Ixtevik.DTV_X.ViewModel
                             }
                         }
                         else if (errSelectDirectChannel == 81)
-                        {   // #3240
+                        {
                             // 国外使用中
                             DialogViewModel? tmpDialogvm = m_tabViewModel.MainWindowViewModel.CreateDialog(MessageID.MSG03_42, DialogType.Close, null);
                             if (tmpDialogvm != null)
@@ -545,7 +535,7 @@ namespace Ixtevik.DTV_X.ViewModel
                 return false;
             }
 
-            // #2465 サムネイルが作成されていない件を修正
+            // サムネイルが作成されていない件を修正
             // ラジオなど、音声データのみの場合には抽出しないように変更　START
             if (!IsTVService())
             {
@@ -776,9 +766,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     }
                 }
 
-                //▼追加処理(#7673)
                 m_howToSkipChannelAtServiceSuspend = HowToSkipChannelAtServiceSuspend.NotSkipChannel; // サービス休止解除による選局は(ユーザー操作ではないので)Idleへは遷移しない
-                //▲追加処理(#7673)
 
                 m_channelSelectedOSD = true; // #PIXELAUITEST-21
 
