@@ -376,21 +376,29 @@ namespace Ixtevik.DTV_X.ViewModel
 			// 最短で 2[s] 後に更新を試みる
 			int timespan = Math.Max( ( int ) ( nextInterval - DateTime.Now ).TotalMilliseconds , 2000 ) ;
 			
+			ChangeTimer( timespan ) ;
+			
+			AppTrace.Info( $"{timespan:#,0}[ms] 後に裏番組表を更新" , LOG_CATEGORY ) ;
+		}
+
+		/// <summary>
+		/// 裏番組表の更新を dueTime [ms] 後に設定します．破棄後は何もしません．
+		/// </summary>
+		private void ChangeTimer( int dueTime )
+		{
+			// Change is called on the local that passed the null check.
 			Timer timer = m_timer ;
 			if ( timer != null )
 			{
-				// Change is called on the local that passed the null check.
 				try
 				{
-					timer.Change( timespan , Timeout.Infinite );
+					timer.Change( dueTime , Timeout.Infinite );
 				}
 				catch ( ObjectDisposedException )
 				{
 					// Dispose ran after the null check.
 				}
 			}
-			
-			AppTrace.Info( $"{timespan:#,0}[ms] 後に裏番組表を更新" , LOG_CATEGORY ) ;
 		}
 
 		private List<ChannelInfo> GetChannelInfos()
@@ -709,18 +717,7 @@ namespace Ixtevik.DTV_X.ViewModel
 
 			if ( hasEmptyProgram )
 			{
-				Timer timer = m_timer ;
-				if ( timer != null )
-				{
-					try
-					{
-						timer.Change( 2000 , Timeout.Infinite );
-					}
-					catch ( ObjectDisposedException )
-					{
-						// Dispose ran after the null check.
-					}
-				}
+				ChangeTimer( 2000 ) ;
 
 				AppTrace.Info( "視聴中の番組情報を取得する為に 2[s] 後に裏番組表を更新" , LOG_CATEGORY ) ;
 			}
@@ -1061,18 +1058,7 @@ namespace Ixtevik.DTV_X.ViewModel
 				// 番組掲載状態取得
 				if ( prgData.IsEmpty )
 				{
-					Timer timer = m_timer ;
-					if ( timer != null )
-					{
-						try
-						{
-							timer.Change( 2000 , Timeout.Infinite );
-						}
-						catch ( ObjectDisposedException )
-						{
-							// Dispose ran after the null check.
-						}
-					}
+					ChangeTimer( 2000 ) ;
 
 					AppTrace.Info( "視聴中の番組情報を取得する為に 2[s] 後に裏番組表を更新" , LOG_CATEGORY ) ;
 				}
