@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
 using Ixtevik.DigitalTV;
 using Ixtevik.DTV_X.DB;
 using Xunit;
@@ -117,13 +119,21 @@ public class DbTests
     }
 
     [Fact]
-    public void ADamagedFileFallsBackToItsBackup()
+    public void ADamagedFileOrOneHoldingATypeTheStoreDoesNotWriteFallsBackToItsBackup()
     {
         var db = DBManager.GetInstance();
         Assert.Equal(0, db.SetValue(DBInfo.ModelSettingInfo, 0, Record.Volume, new object[] { 5 }));
         Assert.Equal(0, db.SetValue(DBInfo.ModelSettingInfo, 0, Record.Volume, new object[] { 7 }));
-        File.WriteAllText(Path.Combine(folder.Root, DBManager.MODEL_SETTING_FILE), "damaged");
+        string file = Path.Combine(folder.Root, DBManager.MODEL_SETTING_FILE);
+        File.WriteAllText(file, "damaged");
 
+        db = DbFolder.NewInstance();
+        Assert.Equal(5, Get(db, DBInfo.ModelSettingInfo, 0, Record.Volume));
+
+        using (var stream = File.Create(file))
+        {
+            new BinaryFormatter().Serialize(stream, new StringBuilder("not a setting"));
+        }
         db = DbFolder.NewInstance();
         Assert.Equal(5, Get(db, DBInfo.ModelSettingInfo, 0, Record.Volume));
     }

@@ -2786,6 +2786,7 @@ namespace Ixtevik.DTV_X.DB
 
 			StreamingContext context = new StreamingContext(StreamingContextStates.All, CompanyName);
 			BinaryFormatter formatter = new BinaryFormatter(null, context);
+			formatter.Binder = new StoredTypeBinder();
 
 			if (File.Exists(pathName))
 			{
@@ -2822,6 +2823,56 @@ namespace Ixtevik.DTV_X.DB
 			}
 
 			return obj;
+		}
+
+		/// <summary>
+		/// The DB files lie in a folder every user may write to, so a file is read back only into
+		/// the types this store writes: the program's own, primitives, enums, strings, times,
+		/// window points and sizes, lists, dictionaries and the comparers they carry. Any other
+		/// type fails the read, as a damaged file does.
+		/// </summary>
+		private sealed class StoredTypeBinder : SerializationBinder
+		{
+			private static readonly HashSet<Type> s_storedTypes = new HashSet<Type>
+			{
+				typeof(object), typeof(string), typeof(decimal), typeof(DateTime), typeof(TimeSpan), typeof(Guid),
+				typeof(Point), typeof(Size), typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>),
+			};
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName);
+				if (type == null || !IsStored(type))
+				{
+					throw new SerializationException("Not a stored type: " + typeName + ", " + assemblyName);
+				}
+				return type;
+			}
+
+			private static bool IsStored(Type type)
+			{
+				if (type.IsArray)
+				{
+					return IsStored(type.GetElementType());
+				}
+				if (type.IsGenericType)
+				{
+					Type[] arguments = type.GetGenericArguments();
+					if (!arguments.All(IsStored))
+					{
+						return false;
+					}
+					// A dictionary's key comparer (EqualityComparer<TKey>.Default's type)
+					if (type.Assembly == typeof(object).Assembly && type.Namespace == "System.Collections.Generic"
+						&& typeof(IEqualityComparer<>).MakeGenericType(arguments[0]).IsAssignableFrom(type))
+					{
+						return true;
+					}
+					type = type.GetGenericTypeDefinition();
+				}
+				return type.IsPrimitive || type.IsEnum || s_storedTypes.Contains(type)
+					|| type.Assembly.GetName().Name.StartsWith("Ixtevik", StringComparison.Ordinal);
+			}
 		}
 
         /// <summary>
