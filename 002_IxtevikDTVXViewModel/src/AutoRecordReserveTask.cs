@@ -497,11 +497,17 @@ namespace Ixtevik.DTV_X.ViewModel
             ProcessStartInfo psInfo = new ProcessStartInfo(executorPath, executorArg);
             psInfo.CreateNoWindow = true;    // コマンドプロンプト非表示
 
-            // The Mutex is created already owned, so a Sub instance that opened it by name stays
-            // blocked on it. Ownership is held until this task's abort event is signalled, so the
-            // Sub side runs exactly as long as this helper process is being waited on.
-            using (Mutex mutex = new Mutex(true, ABORT_TASK_THREAD_MUTEX_NAME))
+            // The Mutex is owned from here on, so a Sub instance that opened it by name stays
+            // blocked on it: it is created owned, or, when an earlier Sub helper still holds the
+            // name open, taken by waiting. Ownership is held until this task's abort event is
+            // signalled, so the Sub side runs exactly as long as this helper process is being
+            // waited on.
+            using (Mutex mutex = new Mutex(true, ABORT_TASK_THREAD_MUTEX_NAME, out bool isCreatedNew))
             {
+                if (!isCreatedNew)
+                {
+                    mutex.WaitOne();
+                }
                 this.m_autoRecordProc = Process.Start(psInfo);
                 this.m_autoRecordProc.EnableRaisingEvents = true;
                 this.m_autoRecordProc.Exited += this.autoRecordProc_Exited;
@@ -662,7 +668,7 @@ namespace Ixtevik.DTV_X.ViewModel
             }
 
             // 重複している番組の中で、Program Start Time が以降の番組を除外
-            this.GetNoDuplicateProgramList(programMetadatas);
+            programMetadatas = this.GetNoDuplicateProgramList(programMetadatas);
 
             // ユーザー個別削除したおまかせ予約録画の番組
             object[] dataArray1 = new object[1];
