@@ -78,7 +78,7 @@ namespace Ixtevik.DTV_X.ViewModel
         private CancellationTokenSource programsInfoRequestsCancelTokenSource_;
 
         /// <summary>番組一覧のキャッシュ</summary>
-        private Dictionary<BroadcastType, Dictionary<DateSegment, ContentMetadataCache>> metadataCache_ = new Dictionary<BroadcastType, Dictionary<DateSegment, ContentMetadataCache>>();
+        private ConcurrentDictionary<BroadcastType, ConcurrentDictionary<DateSegment, ContentMetadataCache>> metadataCache_ = new ConcurrentDictionary<BroadcastType, ConcurrentDictionary<DateSegment, ContentMetadataCache>>();
         /// <summary>番組情報のキャッシュ</summary>
         private MemoryCache programCache_ = new MemoryCache("ProgramCache");
 
@@ -384,8 +384,8 @@ namespace Ixtevik.DTV_X.ViewModel
             try
             {
                 List<ContentMetadata> cache = null;
-                // metadataCache_ is a plain Dictionary with no lock, yet this method is called
-                // both from remote requests and from the thumbnail collection task.
+                // metadataCache_ is a concurrent dictionary: this method is called both from
+                // remote requests and from the thumbnail collection task.
                 if (this.metadataCache_.ContainsKey(type) &&
                     this.metadataCache_[type].ContainsKey(segment) &&
                      !this.metadataCache_[type][segment].IsExpired)
@@ -433,7 +433,7 @@ namespace Ixtevik.DTV_X.ViewModel
                     {
                         if (!this.metadataCache_.ContainsKey(type))
                         {
-                            this.metadataCache_.Add(type, new Dictionary<DateSegment, ContentMetadataCache>());
+                            this.metadataCache_.TryAdd(type, new ConcurrentDictionary<DateSegment, ContentMetadataCache>());
                         }
                         TimeSpan expireTime = (segment == DateSegment.Today) ? new TimeSpan(0, 5, 0) : new TimeSpan(1, 0, 0);
                         this.metadataCache_[type][segment] = new ContentMetadataCache(cache, expireTime);
@@ -1745,14 +1745,15 @@ namespace Ixtevik.DTV_X.ViewModel
                     // 次のクラウドサーバ=クライアント同期予約
                     TimeSpan next = cognitive_.GetNextServerUpdateTime() - DateTime.Now;
                     Timer timer = null;
-                    // A new one-shot timer is created after every pass that is not cancelled.
+                    // A new one-shot timer is created after every pass that is not cancelled; an
+                    // update time already past fires it at once.
                     timer = new Timer((state) =>
                     {
                         this.thumbnailCollectTaskEvent_.Set();
                         // The timer disposes itself after firing once; the local variable is
                         // captured so the callback can reach its own instance.
                         using (timer) { }
-                    }, this, (int)next.TotalMilliseconds, -1);
+                    }, this, Math.Max(0, (int)next.TotalMilliseconds), -1);
                 }
             }
             AppTrace.Debug("Exit GetThumbnailCollectTask", Category);
