@@ -4264,6 +4264,7 @@ namespace Ixtevik.DTV_X.ViewModel
         private void EventDispatcher_DeviceDetectOrRemoved(object sender, ReadOnlyCollection<object> args)
         {
             int result = PixResult.EDTV_SUCCESS;
+            List<ContentMetadata> allReservationMetadatas;
             AppTrace.Debug("Enter EventDispatcher_DeviceDetectOrRemoved", CATEGORY);
             lock (MainWindowViewModel.s_syncModel)
             {
@@ -4279,11 +4280,13 @@ namespace Ixtevik.DTV_X.ViewModel
                     AppTrace.Debug("EventDispatcher_DeviceDetectOrRemoved:SDK isn't initialized", CATEGORY);
                     return;
                 }
+                allReservationMetadatas = new List<ContentMetadata>(m_allReservationMetadatas);
             }
 
             // Rechecks every cached reservation over its own window, because attached devices can
-            // change which reservations overlap.
-            foreach (ContentMetadata metadata in m_allReservationMetadatas)
+            // change which reservations overlap. A copy taken under the lock is walked, as other
+            // event threads add, delete and clear the cache meanwhile.
+            foreach (ContentMetadata metadata in allReservationMetadatas)
             {
                 uint reservationId = metadata.ReservationId;
 
