@@ -448,9 +448,10 @@ namespace Ixtevik.DTV_X.View.Dialog
 				var args = new DialogEventArgs();
 				args.IsOKCancel = true;
 				// InputString is filled only for the two input types; other types leave it unset.
+				// A browser input marked as password is typed into the password box.
 				if(DialogType.YesNo_Text == m_dialogType)
 				{
-					args.InputString = inputBox.Text;
+					args.InputString = (null != dialogViewModel.BrowserInputText && dialogViewModel.BrowserInputText.IsPassword) ? passwordBox.Password : inputBox.Text;
 				}
 				else if(DialogType.YesNo_Pass == m_dialogType)
 				{
